@@ -1,0 +1,11 @@
+using System.Security.Cryptography;
+
+namespace KeyValues {
+	/// <summary>
+	/// Value has no setter, so it changes only through SetValue.
+	/// </summary>
+	internal interface IKeyValueItem { void SetValue(object p0);
+		string Key { get; set; }
+		object Value { get; }
+	}
+}

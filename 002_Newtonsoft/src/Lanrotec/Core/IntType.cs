@@ -1,0 +1,12 @@
+namespace Lanrotec.Core
+{
+    /// <summary>
+    /// Values 1, 2 and 4 are single bits, so OR-ing them gives distinct results.
+    /// </summary>
+    public enum IntType
+	{
+        非负整数 = 1,
+        正整数 = 2,
+        负整数 = 4
+    }
+}

@@ -1,0 +1,61 @@
+using System.Data.Common;
+using System.Runtime.CompilerServices;
+using System.Management;
+using System.Collections.Generic;
+using Microsoft.Web.Infrastructure.DynamicModuleHelper;
+using System.Web;
+using System.Web.Caching;
+using System.Drawing.Imaging;
+using System.Web.UI.HtmlControls;
+using System.Web.UI;
+using System.Web.UI.WebControls;
+
+
+namespace Lanrotec.Core
+{
+    /// <summary>
+    /// Translated-text lookup. All public members are virtual, so a derived language can replace
+    /// the table, lookup or hour formatting.
+    /// </summary>
+    public class Language
+    {
+        /// <summary>
+        /// Sorted by the default string comparer, so keys are ordered and each name appears once.
+        /// </summary>
+        private SortedDictionary<string, string> strings;
+
+        public virtual SortedDictionary<string, string> Strings
+        {
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            get
+            {
+                return default(SortedDictionary<string, string>);
+            }
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            set
+            {
+            }
+        }
+
+        /// <summary>
+        /// Looks up a translated string by its name.
+        /// </summary>
+        public virtual string this[string name]
+        {
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            get
+            {
+                return default(string);
+            }
+        }
+
+        /// <summary>
+        /// Turns a count of whole hours into text for this language.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public virtual string HoursToString(int hours)
+        {
+            return default(string);
+        }
+    }
+}

@@ -1,0 +1,78 @@
+using System;
+using System.Web;
+using System.Collections.Generic;
+using System.Linq;
+using Lanrotec.Box.Data;
+
+namespace Lanrotec.Box.Core.Configuration {
+    /// <summary>
+    /// Settings live in the Configs dictionary under keys of the form "for/type/name", e.g.
+    /// "usr/icon/42".
+    /// </summary>
+    public class ConfigHelper {
+    
+        /// <summary>
+        /// Stays null until assigned, so Get and Set throw before Configs is set.
+        /// </summary>
+        static SortedDictionary<string, Config> _Configs = null;
+        public static SortedDictionary<string, Config> Configs {
+            get {
+                return _Configs;
+            } set {
+                _Configs = value;
+            }
+        }
+        /// <summary>
+        /// A missing key yields ifNull, but a stored null value is returned as null.
+        /// </summary>
+        public static string Get(string @for, string type, string name, string ifNull = null) {
+            string key = String.Concat(@for, '/', type, '/', name);
+            return Configs.ContainsKey(key) ? Configs[key].Value : ifNull;
+        }
+        /// <summary>
+        /// Updates the existing Config in place if the key exists, otherwise adds a new one under
+        /// the same key.
+        /// </summary>
+        public static void Set(string @for, string type, string name, string value) {
+            string @string = @for == null ? null : @for.ToString();
+            string @string2 = type == null ? null : type.ToString();
+            string @string3 = name == null ? null : name.ToString();
+            string key = String.Concat(@string, '/', @string2, '/', @string3);
+            if (Configs.ContainsKey(key)) {
+                Configs[key].Value = value;
+            } else {
+                Config item = Config.Create();
+                item.For = @string;
+                item.Type = @string2;
+                item.Name = @string3;
+                item.Value = value;
+                Configs.Add(key, item);
+            }
+        }
+        public static string OrgLogo {
+            get { return Get("sys", "setting", "org-logo"); }
+            set { Set("sys", "setting", "org-logo", value); }
+        }
+        public static string MyIcon {
+            get { return Get("sys", "setting", "myicon"); }
+            set { Set("sys", "setting", "myicon", value); }
+        }
+        /// <summary>
+        /// Falls back to the default image only when no icon entry exists, not when it is empty.
+        /// </summary>
+        public static string GetUserIcon(string userId, bool defaultOnempty = true) {
+            return Get("usr", "icon", userId) ?? (defaultOnempty ? "~/Content/images/user-icon.png" : null);
+        }
+        public static string GetUserSign(string userId) {
+            string javaScript= Get("usr", "sign", userId);
+            if (string.IsNullOrWhiteSpace(javaScript))
+                return null;
+            // Wraps the stored script as a function expression body, e.g. "a()" becomes
+            // "function(){a()}".
+            return "function(){"+javaScript+"}";
+        }
+        public static void SetUserSign(string userId, string sign) {
+            Set("usr", "sign", userId,sign);
+        }
+    }
+}

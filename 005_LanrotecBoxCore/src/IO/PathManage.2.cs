@@ -1,0 +1,22 @@
+using System;
+using System.IO;
+
+namespace Lanrotec.Box.Core.IO
+{
+    public class PathManage : Lanrotec.Core.IO.PathManage
+    {
+        public string ThumbDir;
+
+        public PathManage(Lanrotec.Core.IO.IOHelper helper, string rootPath = "~/upload/", string thumbDir = "thumbs", long fileMaxSize = 10485760) : base(helper, rootPath, fileMaxSize)
+        {
+            if (Path.IsPathRooted(thumbDir))
+            {
+                ThumbDir = thumbDir.TrimEnd(new char[] { '/', '\\' }) + '\\';
+            }
+            else
+            {
+                ThumbDir = (Root + thumbDir).TrimEnd(new char[] { '/', '\\' }) + '\\';
+            }
+        }
+    }
+}

@@ -1,0 +1,19 @@
+using Lanrotec.Box.Core.Framework;
+using Lanrotec.Core.Security;
+
+namespace Lanrotec.Box.Core.Security
+{
+    /// <summary>
+    /// 对密码进行加密，MD5 Box
+    /// </summary>
+    public class MD5_Box : DES
+    {
+        static MD5_Box()
+        {
+            ActiveUserCode = new DES(GlobalVariable.ActiveUser_Password);
+            DownloadToken = new DES(GlobalVariable.DownloadToken_Password);
+            ResetPasswordCode = new DES(GlobalVariable.ResetPasswordCode_Password);
+            UserPassword = new DES(GlobalVariable.UserPassword_Password);
+        }
+    }
+}

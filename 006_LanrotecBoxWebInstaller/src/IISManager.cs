@@ -1,0 +1,416 @@
+using Microsoft.Web.Administration;
+using Microsoft.Win32;
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.DirectoryServices;
+using System.IO;
+using System.Runtime.CompilerServices;
+using System.Text.RegularExpressions;
+using System.Windows.Forms;
+
+
+namespace Lanrotec.Box.WebInstaller
+{
+    class IISManager
+    {
+        private static string entPath = string.Format("IIS://{0}/W3SVC", "localhost");
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static DirectoryEntry GetDirectoryEntry(string entPath)
+        {
+            DirectoryEntry ent = new DirectoryEntry(entPath);
+            return ent;
+        }
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static string GetWebSiteNum(string siteName)
+        {
+            // siteName is used as a regular expression and can match any part of the text.
+            // Bindings are tested before the description, and the first matching site wins.
+            Regex r = new Regex(siteName);
+            DirectoryEntry de = new DirectoryEntry(entPath);
+            string result = null;
+            foreach (DirectoryEntry site in de.Children)
+            {
+                if (site.SchemaClassName != "IIsWebServer") continue;
+                if (site.Properties["ServerBindings"].Value != null && r.Match(site.Properties["ServerBindings"].Value.ToString()).Success)
+                {
+                    result = site.Name;
+                    break;
+                }
+                else if (site.Properties["ServerComment"].Value != null && r.Match(site.Properties["ServerComment"].Value.ToString()).Success)
+                {
+                    result = site.Name;
+                    break;
+                }
+            }
+            return result;
+        }
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static void DeleteWebSiteByName(string siteName)
+        {
+            string webSiteName = GetWebSiteNum(siteName);
+            if (!string.IsNullOrEmpty(webSiteName))
+            {
+                string webSitePath = string.Format("IIS://{0}/W3SVC/{1}", "localhost", webSiteName);
+                DirectoryEntry de = new DirectoryEntry(webSitePath);
+                string entryparentPath = string.Format("IIS://{0}/W3SVC", "localhost");
+                DirectoryEntry entryParent = new DirectoryEntry(entryparentPath);
+                entryParent.Children.Remove(de);
+                entryParent.CommitChanges();
+            }
+            else
+            {
+                // The exception is thrown when no site's bindings or description match.
+                throw new Exception("站点名称错误，不存在此站点" + siteName);
+            }
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static DirectoryEntry CreateNewAppPool(AppPool pool, bool allowUseOtherName)
+        {
+            DirectoryEntry ent = new DirectoryEntry("IIS://localhost/W3SVC/AppPools");
+            DirectoryEntry appPool = null;
+            using (ServerManager appPools = new ServerManager())
+            {
+                foreach (DirectoryEntry myEnt in ent.Children)
+                {
+                    if (myEnt.Name == pool.Name)
+                    {
+                        // An existing pool is reused as is only when it runs in Classic pipeline
+                        // mode and on the requested runtime version. pool.Mode is not checked
+                        // here.
+                        if (appPools.ApplicationPools[myEnt.Name].ManagedPipelineMode == ManagedPipelineMode.Classic
+                            && appPools.ApplicationPools[myEnt.Name].ManagedRuntimeVersion == pool.FrameworkVersion)
+                        {
+                            return myEnt;
+                        }
+                        if (allowUseOtherName)
+                        {
+                            // This renames the pool and leaves the existing one alone. For
+                            // example, "MyPool" becomes "MyPool_3f2a", and the new name is written
+                            // back into pool so the caller sees it.
+                            pool.Name = pool.Name + "_" + Guid.NewGuid().ToString().Substring(0, 4);
+                            break;
+                        }
+                        if (MessageBox.Show($"已经存在相同名称的应用程序池{myEnt.Name}，且与当前要安装的站点需求不一致，\r\n\r\n是否更换名称创建", "提示", MessageBoxButtons.YesNo) == DialogResult.Yes)
+                        {
+                            // On Yes the conflicting pool is deleted, and a new pool with the same
+                            // name is created below.
+                            myEnt.DeleteTree();
+                            break;
+                        }
+                        return null;
+                    }
+                }
+            }
+            // The pool has to be committed to the metabase before the indexer on ApplicationPools
+            // below can find it by name.
+            appPool = ent.Children.Add(pool.Name, "IIsApplicationPool");
+            appPool.CommitChanges();
+            // A new ServerManager is opened here because the one above was created before this
+            // pool existed.
+            using (ServerManager appPools = new ServerManager())
+            {
+                appPools.ApplicationPools[pool.Name].ManagedPipelineMode = pool.Mode;
+                appPools.ApplicationPools[pool.Name].ManagedRuntimeVersion = pool.FrameworkVersion;
+                // This is always forced on, whatever pool.Mode or the framework version is.
+                appPools.ApplicationPools[pool.Name].Enable32BitAppOnWin64 = true;
+                appPools.CommitChanges();
+            }
+            return appPool;
+        }
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static void OpenISAPI(string frameworkVersionShort, string frameworkVersion)
+        {
+            string frameWork;
+            bool isVistaOrLater = System.Environment.OSVersion.Version.Major >= 6;
+            if (!isVistaOrLater)
+            {
+                frameWork = string.Format(@"{0}\Microsoft.NET\Framework\{1}\aspnet_isapi.dll", Environment.GetEnvironmentVariable("windir"), frameworkVersion);
+                Utils.ExecuteCmd(frameWork);
+                return;
+            }
+            ServerManager servers = new ServerManager();
+            Configuration config = servers.GetApplicationHostConfiguration();
+            ConfigurationSection webExtSection = config.GetSection("system.webServer/security/isapiCgiRestriction");
+            foreach (ConfigurationElement my in webExtSection.GetCollection())
+            {
+                try
+                {
+                    object path = my.Attributes["path"].Value;
+                    if (path == null)
+                        continue;
+                    string path1 = path.ToString().ToLower();
+                    // The path is lower-cased but frameworkVersionShort is not, so that argument
+                    // must already be lower case. The match on "\framework\" covers only 32-bit
+                    // entries, because "\framework64\" does not contain it.
+                    if (path1.Contains(@"\framework\") && path1.Contains(frameworkVersionShort))
+                    {
+                        my.Attributes["allowed"].Value = true;
+                    }
+                }
+                catch { }
+            }
+            servers.CommitChanges();
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static string getInstallIISCmd()
+        {
+            // Each line of this verbatim string ends in a space or starts with indentation, so
+            // once the line breaks are removed below, every /FeatureName switch stays separated by
+            // whitespace.
+            string webIISInstallCmd = @"Dism /Online /Enable-Feature /FeatureName:IIS-WebServerRole /FeatureName:IIS-WebServer /FeatureName:IIS-CommonHttpFeatures /FeatureName:IIS-StaticContent /FeatureName:IIS-DefaultDocument 
+                        /FeatureName:IIS-DirectoryBrowsing /FeatureName:IIS-Security /FeatureName:IIS-RequestFiltering /FeatureName:IIS-HttpLogging /FeatureName:IIS-ApplicationDevelopment 
+                        /FeatureName:IIS-NetFxExtensibility /FeatureName:IIS-NetFxExtensibility45 /FeatureName:IIS-ISAPIExtensions /FeatureName:IIS-ISAPIFilter 
+                        /FeatureName:IIS-ASPNET /FeatureName:IIS-ASPNET45 /FeatureName:IIS-ManagementConsole /FeatureName:IIS-IIS6ManagementCompatibility /FeatureName:IIS-Metabase";
+            webIISInstallCmd = webIISInstallCmd.Replace("\r\n", "").Replace("\r", "").Replace("\n", "");
+            return webIISInstallCmd;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static void InstallIIS(string frameworkVersion)
+        {
+            string webIISInstallCmd = getInstallIISCmd();
+            webIISInstallCmd = webIISInstallCmd.Replace("{0}", "");
+            Utils.ExecuteCmd(webIISInstallCmd);
+            RegIISForAspnet(frameworkVersion);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static void UnInstallIIS()
+        {
+            string webIISInstallCmd = getInstallIISCmd();
+            webIISInstallCmd = webIISInstallCmd.Replace("{0}", "");
+            Utils.ExecuteCmd(webIISInstallCmd);
+        }
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static string GetRegIISForAspnetCmd(string frameworkVersion, string args)
+        {
+            // For example, "v4.0.30319" on a 64-bit OS gives
+            // %windir%\Microsoft.NET\Framework64\v4.0.30319\aspnet_regiis.exe followed by args.
+            return Path.Combine(
+                           Environment.GetEnvironmentVariable("windir"),
+                           string.Format(@"Microsoft.NET\Framework{1}\{0}\aspnet_regiis.exe {2}", frameworkVersion, (CheckOSBitness.Is64BitOperatingSystem() ? 64 + "" : ""), args));
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static string GetRegIISForAspnetCmd20()
+        {
+            string windir = Environment.GetEnvironmentVariable("windir");
+            return string.Format(@"{0} -ir && {1} -norestart ", Path.Combine(windir, @"Microsoft.NET\Framework64\v2.0.50727\aspnet_regiis.exe"), Path.Combine(windir, @"Microsoft.NET\Framework64\v2.0.50727\aspnet_regiis.exe"));
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static void RegIISForAspnet(string frameworkVersion)
+        {
+            // The 2.0 registration runs first. The requested version runs second, with iisreset at
+            // the end, so the restart comes after both registrations.
+            Utils.ExecuteCmd(GetRegIISForAspnetCmd20());
+            Utils.ExecuteCmd(GetRegIISForAspnetCmd(frameworkVersion, @"-ir && iisreset"));
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static void AssignAppPool(DirectoryEntry site, DirectoryEntry pool)
+        {
+            site.Properties["AppPoolId"].Value = pool.Name;
+            site.CommitChanges();
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static DirectoryEntry CreateNewWebSite(WebSiteInfo siteInfo)
+        {
+            // The lookup matches the site description exactly, but the deletion below resolves the
+            // site again through the regex lookup in GetWebSiteNum.
+            DirectoryEntry tempDir = GetSiteByName(siteInfo.SiteName);
+            //获取源虚拟目录
+            if (tempDir != null)
+            {
+                if (MessageBox.Show(string.Format("虚拟目录名称已经存在：{0}，是否要删除原来的虚拟目录", siteInfo.SiteName), "提示", MessageBoxButtons.YesNo) == DialogResult.Yes)
+                {
+                    DeleteWebSiteByName(siteInfo.SiteName);// IIS://Localhost/W3SVC/ siteName
+                }
+                else
+                {
+                    return null;
+                }
+            }
+            // A port counts as taken only when a site's ServerBindings string equals BindString
+            // exactly.
+            DirectoryEntry ensure = EnsureNewSiteEnavaible(siteInfo.BindString);
+            if (ensure != null)
+            {
+                string msgTemp = string.Format("输入的端口号【{0}{1}】已经被占用; 【{2}】\r\n\r\n要停止并删除该站点吗", string.IsNullOrEmpty(siteInfo.BindDomain) ? "" : siteInfo.BindDomain + ":", siteInfo.PortNum, ensure.Properties["ServerComment"].Value);
+                if (MessageBox.Show(msgTemp, "提示", MessageBoxButtons.YesNo) == DialogResult.No)
+                {
+                    return null;
+                }
+                // The occupying site is stopped, not removed, and the new site is then created
+                // alongside it.
+                ensure.Invoke("Stop", new object[] { });
+            }
+            DirectoryEntry siteRoot = GetDirectoryEntry(entPath);
+            string siteID = GetNewWebSiteID();
+            DirectoryEntry site = siteRoot.Children.Add(siteID, "IIsWebServer");
+            // The site node must be committed before its properties can be set and committed.
+            site.CommitChanges();
+            site.Properties["ServerBindings"].Value = siteInfo.BindString; //站点端口和绑定信息
+            site.Properties["ServerComment"].Value = siteInfo.SiteName;
+            site.CommitChanges();
+            //必须的3个参数：网站描述；端口；网站路径
+
+            //1.创建虚拟目录
+            DirectoryEntry desDir = site.Children.Add("ROOT", "IIsWebVirtualDir");
+            desDir.CommitChanges();
+            desDir.Properties["Path"].Value = siteInfo.WebPath;
+            desDir.Invoke("AppCreate", new object[] { true });
+            desDir.Properties["AccessScript"][0] = true;
+            desDir.Properties["AccessExecute"][0] = true;
+            desDir.Properties["AccessRead"][0] = true;
+            desDir.Properties["AccessWrite"][0] = false;
+            desDir.Properties["DefaultDoc"][0] = siteInfo.DefaultDoc;
+            desDir.Properties["AppFriendlyName"][0] = siteInfo.SiteName;
+            // The value 1 enables anonymous access only.
+            desDir.Properties["AuthFlags"][0] = 1;
+            desDir.CommitChanges();
+            siteRoot.Close();
+
+            Process process = new Process();
+            string winIISPath = GetRegIISForAspnetCmd(siteInfo.FrameworkVersion, "");
+            ProcessStartInfo processInfo = new ProcessStartInfo(winIISPath);
+            string processArgs = desDir.Path.ToUpper();
+            int startIndex = processArgs.IndexOf("/LM");
+            processInfo.WindowStyle = ProcessWindowStyle.Hidden;
+            processInfo.UseShellExecute = false;
+            processArgs = processArgs.Remove(0, startIndex);
+
+            processInfo.Arguments = "create  IIS://Localhost/W3SVC/" + processArgs;
+            processInfo.CreateNoWindow = true;
+            processInfo.RedirectStandardOutput = true;
+            processInfo.RedirectStandardError = true;
+            process.StartInfo = processInfo;
+            process.Start();
+            process.WaitForExit();
+            string strError = process.StandardError.ReadToEnd();
+            // Any text on standard error is treated as failure. The site and its root folder have
+            // already been created at that point, and they stay in place.
+            if (strError != string.Empty)
+            {
+                throw new Exception(strError);
+            }
+
+            DirectoryEntry newDeskPath = desDir;
+            return newDeskPath;
+        }
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static void StartWebSite(string websiteName)
+        {
+            string webSitePath = string.Format("IIS://{0}/W3SVC/{1}", "localhost", websiteName);
+            DirectoryEntry deSite = new DirectoryEntry(webSitePath);
+            // websiteName is put into the metabase path, so it must be the numeric site ID (for
+            // example "3"), not the ServerComment.
+            deSite.Invoke("Start", null);
+        }
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static string GetIISVerstion()
+        {
+            RegistryKey key = null;
+            key = Registry.LocalMachine.OpenSubKey(@"SYSTEM\CurrentControlSet\Services\W3SVC");
+            if (key == null)
+            {
+                return string.Empty;
+            }
+            // For example, this returns "7.5". It returns an empty string when the W3SVC service
+            // key is absent.
+            return Convert.ToString(key.GetValue("MajorVersion")) + "." + Convert.ToString(key.GetValue("MinorVersion"));
+        }
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static DirectoryEntry EnsureNewSiteEnavaible(string bindStr)
+        {
+            DirectoryEntry entry = GetDirectoryEntry(entPath);
+            foreach (DirectoryEntry child in entry.Children)
+            {
+                if (child.SchemaClassName != "IIsWebServer")
+                    continue;
+
+                if (child.Properties["ServerBindings"].Value != null && child.Properties["ServerBindings"].Value.ToString() == bindStr)
+                {
+                    return child;
+                }
+            }
+            return null;
+        }
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static bool IsExistSitePort(WebSiteInfo info)
+        {
+            bool result = false;
+            DirectoryEntry root = GetDirectoryEntry(entPath);
+            foreach (DirectoryEntry site in root.Children)
+            {
+                if (site.SchemaClassName != "IIsWebServer")
+                    continue;
+                // ServerBindings has the form "IP:port:host", so index 1 is the port. For example,
+                // ":8080:" gives "8080", which is compared as a string against PortNum.
+                if (site.Properties["ServerBindings"].Value != null && site.Properties["ServerBindings"].Value.ToString().Split(':').Length > 1 && site.Properties["ServerBindings"].Value.ToString().Split(':')[1] == info.PortNum)
+                {
+                    result = true;
+                    break;
+                }
+            }
+            return result;
+        }
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static DirectoryEntry GetSiteByName(string sitename)
+        {
+            DirectoryEntry entry;
+            using (entry = GetDirectoryEntry(entPath))
+            {
+                foreach (DirectoryEntry site in entry.Children)
+                {
+                    if (site.SchemaClassName != "IIsWebServer")
+                        continue;
+                    string serverName = site.Properties["ServerComment"].Value.ToString();
+                    // This is an exact, case-sensitive comparison with the site description.
+                    if (sitename == serverName)
+                    {
+                        entry.Close();
+                        return site;
+                    }
+                }
+                entry.Close();
+            }
+            return null;
+        }
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static string GetNewWebSiteID()
+        {
+            // Every IIsWebServer child name must parse as an integer, or Convert.ToInt32 throws.
+            ArrayList myA = new ArrayList();
+            string result = null;
+            DirectoryEntry ent = GetDirectoryEntry(entPath);
+            foreach (DirectoryEntry child in ent.Children)
+            {
+                if (child.SchemaClassName == "IIsWebServer")
+                {
+                    string temp = child.Name.ToString();
+                    myA.Add(Convert.ToInt32(temp));
+                }
+            }
+            myA.Sort();
+            int siteNo = 1;
+            // This finds the smallest positive ID that is not in use. For example, IDs 1, 2, 4
+            // give 3, and IDs 2, 3 give 1.
+            foreach (int i in myA)
+            {
+                if (siteNo == i)
+                    ++siteNo;
+                else
+                    break;
+            }
+            result = siteNo.ToString();
+
+            return result;
+        }
+    }
+}

@@ -1,0 +1,29 @@
+using System.Security.Cryptography;
+using System.Data.EntityClient;
+
+using System.Data.Objects;
+using System.Data.Common;
+using Core = System.Data.Objects;
+
+
+namespace Lanrotec.BaseCenter.Data
+{
+    public class TransactionBaseEntities : BaseDataEntities
+    {
+        public TransactionBaseEntities() : base() { }
+        public TransactionBaseEntities(string connectionString) : base(connectionString) { }
+        public TransactionBaseEntities(EntityConnection connection) : base(connection) { }
+
+        protected override void Dispose(bool disposing)
+        {
+            var Dt = Lanrotec.Core.DataTransaction<EntityConnection>.Transaction;
+            // Disposal is skipped while an uncompleted ambient transaction uses this context's
+            // connection. That keeps the shared connection usable. A Dispose call after completion
+            // goes through.
+            if (Dt != null && Dt.DBConnection == Connection && !Dt.Completed)
+                return;
+            base.Dispose(disposing);
+        }
+    }
+
+}

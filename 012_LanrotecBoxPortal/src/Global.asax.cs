@@ -1,0 +1,17 @@
+using Lanrotec.Box.Core;
+using Lanrotec.Core;
+using System.Web;
+
+namespace Lanrotec.Box.Portal {
+    public class Global {
+        public static void Application_Start() {
+            // Registers OnApplication_Start so the shared BoxContext is initialised under the
+            // fixed "{lanrotec-box}" site key at startup.
+            ApplicationModule.OnApplicationStart(OnApplication_Start);
+        }
+
+        private static void OnApplication_Start() {
+            BoxContext.Init("{lanrotec-box}");
+        }
+    }
+}

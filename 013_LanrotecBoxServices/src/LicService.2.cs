@@ -1,0 +1,20 @@
+using System.Web;
+using Lanrotec.Core;
+using Lanrotec.Core.Ajax;
+using Lanrotec.Box.Core;
+using Lanrotec.Box.Data;
+using System.Data.Objects;
+using System.Data.Common;
+using System.Data.SqlClient;
+
+namespace Lanrotec.Box.Services
+{
+    public class LicService : ServiceBase
+    {
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public static string CheckEnd() {
+            MyContext.CheckEnd();
+            return "";
+        }
+    }
+}

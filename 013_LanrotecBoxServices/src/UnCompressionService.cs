@@ -1,0 +1,51 @@
+using Lanrotec.Core.Output;
+using Lanrotec.Core.Ajax;
+using Lanrotec.Core;
+using Lanrotec.Core.Data;
+using System.Data.SqlClient;
+using Lanrotec.Core.Web;
+using Lanrotec.Box.Core;
+using Lanrotec.Box.Data;
+using System.Data.Common;
+using Lanrotec.Core.Extends;
+using Lanrotec.Core.Utilities;
+using Lanrotec.Core.Ajax.Reflection;
+using EntityFramework.Extensions;
+using Lanrotec.Core.Cache;
+using Lanrotec.Box.Core.Extension;
+using Lanrotec.Core.Caching;
+
+namespace Lanrotec.Box.Services
+{
+    /// <summary>
+    /// 文件解压缩
+    /// </summary>
+    public class UnCompressionService : Lanrotec.Box.Core.UnCompressionServiceBase
+    {
+
+        /// <summary>
+        /// 获取文件数据包
+        /// </summary>
+        /// <returns></returns>
+        public static Lanrotec.Core.Ajax.ActionResult GetUnCompressionInfo()
+        {
+           // Currently returns null to the caller; no archive information is produced.
+           return null;
+        }
+
+
+        /// <summary>
+        /// 文件解压缩（zip）返回解压结果
+        /// </summary>
+        /// <returns></returns>
+        public static Lanrotec.Core.Ajax.ActionResult UnCompression()
+        {
+            
+            // Currently returns null without unpacking anything, so callers must handle a null
+            // result.
+            return null;
+        }
+
+
+    }
+}

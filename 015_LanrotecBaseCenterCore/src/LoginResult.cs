@@ -1,0 +1,11 @@
+using Lanrotec.BaseCenter.Data;
+
+namespace Lanrotec.BaseCenter.Core
+{
+    public class LoginResult
+    {
+        public User User;
+        public string Message;
+        public LoginResultFlag Flag;
+    }
+}
