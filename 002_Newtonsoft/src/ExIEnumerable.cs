@@ -466,4 +466,68 @@ public static class ExIEnumerable
         }
         return index;
     }
+
+    /// <summary>
+    /// 数组为null或空时返回只含ifEmpty的数组
+    /// </summary>
+    public static T[] IfNullOrEmpty<T>(this T[] source, T ifEmpty)
+    {
+        return source == null || source.Length == 0 ? new T[] { ifEmpty } : source;
+    }
+
+    public static T[] IfNullOrEmpty<T>(this T[] source, T[] ifEmpty)
+    {
+        return source == null || source.Length == 0 ? ifEmpty : source;
+    }
+
+    /// <summary>
+    /// 第一个元素，没有时为默认值
+    /// </summary>
+    public static T val<T>(this T[] source)
+    {
+        return source == null || source.Length == 0 ? default(T) : source[0];
+    }
+
+    /// <summary>
+    /// 第index个元素，没有时取第defaultIndex个，都没有时为默认值
+    /// </summary>
+    public static T val<T>(this T[] source, int index, int defaultIndex)
+    {
+        if (source == null) return default(T);
+        if (index >= 0 && index < source.Length) return source[index];
+        return defaultIndex >= 0 && defaultIndex < source.Length ? source[defaultIndex] : default(T);
+    }
+
+    /// <summary>
+    /// 项在数组中的位置，没有为-1
+    /// </summary>
+    public static int IndexItem(this string[] items, string item)
+    {
+        return Array.IndexOf(items, item);
+    }
+
+    /// <summary>
+    /// 追加一项，checkExists为true时已存在（按ignoreCase比较）就不再追加
+    /// </summary>
+    public static List<string> Add(this string[] items, object newItem, bool checkExists, params bool[] ignoreCase)
+    {
+        var list = new List<string>(items);
+        var item = newItem == null ? "" : newItem.ToString();
+        var comparer = ignoreCase.IfNullOrEmpty(false).val(0, 0) ? StringComparer.OrdinalIgnoreCase : StringComparer.Ordinal;
+        if (!checkExists || !list.Contains(item, comparer)) list.Add(item);
+        return list;
+    }
+
+    public static int[] ParseToInt(this string[] source)
+    {
+        return source.Select(s => int.Parse(s)).ToArray();
+    }
+
+    /// <summary>
+    /// 数量与长度左右调换自动识别：小的在前
+    /// </summary>
+    public static int[] SplitArray(this int[] source)
+    {
+        return source.OrderBy(i => i).ToArray();
+    }
 }

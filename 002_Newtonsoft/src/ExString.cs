@@ -94,8 +94,8 @@ public static partial class ExString
             }
         }
         // The ellipsis is added only when the cut text differs in length from str.
-        // ellipsis.IsEmpty("") turns an empty params array into "".
-        if(str.Length!=retStr.Length) retStr+= ellipsis.IsEmpty("");
+        // ellipsis.val().IsEmpty("") turns an empty params array into "".
+        if(str.Length!=retStr.Length) retStr+= ellipsis.val().IsEmpty("");
         return retStr;
     }
 
@@ -108,7 +108,7 @@ public static partial class ExString
     {
         // Length counts UTF-16 chars, so "abc啊".Left(3) gives "abc". If length is not below
         // str.Length, str comes back with no ellipsis.
-        return str.Length <= length ? str : str.Substring(0, length) + ellipsis.IsEmpty("");
+        return str.Length <= length ? str : str.Substring(0, length) + ellipsis.val().IsEmpty("");
     }
 
     /// <summary> 从右截取 </summary>

@@ -7,6 +7,10 @@ namespace Lanrotec.Core
 	{
         非负整数 = 1,
         正整数 = 2,
-        负整数 = 4
+        负整数 = 4,
+        Int = 0,
+        PositiveAndZero = 非负整数,
+        Positive = 正整数,
+        Negative = 负整数
     }
 }

@@ -2,7 +2,6 @@ using System.Data.Common;
 using System.Runtime.CompilerServices;
 using System.Management;
 using System.Collections.Generic;
-using Microsoft.Web.Infrastructure.DynamicModuleHelper;
 using System.Web;
 using System.Web.Caching;
 using System.Drawing.Imaging;
@@ -29,11 +28,12 @@ namespace Lanrotec.Core
             [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
-                return default(SortedDictionary<string, string>);
+                return strings ?? (strings = new SortedDictionary<string, string>());
             }
             [MethodImpl(MethodImplOptions.NoInlining)]
             set
             {
+                strings = value;
             }
         }
 
@@ -45,7 +45,9 @@ namespace Lanrotec.Core
             [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
-                return default(string);
+                // 没有译文时返回名称本身
+                string text;
+                return Strings.TryGetValue(name, out text) ? text : name;
             }
         }
 

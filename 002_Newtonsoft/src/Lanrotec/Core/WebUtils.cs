@@ -2,7 +2,6 @@ using System;
 using System.Data.Common;
 using System.Runtime.CompilerServices;
 using System.Management;
-using Microsoft.Web.Infrastructure.DynamicModuleHelper;
 using System.Web;
 using System.Web.Caching;
 using System.Drawing.Imaging;
@@ -26,7 +25,10 @@ namespace Lanrotec.Core
             [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
-                return default(string);
+                // 经代理转发时取第一个客户端地址
+                var request = HttpContext.Current.Request;
+                var forwarded = request.Headers["X-Forwarded-For"];
+                return string.IsNullOrEmpty(forwarded) ? request.UserHostAddress : forwarded.Split(',')[0].Trim();
             }
         }
 
@@ -72,19 +74,19 @@ namespace Lanrotec.Core
         [MethodImpl(MethodImplOptions.NoInlining)]
 		public static string MapPath(string url)
         {
-            return default(string);
+            return System.Web.Hosting.HostingEnvironment.MapPath(NormalizeUrl(url));
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
 		public static string ResolveClientUrl(string url)
         {
-            return default(string);
+            return NormalizeUrl(url);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
 		public static string ResolveUrl(string url)
         {
-            return default(string);
+            return NormalizeUrl(url);
         }
 
         /// <summary>
@@ -93,7 +95,10 @@ namespace Lanrotec.Core
         [MethodImpl(MethodImplOptions.NoInlining)]
 		private static string NormalizeUrl(string url)
         {
-            return default(string);
+            // "~/x" 与相对的 "x" 都从应用根起；以 "/" 开头或带协议的地址不变
+            if (url.StartsWith("~/")) return appPath + url.Substring(2);
+            if (url.StartsWith("/") || url.Contains("://")) return url;
+            return appPath + url;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

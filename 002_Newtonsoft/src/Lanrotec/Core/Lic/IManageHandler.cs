@@ -10,5 +10,10 @@ namespace Lanrotec.Core.Lic
 		string CheckDataCount(License lic);
 
 		string ValidateCode { get; }
+
+		/// <summary>
+		/// 过期后是否还在重载宽限中
+		/// </summary>
+		bool checkReload();
 	}
 }

@@ -1,7 +1,6 @@
 using System.Data.Common;
 using System.Runtime.CompilerServices;
 using System.ComponentModel;
-using Microsoft.Web.Infrastructure.DynamicModuleHelper;
 using System;
 using System.Collections.Generic;
 using System.Security.Cryptography;
@@ -99,6 +98,21 @@ namespace Lanrotec.Core.Lic
                 return default(string);
             }
         }
+
+        /// <summary>
+        /// 授权状态码，"2" 表示已失效
+        /// </summary>
+        public string Code { get; set; }
+
+        /// <summary>
+        /// 到期后的宽限天数
+        /// </summary>
+        public int DelayDay { get; set; }
+
+        /// <summary>
+        /// 到期时间
+        /// </summary>
+        public DateTime enTime { get; set; }
 
         private string randomCode;
 

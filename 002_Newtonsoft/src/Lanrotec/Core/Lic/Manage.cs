@@ -276,5 +276,41 @@ namespace Lanrotec.Core.Lic
 
 			return url;
 		}
+
+		/// <summary>
+		/// 保存授权信息文件并读入授权码信息
+		/// </summary>
+		private void Save(string content, string path)
+		{
+			File.WriteAllText(path, content);
+			_lic = JsonConvert.DeserializeObject<License>(content);
+			_lic.SetManager(this);
+		}
+
+		/// <summary>
+		/// 从授权中心取授权信息，取不到时走错误分支
+		/// </summary>
+		private void LoadFromHttp()
+		{
+			string content = Common(false, GetServiceUrlPart());
+			if (string.IsNullOrEmpty(content))
+				GotoError("1", this.GetHardNO(), false);
+			else
+				this.Save(content, HttpContext.Current.Server.MapPath("~/") + this.LicFile);
+		}
+
+		private void DeleteLocalLicFile()
+		{
+			string path = HttpContext.Current.Server.MapPath("~/") + this.LicFile;
+			if (File.Exists(path)) File.Delete(path);
+		}
+
+		/// <summary>
+		/// 客户端主机地址
+		/// </summary>
+		private string Get()
+		{
+			return HttpContext.Current.Request.Url.Host;
+		}
     }
 }

@@ -1,4 +1,7 @@
+using System;
 using System.Linq;
+using System.Linq.Expressions;
+using System.Reflection;
 using System.Web;
 
 namespace Lanrotec.Core.Web
@@ -26,6 +29,21 @@ namespace Lanrotec.Core.Web
     {
         //自适应请求参数
         public PagingParameterNames ParameterNames;
+
+        public PagingHelper()
+        {
+            ParameterNames = new PagingParameterNames
+            {
+                PageSize = "limit",
+                PageIndex = "page",
+                PageStart = "start",
+                PageLimit = "limit",
+                PageTime = "time",
+                SearchKeyword = "key",
+                SortExpression = "sort",
+                SortDirection = "dir"
+            };
+        }
 
         // 常用字段
         /// <summary>
@@ -102,7 +120,21 @@ namespace Lanrotec.Core.Web
 
         public IQueryable<TEntity> Sorting<TEntity>(IQueryable<TEntity> source, string defaultSortExpression = null, string defaultSortDirection = null) where TEntity : class
         {
-            return source;
+            // 请求没有排序字段时用默认的字段与方向；字段名不区分大小写，不是实体属性时不排序
+            string expression = SortExpression, direction = SortDirection;
+            if (string.IsNullOrEmpty(expression))
+            {
+                expression = defaultSortExpression;
+                direction = defaultSortDirection ?? direction;
+            }
+            var property = string.IsNullOrEmpty(expression) ? null
+                : typeof(TEntity).GetProperty(expression, BindingFlags.IgnoreCase | BindingFlags.Public | BindingFlags.Instance);
+            if (property == null) return source;
+            var p = Expression.Parameter(typeof(TEntity), "p");
+            var key = Expression.Lambda(Expression.Property(p, property), p);
+            var method = string.Equals(direction, "desc", StringComparison.OrdinalIgnoreCase) ? "OrderByDescending" : "OrderBy";
+            return source.Provider.CreateQuery<TEntity>(Expression.Call(typeof(Queryable), method,
+                new[] { typeof(TEntity), property.PropertyType }, source.Expression, Expression.Quote(key)));
         }
 
         /// <summary>
@@ -117,7 +149,7 @@ namespace Lanrotec.Core.Web
         {
             // PageStart is a zero-based row offset, not a page number. Start 20 with limit 10
             // returns rows 21 to 30. Entity Framework requires source to be ordered before Skip.
-            return source.Skip(this.PageStart).Take(this.PageLimit);
+            return Sorting(source, defaultSortExpression, defaultSortDirection).Skip(this.PageStart).Take(this.PageLimit);
         }
         #endregion
 

@@ -63,7 +63,7 @@ public static partial class ExString
     #endregion
     #region 值类型转换操作
 
-    public static string ToNullStr(object value)
+    public static string ToNullStr(this object value)
     {
         return value == null ? string.Empty : value.ToString();
     }
@@ -155,7 +155,7 @@ public static partial class ExString
                 sb.Append(c.ToString());
                 continue;
             }
-            var t = ((int)c).IntToHex().ToLower().val("", "", "00u0000u000u00u");
+            var t = "u" + ((int)c).IntToHex().ToLower().PadLeft(4, '0');
             sb.AppendFormat("\\{0}".format(t));
         }
 
@@ -494,7 +494,7 @@ public static partial class ExString
             tmpString = strArray[i];
             // A maxElementLength of 0 means no cut. The test measures length with GetStringLength,
             // so non-ASCII chars count 2, while the cut uses Substring, which counts chars.
-            if (maxElementLength != 0 && StringHelper.GetStringLength(tmpString) > maxElementLength)
+            if (maxElementLength != 0 && GetStringLength(tmpString) > maxElementLength)
             {
                 tmpString = tmpString.Substring(0, maxElementLength);
             }

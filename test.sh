@@ -1,0 +1,11 @@
+#!/bin/sh
+# Installs what is missing, then runs the tests.
+set -e
+cd "$(dirname "$0")"
+need=""
+command -v mono >/dev/null 2>&1 || need="$need mono-complete"
+if [ -n "$need" ]; then
+  apt-get update -qq && DEBIAN_FRONTEND=noninteractive apt-get install -y -qq $need >/dev/null
+fi
+export MONO_IOMAP=all
+dotnet test tests/Lanrotec.Tests "$@"
