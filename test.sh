@@ -7,5 +7,6 @@ command -v mono >/dev/null 2>&1 || need="$need mono-complete"
 if [ -n "$need" ]; then
   apt-get update -qq && DEBIAN_FRONTEND=noninteractive apt-get install -y -qq $need >/dev/null
 fi
+./db.sh
 export MONO_IOMAP=all
 dotnet test tests/Lanrotec.Tests "$@"
