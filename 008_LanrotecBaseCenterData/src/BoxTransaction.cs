@@ -19,11 +19,11 @@ public static class BoxTransaction
     //
     // 返回结果:
     //     事务
-    public static Lanrotec.Core.ITransaction<System.Data.EntityClient.EntityConnection> CreateTransaction(this BaseDataEntities db)
+    public static Lanrotec.Core.ITransaction<System.Data.Entity.Core.EntityClient.EntityConnection> CreateTransaction(this BaseDataEntities db)
     {
         // The context is stored before the transaction is created from it.
         BoxTransaction.DBContext = db;
-        return Lanrotec.Core.DataTransaction<System.Data.EntityClient.EntityConnection>.Create(db);
+        return Lanrotec.Core.DataTransaction<System.Data.Entity.Core.EntityClient.EntityConnection>.Create(db);
     }
 
 

@@ -2,9 +2,9 @@ namespace Lanrotec.BaseCenter.Data
 {
     using System;
     using System.Collections.Generic;
-    using System.Data.EntityClient;
-    using System.Data.Objects;
-    using System.Data.Objects.DataClasses;
+    using System.Data.Entity.Core.EntityClient;
+    using System.Data.Entity.Core.Objects;
+    using System.Data.Entity.Core.Objects.DataClasses;
     using System.Linq;
     using System.Xml.Serialization;
     

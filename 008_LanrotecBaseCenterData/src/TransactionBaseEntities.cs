@@ -1,9 +1,9 @@
 using System.Security.Cryptography;
-using System.Data.EntityClient;
+using System.Data.Entity.Core.EntityClient;
 
-using System.Data.Objects;
+using System.Data.Entity.Core.Objects;
 using System.Data.Common;
-using Core = System.Data.Objects;
+using Core = System.Data.Entity.Core.Objects;
 
 
 namespace Lanrotec.BaseCenter.Data

@@ -4,7 +4,7 @@ using Lanrotec.Core.Ajax;
 using Lanrotec.Core;
 using Lanrotec.Core.Encrypt;
 using Lanrotec.Core.File;
-using System.Data.Objects;
+using System.Data.Entity.Core.Objects;
 using Lanrotec.BaseCenter.Core;
 using Lanrotec.BaseCenter.Message.Contracts.Model;
 using Lanrotec.BaseCenter.Message.Contracts.Entity;

@@ -5,7 +5,7 @@ using Lanrotec.BaseCenter.Data.Tools;
 using Lanrotec.Core.Ajax;
 using Lanrotec.Core.Utility;
 using Lanrotec.Core.Data;
-using System.Data.Objects.SqlClient;
+using System.Data.Entity.Core.Objects.SqlClient;
 namespace Lanrotec.BaseCenter.Services
 {
     public class TestService : ServiceBase

@@ -1,6 +1,6 @@
 using System;
 using System.Data.Common;
-using System.Data.Objects.SqlClient;
+using System.Data.Entity.Core.Objects.SqlClient;
 using System.Linq;
 using System.Web;
 using Lanrotec.Box.Core;

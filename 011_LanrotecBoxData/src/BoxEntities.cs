@@ -1,5 +1,5 @@
 using Lanrotec.Core;
-using System.Data.EntityClient;
+using System.Data.Entity.Core.EntityClient;
 
 namespace Lanrotec.Box.Data
 {
@@ -17,7 +17,7 @@ namespace Lanrotec.Box.Data
         {
         }
 
-        public BoxEntities(System.Data.EntityClient.EntityConnection connection)
+        public BoxEntities(System.Data.Entity.Core.EntityClient.EntityConnection connection)
             : base(connection)
         {
         }

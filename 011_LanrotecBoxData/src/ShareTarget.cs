@@ -1,9 +1,9 @@
 using System;
-using System.Data.Objects.DataClasses;
+using System.Data.Entity.Core.Objects.DataClasses;
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Serialization;
-using System.Data.Objects;
+using System.Data.Entity.Core.Objects;
 
 namespace Lanrotec.Box.Data
 {

@@ -121,6 +121,38 @@ namespace Lanrotec.Box.Data
         }
     
         private ICollection<SpaceFile> _fBox_SpaceFile;
+
+        public virtual ICollection<DepartmentSpace> fBox_DepartmentSpace
+        {
+            get
+            {
+                if (_fBox_DepartmentSpace == null)
+                {
+                    var newCollection = new FixupCollection<DepartmentSpace>();
+                    newCollection.CollectionChanged += FixupfBox_DepartmentSpace;
+                    _fBox_DepartmentSpace = newCollection;
+                }
+                return _fBox_DepartmentSpace;
+            }
+            set
+            {
+                if (!ReferenceEquals(_fBox_DepartmentSpace, value))
+                {
+                    var previousValue = _fBox_DepartmentSpace as FixupCollection<DepartmentSpace>;
+                    if (previousValue != null)
+                    {
+                        previousValue.CollectionChanged -= FixupfBox_DepartmentSpace;
+                    }
+                    _fBox_DepartmentSpace = value;
+                    var newValue = value as FixupCollection<DepartmentSpace>;
+                    if (newValue != null)
+                    {
+                        newValue.CollectionChanged += FixupfBox_DepartmentSpace;
+                    }
+                }
+            }
+        }
+        private ICollection<DepartmentSpace> _fBox_DepartmentSpace;
         public virtual ICollection<SpaceFile> fBox_SpaceFile
         {
             get
@@ -238,6 +270,28 @@ namespace Lanrotec.Box.Data
                 foreach (SpaceFile item in e.OldItems)
                 {
                     if (object.ReferenceEquals(item.fBox_Space, this))
+                    {
+                        item.fBox_Space = null;
+                    }
+                }
+            }
+        }
+
+        private void FixupfBox_DepartmentSpace(object sender, NotifyCollectionChangedEventArgs e)
+        {
+            if (e.NewItems != null)
+            {
+                foreach (DepartmentSpace item in e.NewItems)
+                {
+                    item.fBox_Space = this;
+                }
+            }
+    
+            if (e.OldItems != null)
+            {
+                foreach (DepartmentSpace item in e.OldItems)
+                {
+                    if (ReferenceEquals(item.fBox_Space, this))
                     {
                         item.fBox_Space = null;
                     }

@@ -453,6 +453,70 @@ namespace Lanrotec.Box.Data
         }
         private ICollection<SpaceFileUserAuth> _fBox_SpaceFileUserAuth;
 
+        public virtual ICollection<FetchCode> fBox_FetchCode
+        {
+            get
+            {
+                if (_fBox_FetchCode == null)
+                {
+                    var newCollection = new FixupCollection<FetchCode>();
+                    newCollection.CollectionChanged += FixupfBox_FetchCode;
+                    _fBox_FetchCode = newCollection;
+                }
+                return _fBox_FetchCode;
+            }
+            set
+            {
+                if (!ReferenceEquals(_fBox_FetchCode, value))
+                {
+                    var previousValue = _fBox_FetchCode as FixupCollection<FetchCode>;
+                    if (previousValue != null)
+                    {
+                        previousValue.CollectionChanged -= FixupfBox_FetchCode;
+                    }
+                    _fBox_FetchCode = value;
+                    var newValue = value as FixupCollection<FetchCode>;
+                    if (newValue != null)
+                    {
+                        newValue.CollectionChanged += FixupfBox_FetchCode;
+                    }
+                }
+            }
+        }
+        private ICollection<FetchCode> _fBox_FetchCode;
+
+        public virtual ICollection<DepartmentFolder> fBox_DepartmentFolder
+        {
+            get
+            {
+                if (_fBox_DepartmentFolder == null)
+                {
+                    var newCollection = new FixupCollection<DepartmentFolder>();
+                    newCollection.CollectionChanged += FixupfBox_DepartmentFolder;
+                    _fBox_DepartmentFolder = newCollection;
+                }
+                return _fBox_DepartmentFolder;
+            }
+            set
+            {
+                if (!ReferenceEquals(_fBox_DepartmentFolder, value))
+                {
+                    var previousValue = _fBox_DepartmentFolder as FixupCollection<DepartmentFolder>;
+                    if (previousValue != null)
+                    {
+                        previousValue.CollectionChanged -= FixupfBox_DepartmentFolder;
+                    }
+                    _fBox_DepartmentFolder = value;
+                    var newValue = value as FixupCollection<DepartmentFolder>;
+                    if (newValue != null)
+                    {
+                        newValue.CollectionChanged += FixupfBox_DepartmentFolder;
+                    }
+                }
+            }
+        }
+        private ICollection<DepartmentFolder> _fBox_DepartmentFolder;
+
         #endregion
 
         #region Association Fixup
@@ -670,6 +734,50 @@ namespace Lanrotec.Box.Data
             if (e.OldItems != null)
             {
                 foreach (SpaceFileUserAuth item in e.OldItems)
+                {
+                    if (ReferenceEquals(item.fBox_SpaceFile, this))
+                    {
+                        item.fBox_SpaceFile = null;
+                    }
+                }
+            }
+        }
+
+        private void FixupfBox_FetchCode(object sender, NotifyCollectionChangedEventArgs e)
+        {
+            if (e.NewItems != null)
+            {
+                foreach (FetchCode item in e.NewItems)
+                {
+                    item.fBox_SpaceFile = this;
+                }
+            }
+    
+            if (e.OldItems != null)
+            {
+                foreach (FetchCode item in e.OldItems)
+                {
+                    if (ReferenceEquals(item.fBox_SpaceFile, this))
+                    {
+                        item.fBox_SpaceFile = null;
+                    }
+                }
+            }
+        }
+
+        private void FixupfBox_DepartmentFolder(object sender, NotifyCollectionChangedEventArgs e)
+        {
+            if (e.NewItems != null)
+            {
+                foreach (DepartmentFolder item in e.NewItems)
+                {
+                    item.fBox_SpaceFile = this;
+                }
+            }
+    
+            if (e.OldItems != null)
+            {
+                foreach (DepartmentFolder item in e.OldItems)
                 {
                     if (ReferenceEquals(item.fBox_SpaceFile, this))
                     {

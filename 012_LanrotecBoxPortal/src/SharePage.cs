@@ -1,7 +1,7 @@
 namespace Lanrotec.Box.Portal
 {
     using System;
-    using System.Data.Objects;
+    using System.Data.Entity.Core.Objects;
     using Lanrotec.Box.Data;
     using Lanrotec.Box.Portal.Services;
     using Lanrotec.Box.Portal.portal.controls;

@@ -1,7 +1,7 @@
 using System;
 using System.Linq;
 using System.Data.Common;
-using System.Data.Objects;
+using System.Data.Entity.Core.Objects;
 using System.Runtime.CompilerServices;
 using Lanrotec.Core.Ajax;
 using Lanrotec.Core;

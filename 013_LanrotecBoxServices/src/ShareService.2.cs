@@ -13,7 +13,7 @@ using Lanrotec.Core.Ajax;
 using Lanrotec.Core.ObjectModel;
 using Lanrotec.Box.Data;
 using Lanrotec.Opration;
-using System.Data.Objects.SqlClient;
+using System.Data.Entity.Core.Objects.SqlClient;
 using System.Text.RegularExpressions;
 using System.Web;
 using Lanrotec.Core;

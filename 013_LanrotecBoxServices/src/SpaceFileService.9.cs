@@ -5,7 +5,7 @@ using Lanrotec.Core.Ajax;
 using Lanrotec.Core;
 using System.Data.Entity;
 using Lanrotec.Core.IO;
-using System.Data.Objects;
+using System.Data.Entity.Core.Objects;
 using Lanrotec.Core.Log;
 using Lanrotec.Box.FileConverters;
 using EntityFramework.Extensions;

@@ -5,7 +5,7 @@ using Lanrotec.Core;
 using Lanrotec.Core.Ajax;
 using Lanrotec.Box.Core;
 using Lanrotec.Box.Data;
-using System.Data.Objects;
+using System.Data.Entity.Core.Objects;
 using System.Data.Common;
 using System.Data.SqlClient;
 using System.Linq.Expressions;

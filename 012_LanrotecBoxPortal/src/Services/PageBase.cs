@@ -1,4 +1,4 @@
-using System.Data.Objects;
+using System.Data.Entity.Core.Objects;
 
 namespace Lanrotec.Box.Portal.Services
 {

@@ -6,7 +6,7 @@ namespace Lanrotec.Box.Portal.portal.controls
     using System.Web.UI;
     using System.Web.UI.HtmlControls;
     using Lanrotec.Box.Portal.Services;
-    using System.Data.Objects;
+    using System.Data.Entity.Core.Objects;
 
     public partial class Search : ControlBase
     {
