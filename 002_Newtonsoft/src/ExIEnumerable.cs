@@ -467,6 +467,11 @@ public static class ExIEnumerable
         return index;
     }
 
+    public static string StringJoin(this IEnumerable<string> source, string separator)
+    {
+        return string.Join(separator, source);
+    }
+
     /// <summary>
     /// 数组为null或空时返回只含ifEmpty的数组
     /// </summary>

@@ -141,4 +141,77 @@ public static partial class ExString
         }
         return result;
     }
+    public static bool NullOrEmpty(this string str)
+    {
+        return string.IsNullOrEmpty(str);
+    }
+
+    /// <summary>
+    /// 非空时返回自身，否则为 null
+    /// </summary>
+    public static string HasValue(this string str)
+    {
+        return string.IsNullOrEmpty(str) ? null : str;
+    }
+
+    /// <summary>
+    /// 第一次出现 marker 之后的文字，没有时为空字符串
+    /// </summary>
+    public static string RightOf(this string str, string marker)
+    {
+        var i = str.IndexOf(marker, StringComparison.Ordinal);
+        return i < 0 ? "" : str.Substring(i + marker.Length);
+    }
+
+    public static string ToStr(this object obj)
+    {
+        return obj == null ? "" : obj.ToString();
+    }
+
+    /// <summary>
+    /// 不能转换时为 0
+    /// </summary>
+    public static int TryToInt(this string str)
+    {
+        return str.ToInt(0);
+    }
+
+    /// <summary>
+    /// 为 null 时取 ifNull
+    /// </summary>
+    public static string Check(this string str, string ifNull)
+    {
+        return str ?? ifNull;
+    }
+
+    /// <summary>
+    /// 以 Tab 分开，各段依次交给 parts 中的方法
+    /// </summary>
+    public static void TabSplit(this string str, params Action<string>[] parts)
+    {
+        var items = str.Split('\t');
+        for (int i = 0; i < parts.Length && i < items.Length; i++) parts[i](items[i]);
+    }
+}
+
+/// <summary>
+/// 对象转换
+/// </summary>
+public static class ExObject
+{
+    /// <summary>
+    /// 不能转换时为 0；枚举取其数值
+    /// </summary>
+    public static int ToInt(this object value)
+    {
+        return value.ToInt(0).Value;
+    }
+
+    public static int? ToInt(this object value, int? ifFail)
+    {
+        if (value == null) return ifFail;
+        if (value is Enum) return Convert.ToInt32(value);
+        int result;
+        return int.TryParse(Convert.ToString(value), out result) ? result : ifFail;
+    }
 }

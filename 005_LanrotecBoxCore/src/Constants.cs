@@ -1,4 +1,3 @@
-using Lanrotec.Core.UI;
 using Lanrotec.Core.Security;
 using Lanrotec.Core;
 

@@ -1,5 +1,6 @@
+using System;
 using System.Collections.Generic;
-using Lanrotec.Core.Extends;
+using System.Linq;
 using Lanrotec.Box.Data;
 
 namespace Lanrotec.Box.Core
@@ -17,7 +18,12 @@ namespace Lanrotec.Box.Core
         /// </summary>
         public static int? GetFileACL(BoxDataEntities db, string fileId)
         {
-            // A null result means no ACL was found for the file.
+            // A null result means no ACL was found for the file or any of its parents.
+            foreach (var id in GetFileParentIds(db, fileId, true, true))
+            {
+                var acl = db.SpaceFile.Where(f => f.Id == id).Select(f => f.ACL).FirstOrDefault();
+                if (acl != null) return acl;
+            }
             return null;
         }
 
@@ -26,7 +32,16 @@ namespace Lanrotec.Box.Core
         /// </summary>
         public static string[] GetFileParentIds(BoxDataEntities db, string fileId, bool includeSelf = true, bool includeRoot = false)
         {
-            return null;
+            // 由自身向上到根，根是没有父节点的文件夹
+            var ids = new List<string>();
+            var node = db.SpaceFile.Where(f => f.Id == fileId).Select(f => new { f.Id, f.ParentId }).FirstOrDefault();
+            while (node != null)
+            {
+                if ((node.Id != fileId || includeSelf) && (node.ParentId != null || includeRoot)) ids.Add(node.Id);
+                var parentId = node.ParentId;
+                node = parentId == null || ids.Count > 1000 ? null : db.SpaceFile.Where(f => f.Id == parentId).Select(f => new { f.Id, f.ParentId }).FirstOrDefault();
+            }
+            return ids.ToArray();
         }
 
         /// <summary>
@@ -34,7 +49,15 @@ namespace Lanrotec.Box.Core
         /// </summary>
         public static string[] GetFileChildIds(BoxDataEntities db, IEnumerable<string> fileIds, bool includeSelf = true)
         {
-            return null;
+            // 逐层向下取子节点
+            var ids = new List<string>(includeSelf ? fileIds : new string[0]);
+            var level = fileIds.ToArray();
+            while (level.Length > 0)
+            {
+                level = db.SpaceFile.Where(f => level.Contains(f.ParentId)).Select(f => f.Id).ToArray().Except(ids).ToArray();
+                ids.AddRange(level);
+            }
+            return ids.ToArray();
         }
 
         /// <summary>
@@ -42,7 +65,7 @@ namespace Lanrotec.Box.Core
         /// </summary>
         public static string[] GetFileChildIds(BoxDataEntities db, string fileId, bool includeSelf = true)
         {
-            return null;
+            return GetFileChildIds(db, new[] { fileId }, includeSelf);
         }
 
         /// <summary>
@@ -51,7 +74,9 @@ namespace Lanrotec.Box.Core
         /// </summary>
         public static Dictionary<string, string> GetFileParentAndNames(BoxDataEntities db, string fileId)
         {
-            return null;
+            var ids = GetFileParentIds(db, fileId, true, true);
+            var names = db.SpaceFile.Where(f => ids.Contains(f.Id)).Select(f => new { f.Id, f.Name }).ToDictionary(f => f.Id, f => f.Name);
+            return ids.ToDictionary(id => id, id => names[id]);
         }
 
         /// <summary>
@@ -60,7 +85,12 @@ namespace Lanrotec.Box.Core
         /// <param name="fields">字段，使用,分割</param>
         public static string[][] GetFileParentInfos(BoxDataEntities db, string fileId, string fields, string sqlPart = null)
         {
-            return null;
+            // 每个父节点一行，各列为 fields 所列属性的值
+            var ids = GetFileParentIds(db, fileId, true, true);
+            var files = db.SpaceFile.Where(f => ids.Contains(f.Id)).ToList();
+            var props = fields.Split(',').Select(n => typeof(SpaceFile).GetProperty(n.Trim())).ToArray();
+            return ids.Select(id => files.First(f => f.Id == id))
+                .Select(f => props.Select(p => Convert.ToString(p.GetValue(f, null))).ToArray()).ToArray();
         }
 
         /// <summary>
@@ -70,7 +100,14 @@ namespace Lanrotec.Box.Core
         {
             // Reports whether the department space contains spaceFileId and what browse and edit
             // rights userId has there.
-            return null;
+            var ids = GetFileParentIds(db, spaceFileId, true, true);
+            if (!db.DepartmentFolder.Any(d => d.DepartmentId == departmentId && ids.Contains(d.FolderId)))
+                return DepartmentFolderAuth.NotDepartmentFolder;
+            if (db.Department.Any(d => d.Id == departmentId && d.ManagerUserId == userId))
+                return DepartmentFolderAuth.IsDepartmentManager;
+            if (!db.User.Any(u => u.Id == userId && u.DepartmentId == departmentId))
+                return DepartmentFolderAuth.NotMyDepartment;
+            return DepartmentFolderAuth.MyDepartment;
         }
 
         /// <summary>
@@ -80,7 +117,7 @@ namespace Lanrotec.Box.Core
         {
             // The returned int is a count; includeParents selects whether the file's ancestors are
             // updated too.
-            return 0;
+            return UpdateSpaceFilesVersion(db, new[] { spaceFileId }, includeParents);
         }
 
         /// <summary>
@@ -88,7 +125,12 @@ namespace Lanrotec.Box.Core
         /// </summary>
         public static int UpdateSpaceFilesVersion(BoxDataEntities db, IEnumerable<string> spaceFileIds, bool includeParents)
         {
-            return 0;
+            var ids = spaceFileIds.SelectMany(id => includeParents ? GetFileParentIds(db, id, true, true) : new[] { id }).Distinct().ToArray();
+            var now = DateTime.Now;
+            var files = db.SpaceFile.Where(f => ids.Contains(f.Id)).ToList();
+            files.ForEach(f => f.Version = now);
+            db.SaveChanges();
+            return files.Count;
         }
 
         /// <summary>
@@ -96,7 +138,7 @@ namespace Lanrotec.Box.Core
         /// </summary>
         public static int UpdateSpaceFilesVersionByFileId(BoxDataEntities db, string fileId, bool includeParents)
         {
-            return 0;
+            return UpdateSpaceFilesVersion(db, (string[])GetFileIds(db, fileId), includeParents);
         }
 
         /// <summary>
@@ -104,7 +146,7 @@ namespace Lanrotec.Box.Core
         /// </summary>
         public static object GetFileIds(BoxDataEntities db, string fileId)
         {
-            return null;
+            return db.SpaceFile.Where(f => f.FileId == fileId).Select(f => f.Id).ToArray();
         }
     }
 }

@@ -1,6 +1,5 @@
 using Lanrotec.Box;
 using Lanrotec.Box.Data;
-using Lanrotec.Core.Data;
 
 namespace Lanrotec.Box.Core
 {

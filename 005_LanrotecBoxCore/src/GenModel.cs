@@ -90,6 +90,10 @@ namespace Lanrotec.Box.Core
         NoDir = 4096,
         CanDir = 8192,
         MustDir = 16384,
+        /// <summary>
+        /// 所有权限
+        /// </summary>
+        All = -1,
     }
 
     public enum ShareCheckResult
@@ -103,21 +107,6 @@ namespace Lanrotec.Box.Core
 
 
 
-    public enum LoginResultFlag
-    {
-        /// <summary>
-        /// Faild is 0, so any flag test against it is always false. Compare for equality instead.
-        /// </summary>
-        Faild = 0,
-        Success = 1,
-        MailNotActive = 2,
-        AccountDelete = 4,
-        AccountSealUp = 8,
-        AccountNotHave = 16,
-        PasswordError = 32,
-        AccountWaitAudit = 64,
-        AccountNotAuditPass = 128,
-    }
     /// <summary>
     /// 部门里，非部门文件，我的部门文件，部门管理员文件夹
     /// </summary>

@@ -1,5 +1,4 @@
 using Lanrotec.Core;
-using Lanrotec.Core.UI;
 using System.Web;
 
 namespace Lanrotec.Box.Core

@@ -1,19 +1,14 @@
 using Lanrotec.Core;
 using Lanrotec.Box.Data;
-using Lanrotec.Core.Entities;
 using System;
 using System.Linq;
 using System.Web;
 using System.Data.Entity.Validation;
 using System.Data.Entity;
 using System.Data;
-using Gma.QrCodeNet.Encoding;
 using System.Drawing.Imaging;
 using ICSharpCode.SharpZipLib.Zip;
-using Lanrotec.Core.ExcelOper;
 using Lanrotec.Core.Ajax;
-using Lanrotec.Core.Imp;
-using Lanrotec.Core.Imp.File;
 
 namespace Lanrotec.Box.Core
 {
@@ -39,14 +34,15 @@ namespace Lanrotec.Box.Core
 
                             // Only the newest matching log inside the window is removed, so
                             // repeated calls keep one recent entry instead of piling up.
-                            var lg = db.Log.Where(t => t.InfoID == infoId && t.UserID == userId && t.InfoType == infoType && t.Action == action
-                            && DbFunctions.DiffMilliseconds(t.CreateTime, dTime) < times).OrderByDescending(t => t.CreateTime).FirstOrDefault();
+                            var lg = db.Log.Where(t => t.InfoId == infoId && t.UserId == userId && t.InfoType == infoType && t.Action == action
+                            && DbFunctions.DiffMilliseconds(t.Time, dTime) < times).OrderByDescending(t => t.Time).FirstOrDefault();
 
                             if (lg != null)
                             {
                                 // The delete runs in its own context before the insert, so the old
                                 // entry is gone even if the new log then fails to save.
-                                db.Database.ExecuteSqlCommand("delete Log where ID={0} ", lg.ID);
+                                db.DeleteObject(lg);
+                                db.SaveChanges();
                             }
                         }
                     }
@@ -54,18 +50,25 @@ namespace Lanrotec.Box.Core
                     using (var db = new BoxDataEntities())
                     {
                         var log = new Log();
-                        log.ID = AppContext.NewID();
-                        log.BoxID = AppContext.BoxID;
+                        log.Id = IdManager.GeneralId();
                         log.InfoType = infoType;
-                        log.InfoID = infoId;
+                        log.InfoId = infoId;
                         log.Action = action;
-                        log.CreateTime = dTime;
-                        log.UserID = userId;
+                        log.Time = dTime;
+                        log.UserId = userId;
                         log.Remark = remark;
                         log.NumValue = numValue;
                         log.Value = value;
+                        log.IsValid = true;
 
-                        db.Log.Add(log);
+                        // 只保留最后一条有效
+                        if (onlyLastValid)
+                        {
+                            foreach (var old in db.Log.Where(t => t.InfoId == infoId && t.UserId == userId && t.InfoType == infoType && t.Action == action && t.IsValid))
+                                old.IsValid = false;
+                        }
+
+                        db.Log.AddObject(log);
 
                         db.SaveChanges();
                     }

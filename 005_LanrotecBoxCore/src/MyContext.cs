@@ -4,15 +4,13 @@ using System.Linq;
 using Lanrotec.Box.Data;
 using Lanrotec.Core.Lic;
 using Lanrotec.Core.Plugin;
-using Lanrotec.Core.Message;
 using Lanrotec.Core;
 using Lanrotec.Core.IO;
 using Lanrotec.Box.Core.IO;
-using Lanrotec.Box.Core.Office;
-using Gma.QrCodeNet.Encoding;
 using System.Configuration;
 using System.Web.Configuration;
-using EntityFramework.Extensions;
+using Lanrotec.Box.Core.Configuration;
+using Log = Lanrotec.Core.Logger;
 
 namespace Lanrotec.Box.Core
 {
@@ -30,6 +28,16 @@ namespace Lanrotec.Box.Core
         /// 邮件发送者
         /// </summary>
         public static Mail MailSender;
+
+        /// <summary>
+        /// 邮件发件人显示的名称
+        /// </summary>
+        public static string MsgSgr = ConfigurationManager.AppSettings["MailSenderName"];
+
+        /// <summary>
+        /// 附件路径管理
+        /// </summary>
+        public static Lanrotec.Box.Core.IO.PathManage PathManager;
 
         static Org _TopOrg;
 
@@ -232,11 +240,7 @@ namespace Lanrotec.Box.Core
         {
             get
             {
-                // Future defers the query so it can be batched with other pending future queries
-                // on the same context.
-                EntityFramework.Extensions.QueryFutureEnumerable<string> r = MyContext.DB.SysSetting.Where(x => x.Type == SysSetting.UseMicrosoftOfficeTypeId && x.UseAble == true).Select(x => x.Value).Future();
-
-                var v = r.FirstOrDefault();
+                var v = ConfigHelper.Get(ConfigFor.SoltaLix, ConfigType.SysSetting, "UseMicrosoftOffice");
 
                 // A missing or empty setting means false.
                 if (string.IsNullOrEmpty(v))
@@ -248,7 +252,7 @@ namespace Lanrotec.Box.Core
 
             set
             {
-                MyData.UpdateSetSysSetting("UseMicrosoftOffice", "使用微软Office在线", value.ToString(), "120");
+                ConfigHelper.Set(ConfigFor.SoltaLix, ConfigType.SysSetting, "UseMicrosoftOffice", value.ToString());
             }
         }
 
@@ -263,7 +267,7 @@ namespace Lanrotec.Box.Core
                 // seen until the setter runs or the application restarts.
                 if (_ExternalUrl == null)
                 {
-                    var v = MyContext.DB.SysSetting.Where(x => x.Type == SysSetting.ExternalUrlTypeId).Select(x => x.Value).FirstOrDefault();
+                    var v = ConfigHelper.Get(ConfigFor.SoltaLix, ConfigType.SysSetting, "ExternalUrl");
 
                     // With no stored value, the host of the current request is used and cached, so
                     // the first request decides the value.
@@ -285,7 +289,7 @@ namespace Lanrotec.Box.Core
             {
                 // The cache is updated before storage, so reads return the new value at once.
                 _ExternalUrl = value;
-                MyData.UpdateSetSysSetting("使用微软Office在线", "使用微软Office在线", value, "120");
+                ConfigHelper.Set(ConfigFor.SoltaLix, ConfigType.SysSetting, "ExternalUrl", value);
             }
         }
         #endregion
@@ -305,8 +309,6 @@ namespace Lanrotec.Box.Core
 
             var db = MyContext.NewDB;
 
-            db.Database.Log = s => System.Diagnostics.Debug.WriteLine(s);
-
             var t = from x in db.Plugin select x;
 
             foreach (var p in t)
@@ -320,7 +322,7 @@ namespace Lanrotec.Box.Core
 
             foreach (var p in PluginManager.Plugins)
             {
-                p.RegistContext();
+                p.InitPlugin();
             }
 
             MyContext.MailSender.MsgSgr = MyContext.MsgSgr;
@@ -386,13 +388,32 @@ namespace Lanrotec.Box.Core
 
             // PathManager must be set before ImageCutterHandler is first touched, because its
             // static constructor reads ThumbDir and RootUrl.
-            MyContext.PathManager = new PathManager(WebUtils.MapPath("/"), rootUrl);
             MyContext.MyIOHelper = new IOHelper();
+            MyContext.PathManager = new Lanrotec.Box.Core.IO.PathManage(MyContext.MyIOHelper, rootUrl ?? "~/upload/");
 
 
 
 
             MyContext.ImageCutter = new ImageCutterHandler();
+        }
+        #endregion
+
+        #region 语言
+        /// <summary>
+        /// 读取语言资源 ~/App_Data/lang/{语言}.txt，每行 名称=文字；语言取配置 Lang，默认 zh-cn
+        /// </summary>
+        public static void InitLang()
+        {
+            var lang = new Language { Name = ConfigurationManager.AppSettings["Lang"] ?? "zh-cn" };
+            var file = WebUtils.MapPath("~/App_Data/lang/" + lang.Name + ".txt");
+            if (System.IO.File.Exists(file))
+            {
+                foreach (var line in System.IO.File.ReadAllLines(file).Where(l => l.Contains("=")))
+                {
+                    lang.Strings[line.Substring(0, line.IndexOf('=')).Trim()] = line.Substring(line.IndexOf('=') + 1).Trim();
+                }
+            }
+            _Lang = lang;
         }
         #endregion
 
@@ -441,8 +462,6 @@ namespace Lanrotec.Box.Core
 
             var db = MyContext.NewDB;
 
-            db.Database.Log = d => Log.Add(d);
-
             var t = from x in db.Plugin
                     select x;
 
@@ -458,12 +477,9 @@ namespace Lanrotec.Box.Core
             //设置指定的语言资源，现在只提供了中文和英文
             MyContext.InitLang();
 
-            //清除掉前台的所有语言资源
-            MyContext.TextToHtmlMapping.ClearCache();
-
             foreach (var p in PluginManager.Plugins)
             {
-                p.RegistContext();
+                p.InitPlugin();
             }
 
             _RegisteAllPlugin = true;
@@ -521,9 +537,19 @@ namespace Lanrotec.Box.Core
         /// <returns>相关的id集合</returns>
         public static List<string> GetOrgIds(bool includeParent, bool includeChild, bool includeSelf)
         {
-            // OrgLevel is converted with Parser.ToInt before it is passed on. A null CurrentUser
-            // throws here.
-            return MyContext.TopOrgId.GetOrgIds(Parser.ToInt(MyContext.CurrentUser.OrgLevel), includeParent, includeChild, includeSelf);
+            // A null CurrentUser throws here.
+            var orgId = MyContext.CurrentUser.OrgId;
+            using (var db = MyContext.NewDB)
+            {
+                var orgs = db.Org.Select(o => new { o.Id, o.ParentId }).ToList();
+                var ids = new List<string>();
+                if (includeSelf) ids.Add(orgId);
+                for (var p = orgs.FirstOrDefault(o => o.Id == orgId); includeParent && p != null && p.ParentId != null; p = orgs.FirstOrDefault(o => o.Id == p.ParentId))
+                    ids.Add(p.ParentId);
+                for (var level = new List<string> { orgId }; includeChild && level.Count > 0; ids.AddRange(level))
+                    level = orgs.Where(o => level.Contains(o.ParentId) && !ids.Contains(o.Id)).Select(o => o.Id).ToList();
+                return ids.Distinct().ToList();
+            }
         }
 
         #endregion

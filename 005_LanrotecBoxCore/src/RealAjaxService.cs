@@ -3,16 +3,11 @@ using Lanrotec.Core;
 using Lanrotec.Core.Ajax;
 using System.Web;
 using System.Reflection;
-using Lanrotec.Plugin;
-using Lanrotec.Core.Data;
 using Lanrotec.Box.Data;
 using System.Data.SqlClient;
-using Lanrotec.Core.Net;
-using Lanrotec.Box.Configuration;
 using Lanrotec.Box;
 using Lanrotec.Box.Core;
 using Lanrotec.Box.Core.Configuration;
-using Lanrotec.Box.LanrotecLic.Entity;
 
 namespace Lanrotec.Box.Core
 {

@@ -1,4 +1,10 @@
+using System;
 using System.Collections.Specialized;
+using System.Linq;
+using System.Reflection;
+using System.Web;
+using Lanrotec.Core.Ajax;
+using Lanrotec.Box.Core.Configuration;
 using Lanrotec.Core;
 using Lanrotec.Core.Web;
 using Lanrotec.Box.Data;
@@ -34,7 +40,7 @@ namespace Lanrotec.Box.Core
         {
             get
             {
-                return null;
+                return MyContext.DB;
             }
         }
 
@@ -42,7 +48,7 @@ namespace Lanrotec.Box.Core
         {
             get
             {
-                return null;
+                return MyContext.NewDB;
             }
         }
 
@@ -53,7 +59,7 @@ namespace Lanrotec.Box.Core
         {
             get
             {
-                return null;
+                return MyContext.Lang;
             }
         }
 
@@ -65,7 +71,7 @@ namespace Lanrotec.Box.Core
         {
             get
             {
-                return true;
+                return RequestHelper.IsPost();
             }
         }
 
@@ -76,7 +82,7 @@ namespace Lanrotec.Box.Core
         {
             get
             {
-                return null;
+                return RequestHelper.Form();
             }
         }
 
@@ -89,7 +95,7 @@ namespace Lanrotec.Box.Core
         {
             get
             {
-                return null;
+                return HttpContext.Current.Request;
             }
         }
 
@@ -100,7 +106,7 @@ namespace Lanrotec.Box.Core
         {
             get
             {
-                return null;
+                return RForm["id"];
             }
         }
 
@@ -111,7 +117,10 @@ namespace Lanrotec.Box.Core
         {
             get
             {
-                return null;
+                var id = Id;
+                if (IsPost && id.NullOrEmpty())
+                    throw new NoDataException("ID为空");
+                return id;
             }
         }
 
@@ -122,7 +131,7 @@ namespace Lanrotec.Box.Core
         {
             get
             {
-                return null;
+                return RForm["ids"];
             }
         }
 
@@ -133,7 +142,7 @@ namespace Lanrotec.Box.Core
         {
             get
             {
-                return null;
+                return Ids.ToStr().Split(',');
             }
         }
 
@@ -144,7 +153,7 @@ namespace Lanrotec.Box.Core
         {
             get
             {
-                return null;
+                return RForm["key"];
             }
         }
 
@@ -158,7 +167,7 @@ namespace Lanrotec.Box.Core
         {
             get
             {
-                return null;
+                return AccountState.CurrentUserId;
             }
         }
 
@@ -169,7 +178,7 @@ namespace Lanrotec.Box.Core
         {
             get
             {
-                return null;
+                return AccountState.CurrentUserInfo == null ? null : AccountState.CurrentUserInfo.User;
             }
         }
 
@@ -181,7 +190,7 @@ namespace Lanrotec.Box.Core
         {
             get
             {
-                return null;
+                return CurrentUser == null ? null : CurrentUser.OrgId;
             }
         }
 
@@ -192,7 +201,7 @@ namespace Lanrotec.Box.Core
         {
             get
             {
-                return null;
+                return AccountState.CurrentUserInfo == null ? null : AccountState.CurrentUserInfo.Org;
             }
         }
 
@@ -206,7 +215,37 @@ namespace Lanrotec.Box.Core
         /// <param name="type">来源类型</param>
         public static string GetFollowId(string infoId, string type)
         {
-            return null;
+            return infoId + FollowIdSplit + type;
+        }
+
+        /// <summary>
+        /// 方法或类上有 Pass 时，当前用户须拥有其中任一功能编号
+        /// </summary>
+        public static bool IsAuthority(Type @class, MethodInfo method)
+        {
+            var passes = method.GetCustomAttributes<PassAttribute>(true).Concat(@class.GetCustomAttributes<PassAttribute>(true)).ToArray();
+            if (passes.Length == 0) return true;
+            var info = AccountState.CurrentUserInfo;
+            return info != null && passes.Any(p => p.FunctionIds.Any(info.Authority.Contains));
+        }
+
+        /// <summary>
+        /// 当前用户在 db 中的记录
+        /// </summary>
+        protected static User GetUser(BoxDataEntities db)
+        {
+            var userId = CurrentUserId;
+            return db.User.Single(u => u.Id == userId);
+        }
+
+        protected static string GetSettingValue(string @for, string type, string name)
+        {
+            return ConfigHelper.Get(@for, type, name);
+        }
+
+        protected static void SaveSettingValue(string @for, string type, string name, string value)
+        {
+            ConfigHelper.Set(@for, type, name, value);
         }
     }
 }

@@ -1,10 +1,5 @@
-using Lanrotec.Plugin;
 using Lanrotec.Core;
-using Lanrotec.Core.Data;
-using Lanrotec.Core.Net;
 using Lanrotec.Box;
-using Lanrotec.Box.Configuration;
-using Lanrotec.Box.LanrotecLic.Entity;
 using Lanrotec.Box.Core.Configuration;
 
 namespace Lanrotec.Box.Core

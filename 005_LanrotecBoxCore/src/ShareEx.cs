@@ -6,17 +6,17 @@ using Lanrotec.Box.Core;
 public static class ShareEx
 {
     /// <summary>
-    /// Tests the share's Powers bit field against a single SharePower flag.
+    /// Tests the share's Power bit field against a single SharePower flag.
     /// </summary>
     public static bool HasPower(this Share share, SharePower power)
     {
-        return HasPower(share.Powers, power);
+        return HasPower(share.Power, power);
     }
 
     public static bool HasPower(int powsers, SharePower power)
     {
-        // Powers.All grants every power, whatever other bits are set.
-        if ((Powers)powsers == Powers.All)
+        // SharePower.All grants every power, whatever other bits are set.
+        if ((SharePower)powsers == SharePower.All)
             return true;
         // Any overlapping bit counts as a match, so a power made of several bits passes when only
         // one of them is set.

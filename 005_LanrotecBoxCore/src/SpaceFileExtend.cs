@@ -1,4 +1,3 @@
-using Lanrotec.Framework;
 
 /// <summary>
 /// 文件的扩展方法

@@ -1,6 +1,5 @@
 using Lanrotec.Core;
 using Lanrotec.Box.Data;
-using Lanrotec.Core.Entities;
 using System;
 using System.Linq;
 using System.Web;
@@ -8,17 +7,11 @@ using System.Data.Entity.Validation;
 using System.Data.Entity;
 using System.Data;
 #if !DEVICE
-using Gma.QrCodeNet.Encoding;
 using System.Drawing.Imaging;
 using ICSharpCode.SharpZipLib.Zip;
 #endif
 using System.IO;
 using Lanrotec.Core.Ajax;
-using Lanrotec.Core.ExcelOper;
-using Lanrotec.Core.Imp;
-using Lanrotec.Core.Imp.File;
-using static Lanrotec.Box.Core.FileBoxHelper;
-using Lanrotec.Core.FileOpers;
 using System.Drawing.Drawing2D;
 using System.Collections.Concurrent;
 

@@ -25,6 +25,12 @@ namespace Lanrotec.Box.Core
                 tasks = new Dictionary<string, Func<bool>>();
             // The indexer replaces an existing task with the same key instead of throwing.
             tasks[key] = task;
+            // 第一个任务加入时启动执行线程
+            if (proc == null)
+            {
+                proc = new Thread(Run) { IsBackground = true };
+                proc.Start();
+            }
         }
 
         private static Thread proc = null;

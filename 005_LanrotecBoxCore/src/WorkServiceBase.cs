@@ -2,6 +2,7 @@ using System.Linq;
 using Lanrotec.Box;
 using Lanrotec.Box.Data;
 using Lanrotec.Box.Core;
+using Lanrotec.Core;
 using Lanrotec.Core.Ajax;
 
 namespace Lanrotec.Box.Core
@@ -17,12 +18,12 @@ namespace Lanrotec.Box.Core
             User user = GetUser(db);
             var work = db.Work.SingleOrDefault(p => p.Id == workId);
             if (work == null)
-                throw new SoapException("#record not find");
-            // SingleOrDefault throws if the current user has more than one follow on this work.
-            var follow = work.Follow.SingleOrDefault(p => p.User.Id == user.Id);
+                throw new MessageException("#record not find");
+            // 创建人查看过各处理人的进展
+            var follow = work.CreatorId == user.Id ? db.WorkTarget.Where(p => p.WorkId == workId).ToList() : null;
             if (follow == null)
-                throw new SoapException("#follow not find");
-            follow.IsRead = true;
+                throw new MessageException("#follow not find");
+            follow.ForEach(p => p.CreatorViewTime = System.DateTime.Now);
             db.SaveChanges();
         }
 
@@ -34,18 +35,18 @@ namespace Lanrotec.Box.Core
         public static void SetWorkReceiveReaded(BoxDataEntities db, string followId, string userId, bool setToComplete)
         {
             User user = GetUser(db);
-            var follow = db.Follow.FirstOrDefault(p => p.Id == followId);
+            var follow = db.WorkTarget.FirstOrDefault(p => p.Id == followId);
             if (follow == null)
             {
-                var work = db.Work.FirstOrDefault(p => p.Follow.Any(x => x.User.Id == userId));
+                var work = db.Work.FirstOrDefault(p => p.FollowId == followId && db.WorkTarget.Any(x => x.WorkId == p.Id && x.UserId == userId));
                 if (work != null)
-                    follow = work.Follow.FirstOrDefault(p => p.User.Id == userId);
+                    follow = db.WorkTarget.FirstOrDefault(p => p.WorkId == work.Id && p.UserId == userId);
             }
-            if (follow != null && follow.User.Id == user.Id)
+            if (follow != null && follow.UserId == user.Id)
             {
-                follow.IsRead = true;
+                follow.TargetViewTime = System.DateTime.Now;
                 if (setToComplete)
-                    follow.ReceiptStatus = ReceiptStatus.Completed;
+                    follow.CompleteTime = System.DateTime.Now;
                 db.SaveChanges();
             }
         }

@@ -44,6 +44,18 @@ namespace Lanrotec.BaseCenter.Data
             set;
         }
 
+        public virtual global::System.Nullable<global::System.DateTime> CreateTime
+        {
+            get;
+            set;
+        }
+
+        public virtual global::System.Nullable<global::System.DateTime> LastUpdateTime
+        {
+            get;
+            set;
+        }
+
         #endregion
 
     }

@@ -1,7 +1,9 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using System.Web;
+using Lanrotec.BaseCenter.Core.Security;
 
 using Lanrotec.BaseCenter.Data;
 
@@ -20,10 +22,27 @@ namespace Lanrotec.BaseCenter.Core
 
         public AccountInfo(string userId)
         {
+            using (var db = MyContext.NewDB)
+            {
+                Load(db, db.User.Single(u => u.Id == userId));
+            }
+        }
+
+        private void Load(BaseDataEntities db, User user)
+        {
+            this.user = user;
+            UserId = user.Id;
+            org = db.Org.FirstOrDefault(o => o.Id == user.OrgId);
+            _auth = new SortedSet<string>(db.UserRole.Where(r => r.UserId == user.Id)
+                .Join(db.RoleFunction, r => r.RoleId, f => f.RoleId, (r, f) => f.FunctionId).ToList());
         }
 
         public AccountInfo(User user)
         {
+            using (var db = MyContext.NewDB)
+            {
+                Load(db, user);
+            }
         }
 
         /// <summary>
@@ -35,17 +54,18 @@ namespace Lanrotec.BaseCenter.Core
         {
             get
             {
-                return null;
+                return (infos ?? (infos = new Hashtable()))[key];
             }
             set
             {
+                (infos ?? (infos = new Hashtable()))[key] = value;
             }
         }
 
         public Org Org {
             get
             {
-                return null;
+                return org;
             }
         }
 
@@ -53,25 +73,30 @@ namespace Lanrotec.BaseCenter.Core
         {
             get
             {
-                return null;
+                return user;
             }
             set
             {
+                user = value;
             }
         }
 
         // 判断密码是否正确
         public virtual bool PasswordIs(string pwd)
         {
-            return true;
+            return user != null && MD5_BaseCenter.UserPassword.Encrypt(pwd ?? "") == user.Password;
         }
 
         public void RefreshAuthority()
         {
+            using (var db = MyContext.NewDB)
+            {
+                Load(db, db.User.Single(u => u.Id == UserId));
+            }
         }
         public SortedSet<string> Authority {
             get {
-                return null;
+                return _auth;
             }
         }
     }

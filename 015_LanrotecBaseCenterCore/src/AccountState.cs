@@ -1,4 +1,7 @@
+using System.Linq;
 using System.Web;
+using System.Web.Security;
+using Lanrotec.Core;
 using System.Web.UI;
 
 using Lanrotec.BaseCenter.Data;
@@ -12,8 +15,22 @@ namespace Lanrotec.BaseCenter.Core
             return true;
         } }
 
-        public static string CurrentUserId { get; private set; }
-        public static AccountInfo CurrentUserInfo { get; private set; }
+        /// <summary>
+        /// 登录信息存放在访问者的 Session 中
+        /// </summary>
+        private const string SessionKey = "Lanrotec.BaseCenter.Core.AccountInfo";
+
+        public static string CurrentUserId { get { return CurrentUserInfo == null ? null : CurrentUserInfo.UserId; } }
+
+        public static AccountInfo CurrentUserInfo
+        {
+            get
+            {
+                var context = HttpContext.Current;
+                return context == null || context.Session == null ? null : context.Session[SessionKey] as AccountInfo;
+            }
+            private set { HttpContext.Current.Session[SessionKey] = value; }
+        }
 
         /// <summary>
         /// 无条件登录某个账户 不附加单点登录处理
@@ -21,7 +38,6 @@ namespace Lanrotec.BaseCenter.Core
         /// <param name="userId"></param>
         public static void LoginBy(string userId)
         {
-            CurrentUserId = userId;
             CurrentUserInfo = new AccountInfo(userId);
         }
 
@@ -31,7 +47,6 @@ namespace Lanrotec.BaseCenter.Core
         /// <param name="user"></param>
         public static void LoginBy(User user)
         {
-            CurrentUserId = user.Id;
             CurrentUserInfo = new AccountInfo(user);
         }
 
@@ -43,25 +58,52 @@ namespace Lanrotec.BaseCenter.Core
         /// <returns></returns>
         public static LoginResult Login(string userKey, string pwd)
         {
-            return null;
+            var result = new LoginResult { Flag = LoginResultFlag.Faild };
+            using (var db = MyContext.NewDB)
+            {
+                result.User = db.User.FirstOrDefault(u => u.LoginName == userKey || u.Email == userKey || u.MobilePhone == userKey);
+            }
+            // 状态值同 Box 的 AccountStatus：1 正常，4 删除，8 封停，16 待审核，32 审核未通过
+            var status = result.User == null ? 0 : result.User.Status;
+            if (result.User == null)
+                result.Flag = LoginResultFlag.AccountNotHave;
+            else if (status == 4)
+                result.Flag = LoginResultFlag.AccountDelete;
+            else if (status == 8)
+                result.Flag = LoginResultFlag.AccountSealUp;
+            else if (status == 16)
+                result.Flag = LoginResultFlag.AccountWaitAudit;
+            else if (status == 32)
+                result.Flag = LoginResultFlag.AccountNotAuditPass;
+            else if (!new AccountInfo(result.User).PasswordIs(pwd))
+                result.Flag = LoginResultFlag.PasswordError;
+            else
+            {
+                LoginBy(result.User);
+                result.Flag = LoginResultFlag.Success;
+            }
+            return result;
         }
 
         /// <summary>
         /// 用户是否已经登录
         /// </summary>
         public static bool Logined { get {
-            return true;
+            return CurrentUserInfo != null;
         }}
 
         public static string LoginPage{ get {
-            return null;
+            return FormsAuthentication.LoginUrl;
         } }
         public static string GetLoginPage(string to, bool showNoLoginMsg)
         {
-            return null;
+            // "CURRENT" 表示登录后回到当前页
+            if (to == "CURRENT") to = HttpContext.Current.Request.RawUrl;
+            return WebUtils.ResolveUrl(LoginPage) + "?ReturnUrl=" + HttpUtility.UrlEncode(to) + (showNoLoginMsg ? "&nologin=1" : "");
         }
         public static void ErrorIfNotLogin()
         {
+            if (!Logined) throw new MessageException(RealAjaxService.GetNoLoginMessage());
         }
     }
 }

@@ -1,4 +1,5 @@
 using Lanrotec.BaseCenter.Data;
+using Lanrotec.Core;
 
 namespace Lanrotec.BaseCenter.Core
 {

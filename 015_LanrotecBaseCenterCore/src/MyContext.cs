@@ -7,6 +7,7 @@ using Lanrotec.Core.IO;
 using Lanrotec.Core.Plugin;
 
 using Lanrotec.BaseCenter.Data;
+using Log = Lanrotec.Core.Logger;
 
 namespace Lanrotec.BaseCenter.Core
 {
@@ -43,7 +44,7 @@ namespace Lanrotec.BaseCenter.Core
         /// 当前登录用户信息
         /// </summary>
         public static User CurrentUser { get {
-            return AccountState.CurrentUserInfo.User;
+            return AccountState.CurrentUserInfo == null ? null : AccountState.CurrentUserInfo.User;
         } }
         /// <summary>
         /// 链接到云端顶级单位编号
@@ -75,6 +76,7 @@ namespace Lanrotec.BaseCenter.Core
         }
         public static void Init(string conn = "{lanrotec-base}")
         {
+            InitIO();
             Log.Info("=============== APP INIT ===============");
 
             MyIOHelper.ApplicationInit();
@@ -94,7 +96,6 @@ namespace Lanrotec.BaseCenter.Core
             MyContext.PluginManager.AddConfigure("name", p => p.Instance.PluginName);
             MyContext.PluginManager.BindPluginDirectory(MyIOHelper.GetFilePath("plugins"));
 
-            AccountState.LoginBy(DA.DB<BaseDataEntities>().User.Where(r => r.name == "超级管理员").FirstOrDefault());
         }
     }
 }

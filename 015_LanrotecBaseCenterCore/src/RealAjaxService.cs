@@ -9,7 +9,7 @@ using Lanrotec.BaseCenter.Core;
 
 namespace Lanrotec.BaseCenter.Core
 {
-    public class RealAjaxService : BaseHandler
+    public class RealAjaxService : BaseHandler, IRequestState
     {
         protected const string DefaultNamespace = "Lanrotec.BaseCenter.Services";
 
@@ -53,13 +53,47 @@ namespace Lanrotec.BaseCenter.Core
 
         public static object DoCheckAuthority(Type @class, MethodInfo method)
         {
-            ServiceBase.Req = RequestHelper.Current as IRequiresRequestState;
+            ServiceBase.Req = RequestHelper.Current as IRequestState;
             if (ServiceBase.Req == null)
             {
                 return new ResultInfo<bool>().SetValues(false, GetNoPassMessage());
             }
             return new ResultInfo<bool>().SetValues(true);
         }
+
+        #region IRequestState
+        private readonly SessionPerRequest sessionPerRequest = new SessionPerRequest();
+
+        public SessionPerRequest SessionPerRequest
+        {
+            get { return sessionPerRequest; }
+        }
+
+        public Language BLanguage
+        {
+            get { return MyContext.Lang; }
+        }
+
+        public string CurrentUserId
+        {
+            get { return AccountState.CurrentUserId; }
+        }
+
+        public Lanrotec.BaseCenter.Data.User CurrentUser
+        {
+            get { return AccountState.CurrentUserInfo == null ? null : AccountState.CurrentUserInfo.User; }
+        }
+
+        public string CurrentOrgId
+        {
+            get { return CurrentUser == null ? null : CurrentUser.OrgId; }
+        }
+
+        public Lanrotec.BaseCenter.Data.Org CurrentOrg
+        {
+            get { return AccountState.CurrentUserInfo == null ? null : AccountState.CurrentUserInfo.Org; }
+        }
+        #endregion
 
         public static string GetNoPassMessage()
         {

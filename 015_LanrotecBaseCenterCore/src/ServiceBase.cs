@@ -18,7 +18,8 @@ namespace Lanrotec.BaseCenter.Core
 
         #region 功能性
         public static PagingHelper Paging;
-        public static IRequiresRequestState Req;
+        [ThreadStatic]
+        public static IRequestState Req;
 
         protected static BaseDataEntities NewDB
         {

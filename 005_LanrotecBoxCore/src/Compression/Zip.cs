@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
-using ICSharpCode.SharpZipLib.Checksums;
+using ICSharpCode.SharpZipLib.Checksum;
 using ICSharpCode.SharpZipLib.Zip;
 
 namespace Lanrotec.Box.Core.Compression
@@ -88,6 +88,7 @@ namespace Lanrotec.Box.Core.Compression
                         entry.Crc = crc.Value;
                         s.PutNextEntry(entry);
                         s.Write(buffer, 0, buffer.Length);
+                        if (OnProgress != null) OnProgress(buffer.Length, o.PathInZip);
                     }
                 }
             });
@@ -175,8 +176,8 @@ namespace Lanrotec.Box.Core.Compression
                     LastWriteTime = fsi.LastWriteTime,
                 });
 
-                //重写ZipConstants.DefaultCodePage属性的值
-                ZipConstants.DefaultCodePage = System.Text.Encoding.GetEncoding("gb2312").CodePage;
+                //重写ZipStrings.CodePage属性的值
+                ZipStrings.CodePage = System.Text.Encoding.GetEncoding("gb2312").CodePage;
             });
         }
     }

@@ -12,11 +12,16 @@ namespace Lanrotec.Box.Core.Configuration {
     public class ConfigHelper {
     
         /// <summary>
-        /// Stays null until assigned, so Get and Set throw before Configs is set.
+        /// Loaded from the Config table on first use.
         /// </summary>
         static SortedDictionary<string, Config> _Configs = null;
         public static SortedDictionary<string, Config> Configs {
             get {
+                if (_Configs == null) {
+                    using (var db = new BoxDataEntities()) {
+                        _Configs = new SortedDictionary<string, Config>(db.Config.ToList().ToDictionary(c => String.Concat(c.For, '/', c.Type, '/', c.Name)));
+                    }
+                }
                 return _Configs;
             } set {
                 _Configs = value;
@@ -31,7 +36,7 @@ namespace Lanrotec.Box.Core.Configuration {
         }
         /// <summary>
         /// Updates the existing Config in place if the key exists, otherwise adds a new one under
-        /// the same key.
+        /// the same key, and saves it to the Config table.
         /// </summary>
         public static void Set(string @for, string type, string name, string value) {
             string @string = @for == null ? null : @for.ToString();
@@ -41,12 +46,22 @@ namespace Lanrotec.Box.Core.Configuration {
             if (Configs.ContainsKey(key)) {
                 Configs[key].Value = value;
             } else {
-                Config item = Config.Create();
+                Config item = new Config();
                 item.For = @string;
                 item.Type = @string2;
                 item.Name = @string3;
                 item.Value = value;
                 Configs.Add(key, item);
+            }
+            // 同时保存到数据库
+            using (var db = new BoxDataEntities()) {
+                var config = db.Config.FirstOrDefault(c => c.For == @string && c.Type == @string2 && c.Name == @string3);
+                if (config == null) {
+                    db.Config.AddObject(new Config { For = @string, Type = @string2, Name = @string3, Value = value });
+                } else {
+                    config.Value = value;
+                }
+                db.SaveChanges();
             }
         }
         public static string OrgLogo {

@@ -4,7 +4,6 @@ using System.Web;
 using Lanrotec.Core;
 using Lanrotec.Core.Drawing;
 using System.Web.SessionState;
-using Lanrotec.Core.Configuration;
 using Lanrotec.Box.Data;
 
 namespace Lanrotec.Box.Core.IO

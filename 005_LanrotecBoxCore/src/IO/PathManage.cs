@@ -1,3 +1,6 @@
+using System;
+using System.IO;
+
 namespace Lanrotec.Box.Core.IO
 {
     /// <summary>
@@ -5,8 +8,21 @@ namespace Lanrotec.Box.Core.IO
     /// </summary>
     public class PathManage : Lanrotec.Core.IO.PathManage
     {
+        public string ThumbDir;
+
         static PathManage()
         {
+        }
+        public PathManage(Lanrotec.Core.IO.IOHelper helper, string rootPath = "~/upload/", string thumbDir = "thumbs", long fileMaxSize = 10485760) : base(helper, rootPath, fileMaxSize)
+        {
+            if (Path.IsPathRooted(thumbDir))
+            {
+                ThumbDir = thumbDir.TrimEnd(new char[] { '/', '\\' }) + '\\';
+            }
+            else
+            {
+                ThumbDir = (Root + thumbDir).TrimEnd(new char[] { '/', '\\' }) + '\\';
+            }
         }
 
     }

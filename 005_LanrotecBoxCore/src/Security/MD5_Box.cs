@@ -8,6 +8,15 @@ namespace Lanrotec.Box.Core.Security
     /// </summary>
     public class MD5_Box : DES
     {
+        public MD5_Box() : base((string)null)
+        {
+
+        }
+
+        public static DES ResetPasswordCode = new DES("RESET_PASSWORD_KEY_PLACEHOLDER");
+        public static DES UserPassword = new DES("USER_PASSWORD_KEY_PLACEHOLDER");
+        public static DES ActiveUserCode = new DES("ACTIVE_USER_KEY_PLACEHOLDER");
+        public static DES DownloadToken = new DES("DOWNLOAD_TOKEN_KEY_PLACEHOLDER");
         static MD5_Box()
         {
             ActiveUserCode = new DES(GlobalVariable.ActiveUser_Password);

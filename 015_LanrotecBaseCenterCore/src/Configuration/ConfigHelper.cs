@@ -3,10 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Lanrotec.BaseCenter.Data;
 using Lanrotec.Core;
-using Lanrotec.Core.Data;
 using Lanrotec.Core.Web;
-using Lanrotec.Core.Extension;
-using Lanrotec.Core.Collections;
 
 namespace Lanrotec.BaseCenter.Core.Configuration
 {
@@ -27,7 +24,7 @@ namespace Lanrotec.BaseCenter.Core.Configuration
             {
                 using (var db = ServiceBase.Req.SessionPerRequest.NewDBRequest)
                 {
-                    var config = db.QueryByKeys<Config>(@for, type, name, false).FirstOrDefault();
+                    var config = db.Config.Where(c => c.For == @for && c.Type == type && c.Name == name).FirstOrDefault();
                     if (config != null)
                     {
                         lock (Configs)
@@ -47,7 +44,7 @@ namespace Lanrotec.BaseCenter.Core.Configuration
         {
             using (var db = ServiceBase.Req.SessionPerRequest.NewDBRequest)
             {
-                var config = db.QueryByKeys<Config>(@for, type, name, false).FirstOrDefault();
+                var config = db.Config.Where(c => c.For == @for && c.Type == type && c.Name == name).FirstOrDefault();
                 if (config == null)
                 {
                     config = new Config
@@ -59,13 +56,13 @@ namespace Lanrotec.BaseCenter.Core.Configuration
                         Type = type,
                         Value = value
                     };
-                    db.Configs.Add(config);
+                    db.Config.AddObject(config);
                 }
                 else
                 {
                     config.Value = value;
                     config.LastUpdateTime = DateTime.Now;
-                    db.Entry(config).State = System.Data.EntityState.Modified;
+                    db.ObjectStateManager.ChangeObjectState(config, System.Data.Entity.EntityState.Modified);
                 }
                 db.SaveChanges();
             }

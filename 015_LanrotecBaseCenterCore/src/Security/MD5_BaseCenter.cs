@@ -1,22 +1,30 @@
- 
-
-using System.Security.Cryptography;
+using System.Configuration;
+using Lanrotec.Core.Security;
 using System.Web;
 
 namespace Lanrotec.BaseCenter.Core.Security
 {
-    public class MD5_BaseCenter:Lanrotec.Core.Security.DES
+    public class MD5_BaseCenter : DES
     {
-        
-        public static Lanrotec.Core.Security.DES ResetPasswordCode = new Lanrotec.Core.Security.DES("F1q7y8i");
+        public static DES ResetPasswordCode = new DES("0F0D5050-A3EA-4A49-BE22-1B6F8FB47F90");
+        public static DES UserPassword = new DES("BD4F6135-F51A-4E1E-B359-1421C86E0F7D");
+        public static DES ActiveUserCode = new DES("EDF8D434-94EC-43C5-BE7D-5C50D1EED7B6");
+        public static DES DownloadToken = new DES("B9B78FDB-A316-4A0F-B651-65D5FD1BE3C0");
 
-         
-        public static Lanrotec.Core.Security.DES UserPassword = new Lanrotec.Core.Security.DES("P3y0s6I");
+        public MD5_BaseCenter()
+            : base((string)null)
+        {
+        }
 
-        
-        public static Lanrotec.Core.Security.DES ActiveUserCode = new Lanrotec.Core.Security.DES("Y1l5q8N");
-
-        
-        public static Lanrotec.Core.Security.DES DownloadToken = new Lanrotec.Core.Security.DES("I7r8t8c");
+        /// <summary>
+        /// 密钥取自配置文件的 appSettings，与 Box 相同，两边的密码可以互认
+        /// </summary>
+        static MD5_BaseCenter()
+        {
+            ResetPasswordCode = new DES(ConfigurationManager.AppSettings["ResetPasswordCode_Password"]);
+            UserPassword = new DES(ConfigurationManager.AppSettings["UserPassword_Password"]);
+            ActiveUserCode = new DES(ConfigurationManager.AppSettings["ActiveUser_Password"]);
+            DownloadToken = new DES(ConfigurationManager.AppSettings["DownloadToken_Password"]);
+        }
     }
 }

@@ -23,6 +23,16 @@ namespace Lanrotec.Core
         /// </summary>
         private SortedDictionary<string, string> strings;
 
+        /// <summary>
+        /// 语言的名称，如 zh-cn
+        /// </summary>
+        public string Name { get; set; }
+
+        public override string ToString()
+        {
+            return Name;
+        }
+
         public virtual SortedDictionary<string, string> Strings
         {
             [MethodImpl(MethodImplOptions.NoInlining)]

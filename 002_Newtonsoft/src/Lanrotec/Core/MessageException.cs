@@ -17,3 +17,14 @@ namespace Lanrotec.Core
         public MessageException(string message, Exception innerException) : base(message, innerException) { }
     }
 }
+
+namespace Lanrotec.Core
+{
+    /// <summary>
+    /// 缺少必需的数据
+    /// </summary>
+    public class NoDataException : MessageException
+    {
+        public NoDataException(string message) : base(message) { }
+    }
+}

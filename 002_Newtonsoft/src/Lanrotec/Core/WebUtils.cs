@@ -33,6 +33,19 @@ namespace Lanrotec.Core
         }
 
         
+		/// <summary>
+		/// 当前请求的协议与主机，如 http://127.0.0.1:8080
+		/// </summary>
+		public static string HostUrl
+		{
+			get { return HttpContext.Current.Request.Url.GetLeftPart(UriPartial.Authority); }
+		}
+
+		public static HttpResponse Response
+		{
+			get { return HttpContext.Current.Response; }
+		}
+
 		public static bool ClientIsWindows32
         {
             [MethodImpl(MethodImplOptions.NoInlining)]

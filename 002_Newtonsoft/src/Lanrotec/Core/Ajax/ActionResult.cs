@@ -8,31 +8,52 @@ namespace Lanrotec.Core.Ajax
     /// </summary>
     public class ActionResult : Dictionary<string, object>, IActionResult
     {
+        // 属性写入字典的键，客户端读到的 JSON 就是这个字典
         public string msg
         {
-            get;
-            set;
+            get { return Get("msg") as string; }
+            set { this["msg"] = value; }
         }
 
         public bool success
         {
-            get;
-            set;
+            get { return Get("success") as bool? ?? false; }
+            set { this["success"] = value; }
         }
 
         public object Data
         {
-            get;
-            set;
+            get { return Get("data"); }
+            set { this["data"] = value; }
         }
 
         /// <summary>
-        /// Holds the same object as Data; Success assigns both so either casing finds it.
+        /// Holds the same object as Data: both are the "data" key.
         /// </summary>
         public object data
         {
-            get;
-            set;
+            get { return Get("data"); }
+            set { this["data"] = value; }
+        }
+
+        private object Get(string key)
+        {
+            object value;
+            return TryGetValue(key, out value) ? value : null;
+        }
+
+        public ActionResult()
+        {
+        }
+
+        public ActionResult(object data) : this(true, data)
+        {
+        }
+
+        public ActionResult(bool success, object data)
+        {
+            this.success = success;
+            this.data = data;
         }
 
         public static ActionResult Success(object data)

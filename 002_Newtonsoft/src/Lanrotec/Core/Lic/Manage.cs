@@ -239,9 +239,9 @@ namespace Lanrotec.Core.Lic
 		}
 
         /// <summary>
-        /// 验证
+        /// 验证，返回是否已读到授权信息
         /// </summary>
-		public void Check()
+		public bool Check()
         {
 			//保存授权信息文件
 			string path = "";
@@ -256,6 +256,7 @@ namespace Lanrotec.Core.Lic
 			{
 				this.LoadFromHttp();
 			}
+			return _lic != null && !_lic.IsError;
 		}
 
 		/// <summary>
