@@ -4,11 +4,13 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Diagnostics;
-using System.DirectoryServices;
+using DirectoryEntry = IIS.MetabaseEntry;
 using System.IO;
+using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Text.RegularExpressions;
 using System.Windows.Forms;
+using MessageBox = Lanrotec.Box.WebInstaller.Prompt;
 
 
 namespace Lanrotec.Box.WebInstaller
@@ -25,15 +27,15 @@ namespace Lanrotec.Box.WebInstaller
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static string GetWebSiteNum(string siteName)
         {
-            // siteName is used as a regular expression and can match any part of the text.
+            // siteName must equal one of a site's bindings or its whole description.
             // Bindings are tested before the description, and the first matching site wins.
-            Regex r = new Regex(siteName);
+            Regex r = new Regex("^" + Regex.Escape(siteName) + "$");
             DirectoryEntry de = new DirectoryEntry(entPath);
             string result = null;
             foreach (DirectoryEntry site in de.Children)
             {
                 if (site.SchemaClassName != "IIsWebServer") continue;
-                if (site.Properties["ServerBindings"].Value != null && r.Match(site.Properties["ServerBindings"].Value.ToString()).Success)
+                if (site.Properties["ServerBindings"].Contains(siteName))
                 {
                     result = site.Name;
                     break;
@@ -95,9 +97,8 @@ namespace Lanrotec.Box.WebInstaller
                         }
                         if (MessageBox.Show($"已经存在相同名称的应用程序池{myEnt.Name}，且与当前要安装的站点需求不一致，\r\n\r\n是否更换名称创建", "提示", MessageBoxButtons.YesNo) == DialogResult.Yes)
                         {
-                            // On Yes the conflicting pool is deleted, and a new pool with the same
-                            // name is created below.
-                            myEnt.DeleteTree();
+                            // On Yes the new pool is created below under a changed name, as for allowUseOtherName.
+                            pool.Name = pool.Name + "_" + Guid.NewGuid().ToString().Substring(0, 4);
                             break;
                         }
                         return null;
@@ -128,7 +129,7 @@ namespace Lanrotec.Box.WebInstaller
             if (!isVistaOrLater)
             {
                 frameWork = string.Format(@"{0}\Microsoft.NET\Framework\{1}\aspnet_isapi.dll", Environment.GetEnvironmentVariable("windir"), frameworkVersion);
-                Utils.ExecuteCmd(frameWork);
+                Utils.ExecuteCmd(@"cscript %windir%\system32\iisext.vbs /EnFile " + frameWork);
                 return;
             }
             ServerManager servers = new ServerManager();
@@ -182,7 +183,7 @@ namespace Lanrotec.Box.WebInstaller
         internal static void UnInstallIIS()
         {
             string webIISInstallCmd = getInstallIISCmd();
-            webIISInstallCmd = webIISInstallCmd.Replace("{0}", "");
+            webIISInstallCmd = webIISInstallCmd.Replace("/Enable-Feature", "/Disable-Feature");
             Utils.ExecuteCmd(webIISInstallCmd);
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -199,7 +200,8 @@ namespace Lanrotec.Box.WebInstaller
         internal static string GetRegIISForAspnetCmd20()
         {
             string windir = Environment.GetEnvironmentVariable("windir");
-            return string.Format(@"{0} -ir && {1} -norestart ", Path.Combine(windir, @"Microsoft.NET\Framework64\v2.0.50727\aspnet_regiis.exe"), Path.Combine(windir, @"Microsoft.NET\Framework64\v2.0.50727\aspnet_regiis.exe"));
+            string fw = CheckOSBitness.Is64BitOperatingSystem() ? "Framework64" : "Framework";
+            return string.Format(@"{0} -ir && {1} -norestart ", Path.Combine(windir, @"Microsoft.NET\" + fw + @"\v2.0.50727\aspnet_regiis.exe"), Path.Combine(windir, @"Microsoft.NET\" + fw + @"\v2.0.50727\aspnet_regiis.exe"));
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -221,8 +223,8 @@ namespace Lanrotec.Box.WebInstaller
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static DirectoryEntry CreateNewWebSite(WebSiteInfo siteInfo)
         {
-            // The lookup matches the site description exactly, but the deletion below resolves the
-            // site again through the regex lookup in GetWebSiteNum.
+            // The lookup matches the site description exactly; the deletion below resolves the
+            // site again by name through GetWebSiteNum.
             DirectoryEntry tempDir = GetSiteByName(siteInfo.SiteName);
             //获取源虚拟目录
             if (tempDir != null)
@@ -236,7 +238,7 @@ namespace Lanrotec.Box.WebInstaller
                     return null;
                 }
             }
-            // A port counts as taken only when a site's ServerBindings string equals BindString
+            // A port counts as taken only when one of a site's ServerBindings equals BindString
             // exactly.
             DirectoryEntry ensure = EnsureNewSiteEnavaible(siteInfo.BindString);
             if (ensure != null)
@@ -246,9 +248,8 @@ namespace Lanrotec.Box.WebInstaller
                 {
                     return null;
                 }
-                // The occupying site is stopped, not removed, and the new site is then created
-                // alongside it.
                 ensure.Invoke("Stop", new object[] { });
+                ensure.DeleteTree();
             }
             DirectoryEntry siteRoot = GetDirectoryEntry(entPath);
             string siteID = GetNewWebSiteID();
@@ -277,15 +278,15 @@ namespace Lanrotec.Box.WebInstaller
             siteRoot.Close();
 
             Process process = new Process();
-            string winIISPath = GetRegIISForAspnetCmd(siteInfo.FrameworkVersion, "");
+            string winIISPath = GetRegIISForAspnetCmd(siteInfo.FrameworkVersion, "").Trim();
             ProcessStartInfo processInfo = new ProcessStartInfo(winIISPath);
             string processArgs = desDir.Path.ToUpper();
-            int startIndex = processArgs.IndexOf("/LM");
+            int startIndex = processArgs.IndexOf("/W3SVC/") + 1;
             processInfo.WindowStyle = ProcessWindowStyle.Hidden;
             processInfo.UseShellExecute = false;
             processArgs = processArgs.Remove(0, startIndex);
 
-            processInfo.Arguments = "create  IIS://Localhost/W3SVC/" + processArgs;
+            processInfo.Arguments = "-s " + processArgs;
             processInfo.CreateNoWindow = true;
             processInfo.RedirectStandardOutput = true;
             processInfo.RedirectStandardError = true;
@@ -334,7 +335,7 @@ namespace Lanrotec.Box.WebInstaller
                 if (child.SchemaClassName != "IIsWebServer")
                     continue;
 
-                if (child.Properties["ServerBindings"].Value != null && child.Properties["ServerBindings"].Value.ToString() == bindStr)
+                if (child.Properties["ServerBindings"].Contains(bindStr))
                 {
                     return child;
                 }
@@ -352,7 +353,7 @@ namespace Lanrotec.Box.WebInstaller
                     continue;
                 // ServerBindings has the form "IP:port:host", so index 1 is the port. For example,
                 // ":8080:" gives "8080", which is compared as a string against PortNum.
-                if (site.Properties["ServerBindings"].Value != null && site.Properties["ServerBindings"].Value.ToString().Split(':').Length > 1 && site.Properties["ServerBindings"].Value.ToString().Split(':')[1] == info.PortNum)
+                if (site.Properties["ServerBindings"].Cast<object>().Any(b => b.ToString().Split(':').Length > 1 && b.ToString().Split(':')[1] == info.PortNum))
                 {
                     result = true;
                     break;
@@ -370,7 +371,7 @@ namespace Lanrotec.Box.WebInstaller
                 {
                     if (site.SchemaClassName != "IIsWebServer")
                         continue;
-                    string serverName = site.Properties["ServerComment"].Value.ToString();
+                    string serverName = Convert.ToString(site.Properties["ServerComment"].Value);
                     // This is an exact, case-sensitive comparison with the site description.
                     if (sitename == serverName)
                     {

@@ -31,13 +31,13 @@ namespace Lanrotec.Box.WebInstaller
 
             result = new List<string>();
 
-            // Only services whose name contains "MSSQL$" are listed. For example,
-            // "MSSQL$SQLEXPRESS" yields "localhost\SQLEXPRESS". A service named "MSSQLSERVER" has
-            // no "$" and is skipped. The result is empty, never null, when nothing matches.
+            // Services whose name contains "MSSQL$" are listed. For example,
+            // "MSSQL$SQLEXPRESS" yields "localhost\SQLEXPRESS"; the default instance "MSSQLSERVER"
+            // yields "localhost". The result is empty, never null, when nothing matches.
             foreach (ServiceController service in ServiceController.GetServices())
             {
                 string serviceName = service.ServiceName;
-                if (serviceName.Contains("MSSQL$") && service.DisplayName.Contains("SQL Server (")) {
+                if ((serviceName.Contains("MSSQL$") || serviceName == "MSSQLSERVER") && service.DisplayName.Contains("SQL Server (")) {
                     info = serviceName.Split('$');
                     val = "localhost";
                     if (info.Length > 1)
@@ -161,7 +161,7 @@ namespace Lanrotec.Box.WebInstaller
 
         /// <summary>
         /// Returns the first column of the first row, or null when there are no rows. If the
-        /// connection was closed it is opened here, and it is left open on return.
+        /// connection was closed it is opened here, and closed again on return.
         /// </summary>
         public object Execute(SqlConnection conn, string sql)
         {
@@ -182,6 +182,7 @@ namespace Lanrotec.Box.WebInstaller
             sqlComm.CommandText = sql;
             sqlComm.CommandType = CommandType.Text;
             result = sqlComm.ExecuteScalar();
+            if (!isOpened) conn.Close();
 
             return result;
         }
@@ -231,12 +232,12 @@ namespace Lanrotec.Box.WebInstaller
             connectionString = "";
             if (string.IsNullOrEmpty(user))
             {
-                connectionString = string.Format("Server={0};Database={1};Trusted_Connection=True;", server, dataBase);
+                connectionString = new SqlConnectionStringBuilder { DataSource = server, InitialCatalog = dataBase, IntegratedSecurity = true }.ConnectionString;
 
             }
             else
             {
-                connectionString = string.Format("Data Source={0};User ID={1};Password={2};Initial Catalog={3}", server, user, password, dataBase);
+                connectionString = new SqlConnectionStringBuilder { DataSource = server, UserID = user, Password = password, InitialCatalog = dataBase }.ConnectionString;
             }
 
             connection = new SqlConnection(connectionString);
@@ -262,7 +263,7 @@ namespace Lanrotec.Box.WebInstaller
             connectionString = "";
             if (!string.IsNullOrEmpty(user))
             {
-                connectionString = string.Format("Data Source={0};User ID={1};Password={2};Initial Catalog=master;Connect Timeout={3}", server, user, password, timeout);
+                connectionString = new SqlConnectionStringBuilder { DataSource = server, UserID = user, Password = password, InitialCatalog = "master", ConnectTimeout = timeout }.ConnectionString;
             }
             else
             {
