@@ -7,7 +7,7 @@ namespace Lanrotec.BaseCenter.Data
     /// Object context for the model. Every constructor turns lazy loading on, so navigation
     /// properties load on first access while the context is still open.
     /// </summary>
-    public class BaseDataEntities : ObjectContext
+    public partial class BaseDataEntities : ObjectContext
     {
         #region 构造函数
 
@@ -18,22 +18,21 @@ namespace Lanrotec.BaseCenter.Data
         public const string ContainerName = "BaseDataEntities";
 
         /// <summary>
-        /// Format for an EntityClient connection string. {0} takes the plain SQL Server connection
+        /// Format for an EntityClient connection string. {0} takes the plain PostgreSQL connection
         /// string, and quotes inside it would end the quoted value.
         /// </summary>
-        public static string ConnectionFormat = "metadata=res://*/LanrotecBaseCenterModel.csdl|res://*/LanrotecBaseCenterModel.ssdl|res://*/LanrotecBaseCenterModel.msl;"
-            + "provider=System.Data.SqlClient;provider connection string=\"{0}\""; 
+        public static string ConnectionFormat = "provider=Npgsql;provider connection string=\"{0}\""; 
         #region 构造函数
 
         public BaseDataEntities()
-            : base(ConnectionString, ContainerName)
+            : base(Model.Connect(ConnectionString), ContainerName)
         {
             // Lazy loading is set in each constructor because each one calls a different base
             // overload.
             this.ContextOptions.LazyLoadingEnabled = true;
         }
         public BaseDataEntities(string connectionString)
-            : base(connectionString, ContainerName)
+            : base(Model.Connect(connectionString), ContainerName)
         {
             this.ContextOptions.LazyLoadingEnabled = true;
         }

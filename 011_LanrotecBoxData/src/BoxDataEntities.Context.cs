@@ -27,7 +27,7 @@ namespace Lanrotec.Box.Data
         /// database query while the context is still open.
         /// </summary>
         public BoxDataEntities()
-            : base(ConnectionString, ContainerName)
+            : base(Model.Connect(ConnectionString), ContainerName)
         {ContextOptions.LazyLoadingEnabled = true;
         }
     
@@ -36,7 +36,7 @@ namespace Lanrotec.Box.Data
         /// of the named config entry.
         /// </summary>
         public BoxDataEntities(string connectionString)
-            : base(connectionString, ContainerName)
+            : base(Model.Connect(connectionString), ContainerName)
         {ContextOptions.LazyLoadingEnabled = true;
         }
     
@@ -98,6 +98,10 @@ namespace Lanrotec.Box.Data
         private ObjectSet<SystemClientUser> _systemClientUser;
         private ObjectSet<Department> _department;
         private ObjectSet<SMS> _sMS;
+        private ObjectSet<ShareVisitLog> _shareVisitLog;
+        private ObjectSet<FetchCode> _fetchCode;
+        private ObjectSet<DepartmentSpace> _departmentSpace;
+        private ObjectSet<DepartmentFolder> _departmentFolder;
 
         public ObjectSet<File> File
         {
@@ -322,6 +326,26 @@ namespace Lanrotec.Box.Data
             get { return _sMS  ?? (_sMS = CreateObjectSet<SMS>("SMS")); }
         }
 
+        public ObjectSet<ShareVisitLog> ShareVisitLog
+        {
+            get { return _shareVisitLog  ?? (_shareVisitLog = CreateObjectSet<ShareVisitLog>("ShareVisitLog")); }
+        }
+
+        public ObjectSet<FetchCode> FetchCode
+        {
+            get { return _fetchCode  ?? (_fetchCode = CreateObjectSet<FetchCode>("FetchCode")); }
+        }
+
+        public ObjectSet<DepartmentSpace> DepartmentSpace
+        {
+            get { return _departmentSpace  ?? (_departmentSpace = CreateObjectSet<DepartmentSpace>("DepartmentSpace")); }
+        }
+
+        public ObjectSet<DepartmentFolder> DepartmentFolder
+        {
+            get { return _departmentFolder  ?? (_departmentFolder = CreateObjectSet<DepartmentFolder>("DepartmentFolder")); }
+        }
+
         /// <summary>
         /// Exists only so LINQ to Entities queries can call the store function
         /// fBox_GetSpaceFileUserACL; the query is translated to SQL and this body never runs inside
@@ -356,11 +380,10 @@ namespace Lanrotec.Box.Data
         }
 
         /// <summary>
-        /// Format with a plain SQL Server connection string as {0} to get an entity connection
+        /// Format with a plain PostgreSQL connection string as {0} to get an entity connection
         /// string for the string constructor. Any double quotes inside the argument would break the
-        /// quoted provider connection string. The three metadata resources must be embedded in a
-        /// loaded assembly.
+        /// quoted provider connection string. The model is built in code (BoxDataEntities.Model.cs).
         /// </summary>
-        public  static string ConnectionFormat = "metadata=res://*/SoltaLixModel.csdl|res://*/SoltaLixModel.ssdl|res://*/SoltaLixModel.msl;provider=System.Data.SqlClient;provider connection string=\"{0}\"";
+        public  static string ConnectionFormat = "provider=Npgsql;provider connection string=\"{0}\"";
     }
 }

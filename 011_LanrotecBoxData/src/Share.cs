@@ -92,6 +92,15 @@ namespace Lanrotec.Box.Data
             set;
         }
 
+        /// <summary>
+        /// 访问分享需要登录
+        /// </summary>
+        public virtual bool NeedLogin
+        {
+            get;
+            set;
+        }
+
         #endregion
         #region Navigation Properties
     

@@ -9,6 +9,12 @@ namespace Lanrotec.Box.Data
 {
     public partial class SpaceFileEx
     {
+        /// <summary>
+        /// 标签（逗号分隔）与摘要的 Type 值
+        /// </summary>
+        public const string TagsType = "Tags";
+        public const string SummaryType = "Summary";
+        public const string TypeSummary = SummaryType;
 	
         #region Primitive Properties
     
