@@ -1,8 +1,14 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using Lanrotec.BaseCenter.Data;
 using Lanrotec.Box.Data;
 using Xunit;
+using Xunit.Abstractions;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+[assembly: TestCollectionOrderer("Lanrotec.Tests.Data.DatabaseFirst", "Lanrotec.Tests")]
 
 namespace Lanrotec.Tests.Data
 {
@@ -25,4 +31,17 @@ namespace Lanrotec.Tests.Data
 
     [CollectionDefinition("Database")]
     public class DatabaseCollection : ICollectionFixture<DatabaseFixture> { }
+
+    /// <summary>
+    /// Once a test fakes a request (Core/WebHelperTests), Mono reads configuration through its web
+    /// configuration system and no longer sees App.config (connection strings, entityFramework), so
+    /// the database tests run first.
+    /// </summary>
+    public class DatabaseFirst : ITestCollectionOrderer
+    {
+        public IEnumerable<ITestCollection> OrderTestCollections(IEnumerable<ITestCollection> testCollections)
+        {
+            return testCollections.OrderBy(c => c.DisplayName == "Database" ? 0 : 1);
+        }
+    }
 }
