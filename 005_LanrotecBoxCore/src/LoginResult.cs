@@ -1,4 +1,5 @@
 using Lanrotec.Box.Data;
+using Lanrotec.Core;
 namespace Lanrotec.Box.Core
 {
     /// <summary>

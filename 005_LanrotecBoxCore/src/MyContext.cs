@@ -419,11 +419,15 @@ namespace Lanrotec.Box.Core
 
         #region DB数据库
 
+        /// <summary>
+        /// 建缺少的表与列（Box 与 BaseCenter 两个模型），新库再导入初始数据 ~/App_Data/Seed.sql
+        /// </summary>
         public static void InitDB()
         {
-
-
-
+            using (var b = new Lanrotec.BaseCenter.Data.BaseDataEntities())
+            {
+                BoxDataEntities.InitDatabase(WebUtils.MapPath("~/App_Data/Seed.sql"), b.CreateDatabaseScript());
+            }
         }
 
         #endregion
@@ -457,6 +461,8 @@ namespace Lanrotec.Box.Core
 
             // The connection must be registered before NewDB is used below.
             RegistSetconnection(conn);
+
+            InitDB();
 
             ///插件初始化
 

@@ -14,19 +14,13 @@ namespace Lanrotec.Tests.Core
     {
         class Row { public string Name { get; set; } public int Size { get; set; } }
 
-        static void Request(string query, string ip = "10.0.0.9", string forwarded = null)
-        {
-            AppDomain.CurrentDomain.SetData(".appVPath", "/box");
-            var request = new HttpRequest("", "http://127.0.0.1/box/a.ashx", query);
-            HttpContext.Current = new HttpContext(request, new HttpResponse(TextWriter.Null));
-        }
-
         static readonly IQueryable<Row> Rows = new[] { new Row { Name = "b", Size = 1 }, new Row { Name = "a", Size = 3 }, new Row { Name = "c", Size = 2 } }.AsQueryable();
 
         [Fact]
-        public void PagingSortsByRequestedColumnThenPages()
+        public void PagingSortsByRequestedColumnThenPages() { Site.Run(PagingSortsByRequestedColumnThenPagesInSite); }
+        static void PagingSortsByRequestedColumnThenPagesInSite()
         {
-            Request("sort=size&dir=DESC&start=1&limit=1");
+            Site.Request("a.ashx", "sort=size&dir=DESC&start=1&limit=1");
             var paging = new PagingHelper();
             Assert.Equal(new[] { "c" }, paging.Paged(Rows).Select(r => r.Name));
             Assert.Equal(1, paging.PageStart);
@@ -34,19 +28,22 @@ namespace Lanrotec.Tests.Core
         }
 
         [Fact]
-        public void PagingFallsBackToDefaultSort()
+        public void PagingFallsBackToDefaultSort() { Site.Run(PagingFallsBackToDefaultSortInSite); }
+        static void PagingFallsBackToDefaultSortInSite()
         {
-            Request("start=0&limit=2");
+            Site.Request("a.ashx", "start=0&limit=2");
             Assert.Equal(new[] { "a", "b" }, new PagingHelper().Paged(Rows, "Name", "asc").Select(r => r.Name));
             Assert.Equal(new[] { "b", "a", "c" }, new PagingHelper().Sorting(Rows, "NoSuchColumn").Select(r => r.Name));
         }
 
         [Fact]
-        public void UrlsResolveFromApplicationRoot()
+        public void UrlsResolveFromApplicationRoot() { Site.Run(UrlsResolveFromApplicationRootInSite); }
+        static void UrlsResolveFromApplicationRootInSite()
         {
-            Request("");
-            Assert.Equal("/box/skin/", WebUtils.ResolveUrl("~/skin/"));
-            Assert.Equal("/box/share.aspx?c={0}", WebUtils.ResolveClientUrl("share.aspx?c={0}"));
+            Site.Request("a.ashx", "");
+            Assert.Equal("/skin/", WebUtils.ResolveUrl("~/skin/"));
+            Assert.Equal("/share.aspx?c={0}", WebUtils.ResolveClientUrl("share.aspx?c={0}"));
+            Assert.EndsWith("/App_Data/Seed.sql", WebUtils.MapPath("~/App_Data/Seed.sql"));
             Assert.Equal("/Base/Resource/", WebUtils.ResolveUrl("/Base/Resource/"));
             Assert.Equal("http://h/s?c={0}", WebUtils.ResolveClientUrl("http://h/s?c={0}"));
         }
