@@ -390,6 +390,8 @@ namespace Lanrotec.Box.Core
             // static constructor reads ThumbDir and RootUrl.
             MyContext.MyIOHelper = new IOHelper();
             MyContext.PathManager = new Lanrotec.Box.Core.IO.PathManage(MyContext.MyIOHelper, rootUrl ?? "~/upload/");
+            //邮件发送：服务器或投递目录取自配置文件
+            MyContext.MailSender = new Mail(MyContext.MyIOHelper.GetFilePath("config/mail.xml"));
 
 
 
@@ -463,6 +465,10 @@ namespace Lanrotec.Box.Core
             RegistSetconnection(conn);
 
             InitDB();
+
+            // 标了 SubmitLog 的服务方法调用成功后记一条日志
+            Lanrotec.Core.Ajax.BaseHandler.OnSubmitLog = (method, description) =>
+                LogServiceBase.AddLog(method.DeclaringType.Name, method.Name, "SubmitLog", ServiceBase.CurrentUserId, description);
 
             ///插件初始化
 

@@ -5,7 +5,7 @@ using Lanrotec.Box.Data;
 namespace Lanrotec.Box.Core
 {
     /// <summary>
-    /// Box 数据库上下文：DB 为当前请求共用的一个（请求结束时释放），NewDB 每次新建
+    /// Box 数据库上下文：DB 为当前请求共用的一个，NewDB 每次新建
     /// </summary>
     static class MyData
     {
@@ -26,7 +26,6 @@ namespace Lanrotec.Box.Core
                 if (db == null)
                 {
                     context.Items[RequestKey] = db = NewDB;
-                    context.DisposeOnPipelineCompleted(db);
                 }
                 return db;
             }

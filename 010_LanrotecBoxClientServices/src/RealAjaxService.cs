@@ -9,7 +9,7 @@ namespace Lanrotec.Box.ClientServices {
     protected const string DefaultNamespace = "Lanrotec.Box.ClientServices";
 
     protected override void GetClassAndMethodName(out string className, out string methodName) {
-      BoxContext.Check();
+      MyContext.Check();
       className = string.Format("{0}.{1}Service,{0}", DefaultNamespace, HttpContext.Current.Request["$c"]);
       methodName = HttpContext.Current.Request["$m"];
     }

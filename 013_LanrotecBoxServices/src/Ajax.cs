@@ -1,16 +1,8 @@
-using Lanrotec.Core.Json;
-using Lanrotec.Core.Extension;
-using Lanrotec.Core.Json.Util;
 using Lanrotec.Core.Ajax;
 using System.Web.SessionState;
 using System.Web;
 using Lanrotec.Box.Data;
-using Lanrotec.Core.Common;
 using Lanrotec.Box.Core;
-using Lanrotec.Core.Common.Util;
-using Lanrotec.Core.Redis;
-using Lanrotec.Core.Utility;
-using Lanrotec.Box.Core.Util;
 
 namespace Lanrotec.Box.Services
 {

@@ -25,7 +25,7 @@ namespace Lanrotec.Box.Services
         [MethodImpl(MethodImplOptions.NoInlining)]
         protected override Type GetClass(string className)
         {
-            return null;
+            return serviceType.Assembly.GetType(DefaultNamespace + "." + className, false, true);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

@@ -3,9 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Lanrotec.Box.Core;
 using Lanrotec.Core.Ajax;
-using Lanrotec.Core.Json;
 using Lanrotec.Box.Data;
-using Lanrotec.Core.Helpers;
 using Lanrotec.Box.FileConverters;
 using System.Data;
 

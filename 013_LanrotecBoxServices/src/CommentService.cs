@@ -1,11 +1,6 @@
 using Lanrotec.Box.Core;
-using Lanrotec.Box.Core.Models;
-using Lanrotec.Box.Models;
-using Lanrotec.Box.Panda.TalreRex.IIS;
 using Lanrotec.Core;
 using Lanrotec.Core.Ajax;
-using Lanrotec.Core.Data;
-using Lanrotec.Core.Utils;
 using System.Linq;
 
 namespace Lanrotec.Box.Services

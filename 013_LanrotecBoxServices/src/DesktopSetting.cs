@@ -1,5 +1,4 @@
 using Lanrotec.Box.Core;
-using Lanrotec.Core.Signal;
 using System.Collections.Generic;
 
 namespace Lanrotec.Box.Services

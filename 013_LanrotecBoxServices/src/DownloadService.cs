@@ -3,14 +3,12 @@ using System.Web;
 using System.Web.SessionState;
 using Lanrotec.Core;
 using System.Linq;
-using Lanrotec.Core.Extends;
 using System.Web.UI.WebControls;
 using System.Web.UI;
 using Lanrotec.Core.Web;
 using Lanrotec.Box.Core;
 using Lanrotec.Box.Data;
 using System.Configuration;
-using Lanrotec.Core.Apps;
 using EntityFramework.Extensions;
 using System.Data.SqlClient;
 

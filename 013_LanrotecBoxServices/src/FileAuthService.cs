@@ -7,7 +7,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.Data.Entity;
-using Lanrotec.Core.Utility;
 
 namespace Lanrotec.Box.Services
 {

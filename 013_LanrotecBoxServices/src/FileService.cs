@@ -27,7 +27,7 @@ namespace Lanrotec.Box.Services {
         /// <param name="file"></param>
         /// <returns></returns>
         public static File Create(File file) {
-            StoreCenter.SaveFile(file);
+            StoreCenter.ReSaveFile(file);
             return file;
         }
 
@@ -49,7 +49,7 @@ namespace Lanrotec.Box.Services {
         /// </summary>
         /// <param name="fileId"></param>
         /// <param name="type"></param>
-        public static void SetFileType(string fileId, FileExtensions type) {
+        public static void SetFileType(string fileId, Lanrotec.Core.IO.FileExtensions type) {
             using (var db = NewDB) {
                 // The enum is cast outside the expression so the update stores a plain int column
                 // value.
@@ -74,7 +74,7 @@ namespace Lanrotec.Box.Services {
                 // the store id must be read first because the row is gone afterwards.
                 db.File.Where(f => f.Id == id).Delete();
                 // Runs after the delete so the store's used space is recomputed without this file.
-                StoreCenter.UpdateStoreUsed(new[] { storeId });
+                StoreCenter.UpdateStoreUsed(db, storeId);
             }
         }
     }

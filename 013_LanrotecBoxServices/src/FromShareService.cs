@@ -3,7 +3,6 @@ using Lanrotec.Core.Ajax;
 using Lanrotec.Box.Data;
 using Lanrotec.Core;
 using System.Web;
-using Lanrotec.Box.FileConverters.Document;
 using System.Security.Cryptography;
 
 namespace Lanrotec.Box.Services

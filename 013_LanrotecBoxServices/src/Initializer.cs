@@ -1,17 +1,7 @@
 using System.Web;
-using Lanrotec.Core.Common;
-using Lanrotec.Core.Extension;
-using Lanrotec.Core.Json;
-using Lanrotec.Core.Redis;
 using Lanrotec.Box.Data;
 using Lanrotec.Box.Core;
-using Lanrotec.Box.Core.Util;
-using Lanrotec.BaseCenter.Core;
 using Lanrotec.Core.Ajax;
-using Lanrotec.BaseCenter.Data;
-using Lanrotec.Box.Core.Model;
-using Lanrotec.Box.Core.FileConverter;
-using Lanrotec.Box.FileConverters;
 
 namespace Lanrotec.Box.Services
 {

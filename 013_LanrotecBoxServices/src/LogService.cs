@@ -1,12 +1,7 @@
 using System;
-using Lanrotec.Core.Common;
-using Lanrotec.Core.Extension;
-using Lanrotec.Core.Redis.Hash;
 using Lanrotec.Box.Data;
 using Lanrotec.Box.Core;
-using Lanrotec.Box.Core.Util;
 using Lanrotec.Core.Ajax;
-using Lanrotec.Core.Ajax.Util;
 
 namespace Lanrotec.Box.Services
 {

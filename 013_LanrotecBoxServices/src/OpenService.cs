@@ -1,15 +1,9 @@
 using System.Web;
 using System.Web.SessionState;
 using Lanrotec.Core.Ajax;
-using Lanrotec.Core.Common;
-using Lanrotec.Core.Json;
-using Lanrotec.Core.Extension;
-using Lanrotec.Core.Redis;
-using Lanrotec.Core.Utility;
 using Lanrotec.Box.Data;
 using Lanrotec.Box.Core;
 using Lanrotec.BaseCenter.Core;
-using Lanrotec.Box.Core.Util;
 
 namespace Lanrotec.Box.Services
 {

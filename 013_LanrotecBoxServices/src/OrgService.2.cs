@@ -6,7 +6,6 @@ using System.Runtime.CompilerServices;
 using Lanrotec.Core.Ajax;
 using Lanrotec.Core;
 using Lanrotec.Box.Core;
-using Lanrotec.Box.Core.ApiExceptions;
 using Lanrotec.Box.Data;
 namespace Lanrotec.Box.Services
 {

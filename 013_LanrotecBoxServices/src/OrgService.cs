@@ -1,7 +1,6 @@
 using System.Linq;
 using Lanrotec.Core.Ajax;
 using Lanrotec.Box.Core;
-using Lanrotec.Core.Data;
 using Lanrotec.Core.Web;
 using Lanrotec.Box.Data;
 

@@ -36,7 +36,8 @@ namespace Lanrotec.Box.Services
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static object DoCheckAuthority(Type @class, MethodInfo method)
         {
-            if (AccountState.Logined || !AccountState.NeedLogin)
+            // SysService 是登录前用的功能（登录、重设密码），不要求登录
+            if (AccountState.Logined || !AccountState.NeedLogin || @class == typeof(SysService))
             {
                 return null;
             }

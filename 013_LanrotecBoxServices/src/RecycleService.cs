@@ -7,7 +7,6 @@ using Lanrotec.Core;
 using Lanrotec.Box.Data;
 using System.Data.Entity;
 using System.Data.Entity.Infrastructure;
-using Lanrotec.Core.Extended;
 
 namespace Lanrotec.Box.Services
 {

@@ -1,23 +1,12 @@
 using System.Collections.Generic;
 using System.ComponentModel.Composition;
 using Lanrotec.Core.Ajax;
-using Lanrotec.Box.Data.FileService;
-using Lanrotec.Box.Core.Entitys;
-using Lanrotec.Box.Data.Entitys;
 using System.Data.SqlClient;
 
-using Lanrotec.Box.Data.Repository;
-using Lanrotec.Core.Config;
 using Lanrotec.Box.Core;
-using Lanrotec.FileConverters.Word;
-using Lanrotec.FileConverters.PPT;
-using Lanrotec.FileConverters.Excel;
 using Lanrotec.Box.Data;
-using Lanrotec.Box.Core.Entitys.MyData;
 using Lanrotec.Core.Security;
-using Lanrotec.Core.Lang;
 using System.Data.Common;
-using Lanrotec.Box.Data.Access;
 using System.Data.Entity;
 
 

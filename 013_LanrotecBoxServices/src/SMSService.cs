@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using Lanrotec.Box.Application.SMS;
 using Lanrotec.Box.Core;
 using Lanrotec.Box.Data;
 using Lanrotec.Core.Ajax;

@@ -1,21 +1,11 @@
 using Lanrotec.Box.Core;
-using Lanrotec.Box.Core.Entitys;
 using Lanrotec.Core.Ajax;
 using Lanrotec.Core.Security;
 using System;
 using System.ComponentModel.Composition;
 using System.Data.Entity;
 using System.Data.SqlClient;
-using Lanrotec.Box.Data.FileService;
 using Lanrotec.Box.Data;
-using Lanrotec.FileConverters.Excel;
-using Lanrotec.Box.Data.Entitys;
-using Lanrotec.Box.Data.Repository;
-using Lanrotec.Box.Core.Entitys.MyData;
-using Lanrotec.FileConverters.Word;
-using Lanrotec.Core.Config;
-using Lanrotec.Core.Lang;
-using Lanrotec.FileConverters.PPT;
 
 namespace Lanrotec.Box.Services
 {

@@ -7,19 +7,12 @@ using System.Security.Cryptography;
 using System.Text;
 using EntityFramework.Extensions;
 using Lanrotec.Box.Core;
-using Lanrotec.Box.Core.DAL;
-using Lanrotec.Box.Core.Models;
 using Lanrotec.Core.Ajax;
-using Lanrotec.Core.ObjectModel;
 using Lanrotec.Box.Data;
-using Lanrotec.Opration;
 using System.Data.Entity.Core.Objects.SqlClient;
 using System.Text.RegularExpressions;
 using System.Web;
 using Lanrotec.Core;
-using Lanrotec.Core.Compare;
-using Lanrotec.Core.Net;
-using Lanrotec.Framework.Utility;
 
 namespace Lanrotec.Box.Services
 {

@@ -8,14 +8,10 @@ using Lanrotec.Box.Data;
 using System.Data.Entity;
 using System.Linq.Expressions;
 using System.Data.SqlClient;
-using Lanrotec.Plugs.Mailer;
 using System.Data;
 using System.Data.Entity.Core.Objects;
 using System.Data.Entity.Infrastructure;
-using Lanrotec.Box.Configuration;
-using Lanrotec.Box.Utils;
 using SWC = System.Web.Caching;
-using Lanrotec.Box.Files;
 using Lanrotec.Box.FileConverters;
 using EntityFramework.Extensions;
 

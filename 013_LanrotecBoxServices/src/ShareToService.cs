@@ -1,9 +1,6 @@
 using Lanrotec.Box.Core;
 using Lanrotec.Box.Data;
 using Lanrotec.Core.Ajax;
-using Lanrotec.Core.Data;
-using Lanrotec.Core.Data.Filters;
-using Lanrotec.Core.Data.Sorts;
 using System;
 using System.Collections.Generic;
 

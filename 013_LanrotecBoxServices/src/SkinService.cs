@@ -1,7 +1,6 @@
 using Lanrotec.Box.Core;
 using Lanrotec.Core;
 using Lanrotec.Core.Ajax;
-using Lanrotec.Core.Utils;
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -6,7 +6,6 @@ using Lanrotec.Core.Ajax;
 using Lanrotec.Box.Data;
 using EntityFramework.Extensions;
 using System.IO;
-using Linq.Extensions;
 using Lanrotec.Box.Core;
 
 namespace Lanrotec.Box.Services

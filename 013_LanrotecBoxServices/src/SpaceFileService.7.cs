@@ -2,15 +2,10 @@ using System;
 using System.Web;
 
 using Lanrotec.Core;
-using Lanrotec.Core.UI;
 using Lanrotec.Core.Ajax;
-using Lanrotec.Core.Data;
 using Lanrotec.Core.Web;
 using Lanrotec.Box.Core;
-using Lanrotec.Box.Core.Infrastructure;
 using System.IO;
-using Lanrotec.Box.Core.Shell;
-using Lanrotec.Box.Core.Resource;
 using Lanrotec.Box.Services;
 
 namespace Lanrotec.Box.Services

@@ -6,10 +6,8 @@ using Lanrotec.Core;
 using System.Data.Entity;
 using Lanrotec.Core.IO;
 using System.Data.Entity.Core.Objects;
-using Lanrotec.Core.Log;
 using Lanrotec.Box.FileConverters;
 using EntityFramework.Extensions;
-using Lanrotec.Box.FileShaExtends;
 using System.IO.Compression;
 using System.Runtime.CompilerServices;
 

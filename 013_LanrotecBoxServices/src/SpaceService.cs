@@ -1,22 +1,14 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Lanrotec.Core.Output;
 using Lanrotec.Core.Ajax;
 using Lanrotec.Core;
-using Lanrotec.Core.Data;
 using Lanrotec.Core.Web;
-using Lanrotec.Core.Extends;
 using Lanrotec.Box.Data;
-using Lanrotec.Identity;
 using Lanrotec.Box.Core;
 using System.Data.SqlClient;
 using System.Data;
 using EntityFramework.Extensions;
-using Lanrotec.Core.Validation;
-using Lanrotec.Core.Patterns;
-using Lanrotec.Core.Logging;
-using Lanrotec.Core.Caching;
 
 namespace Lanrotec.Box.Services
 {

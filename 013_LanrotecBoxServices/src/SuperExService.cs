@@ -1,17 +1,10 @@
 using Lanrotec.Core.Web;
 using Lanrotec.Box.Core;
-using Lanrotec.Box.Core.Ext;
 using Lanrotec.Box.Data;
 using Lanrotec.Core.Ajax;
-using Lanrotec.Core.Data;
 using Lanrotec.Box.FileConverters;
 using System.Web;
-using Lanrotec.Core.FT.Css.Parser;
 using Lanrotec.Core;
-using Lanrotec.Core.FT.Document;
-using Lanrotec.Core.FT.Actuator;
-using Lanrotec.Core.Utils;
-using ms.Ext;
 
 namespace Lanrotec.Box.Services
 {

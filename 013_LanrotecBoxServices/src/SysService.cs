@@ -7,9 +7,10 @@ using Lanrotec.Box.Core;
 using Lanrotec.Box.Core.Configuration;
 using Lanrotec.Core;
 using Lanrotec.Core.Ajax;
-using Lanrotec.Core.Data;
 using System.Runtime.CompilerServices;
 using Lanrotec.Box.Data;
+using Log = Lanrotec.Core.Logger;
+using File = System.IO.File;
 
 namespace Lanrotec.Box.Services
 {
@@ -49,7 +50,7 @@ namespace Lanrotec.Box.Services
 
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static object Login()
+        public static ActionResult Login()
         {
             var loginName = RForm["loginName"].Trim();
             var password = RForm["password"];

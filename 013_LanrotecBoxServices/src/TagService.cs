@@ -1,12 +1,8 @@
 using Lanrotec.Core.Ajax;
 using Lanrotec.Box.Core;
-using Lanrotec.Box.Integration;
 using Lanrotec.Box.Data;
 using System.Collections.Generic;
-using Lanrotec.Core.Ext;
 using System;
-using Lanrotec.Core.Expression;
-using Lanrotec.Core.Extension;
 
 namespace Lanrotec.Box.Services
 {

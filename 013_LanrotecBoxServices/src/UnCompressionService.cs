@@ -1,19 +1,11 @@
-using Lanrotec.Core.Output;
 using Lanrotec.Core.Ajax;
 using Lanrotec.Core;
-using Lanrotec.Core.Data;
 using System.Data.SqlClient;
 using Lanrotec.Core.Web;
 using Lanrotec.Box.Core;
 using Lanrotec.Box.Data;
 using System.Data.Common;
-using Lanrotec.Core.Extends;
-using Lanrotec.Core.Utilities;
-using Lanrotec.Core.Ajax.Reflection;
 using EntityFramework.Extensions;
-using Lanrotec.Core.Cache;
-using Lanrotec.Box.Core.Extension;
-using Lanrotec.Core.Caching;
 
 namespace Lanrotec.Box.Services
 {

@@ -4,11 +4,9 @@ using System.Dynamic;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using Lanrotec.Core.Ajax;
-using Lanrotec.Core.Web.Debug;
 using Lanrotec.Core;
 using Lanrotec.Box.Core;
 using Lanrotec.Box.Core.Configuration;
-using Lanrotec.Core.Collections;
 
 namespace Lanrotec.Box.Services
 {
@@ -34,7 +32,7 @@ namespace Lanrotec.Box.Services
             rv.Space = new { SpaceSize = space.Size, SpaceUsed = space.Used };
             rv.OrgLogo = ConfigHelper.OrgLogo;
             //企业标识/Logo
-            string orgId = ConfigHelper.Get(SpaceCenter.CurrentSpaceId, ConfigKey.OrgLogo, ConfigType.System, null);
+            string orgId = ConfigHelper.Get(SpaceCenter.CurrentSpaceId, ConfigName.Logo, ConfigType.SysSetting, null);
             if (orgId != null)
             {
                 dynamic orgLogo = new ExpandoObject();

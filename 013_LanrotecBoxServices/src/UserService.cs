@@ -3,17 +3,11 @@ using System.Linq;
 using System.Web;
 
 using Lanrotec.Core;
-using Lanrotec.Core.Entity;
 using Lanrotec.Core.Security;
 using Lanrotec.Core.Ajax;
-using Lanrotec.Core.Data;
-using Lanrotec.Core.Extended;
-using Lanrotec.Core.Configuration;
-using Lanrotec.Core.Net;
 using System.Data.Entity;
 using Lanrotec.Box.Core;
 using Lanrotec.Box.Data;
-using Lanrotec.Core.UI;
 using Lanrotec.BaseCenter.Core;
 
 namespace Lanrotec.Box.Services

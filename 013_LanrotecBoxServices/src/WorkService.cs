@@ -8,7 +8,6 @@ using Lanrotec.Box.Core;
 using Lanrotec.Box.Data;
 using Lanrotec.Core;
 using Lanrotec.Core.Ajax;
-using Lanrotec.Core.Utilities;
 
 namespace Lanrotec.Box.Services
 {

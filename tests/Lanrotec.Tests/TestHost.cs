@@ -48,11 +48,22 @@ namespace Lanrotec.Tests
             if (error != null) throw new Xunit.Sdk.XunitException(error);
         }
 
+        private static bool started;
+
         public string Invoke(string type, string method)
         {
             try
             {
                 Session = null;
+                if (!started)
+                {
+                    // the start that web/Global.asax runs
+                    started = true;
+                    Request("Ajax.ashx");
+                    Lanrotec.Box.Portal.Global.Application_Start();
+                    Lanrotec.Box.Services.Initializer.Application_Start();
+                    Lanrotec.Core.ApplicationModule.Start();
+                }
                 Type.GetType(type).GetMethod(method, BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).Invoke(null, null);
                 return null;
             }
@@ -98,12 +109,21 @@ namespace Lanrotec.Tests
         private class Worker : SimpleWorkerRequest
         {
             private readonly byte[] body;
+            private readonly string path;
             public readonly StringBuilder Output = new StringBuilder();
 
             public Worker(string page, string query, string form, TextWriter output) : base(page, query, output)
             {
                 body = form == null ? null : Encoding.UTF8.GetBytes(form);
+                path = "/" + page;
             }
+
+            public override string GetUriPath() { return path; }
+            public override string GetFilePath() { return path; }
+            public override string GetPathInfo() { return ""; }
+            public override int GetPreloadedEntityBodyLength() { return body == null ? 0 : body.Length; }
+            public override int GetTotalEntityBodyLength() { return GetPreloadedEntityBodyLength(); }
+            public override int ReadEntityBody(byte[] buffer, int size) { return 0; }
 
             public override string GetHttpVerbName() { return body == null ? "GET" : "POST"; }
             public override byte[] GetPreloadedEntityBody() { return body; }

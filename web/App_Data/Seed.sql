@@ -5,8 +5,8 @@
 INSERT INTO "Org" ("Id", "ParentId", "Name", "RegistTime", "Status")
 VALUES ('4efe2454ba184aa983c146295e6a2545', NULL, '默认组织', '2024-01-01 00:00:00', 1);
 
-INSERT INTO "User" ("Id", "OrgId", "DepartmentId", "LoginName", "NickName", "Password", "Status", "IsManager", "IsDiskManager", "EmailVerified", "RegisterTime")
-VALUES ('b592bc0a32ca4be7bc4a6896115aa08d', '4efe2454ba184aa983c146295e6a2545', NULL, 'admin', '管理员', '0FF1B5CF3AFFA6E2', 1, TRUE, TRUE, FALSE, '2024-01-01 00:00:00');
+INSERT INTO "User" ("Id", "OrgId", "DepartmentId", "LoginName", "NickName", "Email", "Password", "Status", "IsManager", "IsDiskManager", "EmailVerified", "RegisterTime")
+VALUES ('b592bc0a32ca4be7bc4a6896115aa08d', '4efe2454ba184aa983c146295e6a2545', NULL, 'admin', '管理员', 'admin@localhost', '0FF1B5CF3AFFA6E2', 1, TRUE, TRUE, FALSE, '2024-01-01 00:00:00');
 
 INSERT INTO "Space" ("Id", "Size", "Used", "Initialized")
 VALUES ('s0996cd09b68474b0ca8a4628acce650ea', 10737418240, 0, TRUE),
@@ -27,3 +27,7 @@ VALUES ('4efe2454ba184aa983c146295e6a2545', 10737418240, 0);
 
 INSERT INTO "Store" ("Id", "Path", "Size", "Used", "IsDisabled")
 VALUES ('8620386509824717bced7d924f30bf36', '/var/lib/lanrotec/store', 107374182400, 0, FALSE);
+
+-- The mail template of a password reset ({UserName}, {LoginName}, {ResetUrl}, {CommonUrlPrefix}).
+INSERT INTO "Config" ("For", "Type", "Name", "Value")
+VALUES ('ResetPassword', 'mailTp', 'RPMail', '<p>{UserName}，您好：</p><p>您的账号 {LoginName} 申请了重置密码，请在两天内打开下面的链接，登录后修改密码：</p><p><a href="{ResetUrl}">{ResetUrl}</a></p>');

@@ -1,5 +1,7 @@
 using System;
+using System.Configuration;
 using System.Linq;
+using System.Net.Configuration;
 using System.Net.Mail;
 
 namespace Lanrotec.Core
@@ -47,7 +49,14 @@ namespace Lanrotec.Core
             using (var client = new SmtpClient())
             using (var message = new MailMessage())
             {
-                var from = Account != null && !string.IsNullOrEmpty(Account.User) ? Account.User : null;
+                // Mono 不读配置中的投递方式与发件人，这里按配置设上
+                var config = (SmtpSection)ConfigurationManager.GetSection("system.net/mailSettings/smtp");
+                if (config != null && config.DeliveryMethod == SmtpDeliveryMethod.SpecifiedPickupDirectory)
+                {
+                    client.DeliveryMethod = SmtpDeliveryMethod.SpecifiedPickupDirectory;
+                    client.PickupDirectoryLocation = config.SpecifiedPickupDirectory.PickupDirectoryLocation;
+                }
+                var from = Account != null && !string.IsNullOrEmpty(Account.User) ? Account.User : config == null ? null : config.From;
                 if (from != null) message.From = new MailAddress(from, MsgSgr);
                 foreach (var address in to.Split(new[] { ',', ';' }, StringSplitOptions.RemoveEmptyEntries))
                     message.To.Add(address.Trim());
