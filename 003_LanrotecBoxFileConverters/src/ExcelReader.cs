@@ -48,11 +48,11 @@ namespace Lanrotec.Box.FileConverters
         }
         /// <summary>
         /// Downloads the resource at the given URL and writes it to the local path that
-        /// FileConvertHelper.MapPath maps it to, overwriting any existing file.
+        /// WebUtils.MapPath maps it to, overwriting any existing file.
         /// </summary>
         static Action<string> SaveImage = o => {
-            var fname = FileConvertHelper.MapPath(o);
-            var ss = Lanrotec.Core.LanrotecHttp.downloadData(o);
+            var fname = Lanrotec.Core.WebUtils.MapPath(o);
+            var ss = new System.Net.WebClient().DownloadData(o);
             File.WriteAllBytes(fname, ss);
         };
         /// <summary>
@@ -158,7 +158,7 @@ namespace Lanrotec.Box.FileConverters
             // Distinct collapses sheets whose first pictures have the same size into one entry, so
             // the count can be smaller than the number of sheets.
             this.result.SheetSizes = sizes.Distinct().ToArray();
-            return ResultHelper.ToJson(this.result);
+            return Lanrotec.Core.Parser.ToJson(this.result);
         }
 
 
@@ -201,15 +201,14 @@ namespace Lanrotec.Box.FileConverters
 
             excel.Save(Path.Combine(this.SavePath, sheetIndex + ".html"), htmlOptions);
 
-            // The saved file is read and written back with the system default encoding unless
-            // beforeHeadEncoding is given.
-            string content = File.ReadAllText(Path.Combine(this.SavePath, sheetIndex + ".html"), Encoding.Default);
+            // The saved file is read and written back as UTF-8 unless beforeHeadEncoding is given.
+            string content = File.ReadAllText(Path.Combine(this.SavePath, sheetIndex + ".html"), Encoding.UTF8);
             // The js, css and img folders are made next to SavePath by appending to the path, not
             // inside it, unless SavePath ends with a separator.
             CreatePathAvailable(this.SavePath + "js");
             CreatePathAvailable(this.SavePath + "css");
             CreatePathAvailable(this.SavePath + "img");
-            File.WriteAllText(Path.Combine(this.SavePath, sheetIndex + ".html"), content, beforeHeadEncoding == null ? Encoding.Default : beforeHeadEncoding);
+            File.WriteAllText(Path.Combine(this.SavePath, sheetIndex + ".html"), content, beforeHeadEncoding == null ? Encoding.UTF8 : beforeHeadEncoding);
         }
 
 

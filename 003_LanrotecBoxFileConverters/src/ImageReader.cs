@@ -3,8 +3,8 @@ using Lanrotec.Box.Core;
 namespace Lanrotec.Box.FileConverters
 {
     /// <summary>
-    /// Returns a JSON description with one unnamed sheet and no sizes. The file bytes and
-    /// configured width and height are read but not put into the result.
+    /// Writes the image, scaled down to fit the configured width and height, as SavePath/001.png
+    /// and returns JSON naming that page and its size.
     /// </summary>
     public class ImageReader : BaseReader, IFileReander
     {
@@ -18,16 +18,23 @@ namespace Lanrotec.Box.FileConverters
 
         public override string ReadPage(int pageIndex, int pageSize)
         {
-            // This throws if SavePath cannot be read as a file.
-            byte[] image = ReadAllByte(this.SavePath);
+            byte[] image = ReadAllByte(this.PhysicFilePath);
             var defaultWidth = Config.GetInt("Image.Width");
             var defaultHeight = Config.GetInt("Image.Height");
 
-            result.Sheets = new string[] { "" };
-            result.SheetSizes = null;
+            using (var source = System.Drawing.Image.FromStream(new System.IO.MemoryStream(image)))
+            {
+                var scale = System.Math.Min(1.0, System.Math.Min((double)defaultWidth / source.Width, (double)defaultHeight / source.Height));
+                using (var preview = new System.Drawing.Bitmap(source, (int)(source.Width * scale), (int)(source.Height * scale)))
+                {
+                    preview.Save(this.SavePath + "001.png", System.Drawing.Imaging.ImageFormat.Png);
+                    result.SheetSizes = new[] { new LanrotecFile.SheetSize(preview.Width, preview.Height) };
+                }
+            }
+            result.Sheets = new string[] { "001" };
             result.ContentEncoding = "binary";
             result.ContentType = "application/json; charset=utf-8";
-            return ResultHelper.ToJson(this.result);
+            return Lanrotec.Core.Parser.ToJson(this.result);
         }
     }
 }

@@ -1,7 +1,7 @@
 using System;
 using System.Linq;
 using Lanrotec.Box.Core;
-using Lanrotec.Box.Core.Log;
+using LogFactory = Lanrotec.Core.Logger;
 using Lanrotec.Extensions;
 using System.IO;
 using Aspose.Pdf;
@@ -21,7 +21,7 @@ namespace Lanrotec.Box.FileConverters
         {
             get
             {
-                return MimeMapper.GetMIME("69.png");
+                return FileType.GetFileMime(".png");
             }
         }
         public override string TempUrl
@@ -77,15 +77,16 @@ namespace Lanrotec.Box.FileConverters
             }
             this.result.ContentType = "application/json";
             this.result.ContentEncoding = "utf-8";
-            // Sheets lists every page, 1 to Count, unpadded, whichever range was rendered.
-            this.result.Sheets = Enumerable.Range(1, document.Pages.Count).Select(m => m + "").ToArray();
+            this.result.TotalPage = document.Pages.Count;
+            // Sheets names every page, 001 to Count, as the files are named, whichever range was rendered.
+            this.result.Sheets = Enumerable.Range(1, document.Pages.Count).Select(m => m.ToString().PadLeft(3, '0')).ToArray();
             // A single fixed size of 800 by 600 is reported and is not measured from the rendered
             // images.
             this.result.SheetSizes = new LanrotecFile.SheetSize[] { new LanrotecFile.SheetSize() {
                 Width=800,Height=600
             } };
-            this.result.IndexUrl = Path.Combine(this.SavePath);
-            return ResultHelper.ToJson(this.result);
+            this.result.IndexUrl = this.TempUrl;
+            return Lanrotec.Core.Parser.ToJson(this.result);
         }
     }
 }

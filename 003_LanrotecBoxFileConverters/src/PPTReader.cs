@@ -61,7 +61,7 @@ namespace Lanrotec.Box.FileConverters
                         System.Drawing.Image image = pptFile.Slides[i].GetImage(new System.Drawing.Size(160, 120));
                         // Names are padded to three digits so they sort in slide order up to 999
                         // slides. Sheets is then sorted by name, while sizes keep loop order.
-                        var sname = i.ToString().PadLeft(3, '0');
+                        var sname = (i + 1).ToString().PadLeft(3, '0');
                         var fname = savePath + "/" + sname + ".png";
                         lock (this.SavePath) {
                             names.AddLockOut(sname);
@@ -82,7 +82,7 @@ namespace Lanrotec.Box.FileConverters
             this.result.TotalPage = pptFile.Slides.Count;
             this.result.ContentEncoding = "binary";
             this.result.ContentType = "application/json";
-            return ResultHelper.ToJson(this.result);
+            return Lanrotec.Core.Parser.ToJson(this.result);
         }
     }
 }

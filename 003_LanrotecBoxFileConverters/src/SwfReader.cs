@@ -3,8 +3,7 @@ using Lanrotec.Box.Core;
 namespace Lanrotec.Box.FileConverters
 {
     /// <summary>
-    /// Returns a JSON description with one unnamed sheet and no sizes. The file bytes are read but
-    /// not put into the result.
+    /// Copies the movie to SavePath/001.swf and returns JSON naming that page, with no sizes.
     /// </summary>
     public class SwfReader : BaseReader, IFileReander
     {
@@ -20,12 +19,13 @@ namespace Lanrotec.Box.FileConverters
 
         public override string ReadPage(int pageIndex, int pageSize)
         {
-            byte[] image = ReadAllByte(this.SavePath);
-            result.Sheets = new string[] { "" };
+            byte[] image = ReadAllByte(this.PhysicFilePath);
+            WriteAllByte(this.SavePath + "001.swf", image);
+            result.Sheets = new string[] { "001" };
             result.SheetSizes = null;
             result.ContentEncoding = "binary";
             result.ContentType = "application/json; charset=utf-8";
-            return ResultHelper.ToJson(this.result);
+            return Lanrotec.Core.Parser.ToJson(this.result);
         }
     }
 

@@ -47,17 +47,18 @@ namespace Lanrotec.Box.FileConverters
             var preSize = 20 * 1024 * 1024;
             try
             {
-                var text = encoding.GetString(image);
-                // A text of exactly one chunk length gets a second, empty chunk, because length /
-                // preSize + 1 is 2.
-                string[] contents = text.Length > preSize ? new string[text.Length / preSize + 1] : new string[] { text };
-                for (int i = 0; i < text.Length / preSize + 1; i++)
+                var text = encoding.GetString(image).TrimStart('\uFEFF');
+                // One slot per started chunk; an empty text still has one (empty) chunk.
+                string[] contents = text.Length > preSize ? new string[(text.Length + preSize - 1) / preSize] : new string[] { text };
+                for (int i = 0; i < contents.Length; i++)
                 {
                     contents[i] = text.Substring(i * preSize, i * preSize + preSize > text.Length ? text.Length - i * preSize : preSize);
                 }
                 result.TotalPage = contents.Length;
+                // pageIndex counts from 1; 0 gives the first chunk
+                result.Content = contents[Math.Max(pageIndex, 1) - 1];
                 result.ContentType = "application/json; charset=utf-8";
-                return Lanrotec.Extensions.Global.Json(new
+                return Lanrotec.Core.Parser.ToJson(new
                 {
                     Filename = result.Filename,
                     indexUrl = result.indexUrl,
@@ -76,7 +77,7 @@ namespace Lanrotec.Box.FileConverters
                 result.ErrorMessage = ex.Message;
                 result.Content = image;
                 result.StatusCode = -1;
-                return Lanrotec.Extensions.Global.Json(new
+                return Lanrotec.Core.Parser.ToJson(new
                 {
                     ErrorCode = result.ErrorCode,
                     ErrorMessage = result.ErrorMessage,

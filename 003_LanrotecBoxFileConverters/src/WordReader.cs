@@ -5,9 +5,7 @@ using Aspose.Words;
 using System.Text.RegularExpressions;
 using Lanrotec.Extensions;
 using System.IO;
-using Lanrotec.Box.Core.Log;
 using LanrotecFile = Lanrotec.Box.Core.LanrotecFile;
-using Aspose.Words.Drawing;
 using Aspose.Words.Rendering;
 using System.Drawing.Imaging;
 
@@ -32,8 +30,8 @@ namespace Lanrotec.Box.FileConverters
             //不需要转换
         }
         /// <summary>
-        /// Matches a paragraph opening tag with a style attribute, and the replacement inserts
-        /// introstr right after that tag.
+        /// Matches a paragraph opening tag with a style attribute; the replacement writes it back
+        /// as it was.
         /// </summary>
         static Regex regRM = new Regex(@"(<p style=""[\w-:;]+"")((\s)|(<span.*>)|(.*<img)|(>))");
         protected string AppendStyle(string content)
@@ -43,7 +41,6 @@ namespace Lanrotec.Box.FileConverters
 
         public override string ReadPage(int pageIndex, int pageSize)
         {
-            var introstr = "本转换由示例工作室提供 forum.sample.example 的代码支持";
             Document doc = new Document(this.PhysicFilePath);
             HtmlSaveOptions htmlOptions = new HtmlSaveOptions(Aspose.Words.SaveFormat.Html);
             HtmlSaveOptions imgOptions = new HtmlSaveOptions(Aspose.Words.SaveFormat.Html);
@@ -69,8 +66,8 @@ namespace Lanrotec.Box.FileConverters
             imgOptions.ImagesFolder = savePath + "/";
 
             doc.Save(Path.Combine(this.SavePath, "index.html"), htmlOptions);
-            string content = File.ReadAllText(Path.Combine(this.SavePath , "index.html"), Encoding.Default);
-            var dummyCSS = regRM.Replace(content, o => o.Groups[1].Value + o.Groups[3].Value + ">" + introstr + o.Groups[2].Value);
+            string content = File.ReadAllText(Path.Combine(this.SavePath , "index.html"), Encoding.UTF8);
+            var dummyCSS = regRM.Replace(content, o => o.Groups[1].Value + o.Groups[2].Value);
 
             // These folders are made next to SavePath by appending, not inside it, unless SavePath
             // ends with a separator.
@@ -115,7 +112,7 @@ namespace Lanrotec.Box.FileConverters
             result.ContentEncoding = "utf-8";
             result.Sheets = new[] { "index" };
             result.SheetSizes = null;
-            return ResultHelper.ToJson(this.result);
+            return Lanrotec.Core.Parser.ToJson(this.result);
         }
 
     }

@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.IO;
+using System.Net;
 using System.Web;
 using System.Text.RegularExpressions;
 
@@ -12,8 +13,32 @@ namespace Lanrotec.Box.Core
 
         public abstract string ContentType { get; }
 
+        /// <summary>
+        /// 阅读器填写的结果
+        /// </summary>
+        protected LanrotecFile result = new LanrotecFile();
+
+        /// <summary>
+        /// 源文件的本地路径
+        /// </summary>
+        public virtual string PhysicFilePath { get; protected set; }
+
+        /// <summary>
+        /// 输出目录（TempDir，以 / 结束），页面文件写在这里
+        /// </summary>
+        public virtual string SavePath { get; protected set; }
+
+        /// <summary>
+        /// 请求的 If-None-Match 与源文件的 ETag 相同时返回 false（客户端已有此版本），否则写出 ETag 并返回 true
+        /// </summary>
         public virtual bool CheckETag()
         {
+            var etag = "\"" + File.GetLastWriteTimeUtc(PhysicFilePath).Ticks.ToString("x") + "\"";
+            var context = HttpContext.Current;
+            if (context != null && context.Request.Headers["If-None-Match"] == etag)
+                return false;
+            if (context != null)
+                context.Response.AppendHeader("ETag", etag);
             return true;
         }
 
@@ -33,7 +58,7 @@ namespace Lanrotec.Box.Core
         {
             get
             {
-                return null;
+                return FileConvertHelper.getMapUrl(SavePath);
             }
         }
 
@@ -47,11 +72,48 @@ namespace Lanrotec.Box.Core
         {
             get
             {
-                return null;
+                return DownloadUrl == null ? null : new WebClient().DownloadString(DownloadUrl);
             }
         }
 
-        public virtual void CheckTempFile() { }
+        /// <summary>
+        /// 只给了下载地址时，把源文件下载到输出目录作临时文件
+        /// </summary>
+        public virtual void CheckTempFile()
+        {
+            if (PhysicFilePath != null || DownloadUrl == null)
+                return;
+            PhysicFilePath = SavePath + Path.GetFileName(new Uri(DownloadUrl).LocalPath);
+            WriteAllByte(PhysicFilePath, new WebClient().DownloadData(DownloadUrl));
+        }
+
+        /// <summary>
+        /// 删除 CheckTempFile 下载的临时源文件
+        /// </summary>
+        public void RemoveTempFile()
+        {
+            if (FilePath == null && FileStream == null && File.Exists(PhysicFilePath))
+                File.Delete(PhysicFilePath);
+        }
+
+        public static byte[] ReadAllByte(string path)
+        {
+            return File.ReadAllBytes(path);
+        }
+
+        public static void WriteAllByte(string path, byte[] bytes)
+        {
+            File.WriteAllBytes(path, bytes);
+        }
+
+        /// <summary>
+        /// 路径含 ".." 这类跳出目录的片段时抛出异常
+        /// </summary>
+        public static void SafeCheckPath(string path)
+        {
+            if (path == null || path.Replace('\\', '/').Split('/').Contains(".."))
+                throw new UnauthorizedAccessException(path);
+        }
 
         public virtual FileStream FileStream
         {
@@ -73,6 +135,11 @@ namespace Lanrotec.Box.Core
                 FilePath = filePath;
                 DownloadUrl = downloadUrl;
             }
+            TempDir = tempPath;
+            if (tempPath != null)
+                Directory.CreateDirectory(SavePath = tempPath.TrimEnd('/', '\\') + "/");
+            PhysicFilePath = filePath ?? (fileStream != null ? fileStream.Name : null);
+            result.Filename = Path.GetFileName(PhysicFilePath ?? DownloadUrl);
         }
 
         public abstract string ReadPage(int pageIndex, int pageSize);
