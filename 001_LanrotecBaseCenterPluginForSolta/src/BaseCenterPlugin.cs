@@ -1,8 +1,11 @@
 using Lanrotec.Core.Plugin;
 using Lanrotec.BaseCenter.Core;
-using Lanrotec.Box.Core.Plugin;
 using Lanrotec.Box.Core;
 using Lanrotec.Core;
+using BaseContext = Lanrotec.BaseCenter.Core.MyContext;
+using RealAjaxService = Lanrotec.Box.Core.RealAjaxService;
+using API = Lanrotec.Box.Core.AccountState;
+using AccountState = Lanrotec.BaseCenter.Core.AccountState;
 
 namespace Lanrotec.BaseCenter.Plugin.ForSoltaLix
 {
@@ -44,7 +47,7 @@ namespace Lanrotec.BaseCenter.Plugin.ForSoltaLix
             RealAjaxService.TypeNameFormats["base"] = "Lanrotec.BaseCenter.Services.{0}Service,Lanrotec.BaseCenter.Services";
             // Each InitPlugin call adds another handler, so calling it twice signs the account in
             // twice per host login.
-            API.OnLogin += AccountState_OnLogined;
+            API.OnLogined += AccountState_OnLogined;
         }
 
         void AccountState_OnLogined(string userId)

@@ -192,6 +192,22 @@ public static partial class ExString
         var items = str.Split('\t');
         for (int i = 0; i < parts.Length && i < items.Length; i++) parts[i](items[i]);
     }
+
+    /// <summary>
+    /// "true"、"1"、"on" 为真（不区分大小写），其它为假
+    /// </summary>
+    public static bool ToBool(this string str)
+    {
+        return str != null && (str.Equals("true", StringComparison.OrdinalIgnoreCase) || str == "1" || str.Equals("on", StringComparison.OrdinalIgnoreCase));
+    }
+
+    /// <summary>
+    /// 按名称或数值取枚举值，不区分大小写
+    /// </summary>
+    public static T ToEnum<T>(this string str) where T : struct
+    {
+        return (T)Enum.Parse(typeof(T), str, true);
+    }
 }
 
 /// <summary>
@@ -213,5 +229,19 @@ public static class ExObject
         if (value is Enum) return Convert.ToInt32(value);
         int result;
         return int.TryParse(Convert.ToString(value), out result) ? result : ifFail;
+    }
+
+    /// <summary>
+    /// 把 source 中不为 null 的字符串与值类型属性复制到 target
+    /// </summary>
+    public static T Fill<T>(this T target, T source)
+    {
+        foreach (var p in typeof(T).GetProperties())
+        {
+            if (!p.CanRead || !p.CanWrite || !(p.PropertyType.IsValueType || p.PropertyType == typeof(string))) continue;
+            var value = p.GetValue(source, null);
+            if (value != null) p.SetValue(target, value, null);
+        }
+        return target;
     }
 }

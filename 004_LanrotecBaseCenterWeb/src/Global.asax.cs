@@ -1,5 +1,6 @@
 using Lanrotec.BaseCenter.Core;
 using Lanrotec.Core;
+using BaseContext = Lanrotec.BaseCenter.Core.MyContext;
 using System.Web;
 using System.Web.Security;
 using System.Web.SessionState;

@@ -5,7 +5,8 @@ namespace Lanrotec.BaseCenter.Data
 {
     /// <summary>
     /// Object context for the model. Every constructor turns lazy loading on, so navigation
-    /// properties load on first access while the context is still open.
+    /// properties load on first access while the context is still open, and makes == null in
+    /// queries mean what it means in C# (a null value equals a null column).
     /// </summary>
     public partial class BaseDataEntities : ObjectContext
     {
@@ -30,16 +31,19 @@ namespace Lanrotec.BaseCenter.Data
             // Lazy loading is set in each constructor because each one calls a different base
             // overload.
             this.ContextOptions.LazyLoadingEnabled = true;
+            this.ContextOptions.UseCSharpNullComparisonBehavior = true;
         }
         public BaseDataEntities(string connectionString)
             : base(Model.Connect(connectionString), ContainerName)
         {
             this.ContextOptions.LazyLoadingEnabled = true;
+            this.ContextOptions.UseCSharpNullComparisonBehavior = true;
         }
         public BaseDataEntities(EntityConnection connection)
             : base(connection, ContainerName)
         {
             this.ContextOptions.LazyLoadingEnabled = true;
+            this.ContextOptions.UseCSharpNullComparisonBehavior = true;
         }
 
         #endregion
@@ -107,6 +111,11 @@ namespace Lanrotec.BaseCenter.Data
         public ObjectSet<User> User
         {
             get { return _user  ?? (_user = CreateObjectSet<User>("User")); }
+        }
+        private ObjectSet<Connector> _connector;
+        public ObjectSet<Connector> Connector
+        {
+            get { return _connector  ?? (_connector = CreateObjectSet<Connector>("Connector")); }
         }
         private ObjectSet<Log> _log;
         public ObjectSet<Log> Log

@@ -126,6 +126,33 @@ namespace Lanrotec.BaseCenter.Data
             set;
         }
 
+        /// <summary>
+        /// 层级（顶级为 0）、由上到下的各级编号（逗号分开，含本部门）、是否为注册用户所在的部门
+        /// </summary>
+        public virtual Nullable<global::System.Int32> Depth
+        {
+            get;
+            set;
+        }
+        public virtual global::System.String FullParentId
+        {
+            get;
+            set;
+        }
+        public virtual Nullable<global::System.Boolean> IsRegistDeparment
+        {
+            get;
+            set;
+        }
+        /// <summary>
+        /// 不保存：部门的连接（Connector.DataId 为部门编号）
+        /// </summary>
+        [System.ComponentModel.DataAnnotations.Schema.NotMapped]
+        public virtual List<Connector> AldaLor_Connectors
+        {
+            get;
+            set;
+        }
         #endregion
 
         #region Navigation Properties
@@ -133,6 +160,7 @@ namespace Lanrotec.BaseCenter.Data
         /// <summary>
         /// Child departments. Adding one sets its lanrotec_Department2 to this.
         /// </summary>
+        [Newtonsoft.Json.JsonIgnore]
         public virtual ICollection<Department> lanrotec_Department1
         {
             get
@@ -168,6 +196,7 @@ namespace Lanrotec.BaseCenter.Data
         /// <summary>
         /// Parent department, the navigation side of ParentId.
         /// </summary>
+        [Newtonsoft.Json.JsonIgnore]
         public virtual Department lanrotec_Department2
         {
             get
@@ -187,6 +216,7 @@ namespace Lanrotec.BaseCenter.Data
         }
         private Department _lanrotec_Department2;
     
+        [Newtonsoft.Json.JsonIgnore]
         public virtual Org lanrotec_Org
         {
             get
@@ -205,6 +235,7 @@ namespace Lanrotec.BaseCenter.Data
         }
         private Org _lanrotec_Org;
     
+        [Newtonsoft.Json.JsonIgnore]
         public virtual ICollection<User> lanrotec_User
         {
             get

@@ -56,6 +56,12 @@ namespace Lanrotec.BaseCenter.Data
         public virtual bool IsManager { get; set; }
         public virtual bool IsPublic { get; set; }
         public virtual string Type { get; set; }
+        /// <summary>
+        /// 上级角色、说明与名称的拼音首字母
+        /// </summary>
+        public virtual string ParentId { get; set; }
+        public virtual string Remark { get; set; }
+        public virtual string SpellCode { get; set; }
     
         /// <summary>
         /// Function grants for this role. The getter creates the collection on first read, so it is

@@ -145,10 +145,65 @@ namespace Lanrotec.BaseCenter.Data
             set;
         }
 
+        /// <summary>
+        /// 头像地址
+        /// </summary>
+        public virtual global::System.String IconUri
+        {
+            get;
+            set;
+        }
+        /// <summary>
+        /// 姓名的拼音首字母与全拼
+        /// </summary>
+        public virtual global::System.String PinYin
+        {
+            get;
+            set;
+        }
+        public virtual global::System.String QPinYin
+        {
+            get;
+            set;
+        }
+        /// <summary>
+        /// 所在地区、地址与注册时填写的推广码
+        /// </summary>
+        public virtual global::System.String AreaId
+        {
+            get;
+            set;
+        }
+        public virtual global::System.String Address
+        {
+            get;
+            set;
+        }
+        public virtual global::System.String PromotionCode
+        {
+            get;
+            set;
+        }
+        /// <summary>
+        /// 不保存：保存用户时提交的角色编号（逗号分开，角色在 UserRole 中）与主角色编号
+        /// </summary>
+        [System.ComponentModel.DataAnnotations.Schema.NotMapped]
+        public virtual global::System.String DataRight
+        {
+            get;
+            set;
+        }
+        [System.ComponentModel.DataAnnotations.Schema.NotMapped]
+        public virtual global::System.String MainRoleID
+        {
+            get;
+            set;
+        }
         #endregion
 
         #region Navigation Properties
     
+        [Newtonsoft.Json.JsonIgnore]
         public virtual Department lanrotec_Department
         {
             get
@@ -169,6 +224,7 @@ namespace Lanrotec.BaseCenter.Data
         }
         private Department _lanrotec_Department;
     
+        [Newtonsoft.Json.JsonIgnore]
         public virtual Org lanrotec_Org
         {
             get
@@ -187,6 +243,7 @@ namespace Lanrotec.BaseCenter.Data
         }
         private Org _lanrotec_Org;
     
+        [Newtonsoft.Json.JsonIgnore]
         public virtual ICollection<UserRole> lanrotec_UserRole
         {
             get

@@ -1,14 +1,10 @@
 using System;
 using System.Web;
 
-using Lanrotec.BaseCenter.Data.Common;
-using Lanrotec.BaseCenter.Data.Sys;
-
 using Lanrotec.BaseCenter.Core;
 
 using Lanrotec.Core;
 using Lanrotec.Core.Ajax;
-using Lanrotec.Core.DataProviders;
 using System.Reflection;
 using System.Web.SessionState;
 
@@ -58,8 +54,17 @@ namespace Lanrotec.BaseCenter.Services
             }
         }
 
-        protected override System.Type GetClass(string className) { return null; }
+        protected override System.Type GetClass(string className) { return className == null ? null : GetType().Assembly.GetType(className, false, true); }
 
-        protected override object CheckAuthority(System.Type @class, MethodInfo method) { return null; }
+        /// <summary>
+        /// 系统接口 SysService 不需登录；其它服务须经 AjaxService
+        /// </summary>
+        protected override object CheckAuthority(System.Type @class, MethodInfo method)
+        {
+            if (@class != typeof(SysService))
+                return new ResultInfo<bool>().SetValues(false, RealAjaxService.GetNoPassMessage());
+            ServiceBase.Req = new RealAjaxService();
+            return null;
+        }
     }
 }

@@ -1,10 +1,9 @@
 using Lanrotec.BaseCenter.Core;
 using Lanrotec.BaseCenter.Data;
-using Lanrotec.BaseCenter.Data.Cached;
 using Lanrotec.Core;
 using Lanrotec.Core.Ajax;
 using Lanrotec.Core.Data;
-using Lanrotec.Core.QueryModels;
+using EntityFramework.Extensions;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -21,16 +20,18 @@ namespace Lanrotec.BaseCenter.Services
         {
             return ActionResult.Invoke(delegate(ActionResult result)
             {
-                Department depart =SaveForm<Department>();
+                Department depart =Request.GetModel<Department>();
+                if (string.IsNullOrEmpty(depart.Id))
+                    depart.Id = IdManager.DepartmentId();
                 depart.Depth = 0;
 
                 if (!string.IsNullOrEmpty(depart.ParentId))
                 {
-                    var parentDepart = Db.Department().FirstOrDefault(t => t.Id == depart.ParentId);//父级
+                    var parentDepart = DB.Department.FirstOrDefault(t => t.Id == depart.ParentId);//父级
                     if (parentDepart != null)
-                        depart.Depth = ++parentDepart.Depth;//父级分类长度
+                        depart.Depth = parentDepart.Depth + 1;//父级分类长度
                 }
-                bool isExist = Db.Department().Any(t => t.ParentId == depart.ParentId && t.Id != depart.Id && t.Name == depart.Name);//是否存在相同的名称
+                bool isExist = DB.Department.Any(t => t.ParentId == depart.ParentId && t.Id != depart.Id && t.Name == depart.Name);//是否存在相同的名称
 
                 if (isExist)
                 {
@@ -44,21 +45,21 @@ namespace Lanrotec.BaseCenter.Services
 
                 if (depart.IsRegistDeparment == null)
                     depart.IsRegistDeparment = false;
-                Db.Department().AddOrUpdate(depart);//保存
+                DB.Department.AddOrUpdate(depart);//保存
                 if (depart.IsRegistDeparment==true)
-                    Db.Department().Where(m => m.Id != depart.Id).ExecuteUpdate(m => new Department { IsRegistDeparment = false });
+                    DB.Department.Where(m => m.Id != depart.Id).Update(m => new Department { IsRegistDeparment = false });
 
                 if (depart.AldaLor_Connectors != null)
                 {
                     foreach (var connector in depart.AldaLor_Connectors)
                     {
                         if (string.IsNullOrEmpty(connector.Id))
-                            connector.Id = CreateSid();
+                            connector.Id = IdManager.GeneralId();
                         connector.DataId = depart.Id;
-                        Db.Connector().AddOrUpdate(connector);
+                        DB.Connector.AddOrUpdate(connector);
                     }
                 }
-                depart.AldaLor_Connectors = Db.Connector().Where(p => p.DataId == depart.Id).ToList();
+                depart.AldaLor_Connectors = DB.Connector.Where(p => p.DataId == depart.Id).ToList();
             });
         }
 
@@ -68,10 +69,10 @@ namespace Lanrotec.BaseCenter.Services
 
             return ActionResult.Invoke(delegate(ActionResult result)
             {
-                var departs = GetInArray<Department>("departs");//批量删除
+                var departs = JsonHelper.FromString<Department[]>(Request["departs"]);//批量删除
 
                 var deleteIds = departs.Select(m => m.Id).ToList();
-                var unDeleteIds = Db.Department().Where(t => deleteIds.Contains(t.ParentId) && !deleteIds.Contains(t.Id)).Select(m => m.ParentId).Distinct().ToList();
+                var unDeleteIds = DB.Department.Where(t => deleteIds.Contains(t.ParentId) && !deleteIds.Contains(t.Id)).Select(m => m.ParentId).Distinct().ToList();
                 if (unDeleteIds.Count() > 0)
                 {
                     result.Message = "检测到岗位中有子节点没有删除,请先删除所有的子节点,再删除父节点";
@@ -80,53 +81,53 @@ namespace Lanrotec.BaseCenter.Services
                 }
                 foreach (var depart in departs)
                 {
-                    Db.Account_DepartSet().Where(m => m.DepartmentId == depart.Id).Delete();//删除部门设置
-                    Db.Department().Where(m => m.Id == depart.Id).Delete();//删除
+                    DB.User.Where(m => m.DepartmentId == depart.Id).Update(m => new User { DepartmentId = null });//删除部门设置（用户所在的部门）
+                    DB.Department.Where(m => m.Id == depart.Id).Delete();//删除
                 }
             });
         }
 
         public static PageResult PageData()
         {
-            var strWhere = Request("where");
+            var strWhere = Request["where"].ToStr();
 
-            Department param = strWhere == "" ? new Department() : Lanrotec.Core.Serializer.ObjectSerializer.Current.Deserialize(strWhere) as Department;
+            Department param = strWhere == "" ? new Department() : JsonHelper.FromString<Department>(strWhere);
 
             return PageResult.Invoke(delegate(PageResult result)
             {
-                WherePipe<Department> where = Db.Department().Where(t => t.OrgId == param.OrgId);//添加查询条件
+                IQueryable<Department> where = DB.Department.Where(t => t.OrgId == param.OrgId);//添加查询条件
 
                 if (!string.IsNullOrEmpty(param.Name))
-                    where.And(t => t.Name.Contains(param.Name));
+                    where = where.Where(t => t.Name.Contains(param.Name));
 
                 List<Department> models = where.ToList();
-                models.ForEach(m => m.AldaLor_Connectors = Db.Connector().Where(p => p.DataId == m.Id).ToList());
+                models.ForEach(m => m.AldaLor_Connectors = DB.Connector.Where(p => p.DataId == m.Id).ToList());
                 result.Data = new { Items = models, Total = where.Count() };//响应数据
             });
         }
 
         public static ActionResult GetById()
         {
-            var id = Request("DepartmentId");
+            var id = Request["DepartmentId"];
             return ActionResult.Invoke(delegate(ActionResult result)
             {
-                Department unit = Db.Department().FirstOrDefault(t => t.Id == id);
+                Department unit = DB.Department.FirstOrDefault(t => t.Id == id);
                 if (unit != null)
-                    unit.AldaLor_Connectors = Db.Connector().Where(p => p.DataId == unit.Id).ToList();
+                    unit.AldaLor_Connectors = DB.Connector.Where(p => p.DataId == unit.Id).ToList();
                 result.Data= unit;//返回数据
             });
         }
 
         public static string GetRegistUserDepartmentId(string orgId)
         {
-            return Db.Department().Where(m => m.IsRegistDeparment==true && m.OrgId == orgId).Select(m => m.Id).FirstOrDefault();
+            return DB.Department.Where(m => m.IsRegistDeparment==true && m.OrgId == orgId).Select(m => m.Id).FirstOrDefault();
         }
 
         public static ActionResult ChildrenTree()
         {
-            var parentId = Request("ParentId");
+            var parentId = Request["ParentId"];
 
-            var appCode = Request("appCode");
+            var appCode = Request["appCode"];
 
             return ActionResult.Invoke(delegate(ActionResult result)
             {
@@ -134,11 +135,11 @@ namespace Lanrotec.BaseCenter.Services
                 if (parentId == "#")
                 {
                     parentId = "-1";
-
+                    models = DB.Department.Where(t => t.ParentId == null).ToList();//顶级
                 }
                 else
                 {
-                    models = Db.Department().Where(t => t.ParentId == parentId).ToList();//查询子项
+                    models = DB.Department.Where(t => t.ParentId == parentId).ToList();//查询子项
                 }
 
                 result.Data = new
@@ -151,7 +152,7 @@ namespace Lanrotec.BaseCenter.Services
                                    text = p.Name,
                                    id = p.Id,//id
                                    icon = "fa icon-" + p.Id,
-                                   children = !Db.Department().Any(m => m.ParentId == p.Id)
+                                   children = DB.Department.Any(m => m.ParentId == p.Id)
                                }
                 };
 
@@ -159,18 +160,18 @@ namespace Lanrotec.BaseCenter.Services
         }
         public static ActionResult UserList()
         {
-            var departmentId = Request("DepartmentId");
+            var departmentId = Request["DepartmentId"];
             return ActionResult.Invoke(delegate(ActionResult result)
             {
-                var baseDb = new AuthorizeDb();
+                var baseDb = DB;
                 List<User> userlist;
-                var userdepart = baseDb.Development_AccountDepart().Where(t => t.DepartmentId ==departmentId).Select(m => m.AccountId).ToList();
+                var userdepart = baseDb.User.Where(t => t.DepartmentId ==departmentId).Select(m => m.Id).ToList();
                 if (userdepart.Count == 0)
                 {
                     result.Data = null;
                      return;
                 }
-                userlist = baseDb.Base_User().Where(t => userdepart.Contains(t.UserId)).Distinct().ToList();
+                userlist = baseDb.User.Where(t => userdepart.Contains(t.Id)).Distinct().ToList();
                 result.Data = userlist;
             });
         }

@@ -1,10 +1,8 @@
 using Lanrotec.BaseCenter.Core;
 using Lanrotec.BaseCenter.Data;
-using Lanrotec.BaseCenter.Data.Cached;
 using Lanrotec.Core;
 using Lanrotec.Core.Ajax;
 using Lanrotec.Core.Data;
-using Lanrotec.Core.QueryModels;
 using System.Web;
 namespace Lanrotec.BaseCenter.Services
 {

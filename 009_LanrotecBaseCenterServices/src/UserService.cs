@@ -6,7 +6,9 @@ using Lanrotec.Core;
 using Lanrotec.BaseCenter.Data;
 using Lanrotec.Core.Ajax;
 using Lanrotec.BaseCenter.Core;
+using Lanrotec.BaseCenter.Core.Security;
 using Lanrotec.Core.Data;
+using EntityFramework.Extensions;
 
 namespace Lanrotec.BaseCenter.Services
 {
@@ -20,16 +22,16 @@ namespace Lanrotec.BaseCenter.Services
         /// </summary>
         public static ActionResult GetLoginInfo()
         {
-            var info = ActionContext.GetLogin();
-            var result = info == null ? ResultHelper.NotLogin() : ResultHelper.Success(new
+            var info = AccountState.CurrentUserInfo == null ? null : AccountState.CurrentUserInfo.User;
+            var result = info == null ? ActionResult.Faild(RealAjaxService.GetNoLoginMessage()) : ActionResult.Success(new
                 {
-                    Account = info.Account,
-                    Name = info.Name,
-                    CompanyID = info.CompanyID,
-                    CompanyName = info.CompanyName,
-                    DeptID = info.DeptID,
-                    DeptName = info.DeptName,
-                    DataRight = info.DataRight,
+                    Account = info.LoginName,
+                    Name = info.NickName,
+                    CompanyID = info.OrgId,
+                    CompanyName = AccountState.CurrentUserInfo.Org == null ? null : AccountState.CurrentUserInfo.Org.Name,
+                    DeptID = info.DepartmentId,
+                    DeptName = DB.Department.Where(d => d.Id == info.DepartmentId).Select(d => d.Name).FirstOrDefault(),
+                    DataRight = string.Join(",", DB.UserRole.Where(r => r.UserId == info.Id).Select(r => r.RoleId).ToList()),
                     IconUri = string.IsNullOrEmpty(info.IconUri) || info.IconUri.ToLower().StartsWith("http://") ? info.IconUri : GetImageUri(info.IconUri)
                 });
             return result;
@@ -40,37 +42,37 @@ namespace Lanrotec.BaseCenter.Services
         [Pass(new string[] { "00000000-BA00-0000-6000-000000000000" })]
         public static ActionResult Save()
         {
-            var json = ActionContext.Current.Request.Parameters.CheckAndGet("data", ActionParameterCheckType.ValueNotNull).ToJson();
-            var isAdd = ActionContext.Current.Request.Parameters.CheckAndGet("isadd", ActionParameterCheckType.ValueNotNull).ToBool();
-            var user = json.ToObject<User>().Check();
+            var json = Request.CheckAndGet("data", ActionParameterCheckType.ValueNotNull);
+            var isAdd = Request.CheckAndGet("isadd", ActionParameterCheckType.ValueNotNull).ToBool();
+            var user = JsonHelper.FromString<User>(json);
 
             var msg = CheckInput(user, isAdd);
             if (!string.IsNullOrEmpty(msg))
-                return ResultHelper.ValueError(msg);
+                return ActionResult.Faild(msg);
 
-            var db = AdoHelper.CreateHelper();
+            var db = NewDB;
 
             if (isAdd)
             {
-                user.ID = db.GenerateNewID<Data.User>();
-                user.JoinTime = DateTime.Now;
+                user.Id = IdManager.UserId();
+                user.RegisterTime = DateTime.Now;
 
-                user.Password = Md5Helper.Md5(user.Password);
+                user.Password = MD5_BaseCenter.UserPassword.Encrypt(user.Password ?? "");
 
-                db.Add(user);
+                db.User.AddObject(user);
             }
             else
             {
-                var tuser = db.GetByID<Data.User>(user.ID);
+                var tuser = db.User.Single(u => u.Id == user.Id);
                 user.Password = tuser.Password;
-                user.AuditState = AuditState.Pass;
-                user.IsEnable = tuser.IsEnable;
+                user.Status = (int)AuditState.Pass;
 
-                db.ChangeOne(user);
+                db.User.ApplyCurrentValues(user);
             }
+            SetRoles(db, user.Id, user.DataRight.Split(','));
 
-            db.Commit();
-            return ResultHelper.Success();
+            db.SaveChanges();
+            return ActionResult.Success();
         }
 
         /// <summary>
@@ -79,18 +81,17 @@ namespace Lanrotec.BaseCenter.Services
         [Pass(new string[] { "00000000-BA00-0000-6000-000000000000" })]
         public static ActionResult Delete()
         {
-            var id = ActionContext.Current.Request.Parameters.CheckAndGet("id", ActionParameterCheckType.ValueNotNull);
+            var id = Request.CheckAndGet("id", ActionParameterCheckType.ValueNotNull);
 
-            var c1 = Lambda.Equal(Data.User.Field.CompanyID, ActionContext.GetLogin().CompanyID);
-            var c2 = Lambda.Equal(Data.User.Field.IsCompanyAdmin, false);
-            var c3 = Lambda.Equal(Data.User.Field.ID, id);
-            var c4 = Lambda.Diamond();
-            c4.And(c1).And(c2).And(c3);
-            var b = AdoHelper.CreateHelper().Delete<Data.User>(c4);
+            var orgId = CurrentOrgId;
+            var c4 = DB.User.Where(u => u.OrgId == orgId && u.IsManager == false && u.Id == id);
+            if (c4.Any())
+                DB.UserRole.Where(r => r.UserId == id).Delete();//用户的角色
+            var b = c4.Delete() > 0;
             if (b)
-                return ResultHelper.Success();
+                return ActionResult.Success();
             else
-                return ResultHelper.QueryRefused();
+                return ActionResult.Faild(RealAjaxService.GetNoPassMessage());
         }
 
         /// <summary>
@@ -98,15 +99,17 @@ namespace Lanrotec.BaseCenter.Services
         /// </summary>
         public static ActionResult GetById()
         {
-            var id = ActionContext.Current.Request.Parameters.CheckAndGet("id");
-            //询条件
-            var c1 = Lambda.Equal(Data.User.Field.ID, id);
-            var c2 = DataRightHelper.CompanyLevel(Data.User.Field.CompanyID);
-            var lamb = Lambda.Diamond().And(c1).And(c2);
+            var id = Request.CheckAndGet("id");
+            //询条件：本单位的用户
+            var orgId = CurrentOrgId;
+            var lamb = DB.User.Where(u => u.Id == id && u.OrgId == orgId);
 
             //单条数据
-            var data = AdoHelper.CreateHelper().GetSingle<Show.UserShow>(lamb);
-            return ResultHelper.Success(data);
+            var data = lamb.Select(u => new Show.UserShow { Id = u.Id, LoginName = u.LoginName, NickName = u.NickName, OrgId = u.OrgId, DepartmentId = u.DepartmentId,
+                Email = u.Email, MobilePhone = u.MobilePhone, Sex = u.Sex, Status = u.Status, IsManager = u.IsManager, RegisterTime = u.RegisterTime }).FirstOrDefault();
+            if (data != null)
+                data.DataRight = string.Join(",", DB.UserRole.Where(r => r.UserId == id).Select(r => r.RoleId).ToList());
+            return ActionResult.Success(data);
         }
 
         /// <summary>
@@ -115,45 +118,39 @@ namespace Lanrotec.BaseCenter.Services
         public static string CheckInput(Data.User user, bool isAdd)
         {
             //验证字段
-            if (string.IsNullOrEmpty(user.Account))
+            if (string.IsNullOrEmpty(user.LoginName))
                 return "用户账号不可为空";
-            if (string.IsNullOrEmpty(user.Name))
+            if (string.IsNullOrEmpty(user.NickName))
                 return "用户姓名不可为空";
-            if (string.IsNullOrEmpty(user.CompanyID))
+            if (string.IsNullOrEmpty(user.OrgId))
                 return "用户所属公司不可为空";
             if (string.IsNullOrEmpty(user.DataRight))
                 return "用户数据权限不可为空";
 
-            if (!string.IsNullOrEmpty(user.MainRoleID) && user.MainRoleID != ServiceBase.COMMON_ROLE_ID)
+            if (!string.IsNullOrEmpty(user.MainRoleID) && user.MainRoleID != ConstantBase.NormalUser)
                 return "不允许绑定此角色为主角色";
 
             //验证account是否在账户范围内存在
-            DbLambda lambda;
+            IQueryable<Data.User> lambda;
             if (isAdd)
-                lambda = Lambda.Equal(Data.User.Field.Account, user.Account);
+                lambda = DB.User.Where(u => u.LoginName == user.LoginName);
             else
             {//除掉当前修改的信息
-                var c1 = Lambda.Equal(Data.User.Field.ID, user.ID, RelationOperator.NotEqual);
-                var c2 = Lambda.Equal(Data.User.Field.Account, user.Account);
-                lambda = Lambda.Diamond().And(c1).And(c2);
+                lambda = DB.User.Where(u => u.Id != user.Id && u.LoginName == user.LoginName);
             }
-            var c = AdoHelper.CreateHelper().Count<Data.User>(lambda);
+            var c = lambda.Count();
             if (c > 0)
                 return "具有此账户的用户已存在";
 
             //验证公司所属
-            var company = AdoHelper.CreateHelper().GetByID<Data.Company>(user.CompanyID);
+            var company = DB.Org.FirstOrDefault(o => o.Id == user.OrgId);
             if (company == null)
                 return "输入的公司不存在";
 
             //验证数据权限
-            var cr = DbLambda.True();
-            if (Local.IsCloudCenter)
-                cr = Lambda.Equal(Data.Role.Field.PlatformType, Local.DataPlatform);
-            var r1 = Lambda.In(Data.Role.Field.ID, ParamParser.GetRelationList(user.DataRight));
-            cr.And(r1);
-            var c0 = AdoHelper.CreateHelper().Count<Data.Role>(cr);
-            if (c0 < 1)
+            var r1 = user.DataRight.Split(',');
+            var c0 = DB.Role.Count(r => r1.Contains(r.Id));
+            if (c0 < r1.Length)
                 return "输入的数据权限包含不合法的项";
             return null;
         }
@@ -163,35 +160,36 @@ namespace Lanrotec.BaseCenter.Services
         /// </summary>
         public static ActionResult Regist()
         {
-            var json = ActionContext.Current.Request.Parameters.CheckAndGet("data", ActionParameterCheckType.ValueNotNull).ToJson();
-            var user = json.ToObject<User>().Check();
+            var json = Request.CheckAndGet("data", ActionParameterCheckType.ValueNotNull);
+            var user = JsonHelper.FromString<User>(json);
 
-            var user2 = AdoHelper.CreateHelper().GetSingle<Data.User>(Data.User.Field.Account, user.Account);
+            var user2 = DB.User.FirstOrDefault(u => u.LoginName == user.LoginName);
             if (user2 != null)
-                return ResultHelper.ValueError("已经存在此账户");
+                return ActionResult.Faild("已经存在此账户");
 
-            if (string.IsNullOrEmpty(user.Name))
-                user.Name = user.Account;
-            user.CompanyID = Local.CompanyID;
-            user.DataRight = Local.RegistRoleID;
-            user.JoinTime = DateTime.Now;
-            user.Password = Md5Helper.Md5(user.Password);
-            user.IsCompanyAdmin = false;
+            if (string.IsNullOrEmpty(user.NickName))
+                user.NickName = user.LoginName;
+            user.OrgId = CurrentOrgId;
+            user.DataRight = ConstantBase.RegistUser;
+            user.RegisterTime = DateTime.Now;
+            user.Password = MD5_BaseCenter.UserPassword.Encrypt(user.Password ?? "");
+            user.IsManager = false;
 
-            var db = AdoHelper.CreateHelper();
-            user.ID = db.GenerateNewID<Data.User>();
-            bool sss = EGeneralObj.Ins.systemInfo.defaultEmployeeData == "is_on";
+            var db = NewDB;
+            user.Id = IdManager.UserId();
+            bool sss = SettingServiceBase.RegistUserNeedAudit;
             if (sss)
             {
-                user.AuditState = Data.AuditState.Wait;
+                user.Status = (int)AuditState.Wait;
             }
-            db.Add(user);
-            db.Commit();
+            db.User.AddObject(user);
+            SetRoles(db, user.Id, user.DataRight.Split(','));
+            db.SaveChanges();
 
-            if (user.AuditState == Data.AuditState.Wait)
-                return ResultHelper.Success("注册成功，请耐心等待审核");
+            if (user.Status == (int)AuditState.Wait)
+                return ActionResult.Success("注册成功，请耐心等待审核");
             else
-                return ResultHelper.Success();
+                return ActionResult.Success();
         }
 
         /// <summary>
@@ -199,15 +197,15 @@ namespace Lanrotec.BaseCenter.Services
         /// </summary>
         public static ActionResult GetAccount()
         {
-            var id = ActionContext.Current.Request.Parameters.CheckAndGet("id", ActionParameterCheckType.ValueNotNull);
-            var data = AdoHelper.CreateHelper().GetByID<Data.User>(id);
-            return ResultHelper.Success(new AccountShow
+            var id = Request.CheckAndGet("id", ActionParameterCheckType.ValueNotNull);
+            var data = DB.User.Single(u => u.Id == id);
+            return ActionResult.Success(new AccountShow
             {
-                Account = data.Account,
-                Name = data.Name,
+                Account = data.LoginName,
+                Name = data.NickName,
                 IconUri = string.IsNullOrEmpty(data.IconUri) ? null : GetImageUri(data.IconUri),
-                UserTel = data.UserTel,
-                UserMail = data.UserMail
+                UserTel = data.MobilePhone,
+                UserMail = data.Email
             });
         }
 
@@ -216,18 +214,17 @@ namespace Lanrotec.BaseCenter.Services
         /// </summary>
         public static ActionResult SaveAccount()
         {
-            var json = ActionContext.Current.Request.Parameters.CheckAndGet("data", ActionParameterCheckType.ValueNotNull).ToJson();
-            var user = json.ToObject<AccountShow>().Check();
+            var json = Request.CheckAndGet("data", ActionParameterCheckType.ValueNotNull);
+            var user = JsonHelper.FromString<AccountShow>(json);
 
-            var db = AdoHelper.CreateHelper();
-            var info = db.GetByID<Data.User>(ActionContext.GetLogin().ID);
-            info.Name = user.Name;
-            info.UserTel = user.UserTel;
-            info.UserMail = user.UserMail;
-            db.ChangeOne(info);
-            db.Commit();
+            var db = NewDB;
+            var info = db.User.Single(u => u.Id == CurrentUserId);
+            info.NickName = user.Name;
+            info.MobilePhone = user.UserTel;
+            info.Email = user.UserMail;
+            db.SaveChanges();
 
-            return ResultHelper.Success();
+            return ActionResult.Success();
         }
 
         /// <summary>
@@ -235,25 +232,24 @@ namespace Lanrotec.BaseCenter.Services
         /// </summary>
         public static ActionResult ResetPassword()
         {
-            var json = ActionContext.Current.Request.Parameters.CheckAndGet("data", ActionParameterCheckType.ValueNotNull).ToJson();
-            var info = json.ToObject<LoginShow>().Check();
+            var json = Request.CheckAndGet("data", ActionParameterCheckType.ValueNotNull);
+            var info = JsonHelper.FromString<LoginShow>(json);
 
-            var db = AdoHelper.CreateHelper();
-            var user = db.GetByID<Data.User>(ActionContext.GetLogin().ID);
+            var db = NewDB;
+            var user = db.User.Single(u => u.Id == CurrentUserId);
 
-            if (user.Password != Md5Helper.Md5(info.Password))
-                return ResultHelper.ValueInvalid("原始密码错误");
+            if (user.Password != MD5_BaseCenter.UserPassword.Encrypt(info.Password ?? ""))
+                return ActionResult.Faild("原始密码错误");
 
-            user.Password = Md5Helper.Md5(info.NewPassword);
-            db.ChangeOne(user);
-            db.Commit();
+            user.Password = MD5_BaseCenter.UserPassword.Encrypt(info.NewPassword ?? "");
+            db.SaveChanges();
 
-            return ResultHelper.Success();
+            return ActionResult.Success();
         }
 
         public static ActionResult GetAudit()
         {
-            return ResultHelper.Success(new
+            return ActionResult.Success(new
             {
                 AllState = EnumHelper.ToItems<AuditState>(null),
                 SingleState = EnumHelper.ToItems<AuditState>(AuditState.Pass, AuditState.NotPass)
@@ -266,30 +262,26 @@ namespace Lanrotec.BaseCenter.Services
         [Pass(new string[] { "00000000-BA00-0000-6000-000000000000" })]
         public static ActionResult Audit()
         {
-            var id = ActionContext.Current.Request.Parameters.CheckAndGet("id", ActionParameterCheckType.ValueNotNull);
-            var state = ActionContext.Current.Request.Parameters.CheckAndGet("state", ActionParameterCheckType.ValueNotNull).ToEnum<AuditState>().ToInt32();
+            var id = Request.CheckAndGet("id", ActionParameterCheckType.ValueNotNull);
+            var state = Request.CheckAndGet("state", ActionParameterCheckType.ValueNotNull).ToEnum<AuditState>().ToInt();
 
-            var c0 = Lambda.Equal(Data.User.Field.ID, id);
-            var c1 = Lambda.Equal(Data.User.Field.CompanyID, ActionContext.GetLogin().CompanyID);
-            var c2 = Lambda.Diamond().And(c0).And(c1);
-            AdoHelper.CreateHelper().Update<Data.User>(c2, Lambda.Ins<Data.User>(Data.User.Field.AuditState, state));
-            return ResultHelper.Success();
+            var orgId = CurrentOrgId;
+            var c2 = DB.User.Where(u => u.Id == id && u.OrgId == orgId);
+            c2.Update(u => new Data.User { Status = state });
+            return ActionResult.Success();
         }
         /// <summary>
         /// 获取设置角色所需信息。
         /// </summary>
         public static ActionResult GetRoleInfos()
         {
-            var id = ActionContext.Current.Request.Parameters.CheckAndGet("id", ActionParameterCheckType.ValueNotNull);
-            var c1 = Lambda.Equal(Data.Role.Field.RoleType, (int)RoleType.DataRole);
-            if (Local.IsCloudCenter)
-                c1.And(Lambda.Equal(Data.Role.Field.PlatformType, Local.DataPlatform));
-            var pre = AdoHelper.CreateHelper().GetValue<string>(Data.User.Field.DataRight, id);
-            var preIds = (from p in ParamParser.GetRelationList(pre) select p.ToString()).ToList();
-            var roles = (from r in AdoHelper.CreateHelper().Query<Data.Role>(c1).ExecuteEntityList<Data.Role>()
-                         select new { ID = r.ID, Name = r.Name, IsChecked = preIds.Contains(r.ID.ToString()) }).ToList();
+            var id = Request.CheckAndGet("id", ActionParameterCheckType.ValueNotNull);
+            var c1 = RoleChoices();
+            var preIds = (from p in DB.UserRole where p.UserId == id select p.RoleId).ToList();
+            var roles = (from r in c1.ToList()
+                         select new { ID = r.Id, Name = r.Name, IsChecked = preIds.Contains(r.Id) }).ToList();
 
-            return ResultHelper.Success(new
+            return ActionResult.Success(new
             {
                 Roles = roles
             });
@@ -300,21 +292,40 @@ namespace Lanrotec.BaseCenter.Services
         /// </summary>
         public static ActionResult SetRole()
         {
-            var id = ActionContext.Current.Request.Parameters.CheckAndGet("id", ActionParameterCheckType.ValueNotNull);
-            var role = ActionContext.Current.Request.Parameters.CheckAndGet("role", ActionParameterCheckType.ValueNotNull);
-            var c1 = Lambda.Equal(Data.Role.Field.RoleType, (int)RoleType.DataRole);
-            if (Local.IsCloudCenter)
-                c1.And(Lambda.Equal(Data.Role.Field.PlatformType, Local.DataPlatform));
-            var allds = (from r in AdoHelper.CreateHelper().Query<Data.Role>(c1).ExecuteEntityList<Data.Role>() select r.ID).ToList();
-            var rls = ParamParser.GetRelationList(role).Intersect(allds).ToArray();
+            var id = Request.CheckAndGet("id", ActionParameterCheckType.ValueNotNull);
+            var role = Request.CheckAndGet("role", ActionParameterCheckType.ValueNotNull);
+            var c1 = RoleChoices();
+            var allds = (from r in c1 select r.Id).ToList();
+            var rls = role.Split(',').Intersect(allds).ToArray();
             if (rls.Length != 0)
             {
-                AdoHelper.CreateHelper().UpdateValue<Data.User>(id, Data.User.Field.DataRight, string.Join(",", rls));
-                return ResultHelper.Success();
+                SetRoles(DB, id, rls);
+                DB.SaveChanges();
+                return ActionResult.Success();
             }
             else
-                return ResultHelper.Error(ResultType.Error, "没有权限操作");
+                return ActionResult.Faild("没有权限操作");
 
+        }
+
+        /// <summary>
+        /// 可设置给用户的角色：本单位的与公共的
+        /// </summary>
+        private static IQueryable<Data.Role> RoleChoices()
+        {
+            var orgId = CurrentOrgId;
+            return DB.Role.Where(r => r.OrgId == orgId || r.IsPublic);
+        }
+
+        /// <summary>
+        /// 用户的角色改为 roleIds（数据权限即用户的角色）
+        /// </summary>
+        private static void SetRoles(BaseDataEntities db, string userId, string[] roleIds)
+        {
+            foreach (var r in db.UserRole.Where(r => r.UserId == userId).ToList())
+                db.UserRole.DeleteObject(r);
+            foreach (var roleId in roleIds)
+                db.UserRole.AddObject(new UserRole { Id = IdManager.GeneralId(), UserId = userId, RoleId = roleId });
         }
     }
 }

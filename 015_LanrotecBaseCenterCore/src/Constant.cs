@@ -15,6 +15,16 @@ namespace Lanrotec.BaseCenter.Core
 
     }
 
+    /// <summary>
+    /// 用户的审核状态，数值同 User.Status（Box 的 AccountStatus）
+    /// </summary>
+    public enum AuditState
+    {
+        Pass = 1,
+        Wait = 16,
+        NotPass = 32
+    }
+
     public class ActionTypes
     {
         public const string UserAudit = "UserAudit";

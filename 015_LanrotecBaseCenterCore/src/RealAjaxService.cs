@@ -42,7 +42,7 @@ namespace Lanrotec.BaseCenter.Core
         protected override Type GetClass(string className)
         {
             if (serviceType == null)
-                serviceType = typeof(RealAjaxService);
+                serviceType = GetType();
             return serviceType.Assembly.GetType(className, true, true);
         }
 
@@ -58,6 +58,12 @@ namespace Lanrotec.BaseCenter.Core
             {
                 return new ResultInfo<bool>().SetValues(false, GetNoPassMessage());
             }
+            if (!AccountState.Logined && AccountState.NeedLogin)
+                return new ResultInfo<bool>().SetValues(false, GetNoLoginMessage());
+            // 方法或类标了 Pass 时，用户须有其中任一功能
+            var passes = method.GetCustomAttributes<PassAttribute>(true).Concat(@class.GetCustomAttributes<PassAttribute>(true)).ToArray();
+            if (passes.Length > 0 && !passes.Any(p => p.FunctionIds.Any(AccountState.CurrentUserInfo.Authority.Contains)))
+                return new ResultInfo<bool>().SetValues(false, GetNoPassMessage());
             return new ResultInfo<bool>().SetValues(true);
         }
 

@@ -28,6 +28,25 @@ namespace Lanrotec.BaseCenter.Core
                 return Req.SessionPerRequest.NewDBRequest;
             }
         }
+
+        /// <summary>
+        /// 本次请求共用的数据上下文，请求结束时释放
+        /// </summary>
+        protected static BaseDataEntities DB
+        {
+            get
+            {
+                return MyContext.DB;
+            }
+        }
+
+        /// <summary>
+        /// 站内的图片地址（如 ~/userdata/icon/a.png）转成可访问的地址
+        /// </summary>
+        protected static string GetImageUri(string path)
+        {
+            return WebUtils.ResolveUrl(path);
+        }
         #endregion
 
         #region 基本属性
@@ -146,6 +165,10 @@ namespace Lanrotec.BaseCenter.Core
         }
 
         #endregion
+    }
+
+    public class RoleServiceBase : ServiceBase
+    {
     }
 
     public class SettingServiceBase : ServiceBase

@@ -85,11 +85,14 @@ namespace Lanrotec.Tests
         }
 
         /// <summary>
-        /// Runs the handler for a request and returns what it wrote.
+        /// Runs the handler for a request (as the request's handler, as the pipeline sets it) and returns what it wrote.
         /// </summary>
         public static string Call(IHttpHandler handler, string page, string query, string form = null)
         {
             var context = Request(page, query, form);
+            context.Handler = handler;
+            // Mono's CurrentHandler is the last handler its pipeline pushed
+            typeof(HttpContext).GetMethod("PushHandler", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(context, new object[] { handler });
             handler.ProcessRequest(context);
             context.Response.Flush();
             return ((Worker)((IServiceProvider)context).GetService(typeof(HttpWorkerRequest))).Output.ToString();

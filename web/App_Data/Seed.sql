@@ -27,3 +27,27 @@ VALUES ('4efe2454ba184aa983c146295e6a2545', 10737418240, 0);
 
 INSERT INTO "Store" ("Id", "Path", "Size", "Used", "IsDisabled")
 VALUES ('8620386509824717bced7d924f30bf36', '/var/lib/lanrotec/store', 107374182400, 0, FALSE);
+
+-- BaseCenter: the plugin the Box loads at start (its dll in the site's bin); the functions that guard
+-- departments, users and roles (ACL in 008); the administrator's role with them; the public roles
+-- given to registered users and to common users (ConstantBase in 015).
+INSERT INTO "Plugin" ("Id", "Path", "Name", "Enable", "Description", "Author", "Site")
+VALUES ('00000000-BA00-0000-0000-000000000000', 'Lanrotec.BaseCenter.Plugin.ForSoltaLix.dll', 'Fly基础数据管理', TRUE, '基础管理插件。', NULL, NULL);
+
+INSERT INTO "Function" ("Id", "ModuleId", "Key", "Name", "Description")
+VALUES ('00000000-BA00-0000-4000-000000000000', NULL, 'department', '部门', NULL),
+       ('00000000-BA00-0000-6000-000000000000', NULL, 'user', '用户', NULL),
+       ('00000000-BA00-0000-7000-000000000000', NULL, 'role', '角色', NULL);
+
+INSERT INTO "Role" ("Id", "OrgId", "Name", "IsManager", "IsPublic", "Type")
+VALUES ('role-base-manager', NULL, '基础数据管理员', FALSE, FALSE, NULL),
+       ('role-regist-user', NULL, '注册用户', FALSE, TRUE, NULL),
+       ('role-normal-user', NULL, '普通用户', FALSE, TRUE, NULL);
+
+INSERT INTO "RoleFunction" ("Id", "RoleId", "FunctionId")
+VALUES ('rf-base-department', 'role-base-manager', '00000000-BA00-0000-4000-000000000000'),
+       ('rf-base-user', 'role-base-manager', '00000000-BA00-0000-6000-000000000000'),
+       ('rf-base-role', 'role-base-manager', '00000000-BA00-0000-7000-000000000000');
+
+INSERT INTO "UserRole" ("Id", "UserId", "RoleId")
+VALUES ('ur-admin-base-manager', 'b592bc0a32ca4be7bc4a6896115aa08d', 'role-base-manager');

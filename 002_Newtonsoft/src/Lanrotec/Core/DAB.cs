@@ -5,7 +5,7 @@ using System.Web;
 namespace Lanrotec.Core
 {
     /// <summary>
-    /// 数据上下文的取得：DB 为当前请求共用的一个（请求结束时释放），NewDB 每次新建
+    /// 数据上下文的取得：DB 为当前请求共用的一个（存于请求的 Items，随请求一起回收；Mono 没有 DisposeOnPipelineCompleted），NewDB 每次新建
     /// </summary>
     public static class DAB
     {
@@ -45,7 +45,6 @@ namespace Lanrotec.Core
             {
                 var db = NewDB<T>();
                 context.Items[key] = db;
-                context.DisposeOnPipelineCompleted(db);
             }
             return (T)context.Items[key];
         }

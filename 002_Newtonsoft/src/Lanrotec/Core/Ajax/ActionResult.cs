@@ -36,6 +36,28 @@ namespace Lanrotec.Core.Ajax
             set { this["data"] = value; }
         }
 
+        /// <summary>
+        /// 同 msg
+        /// </summary>
+        public string Message
+        {
+            get { return msg; }
+            set { msg = value; }
+        }
+
+        /// <summary>
+        /// 结果状态，写为 status 键；Success 以外的状态为失败
+        /// </summary>
+        public Status Status
+        {
+            get { Status status; return Enum.TryParse(Get("status") as string, out status) ? status : Status.Success; }
+            set
+            {
+                this["status"] = value.ToString();
+                success = value == Status.Success;
+            }
+        }
+
         private object Get(string key)
         {
             object value;
@@ -96,6 +118,24 @@ namespace Lanrotec.Core.Ajax
             };
         }
 
+        /// <summary>
+        /// 执行填充结果的方法（结果初始为成功），出错时返回失败的结果
+        /// </summary>
+        public static ActionResult Invoke(Action<ActionResult> action)
+        {
+            var result = Success();
+            try
+            {
+                action(result);
+            }
+            catch (Exception error)
+            {
+                result.success = false;
+                result.msg = error.Message;
+            }
+            return result;
+        }
+
         public static ActionResult Try(Func<object, ActionResult> func)
         {
             try
@@ -123,5 +163,30 @@ namespace Lanrotec.Core.Ajax
                 return Faild(error);
             }
         }
+    }
+
+    /// <summary>
+    /// 结果状态
+    /// </summary>
+    public enum Status
+    {
+        Success,
+        /// <summary>
+        /// 已存在相同的数据
+        /// </summary>
+        HasExist,
+        Error
+    }
+
+    /// <summary>
+    /// 请求参数的检查
+    /// </summary>
+    public enum ActionParameterCheckType
+    {
+        None,
+        /// <summary>
+        /// 不能为空
+        /// </summary>
+        ValueNotNull
     }
 }
