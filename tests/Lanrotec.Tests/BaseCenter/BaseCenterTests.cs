@@ -43,9 +43,9 @@ namespace Lanrotec.Tests.BaseCenter
             Assert.Equal(Lanrotec.Core.LoginResultFlag.Success, AccountState.Login(name, password).Flag);
         }
 
-        static string NewUser(string name, string roles, int status = 1)
+        static string NewUser(string name, string roles)
         {
-            var user = new JObject { ["LoginName"] = name, ["NickName"] = "用户" + name, ["OrgId"] = OrgId, ["Password"] = "pw", ["DataRight"] = roles, ["Status"] = status };
+            var user = new JObject { ["LoginName"] = name, ["NickName"] = "用户" + name, ["OrgId"] = OrgId, ["Password"] = "pw", ["DataRight"] = roles, ["Status"] = 1 };
             var saved = Call("UserService/Save", "isadd", "true", "data", user.ToString());
             Assert.True((bool)saved["success"], (string)saved["msg"]);
             using (var db = new BaseDataEntities()) return db.User.Single(u => u.LoginName == name).Id;
@@ -56,8 +56,7 @@ namespace Lanrotec.Tests.BaseCenter
         static void DepartmentsInSite()
         {
             Login("admin", "admin");
-            var d1 = Call("DepartmentService/Save", "Name", "研发部", "OrgId", OrgId);
-            Assert.True((bool)d1["success"], d1.ToString());
+            Assert.True((bool)Call("DepartmentService/Save", "Name", "研发部", "OrgId", OrgId)["success"]);
             var dup = Call("DepartmentService/Save", "Name", "研发部", "OrgId", OrgId);
             Assert.Equal(new object[] { false, "HasExist" }, new object[] { (bool)dup["success"], (string)dup["status"] });
             var page = Call("DepartmentService/PageData", "where", "{\"OrgId\":\"" + OrgId + "\",\"Name\":\"研发\"}");
