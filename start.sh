@@ -40,6 +40,8 @@ http {
   }
 }
 CONF
+# the servers keep running after this script: they must not hold its caller's descriptors (a lock)
+for fd in 3 4 5 6 7 8 9; do eval "exec $fd>&-"; done
 MONO_IOMAP=all nohup fastcgi-mono-server4 --applications=/:$root/web --socket=tcp:127.0.0.1:9000 \
   --logfile=$run/fastcgi.log --printlog > $run/fastcgi.out 2>&1 &
 nginx -c $run/nginx.conf

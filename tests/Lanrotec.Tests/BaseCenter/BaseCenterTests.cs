@@ -20,26 +20,26 @@ namespace Lanrotec.Tests.BaseCenter
         const string OrgId = "4efe2454ba184aa983c146295e6a2545";
 
         /// <summary>
-        /// Calls Base/Ajax.ashx (or Base/AjaxSys.ashx with sys) with method and the form pairs name, value, ...
+        /// Calls BaseAjax.ashx (or BaseAjaxSys.ashx with sys) with method and the form pairs name, value, ...
         /// </summary>
         static JObject Call(string method, params string[] form)
         {
             var body = "method=" + method;
             for (int i = 0; i < form.Length; i += 2) body += "&" + form[i] + "=" + HttpUtility.UrlEncode(form[i + 1]);
-            return JObject.Parse(Site.Call(new AjaxService(), "Base/Ajax.ashx", "", body));
+            return JObject.Parse(Site.Call(new AjaxService(), "BaseAjax.ashx", "", body));
         }
 
         static JObject Sys(string method, params string[] form)
         {
             var body = "";
             for (int i = 0; i < form.Length; i += 2) body += "&" + form[i] + "=" + HttpUtility.UrlEncode(form[i + 1]);
-            return JObject.Parse(Site.Call(new AjaxSysService(), "Base/AjaxSys.ashx", "clazz=SysService&method=" + method, body));
+            return JObject.Parse(Site.Call(new AjaxSysService(), "BaseAjaxSys.ashx", "clazz=SysService&method=" + method, body));
         }
 
         static void Login(string name, string password)
         {
             Site.Session = null;
-            Site.Request("Base/Ajax.ashx");
+            Site.Request("BaseAjax.ashx");
             Assert.Equal(Lanrotec.Core.LoginResultFlag.Success, AccountState.Login(name, password).Flag);
         }
 
@@ -126,12 +126,12 @@ namespace Lanrotec.Tests.BaseCenter
         static void RegistrationInSite()
         {
             Login("admin", "admin");
-            Assert.Equal("true", Site.Call(new AjaxService(), "Base/Ajax.ashx", "", "method=SettingService/get_RegistUserNeedAudit"));
+            Assert.Equal("true", Site.Call(new AjaxService(), "BaseAjax.ashx", "", "method=SettingService/get_RegistUserNeedAudit"));
             var r = Call("UserService/Regist", "data", "{\"LoginName\":\"zhao\",\"Password\":\"pw\"}");
             Assert.Equal("注册成功，请耐心等待审核", (string)r["msg"]);
             Assert.Equal("已经存在此账户", (string)Call("UserService/Regist", "data", "{\"LoginName\":\"zhao\"}")["msg"]);
             Site.Session = null;
-            Site.Request("Base/Ajax.ashx");
+            Site.Request("BaseAjax.ashx");
             Assert.Equal(Lanrotec.Core.LoginResultFlag.AccountWaitAudit, Lanrotec.Box.Core.AccountState.Login("zhao", "pw").Flag);
         }
 
@@ -167,21 +167,21 @@ namespace Lanrotec.Tests.BaseCenter
         public void CallsNeedALoginAndThePassRight() { Site.Run(PassInSite); }
         static void PassInSite()
         {
-            Site.Request("Base/Ajax.ashx");
+            Site.Request("BaseAjax.ashx");
             Assert.Equal(RealAjaxService.GetNoLoginMessage(), (string)Call("RoleService/RuleNames")["msg"]);
             Login("admin", "admin");
             NewUser("sun", ConstantBase.NormalUser);
             Login("sun", "pw");
             Assert.True((bool)Call("RoleService/RuleNames")["success"]);
             Assert.Equal(RealAjaxService.GetNoPassMessage(), (string)Call("RoleService/Delete", "id", ConstantBase.NormalUser)["msg"]);
-            Assert.Equal(RealAjaxService.GetNoPassMessage(), (string)JObject.Parse(Site.Call(new AjaxSysService(), "Base/AjaxSys.ashx", "clazz=RoleService&method=Delete"))["msg"]);
+            Assert.Equal(RealAjaxService.GetNoPassMessage(), (string)JObject.Parse(Site.Call(new AjaxSysService(), "BaseAjaxSys.ashx", "clazz=RoleService&method=Delete"))["msg"]);
         }
 
         [Fact]
         public void UserRegisteredThroughTheSystemInterfaceLogsInToTheBox() { Site.Run(SysRegistrationInSite); }
         static void SysRegistrationInSite()
         {
-            Site.Request("Base/AjaxSys.ashx");
+            Site.Request("BaseAjaxSys.ashx");
             var init = Sys("RegistInit", "LogonName", "qian")["data"];
             Assert.Equal("qian", (string)init["logonname"]);
             Assert.Contains("默认组织", init["officelist"].Select(o => (string)o["officename"]));
@@ -208,7 +208,7 @@ namespace Lanrotec.Tests.BaseCenter
             Assert.Equal(DatabaseFixture.AdminId, AccountState.CurrentUserId);
             MyContext.PluginManager.Add(typeof(ScriptPlugin).Assembly.Location);
             MyContext.PluginManager.LoadAssemblys();
-            Assert.Equal("plugins[\"test\"] = \"测试插件\";\n", Site.Call(new AjaxService(), "Base/Ajax.ashx", "", "method=PluginService/Load"));
+            Assert.Equal("plugins[\"test\"] = \"测试插件\";\n", Site.Call(new AjaxService(), "BaseAjax.ashx", "", "method=PluginService/Load"));
             Lanrotec.BaseCenter.Web.Global.Application_Start();
             Lanrotec.Core.ApplicationModule.Start();
             Assert.Empty(MyContext.PluginManager.Plugins);
