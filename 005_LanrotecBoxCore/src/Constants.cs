@@ -46,6 +46,14 @@ namespace Lanrotec.Box.Core
 
     }
 
+    /// <summary>
+    /// 返回给客户端的消息
+    /// </summary>
+    public static class Res
+    {
+        public const string ID_DOES_NOT_EXIST = "ID不存在";
+    }
+
     public static class DataTypes
     {
         public const string Share = "Share";

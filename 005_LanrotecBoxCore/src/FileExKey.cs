@@ -14,4 +14,13 @@ namespace Lanrotec.Box.Core
         public const string OpenMessage = "OpenMessage";
         public const string DirUploadMessage = "DirUploadMessage";
     }
+
+    /// <summary>
+    /// 文件的链接类的附属信息：所在空间的路径，分享的链接
+    /// </summary>
+    public static class LinkableTypes
+    {
+        public const string SpacePath = "SpacePath";
+        public const string ShareLink = "ShareLink";
+    }
 }

@@ -1,6 +1,5 @@
 using System;
 using System.Data.Common;
-using System.Data.Entity.Core.Objects.SqlClient;
 using System.Linq;
 using System.Web;
 using Lanrotec.Box.Core;
@@ -13,7 +12,7 @@ namespace Lanrotec.Box.ClientServices {
   public class SpaceFileCService : SpaceFileService {
 
     public new static ActionResult GetAll() {
-      using (var db = DBBox) {
+      using (var db = NewDB) {
         var spaceId = SpaceCenter.CurrentSpaceId;
         var q = db.SpaceFile.Where(uf => uf.SpaceID == spaceId);
         var parentId = Request["parentId"];

@@ -70,6 +70,9 @@ namespace Lanrotec.Box.Services {
                 storeId = db.File.Where(f => f.Id == id)
                     .Select(f => f.StoreId)
                     .First();
+                // 存储中的文件一并删除
+                var path = db.File.Where(f => f.Id == id).Select(f => f.Path).First();
+                if (!string.IsNullOrEmpty(path) && System.IO.File.Exists(path)) System.IO.File.Delete(path);
                 // Deletes in the database as one set-based statement without loading the entity;
                 // the store id must be read first because the row is gone afterwards.
                 db.File.Where(f => f.Id == id).Delete();

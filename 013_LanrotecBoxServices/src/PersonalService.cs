@@ -1,6 +1,6 @@
 using Lanrotec.Box.Core;
 using Lanrotec.Box.Core.Configuration;
-using Lanrotec.Box.Core.MyContext;
+using static Lanrotec.Box.Core.MyContext;
 using Lanrotec.Core;
 using Lanrotec.Core.IO;
 using System;

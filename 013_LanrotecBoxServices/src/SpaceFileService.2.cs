@@ -20,7 +20,7 @@ namespace Lanrotec.Box.Services
                 string action = Request["action"];
                 var key = (RForm["key"] ?? "").Trim(new char[] { ',', ';' }).Trim();
                 var tag = (RForm["tag"] ?? "").Trim(new char[] { ',', ';' }).Trim();
-                data = ApplyScope(data, !string.IsNullOrEmpty(key) || !string.IsNullOrEmpty(tag));
+                data = GetSourceQuery(data, !string.IsNullOrEmpty(key) || !string.IsNullOrEmpty(tag));
                 string type = Request["type"];
                 if (!string.IsNullOrEmpty(type) && type != "all")
                 {
@@ -58,7 +58,7 @@ namespace Lanrotec.Box.Services
                     {
                         // Wrapping both the stored value and the tag in commas makes the tag match
                         // only a whole list entry. For example, ",a,bc," does not contain ",b,".
-                        data = data.Where(it => db.SpaceFileEx.Any(ex => ex.SpaceFileId == it.Id && ex.Type == "User" && ("," + ex.Value + ",").Contains("," + tag + ",")));
+                        data = data.Where(it => db.SpaceFileEx.Any(ex => ex.SpaceFileId == it.Id && ex.Type == FileExKey.Tags && ("," + ex.Value + ",").Contains("," + tag + ",")));
                     }
                 }
                 // The total is counted before ordering and paging, so it covers every filtered row

@@ -38,12 +38,12 @@ namespace Lanrotec.Box.Services
                     // mode lists only entries without it.
                     case _entry:
                         q = from store in q
-                            where ((int)FileStates.Delete & (int)store.State) != 0
+                            where ((int)FileState.Deleted & (int)store.State) != 0
                             select store;
                         break;
                     default:
                         q = from store in q
-                            where ((int)FileStates.Delete & (int)store.State) == 0
+                            where ((int)FileState.Deleted & (int)store.State) == 0
                             select store;
                         break;
                 }
@@ -100,10 +100,8 @@ namespace Lanrotec.Box.Services
                 }
                 var items = q;
                 var parentId = Request["parentId"];
-                // A parentId with no '-' in it, like an empty one, lists the top level, where
-                // ParentId is null.
-                if (string.IsNullOrEmpty(parentId)
-                    || !parentId.Contains('-'))
+                // An empty parentId lists the top level, where ParentId is null.
+                if (string.IsNullOrEmpty(parentId))
                 {
                     items = from store in items
                             where store.ParentId == null

@@ -10,7 +10,7 @@ using Lanrotec.Box.Core;
 
 namespace Lanrotec.Box.Services
 {
-    public class SpaceFileService : ServiceBase
+    public partial class SpaceFileService : ServiceBase
     {
         /// <summary>
         /// Unfinished uploads are the current user's files whose declared Size is larger than the
@@ -31,7 +31,7 @@ namespace Lanrotec.Box.Services
         }
         public static ActionResult Delete()
         {
-            var ids = (RForm["ids"] ?? "").Split(',');
+            var ids = (RForm["ids"] ?? "").Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
             if (ids.Length == 0)
             {
                 return ActionResult.Faild("未选择文件。");
@@ -45,7 +45,7 @@ namespace Lanrotec.Box.Services
                 // the current space are changed.
                 db.SpaceFile.Where(m => ids.Contains(m.Id) && m.SpaceID == SpaceCenter.CurrentSpaceId).Update(m => new SpaceFile
                 {
-                    State = m.State | (int)Lanrotec.Box.State.Deleted
+                    State = m.State | (int)FileState.Deleted
                 });
 
                 FolderCenter.UpdateSize(folders);
@@ -56,7 +56,7 @@ namespace Lanrotec.Box.Services
         #region Move
         public static ActionResult Move()
         {
-            var ids = (RForm["ids"] ?? "").Split(',');
+            var ids = (RForm["ids"] ?? "").Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
             if (ids.Length == 0)
             {
                 return ActionResult.Faild();
@@ -71,13 +71,18 @@ namespace Lanrotec.Box.Services
             CheckAuth(ids);
             using (var db = NewDB)
             {
+                // 文件夹不能移到它自己或它的子文件夹中
+                if (parentId != null && DBFuns.GetFileParentIds(db, parentId, true, true).Any(p => ids.Contains(p)))
+                {
+                    return ActionResult.Faild("不能把文件夹移到它自己或它的子文件夹中");
+                }
+                // 原来的上级在移动前取出
+                var folders = db.SpaceFile.Where(m => ids.Contains(m.Id)).Select(m => m.ParentId).ToList();
                 db.SpaceFile.Where(m => ids.Contains(m.Id)).Update(m => new SpaceFile
                 {
                     ParentId = parentId,
                 });
 
-
-                var folders = db.SpaceFile.Where(m => ids.Contains(m.Id)).Select(m => m.ParentId).ToList();
                 folders.Add(parentId);
                 FolderCenter.UpdateSize(folders.ToArray());
 
@@ -136,9 +141,9 @@ namespace Lanrotec.Box.Services
             // "~" is then appended to the code to carry that marker into the open URL.
             bool temp = id.EndsWith(Box.Data.Const.TargetV2FileKey);
 
-            string fetchCode = FetchCodeService.GetCanDownloadFetchCode(temp ? id.TrimEnd(Box.Data.Const.TargetV2FileKey) : id);
+            string fetchCode = FetchCodeService.GetCanDownloadFetchCode(new[] { temp ? id.TrimEnd(Box.Data.Const.TargetV2FileKey) : id });
             fetchCode += temp ? "~" : "";
-            HttpContext.Current.Response.Redirect(OpenService.GetOpenUrl(fetchCode, new[] { id }));
+            HttpContext.Current.Response.Redirect(OpenService.GetOpenUrl(false, fetchCode, id));
         }
         #endregion
 

@@ -11,7 +11,7 @@ namespace Lanrotec.Box.Services
     using System.Runtime.CompilerServices;
     using System.Web;
 
-    public class SpaceFileService : ServiceBase
+    public partial class SpaceFileService : ServiceBase
     {
         /// <summary>
         /// 下载接口/api/download/{id}
@@ -46,7 +46,7 @@ namespace Lanrotec.Box.Services
             var id = ids[0];
 
             string fetchCode = null;
-            var serialNumber = FetchCodeService.GetCanDownloadFetchCode(id.TrimEnd(IdSuffix.SpaceFile), ref fetchCode);
+            var serialNumber = FetchCodeService.GetCanDownloadFetchCode(new[] { ExString.TrimEnd(id, IdSuffix.SpaceFile) }, ref fetchCode);
 
             var downloadUrl = DownloadService.GetDownloadUrl(serialNumber, id, fetchCode);
 
@@ -67,7 +67,7 @@ namespace Lanrotec.Box.Services
 
             using (var db = NewDB)
             {
-                var file = db.SpaceFileEx.FirstOrDefault(exFile => exFile.SpaceFileId == id && exFile.Type == SpaceFileEx.TypeSummary);
+                var file = db.SpaceFileEx.FirstOrDefault(exFile => exFile.SpaceFileId == id && exFile.Type == FileExKey.Summary);
 
                 if (file != null)
                 {
@@ -76,9 +76,8 @@ namespace Lanrotec.Box.Services
                 }
                 else
                 {
-                    db.SpaceFileEx
-                        .Where(exFile => exFile.SpaceFileId == id && exFile.Type == SpaceFileEx.TypeSummary)
-                        .Update(exFile => new SpaceFileEx { Value = summary });
+                    db.SpaceFileEx.AddObject(new SpaceFileEx { SpaceFileId = id, Type = FileExKey.Summary, Value = summary });
+                    db.SaveChanges();
                 }
 
                 return ActionResult.Success();
@@ -88,7 +87,7 @@ namespace Lanrotec.Box.Services
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static ActionResult Rename()
         {
-            var ids = (RForm["ids"] ?? "").Split(',');
+            var ids = (RForm["ids"] ?? "").Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
 
             if (ids.Length == 0)
                 return ActionResult.Faild("请给要改名的文件提供ID");
@@ -106,7 +105,7 @@ namespace Lanrotec.Box.Services
             {
                 var files = db.SpaceFile.Where(f => ids.Contains(f.Id));
 
-                var ids2 = files.Select(f => new { f.Id, f.Name, f.Extension, f.Type }).ToArray();
+                var ids2 = files.Select(f => new { f.Id, f.Name, f.Extension, f.Type, f.ParentId }).ToArray();
 
                 var fs = ids2.ToDictionary(f => f.Id, f => f);
 
@@ -131,11 +130,11 @@ namespace Lanrotec.Box.Services
                         var nameCurrent = f.Name;
                         var exCurrent = f.Extension;
 
-                        var v = f.Type == SpaceFileType.Folder ? name : nameCurrent == name + exCurrent ? name + ex : name; // 如果文件名相同
+                        var v = f.Type == (int)FileTypes.Folder ? name : nameCurrent == name + exCurrent ? name + ex : name; // 如果文件名相同
 
-                        while (db.SpaceFile.Any(file => file.SpaceID == CurrentSpaceId && file.Id != id && file.ParentId == f.Id && file.Name == v))
+                        while (db.SpaceFile.Any(file => file.SpaceID == SpaceCenter.CurrentSpaceId && file.Id != id && file.ParentId == f.ParentId && file.Name == v))
                         {
-                            v = f.Type == SpaceFileType.Folder ? $"{name}" + (number++).ToString() : nameCurrent == name + exCurrent ? $"{nameWithoutEx}(" + (number++).ToString() + $"){ex}" : $"{name}[" + (number++).ToString() + "]";
+                            v = f.Type == (int)FileTypes.Folder ? $"{name}" + (number++).ToString() : nameCurrent == name + exCurrent ? $"{nameWithoutEx}(" + (number++).ToString() + $"){ex}" : $"{name}[" + (number++).ToString() + "]";
                         }
 
                         save(id, v);

@@ -21,7 +21,7 @@ namespace Lanrotec.Box.Services
                 // Tags and summary are looked up as subqueries in the same query; when no matching
                 // row exists, each comes back null rather than failing.
                 var item = db.SpaceFile.Where(m => m.Id == id)
-                    .Select(m => new { m.Time, m.Size, m.Type, Tags = db.SpaceFileEx.Where(x => x.SpaceFileId == m.Id && x.Type == SpaceFileEx.TagsType).Select(x => x.Value).FirstOrDefault(), Summary = db.SpaceFileEx.Where(x => x.SpaceFileId == m.Id && x.Type == SpaceFileEx.SummaryType).Select(x => x.Value).FirstOrDefault() })
+                    .Select(m => new { m.Time, m.Size, m.Type, Tags = db.SpaceFileEx.Where(x => x.SpaceFileId == m.Id && x.Type == FileExKey.Tags).Select(x => x.Value).FirstOrDefault(), Summary = db.SpaceFileEx.Where(x => x.SpaceFileId == m.Id && x.Type == FileExKey.Summary).Select(x => x.Value).FirstOrDefault() })
                     .FirstOrDefault();
 
                 // An id with no stored item returns the failure reply before any fields are read.
@@ -35,12 +35,11 @@ namespace Lanrotec.Box.Services
                 result.tags = item.Tags;
                 result.summary = item.Summary;
 
-                // A folder is stored with the same type value as FileTypes.AllFile, so only items
-                // of that type get the two child counts; every other item omits fileCount and
-                // folderCount from the reply.
-                if (result.type == ExObject.ToInt(FileTypes.AllFile))
+                // Only folders (FileTypes.Folder) get the two child counts; every other item omits
+                // fileCount and folderCount from the reply.
+                if (result.type == ExObject.ToInt(FileTypes.Folder))
                 {
-                    var folderType = ExObject.ToInt(FileTypes.AllFile);
+                    var folderType = ExObject.ToInt(FileTypes.Folder);
 
                     // The counts cover direct children only, by ParentId; deeper descendants are
                     // not included, and any child whose type differs from the folder type counts

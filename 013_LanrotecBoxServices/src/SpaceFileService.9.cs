@@ -6,9 +6,7 @@ using Lanrotec.Core;
 using System.Data.Entity;
 using Lanrotec.Core.IO;
 using System.Data.Entity.Core.Objects;
-using Lanrotec.Box.FileConverters;
 using EntityFramework.Extensions;
-using System.IO.Compression;
 using System.Runtime.CompilerServices;
 
 namespace Lanrotec.Box.Services
@@ -36,10 +34,22 @@ namespace Lanrotec.Box.Services
             }
         }
 
+        /// <summary>
+        /// 检查当前用户能否操作这些文件：都须在当前空间中，否则抛出异常；没有给出文件时不检查
+        /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static void CheckAuth(params string[] fileIds)
         {
-
+            if (fileIds == null || fileIds.Length == 0)
+                return;
+            var spaceId = SpaceCenter.CurrentSpaceId;
+            using (var db = NewDB)
+            {
+                var found = db.SpaceFile.Where(f => fileIds.Contains(f.Id) && f.SpaceID == spaceId).Select(f => f.Id).ToArray();
+                var errs = fileIds.Except(found).ToArray();
+                if (errs.Length > 0)
+                    throw new MessageException($"【{string.Join(",", errs)}】没有权限或不存在，操作无效。");
+            }
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

@@ -68,9 +68,12 @@ namespace Lanrotec.Box.Core.Configuration {
             get { return Get("sys", "setting", "org-logo"); }
             set { Set("sys", "setting", "org-logo", value); }
         }
+        /// <summary>
+        /// 当前用户的头像（usr/icon/用户编号）
+        /// </summary>
         public static string MyIcon {
-            get { return Get("sys", "setting", "myicon"); }
-            set { Set("sys", "setting", "myicon", value); }
+            get { return GetUserIcon(ServiceBase.CurrentUserId, false); }
+            set { Set("usr", "icon", ServiceBase.CurrentUserId, value); }
         }
         /// <summary>
         /// Falls back to the default image only when no icon entry exists, not when it is empty.
@@ -82,9 +85,7 @@ namespace Lanrotec.Box.Core.Configuration {
             string javaScript= Get("usr", "sign", userId);
             if (string.IsNullOrWhiteSpace(javaScript))
                 return null;
-            // Wraps the stored script as a function expression body, e.g. "a()" becomes
-            // "function(){a()}".
-            return "function(){"+javaScript+"}";
+            return javaScript;
         }
         public static void SetUserSign(string userId, string sign) {
             Set("usr", "sign", userId,sign);
