@@ -46,7 +46,7 @@ namespace Lanrotec.Box.Services
                 {
                     data = data.Where(it => it.ShareCount > 0);
                 }
-                // Key and tag filter only when no action is given, yet ApplyScope already saw them
+                // Key and tag filter only when no action is given, yet GetSourceQuery already saw them
                 // above.
                 if (string.IsNullOrEmpty(action))//search
                 {

@@ -154,8 +154,9 @@ namespace Lanrotec.Tests.Files
             Call("SpaceFileExService", "SetTags", "&fileId=" + g.Id, "Tags=红");
             Call("SpaceFileExService", "SetTags", "&fileId=" + f.Id, "Tags=红,蓝");
             Call("SpaceFileExService", "SetSummary", "&fileId=" + f.Id, "summary=摘要");
+            Call("SpaceFileService", "SetSummary", "&id=" + g.Id, "summary=二");
             var info = Call("SpaceFileService", "GetInfo", "", "id=" + f.Id)["data"];
-            Assert.Equal(new[] { "红,蓝", "摘要" }, new[] { (string)info["tags"], (string)info["summary"] });
+            Assert.Equal(new[] { "红,蓝", "摘要", "二" }, new[] { (string)info["tags"], (string)info["summary"], (string)Call("SpaceFileService", "GetInfo", "", "id=" + g.Id)["data"]["summary"] });
             var tags = Call("TagService", "PageData", "&start=0&limit=10")["rows"];
             Assert.Equal(new[] { "红:2", "蓝:1", "绿:0" }, tags.Select(t => t["name"] + ":" + t["count"]).ToArray());
             Assert.Equal(new[] { "红", "蓝" }, Call("TagService", "GetRecommend")["data"]["used"].Select(t => (string)t).ToArray());
