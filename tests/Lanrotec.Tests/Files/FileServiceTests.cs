@@ -160,6 +160,10 @@ namespace Lanrotec.Tests.Files
             var tags = Call("TagService", "PageData", "&start=0&limit=10")["rows"];
             Assert.Equal(new[] { "红:2", "蓝:1", "绿:0" }, tags.Select(t => t["name"] + ":" + t["count"]).ToArray());
             Assert.Equal(new[] { "红", "蓝" }, Call("TagService", "GetRecommend")["data"]["used"].Select(t => (string)t).ToArray());
+            Call("TagService", "Save", "", "TagName=紫&TypeName=色");
+            Assert.Equal(new[] { "紫" }, Names(Call("TagService", "PageData0", "", "TypeName=色")));
+            Call("TagService", "Delete", "", "TagName=紫");
+            Assert.Empty(Names(Call("TagService", "PageData0", "", "TypeName=色")));
             Assert.Equal(new[] { "t.doc" }, Names(Call("SpaceFileService", "PageData", "&start=0&limit=10", "tag=蓝")));
             // open in the browser, and the upload rule of a folder
             Assert.Equal("OpenMessage 操作成功", (string)Call("SpaceFileExService", "SetOpenMessage", "&id=" + f.Id, "msg=open")["msg"]);
