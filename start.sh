@@ -14,6 +14,7 @@ fi
 ./db.sh
 mkdir -p /var/lib/lanrotec/store /var/lib/lanrotec/mail /var/lib/lanrotec/run
 dotnet build web/Lanrotec.Web.csproj -v q -nologo
+dotnet build stubs/SmsGateway -v q -nologo
 run=/var/lib/lanrotec/run
 [ -f $run/nginx.pid ] && nginx -c $run/nginx.conf -s stop 2>/dev/null || true
 pkill -f "fastcgi-mono-server4.*$root/web" 2>/dev/null || true
@@ -43,5 +44,10 @@ CONF
 MONO_IOMAP=all nohup fastcgi-mono-server4 --applications=/:$root/web --socket=tcp:127.0.0.1:9000 \
   --logfile=$run/fastcgi.log --printlog > $run/fastcgi.out 2>&1 &
 nginx -c $run/nginx.conf
+# the SMS gateway stand-in, at the address the site's setting SMSApiUrl names; messages in /var/lib/lanrotec/sms
+[ -f $run/sms.pid ] && kill $(cat $run/sms.pid) 2>/dev/null || true
+sms=$(sed -n 's/.*key="SMSApiUrl" value="\([^"]*\)".*/\1/p' web/web.config)
+nohup mono stubs/SmsGateway/bin/Debug/net48/SmsGateway.exe "$sms" /var/lib/lanrotec/sms/messages.txt > $run/sms.out 2>&1 &
+echo $! > $run/sms.pid
 for i in $(seq 1 60); do curl -s -o /dev/null -w "%{http_code}" http://127.0.0.1:8080/Ajax.ashx | grep -q 200 && break; sleep 1; done
 echo "Lanrotec Box: http://127.0.0.1:8080/"

@@ -23,6 +23,10 @@ namespace Lanrotec.Box.Data
         public virtual string Type { get; set; }
         public virtual string FollowId { get; set; }
         public virtual string Url { get; set; }
+        /// <summary>
+        /// 办理主体：主办的处理人(WorkTarget.Id)
+        /// </summary>
+        public virtual string MainTargetId { get; set; }
 
         public virtual ICollection<WorkAttachment> fBox_WorkAttachment
         {

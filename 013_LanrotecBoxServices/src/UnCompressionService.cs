@@ -21,8 +21,8 @@ namespace Lanrotec.Box.Services
         /// <returns></returns>
         public static Lanrotec.Core.Ajax.ActionResult GetUnCompressionInfo()
         {
-           // Currently returns null to the caller; no archive information is produced.
-           return null;
+           var un = GetUnCompression(Request["id"]);
+           return Lanrotec.Core.Ajax.ActionResult.Success(new { id = un.FileId, toId = un.ToPath, size = un.UnCompressionSize, progress = un.UnCompressionProgress, msg = un.Msg });
         }
 
 
@@ -32,10 +32,9 @@ namespace Lanrotec.Box.Services
         /// <returns></returns>
         public static Lanrotec.Core.Ajax.ActionResult UnCompression()
         {
-            
-            // Currently returns null without unpacking anything, so callers must handle a null
-            // result.
-            return null;
+            // id 为空间中的 zip 文件，toId 为解压到的文件夹；解压在后台进行，进度由 GetUnCompressionInfo 取
+            var un = UnCompression(Request["id"], Request["toId"], Request["password"]);
+            return Lanrotec.Core.Ajax.ActionResult.Success(new { id = un.FileId, toId = un.ToPath, size = un.CompressionSize, progress = un.UnCompressionProgress });
         }
 
 

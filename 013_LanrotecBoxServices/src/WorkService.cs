@@ -1,16 +1,18 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
-using System.Data;
-using System.Data.Entity;
 using System.Linq;
-using System.Linq.Expressions;
 using Lanrotec.Box.Core;
+using Lanrotec.Box.Core.Configuration;
 using Lanrotec.Box.Data;
 using Lanrotec.Core;
 using Lanrotec.Core.Ajax;
 
 namespace Lanrotec.Box.Services
 {
+    /// <summary>
+    /// 任务：Work 为任务，WorkTarget 为各处理人(分派、接收处理、完成、查看)，WorkAttachment 为附件(空间文件)
+    /// </summary>
     public class WorkService : WorkServiceBase
     {
 
@@ -18,112 +20,98 @@ namespace Lanrotec.Box.Services
 
         public static PageResult Inbox()
         {
-            return ExecutePageResult((pr) =>
+            using (var db = NewDB)
             {
-                using (var db = new BoxDataEntities())
-                {
-                    //处理中
-                    var inbox = db.GetWorkInbox(UserId).Select(o => new
-                    {
-                        name = (o.ProcessUserName ?? o.PlanUserName),
-                        userId = (o.ProcessUserId ?? o.PlanUserId),
-                        flowId = o.FlowType,
-                        title = o.Title ?? "无标题",
-                        start = o.RecTime,
-                        flowName = o.FlowName,
-                        flowNO = o.FlowNO,
-                        operateType = o.SubFlowType,
-                        time = o.PlanStartTime,
-                        shared = o.IsProcessorShared,
-                        workProcessID = o.WorkProcessID
-                    });
-                    pr.Data = inbox;
-                }
-            });
+                //收到的任务
+                return new PageResult(GetInbox(db, false));
+            }
 
         }
 
         public static ActionResult GetAssignToMeWork()
         {
-            return ExecuteResult((rd) =>
+            using (var db = NewDB)
             {
-
-                using (var db = new BoxDataEntities())
-                {
-                    var inbox = (from workprocess in db.RoutineWorkInbox
-                                 where workprocess.ProcessUserID == UserId
-                                 select new
-                                 {
-                                     workProcessID = workprocess.WorkProcessID,
-                                     title = workprocess.WorkTitle,
-                                     name = workprocess.ProcessUserName ?? workprocess.PlanUserName,
-                                     userId = workprocess.ProcessUserID ?? workprocess.PlanUserID,
-                                     flowId = workprocess.WFFlowType,
-                                     flowName = workprocess.WFFlowNodeName,
-                                     flowNO = workprocess.WFFlowNO,
-                                     start = workprocess.FlowInitDate,
-                                     operateType = workprocess.WFFlowOperateType,
-                                     time = workprocess.EndTime,
-                                     shared = workprocess.IsProcessorShared ?? false
-                                 }).ToList();
-
-
-                    rd.SetData("data", inbox);
-                }
-            });
+                //未完成的任务
+                return ActionResult.Success(GetInbox(db, true));
+            }
         }
 
+        private static IList GetInbox(BoxDataEntities db, bool undone)
+        {
+            var user = CurrentUserId;
+            return (from o in db.WorkTarget
+                    join w in db.Work on o.WorkId equals w.Id
+                    join u in db.User on w.CreatorId equals u.Id
+                    where o.UserId == user && (!undone || o.CompleteTime == null)
+                    orderby o.AssignTime descending
+                    select new
+                    {
+                        name = u.NickName,
+                        userId = w.CreatorId,
+                        flowId = w.Type,
+                        title = w.Title ?? "无标题",
+                        start = o.AssignTime,
+                        flowNO = w.FlowNO,
+                        time = w.ProposalCompleteTime,
+                        workId = w.Id,
+                        workProcessID = o.Id,
+                        read = o.TargetViewTime != null,
+                        receiveTime = o.ReceiveTime,
+                        completeTime = o.CompleteTime
+                    }).ToList();
+        }
+
+        /// <summary>
+        /// state 为 WorkStateFilter.Processing 时开始处理，为 Completed 时完成
+        /// </summary>
         public static ActionResult ProcessWork()
         {
-            return ExecuteResult(rd =>
+            using (var db = NewDB)
             {
-                using (var db = new BoxDataEntities())
+                var id = Request["id"];
+                var state = Parser.ToInt(Request["state"]);
+                var user = CurrentUserId;
+
+                var work = db.WorkTarget.FirstOrDefault(o => o.Id == id && o.UserId == user);
+                if (work == null)
                 {
-                    var id = Request["id"];
-                    var state = GetParameterValue<int>("state");
-
-                    WorkProcessManager.ProcessWork(id, UserId, state);
-                    rd.AddMessage("处理成功");
-
+                    return ActionResult.Faild("待办工作不存在");
                 }
-            });
+                if (work.ReceiveTime == null)
+                    work.ReceiveTime = DateTime.Now;
+                work.LastUpdateTime = DateTime.Now;
+                SetWorkReceiveReaded(db, id, user, state == (int)WorkStateFilter.Completed);
+                return ActionResult.Success("处理成功");
+            }
 
         }
 
         public static ActionResult InboxDelete()
         {
-            return ExecuteResult(rd =>
+            using (var db = NewDB)
             {
-                using (var db = new BoxDataEntities())
-                {
-                    var id = Request["id"];
+                var id = Request["id"];
 
-                    var work = db.WorkProcess
-                                 .Where(o => o.ProcessID == id)
-                                 .FirstOrDefault();
-                    if (work == null)
-                    {
-                        rd.AddError("待办工作不存在");
-                    }
-                    else if (work.ProcessUserID != UserId)
-                    {
-                        rd.AddError("没有权限操作");
-                    }
-                    else
-                    {
-                        if (work.DeleteState == 1 || work.DeleteState == 3)
-                        {
-                            db.WorkProcess.Remove(work);
-                            rd.AddMessage("删除成功");
-                        }
-                        else
-                        {
-                            rd.AddError("工作状态未完成,不能删除");
-                        }
-                        db.SaveChanges();
-                    }
+                var work = db.WorkTarget
+                             .Where(o => o.Id == id)
+                             .FirstOrDefault();
+                if (work == null)
+                {
+                    return ActionResult.Faild("待办工作不存在");
                 }
-            });
+                else if (work.UserId != CurrentUserId)
+                {
+                    return ActionResult.Faild("没有权限操作");
+                }
+                else if (work.CompleteTime == null)
+                {
+                    return ActionResult.Faild("工作状态未完成,不能删除");
+                }
+                db.DeleteObject(work);
+                db.SaveChanges();
+                return ActionResult.Success("删除成功");
+            }
 
 
         }
@@ -131,50 +119,24 @@ namespace Lanrotec.Box.Services
         #endregion
 
         #region 提醒
+        /// <summary>
+        /// 流水号：当天日期 + 序号(至少4位)，最后发出的流水号存在配置 FlowNO 中
+        /// </summary>
         public static string NewFlowNO(BoxDataEntities db)
         {
             string nextNO = string.Empty;
             string prefix = string.Empty;
             int nextNum = 0;
             int len = 0;
-            var flow = @"
-create table #t(前缀  nvarchar(30),流水长度 int)
-insert into #t
-SELECT TOP 1 前缀 = REPLACE(
-          REPLACE(
-              flowNumberRule,
-              '{yyyyMMdd}',
-              convert(varchar, getdate(), 112)
-          ),
-          '{n+}',
-          ''
-      ),
-      LEN(flowNumber) - LEN(
-                            REPLACE(
-                                REPLACE(
-                                    flowNumberRule,
-                                    '{yyyyMMdd}',
-                                    convert(varchar, getdate(), 112)
-                                ),
-                                '{n+}',
-                                ''
-                            )
-                        ) 流水长度
+            prefix = DateTime.Now.ToString("yyyyMMdd");
 
-FROM dbo.SchemeInfor
-WHERE schemeType = '交换文件'
-ORDER BY CreateDate DESC;
-
-select top 1 前缀 from #t
-";
-            prefix = db.Database.SqlQuery<string>(flow).First();
-
-
-            var lastNo = db.FlowNumber
-                           .Where(o => o.FlowNo.StartsWith(prefix))
-                           .OrderByDescending(o => o.FlowNo)
-                           .Select(o => o.FlowNo)
-                           .FirstOrDefault();
+            var flow = db.Config.FirstOrDefault(o => o.For == ConfigFor.SoltaLix && o.Type == ConfigType.OA && o.Name == ConfigName.MaxFlowNO);
+            if (flow == null)
+            {
+                flow = new Config() { For = ConfigFor.SoltaLix, Type = ConfigType.OA, Name = ConfigName.MaxFlowNO };
+                db.Config.AddObject(flow);
+            }
+            var lastNo = flow.Value != null && flow.Value.StartsWith(prefix) ? flow.Value : null;
             if (lastNo == null)
             {
                 nextNum = 1;
@@ -186,59 +148,41 @@ select top 1 前缀 from #t
                 len = lastNo.Length - prefix.Length;
             }
 
-            nextNO = prefix + StringExtensions.CombinString("0", len - nextNum.ToString().Length) + nextNum.ToString();
+            nextNO = prefix + nextNum.ToString().PadLeft(len, '0');
+            flow.Value = nextNO;
+            db.SaveChanges();
 
             return nextNO;
         }
 
+        /// <summary>
+        /// start 与 end 之间到期(没有建议完成时间时按分派时间)的未完成任务
+        /// </summary>
         public static ActionResult MessageRemind()
         {
-            return ExecuteResult(rd =>
+            DateTime start, end;
+            if (!DateTime.TryParse(Request["start"], out start)) start = DateTime.MinValue;
+            if (!DateTime.TryParse(Request["end"], out end)) end = DateTime.MaxValue;
+            using (var db = NewDB)
             {
-                var start = StringExtensions.ToDateTime(Request["start"], MinDate);
-                var end = StringExtensions.ToDateTime(Request["end"], MaxDate);
-                using (var db = new BoxEntities())
-                {
-                    var msg = new List<Message>();
-                    var day = start.Date;
-                    var dayEnd = end.Date;
-                    for (; day <= dayEnd; day = day.AddDays(1))
+                var user = CurrentUserId;
+                var msgs = (from o in db.WorkTarget
+                            join w in db.Work on o.WorkId equals w.Id
+                            where o.UserId == user && o.CompleteTime == null
+                            select new { o.Id, w.Title, w.Type, w.Url, w.ProposalCompleteTime, o.AssignTime }).ToList()
+                    .Select(o => new Message
                     {
-                        AsyncExecute(() =>
-                        {
-                            var list = from o in db.Sch_Document(day, day, day, day)
-                                       select new Message
-                                       {
-                                           id = o.ScheduleID,
-                                           title = o.Title,
-                                           time = o.ScheduleTime,
-                                           type = "1",
-                                           url = "Meet/Meet.aspx?id=" + o.ScheduleID,
-                                           important = 0
-                                       };
-                            msg.AddRange(list);
-                        });
-
-                    }
-
-
-                    var msgs = db.GetWorkInbox(UserId).Select(o => new Message
-                    {
-                        id = o.WorkProcessID,
+                        id = o.Id,
                         title = o.Title,
-                        type = o.SubFlowType + "," + o.FlowType,
-                        important = o.Important ?? 0,
-                        time = (DateTime)(o.PlanStartTime),
-                        url = GetWorkDealUrl(o.FlowType, o.SubFlowType, o.AssistFlowInfo == null).Replace("{id}", o.WorkProcessID)
+                        type = o.Type,
+                        important = 0,
+                        time = o.ProposalCompleteTime ?? o.AssignTime,
+                        url = o.Url
                     });
-                    var message = msg.Union(msgs);
-                    var result = message.Where(o => o.time >= start && o.time <= end).ToArray();
+                var result = msgs.Where(o => o.time >= start && o.time <= end).ToArray();
 
-                    rd.AddData(result);
-                }
-
-
-            }, "get", false);
+                return ActionResult.Success(result);
+            }
 
         }
         #endregion
@@ -247,229 +191,142 @@ select top 1 前缀 from #t
 
         public static void SendNotify(string followId, string title, string url, bool reSendOnExists, string[] toUserIds)
         {
-            using (var db = new BoxDataEntities())
+            using (var db = NewDB)
             {
                 var msg = new Work()
                 {
-                    ID = Utils.NewId32("R"),
+                    Id = IdManager.GeneralId(),
                     FlowNO = "0",
-                    FlowType = "Notice",
-                    SubFlowType = GetMessageFlowType(),
+                    Type = "Notice",
                     Title = title,
                     Url = url,
-                    PlanUserID = UserId,
-                    PlanUserName = UserName,
-                    FollowID = followId,
-                    PlanUserOrgID = OUId,
-                    PlanUserOrgName = OUName
+                    CreatorId = CurrentUserId,
+                    FollowId = followId,
+                    CreateTime = DateTime.Now
                 };
+                var added = false;
                 foreach (var item in toUserIds)
                 {
-                    if (reSendOnExists || !db.WorkProcess.Any(o => o.FollowID == followId && o.ProcessUserID == item && o.FlowType == "Notice"))
+                    if (reSendOnExists || !db.WorkTarget.Any(o => o.UserId == item && db.Work.Any(w => w.Id == o.WorkId && w.FollowId == followId)))
                     {
-                        db.Work.Add(msg);
-                        var user = db.User.Where(o => o.Id == item).Select(o => new { name = o.Name, ouId = o.OUID, ouName = o.OUName }).FirstOrDefault();
-                        db.WorkProcess.Add(new WorkProcess()
-                        {
-                            ID = Utils.NewId32("R"),
-                            RecUnitID = user.ouId,
-                            RecUnitName = user.ouName,
-                            RecTime = DateTime.Now,
-                            ProcessUserID = item,
-                            ProcessUserName = user.name,
-                            WorKID = msg.ID,
-                            FollowID = followId,
-                            FlowType = msg.FlowType,
-                            SubFlowType = msg.SubFlowType,
-                            Title = msg.Title,
-                            PlanUserID = msg.PlanUserID,
-                            PlanUserName = msg.PlanUserName,
-                            PlanUserOrgID = msg.PlanUserOrgID,
-                            PlanUserOrgName = msg.PlanUserOrgName,
-                            Url = msg.Url,
-                            FlowNO = msg.FlowNO
-                        });
+                        if (!added)
+                            db.Work.AddObject(msg);
+                        added = true;
+                        db.WorkTarget.AddObject(NewTarget(msg.Id, item));
                     }
                 }
                 db.SaveChanges();
             }
+        }
+
+        private static WorkTarget NewTarget(string workId, string userId)
+        {
+            var now = DateTime.Now;
+            return new WorkTarget() { Id = IdManager.GeneralId(), WorkId = workId, UserId = userId, AssignTime = now, LastUpdateTime = now, CreatorViewTime = now };
         }
         #endregion
 
         #region 发件箱
         public static PageResult Outbox()
         {
-            return ExecutePageResult((rd) =>
+            using (var db = NewDB)
             {
-                using (var db = new BoxDataEntities())
-                {
-                    var user = UserId;
-                    var outbox = (from pro in db.WorkProcess
-                                  where pro.PlanUserID == user && (pro.DeleteState == 0 || pro.DeleteState == 1 || pro.DeleteState == 3)
-                                  orderby pro.RecTime descending
-                                  orderby pro.IsRead ascending
-                                  select new
-                                  {
-                                      name = pro.ProcessUserName ?? pro.PlanUserName,
-                                      userId = pro.ProcessUserID ?? pro.PlanUserID,
-                                      flowId = pro.FlowType,
-                                      title = pro.Title ?? "无标题",
-                                      start = pro.RecTime,
-                                      flowName = string.Empty,
-                                      flowNO = pro.FlowNO,
-                                      operateType = pro.SubFlowType,
-                                      time = pro.PlanStartTime,
-                                      shared = pro.IsProcessorShared,
-                                      workProcessID = pro.WorkProcessID,
-                                      read = pro.IsRead
-                                  }
-                      ).ToList();
+                var user = CurrentUserId;
+                var outbox = (from pro in db.WorkTarget
+                              join w in db.Work on pro.WorkId equals w.Id
+                              join u in db.User on pro.UserId equals u.Id
+                              where w.CreatorId == user
+                              orderby w.CreateTime descending
+                              select new
+                              {
+                                  name = u.NickName,
+                                  userId = pro.UserId,
+                                  flowId = w.Type,
+                                  title = w.Title ?? "无标题",
+                                  start = pro.AssignTime,
+                                  flowNO = w.FlowNO,
+                                  time = w.ProposalCompleteTime,
+                                  workId = w.Id,
+                                  workProcessID = pro.Id,
+                                  main = w.MainTargetId != null && w.MainTargetId == pro.Id,
+                                  read = pro.TargetViewTime != null,
+                                  receiveTime = pro.ReceiveTime,
+                                  completeTime = pro.CompleteTime
+                              }
+                  ).ToList();
 
-                    rd.Data = outbox;
-
-
-
-                }
-            });
+                return new PageResult(outbox);
+            }
         }
 
+        /// <summary>
+        /// 删除发出的任务(id 为任务)，连同各处理人与附件
+        /// </summary>
         public static ActionResult OutboxDelete()
         {
-            return ExecuteResult(rd =>
+            using (var db = NewDB)
             {
-                using (var db = new BoxDataEntities())
+                var id = Request["id"];
+                var pro = db.Work.Where(o => o.Id == id).FirstOrDefault();
+                var user = CurrentUserId;
+                if (pro == null)
                 {
-                    var id = Request["id"];
-                    var pro = db.WorkProcess.Where(o => o.WorkProcessID == id).FirstOrDefault();
-                    var user = UserId;
-                    if (pro == null)
-                    {
-                        rd.AddError("工作不存在");
-                    }
-                    else if (!(pro.DeleteState == 0 || pro.DeleteState == 1))
-                    {
-                        rd.AddError("工作已被删除");
-                    }
-                    else if (pro.PlanUserID != user)
-                    {
-                        rd.AddError("没有权限删除工作");
-                    }
-
-                    if (rd.IsSuccess)
-                    {
-                        if (pro.DeleteState == 0)
-                        {
-                            pro.DeleteState = 2;
-                            rd.AddMessage("删除成功");
-                        }
-                        else if (pro.DeleteState == 1)
-                        {
-                            pro.DeleteState = 3;
-                            rd.AddMessage("删除成功");
-                        }
-                    }
-
-                    db.SaveChanges();
+                    return ActionResult.Faild("工作不存在");
                 }
-            });
+                else if (pro.CreatorId != user)
+                {
+                    return ActionResult.Faild("没有权限删除工作");
+                }
+
+                db.WorkTarget.Where(o => o.WorkId == id).ToList().ForEach(db.DeleteObject);
+                db.WorkAttachment.Where(o => o.WorkId == id).ToList().ForEach(db.DeleteObject);
+                db.DeleteObject(pro);
+                db.SaveChanges();
+                return ActionResult.Success("删除成功");
+            }
         }
         #endregion
 
         #region 转交
+        /// <summary>
+        /// 把收到的任务(id)转交给 targets(用户Id 的 JSON 数组)，已是处理人的不再添加
+        /// </summary>
         public static ActionResult ReplyTarget()
         {
-            return ExecuteResult(rd =>
+            using (var db = NewDB)
             {
-                using (var db = new BoxDataEntities())
+                var id = Request["id"];
+                var user = CurrentUserId;
+                var targets = Parser.FromJson<string[]>(Request["targets"]);
+
+                var pro = (from o in db.WorkTarget
+                           where o.Id == id && o.UserId == user
+                           select o).FirstOrDefault();
+                if (pro == null)
                 {
-                    var id = Request["id"];
-                    var workProcessId = Request["workProcessId"];
-                    var targets = Parser.FromJson<string[]>(Request["targets"]);
-
-                    var pro = (from o in db.WorkProcess
-                               where o.WorkProcessID == id
-                               select o).FirstOrDefault();
-
-                    foreach (var item in targets)
-                    {
-                        if (String.IsNullOrEmpty(pro.RelationID) && pro.FlowType == "Send" && pro.SubFlowType == "Main")
-                            pro.RelationID = id;
-
-                        var _pro = db.WorkProcess.Where(o => o.WorkProcessID == pro.WorkProcessID).FirstOrDefault();
-
-                        string flowType;
-                        var isDelete = false;
-
-                        if (pro.FlowType == "Send")
-                        {
-                            flowType = "SendView";
-                        }
-                        //如果是查阅工作被归档
-                        else if (pro.FlowType == "View" && _pro == null)
-                        {
-                            flowType = "View";
-                            isDelete = true;
-                        }
-
-                        else
-                        {
-                            flowType = "View";
-                        }
-
-
-                        var newPro = new WorkProcess()
-                        {
-                            WorKID = pro.WorKID,
-                            FlowType = flowType,
-                            ProcessUserID = item,
-                            ProcessUserName = Request["userName"],
-                            postName = null,
-                            processOrder = null,
-                            RecTime = Now,
-                            ProcessStartTime = null,
-                            ProcessEndTime = null,
-                            DeleteState = 0,
-                            Extra = Parser.ToJson(new
-                            {
-                                AssistWorkId = workProcessId,
-                                PlanUserId = pro.PlanUserID,
-                                PlanUserName = pro.PlanUserName
-                            }),
-                            FollowID = pro.FollowID,
-                            ProcessTypeID = "个人办理",
-                            ProcessTypeName = "个人办理",
-                            RecUnitID = Request["unit"],
-                            RecUnitName = Request["unitName"],
-                            State = 3,
-                            Remind = false,
-                            RemindContent = null,
-                            RelationID = pro.WorkProcessID,
-                            HangUpContent = null,
-                            IsProcessorShared = false,
-                            IsTop = false,
-                            Title = pro.Title,
-                            WorkContent = pro.WorkContent,
-                            Url = pro.Url,
-                            PlanEndTime = null,
-                            PlanStartTime = null,
-                            PlanUserID = pro.PlanUserID,//被查阅人ID
-                            PlanUserOrgID = pro.PlanUserOrgID,//被查阅人单位ID
-                            PlanUserOrgName = pro.PlanUserOrgName,//被查阅人单位名称
-                        };
-
-                        if (isDelete)
-                        {
-                            newPro.DeleteState = 9;
-                        }
-                        db.WorkProcess.Add(newPro);
-                    }
-                    db.SaveChanges();
-                    rd.AddMessage("转交完成");
-
+                    return ActionResult.Faild("待办工作不存在");
                 }
-            });
+
+                foreach (var item in GetUsers(db, targets))
+                {
+                    if (!db.WorkTarget.Any(o => o.WorkId == pro.WorkId && o.UserId == item))
+                        db.WorkTarget.AddObject(NewTarget(pro.WorkId, item));
+                }
+                db.SaveChanges();
+                return ActionResult.Success("转交完成");
+
+            }
 
 
+        }
+
+        /// <summary>
+        /// ids 中存在的用户
+        /// </summary>
+        private static string[] GetUsers(BoxDataEntities db, string[] ids)
+        {
+            ids = (ids ?? new string[0]).Distinct().ToArray();
+            return ids.Length == 0 ? ids : db.User.Where(o => ids.Contains(o.Id)).Select(o => o.Id).ToArray();
         }
 
 
@@ -478,190 +335,176 @@ select top 1 前缀 from #t
         #region 全程办
         public static ActionResult AllTargetSummary()
         {
-            return ExecuteResult(rd =>
+            using (var db = NewDB)
+
             {
-                using (var db = new BoxDataEntities())
-
+                var workProcessId = Request["workProcessId"];
+                if (!string.IsNullOrEmpty(workProcessId))
                 {
-                    if (Request["workProcessId"] != "")
-                    {
-                        var workProcessId = Request["workProcessId"];
-                        var query = from process in db.WorkProcess
-                                    join recTarget in db.RecTarget on process.ProcessID equals recTarget.RelationID
-                                    where process.WorkProcessID == workProcessId && process.ProcessUserID == UserId && recTarget.DisplayTag == 1
-                                    select new
-                                    {
-                                        recTarget.TargetID,
-                                        userName = recTarget.Name,
-                                        userId = recTarget.ID,
-                                        process.ProcessUserID
-                                    };
+                    var user = CurrentUserId;
+                    var query = from process in db.WorkTarget
+                                join recTarget in db.WorkTarget on process.WorkId equals recTarget.WorkId
+                                join u in db.User on recTarget.UserId equals u.Id
+                                where process.Id == workProcessId && process.UserId == user
+                                select new
+                                {
+                                    TargetID = recTarget.Id,
+                                    userName = u.NickName,
+                                    userId = recTarget.UserId,
+                                    receiveTime = recTarget.ReceiveTime,
+                                    completeTime = recTarget.CompleteTime
+                                };
 
-                        var date = query.ToList();
+                    var date = query.ToList();
 
-                        rd.SetData("data", date);
-                    }
+                    return ActionResult.Success(date);
                 }
-
-
-
-            });
+                return ActionResult.Success();
+            }
 
         }
 
         #endregion
 
         #region 工作事项
+        /// <summary>
+        /// 处理人的意见(记为对 WorkTarget 的评论)，同时标记已读
+        /// </summary>
         public static ActionResult WorkProcessDetail()
         {
-            return ExecuteResult((rd) =>
+            using (var db = NewDB)
             {
-                using (var db = new BoxDataEntities())
+                var notes = Request["notes"];
+                var workProcessId = Request["workProcessId"];
+                var user = CurrentUserId;
+
+                string _notes;
+                if (string.IsNullOrEmpty(notes))
                 {
-                    var notes = Request["notes"];
-                    var workProcessId = Request["workProcessId"];
-
-                    string _notes;
-                    if (string.IsNullOrEmpty(notes))
-                    {
-                        _notes = "  ";
-                    }
-                    else
-                    {
-                        _notes = notes;
-                    }
-
-                    var pro = db.WorkProcess
-                                .Where(o => o.WorkProcessID == workProcessId)
-                                .FirstOrDefault();
-                    if (pro != null && pro.ProcessUserID == UserId)
-                    {
-
-                        pro.Notes = _notes;
-                        pro.IsRead = true;
-                        pro.ReadTime = DateTime.Now;
-                        db.SaveChanges();
-                    }
-
+                    _notes = "  ";
                 }
-            });
+                else
+                {
+                    _notes = notes;
+                }
+
+                var pro = db.WorkTarget
+                            .Where(o => o.Id == workProcessId)
+                            .FirstOrDefault();
+                if (pro != null && pro.UserId == user)
+                {
+                    var note = db.Comment.FirstOrDefault(o => o.InfoType == DataTypes.WorkTarget && o.InfoId == workProcessId && o.UserId == user);
+                    if (note == null)
+                    {
+                        note = new Comment() { Id = IdManager.GeneralId(), InfoType = DataTypes.WorkTarget, InfoId = workProcessId, UserId = user, IP = Request.UserHostAddress };
+                        db.Comment.AddObject(note);
+                    }
+                    note.Content = _notes;
+                    note.Time = DateTime.Now;
+                    SetWorkReceiveReaded(db, workProcessId, user, false);
+                }
+                return ActionResult.Success();
+            }
         }
         #endregion
 
         #region 查阅
+        /// <summary>
+        /// json 的值为发出人(用户Id)：每个发出人发给我的未完成任务，每页5条，页码为参数 p+用户Id
+        /// </summary>
         public static ActionResult GetByTargets()
         {
-            return ExecuteResult((rd) =>
+            using (var db = NewDB)
             {
-                using (var db = new BoxDataEntities())
+                var targets = Parser.ParseDictionary<string>(Request["json"]).Values;
+                var user = CurrentUserId;
+
+                Func<string, int, object> getData = (name, px) =>
                 {
-                    var targets = Parser.ParseDictionary<string>(Request["json"]).Values;
+                    return
+                        (from m in db.WorkTarget
+                         join w in db.Work on m.WorkId equals w.Id
+                         where m.UserId == user && w.CreatorId == name && m.CompleteTime == null
+                         orderby w.ProposalCompleteTime descending
+                         select new
+                         {
+                             id = w.Id,
+                             fid = m.Id,
+                             title = w.Title,
+                             limit = w.ProposalCompleteTime,
+                             type = w.Type
+                         }).Skip((px - 1) * 5).Take(5).ToList();
+                };
 
-                    Func<string, int, object> getData = (name, px) =>
+                if (targets.Count == 0)
+                    return ActionResult.Success("没有可以转交的工作,请先设置交换处置信息");
+                List<object> re = new List<object>();
+                foreach (var key in targets)
+                {
+                    re.Add(new
                     {
-                        return
-                            db.WorkProcess.Where(
-                                m =>
-                                m.State <= 3 && m.ProcessUserID == UserId && m.PlanUserName == name &&
-                                m.DeleteState != 2 && m.DeleteState != 3 && m.SubFlowType == "Main"
-                                )
-                              .OrderByDescending(o => o.PlanLimitTime)
-                              .Select(
-                                   m =>
-                                   new
-                                   {
-                                       id = m.WorKID,
-                                       fid = m.ProcessID,
-                                       title = m.Title,
-                                       limit = (DateTime)m.PlanLimitTime,
-                                       type = m.SubFlowType + "|" + m.FlowType
-                                   }).Skip((px - 1) * 5).Take(5);
-                    };
-
-                    if (targets != null)
-                    {
-                        if (targets.Count == 0)
-                            rd.AddWarning("没有可以转交的工作,请先设置交换处置信息");
-                        else
-                        {
-                            List<object> re = new List<object>();
-                            foreach (var key in targets)
-                            {
-                                re.Add(new
-                                {
-                                    target = key,
-                                    data = getData(key, GetParameterValue<int>("p" + key, 1))
-                                });
-                            }
-
-                            rd.SetData("ary", re);
-                        }
-                    }
-
-
-
+                        target = key,
+                        data = getData(key, Math.Max(1, Parser.ToInt(Request["p" + key])))
+                    });
                 }
-            });
+
+                return ActionResult.Success(re);
+            }
 
         }
         #endregion
 
         #region 执行工作
         /// <summary>
-        /// 根据工作对象查看工作
+        /// 根据工作对象查看工作：fId 为任务，pId 为处理人记录；查看即标记已读
         /// </summary>
         /// <returns></returns>
         public static ActionResult GetById()
         {
-            return ExecuteResult((rd) =>
+            using (var db = NewDB)
             {
-                using (var db = new BoxDataEntities())
+                var fId = Request["fId"];
+                var pId = Request["pId"];
+                var action = Request["action"];
+                var user = CurrentUserId;
+
+                var work = db.Work.FirstOrDefault(m => m.Id == fId);
+                if (work == null)
+                    throw new MessageException("#record not find");
+                var targets = (from t in db.WorkTarget
+                               join u in db.User on t.UserId equals u.Id
+                               where t.WorkId == fId
+                               select new { t.Id, t.UserId, u.NickName, t.AssignTime, t.ReceiveTime, t.CompleteTime, t.TargetViewTime }).ToList();
+                var targetIds = targets.Select(t => t.Id).ToArray();
+                var result = ActionResult.Success(new
                 {
-                    var fId = Request["fId"];
-                    var pId = Request["pId"];
-                    var action = Request["action"];
-
-
-                    rd.SetData("data", db.Work.Where(m => m.ID == fId)
-                                         .Select(m => new
-                                         {
-                                             ID = m.ID,
-                                             FlowNO = m.FlowNO,
-                                             UserID = m.PlanUserID,
-                                             Unit = m.WorkProcesses.Where(p => p.WorKID == fId)
-                                         })
-                                         .FirstOrDefault());
-                    rd.SetData("sendData", db.SendFile.Where(m => m.WorkID == fId)
-                                               .Select(m => new
-                                               {
-                                                   SendFileId = m.SendFileId,
-                                                   WorkId = m.WorkID,
-                                                   AttachmentId = m.WorkObject
-                                               })
-                                               .FirstOrDefault());
-                    //工作历程
-                    if (!string.IsNullOrEmpty(pId) && action != "fromNewFlow")
-                    {
-                        var pro = db.WorkProcess.Where(m => m.WorkProcessID == pId)
-                                    .FirstOrDefault();
-                        if (pro != null)
-                        {
-                            if (pro.ProcessUserID == pro.PlanUserID)
-                            {
-                                pro.ProcessType = 2;
-                                pro.State += pro.State == 0 ? 1 : 0;
-                                pro.ProcessStartTime = DateTime.Now;
-                            }
-
-                            rd.SetData("flowDataState", pro.State);
-
-                            db.SaveChanges();
-                        }
-                    }
-
+                    ID = work.Id,
+                    FlowNO = work.FlowNO,
+                    Title = work.Title,
+                    Content = work.Content,
+                    UserID = work.CreatorId,
+                    CreateTime = work.CreateTime,
+                    ProposalCompleteTime = work.ProposalCompleteTime,
+                    Url = work.Url,
+                    MainTargetId = work.MainTargetId,
+                    Unit = targets
+                });
+                result["attachments"] = db.WorkAttachment.Where(m => m.WorkId == fId)
+                                           .Select(m => new { m.Id, m.FileId, m.Name })
+                                           .ToList();
+                result["notes"] = targetIds.Length == 0 ? null : db.Comment.Where(m => m.InfoType == DataTypes.WorkTarget && targetIds.Contains(m.InfoId))
+                                           .Select(m => new { m.InfoId, m.UserId, m.Content, m.Time })
+                                           .ToList();
+                //工作历程
+                if (!string.IsNullOrEmpty(pId) && action != "fromNewFlow")
+                {
+                    if (work.CreatorId == user)
+                        SetWorkCreatorReaded(db, fId);
+                    else
+                        SetWorkReceiveReaded(db, pId, user, false);
                 }
-
-            });
+                return result;
+            }
 
 
         }
@@ -671,28 +514,21 @@ select top 1 前缀 from #t
 
         public static ActionResult AssignWork()
         {
-            return ExecuteResult(rd =>
+            using (var db = NewDB)
             {
+                var workId = Request["id"];
+                var tidValue = Request["tid"];
+                var user = CurrentUserId;
 
-                using (var db = new BoxDataEntities())
+                var pro = db.Work.Where(o => o.Id == workId && o.CreatorId == user).FirstOrDefault();
+                if (pro == null || !db.WorkTarget.Any(o => o.WorkId == workId && o.Id == tidValue))
                 {
-                    var workId = Request["id"];
-                    var tidValue = Request["tid"];
-                    var flowType = Request["flowType"];
-
-                    var pro = db.WorkProcess.Where(o => o.WorKID == workId && o.FlowType == flowType && o.SubFlowType == "Main" && o.ProcessType == 1).FirstOrDefault();
-                    if (pro == null)
-                    {
-                        rd.AddError("设置失败");
-                    }
-                    else
-                    {
-                        pro.RelationID = tidValue;
-                        db.SaveChanges();
-                        rd.AddMessage("成功指定办理主体");
-                    }
+                    return ActionResult.Faild("设置失败");
                 }
-            });
+                pro.MainTargetId = tidValue;
+                db.SaveChanges();
+                return ActionResult.Success("成功指定办理主体");
+            }
 
         }
         #endregion
@@ -700,329 +536,69 @@ select top 1 前缀 from #t
         #region 处理过程
 
         /// <summary>
-        /// 保存工作
+        /// 保存工作：id 为空时新建(须有办理人)。subject 标题，content 内容，limitDate 建议完成时间，
+        /// recTarId 办理人(用户Id 的 JSON 数组，追加)，attachments 附件(空间文件Id 的 JSON 数组，给出时重设)
         /// </summary>
         /// <returns></returns>
         public static ActionResult SaveWork()
         {
-            return ExecuteResult(rd =>
+            using (var db = NewDB)
             {
+                var id = Request["id"];
+                var user = CurrentUserId;
+                var isNew = string.IsNullOrEmpty(id);
+                DateTime limit;
+                var limitDate = DateTime.TryParse(Request["limitDate"], out limit) ? limit : (DateTime?)null;
 
-                using (var db = new BoxDataEntities())
+                var work = default(Work);
+                if (!isNew)
                 {
-                    var formData = Parser.ParseDictionary<string>(Request["formData"]);
-                    var flowId = Request["flowId"];
-                    var stepId = Request["stepId"];
-                    var pId = Request["pId"];
-                    var flowTypeId = Request["flowType"];
+                    work = db.Work.FirstOrDefault(o => o.Id == id && o.CreatorId == user);
+                    if (work == null)
+                        return ActionResult.Faild("工作不存在");
+                }
 
-                    var isNew = false;
+                var recTarId = Request["recTarId"];
+                var recTar = GetUsers(db, recTarId == null ? null : Parser.FromJson<string[]>(recTarId));
+                if (isNew && recTar.Length == 0)
+                    return ActionResult.Faild("请选择办理人");
 
-                    var pro = default(WorkProcess);
-                    if (pId != null)
+                if (isNew)
+                {
+                    work = new Work()
                     {
-                        pro = db.WorkProcess
-                                .Where(o => o.WorkProcessID == pId && o.DeleteState != 2 && o.DeleteState != 3)
-                                .FirstOrDefault();
-                    }
-                    if (pro != null && pro.Extra != null)
+                        Id = IdManager.GeneralId(),
+                        FlowNO = NewFlowNO(db),
+                        Type = WorkTypes.Work,
+                        CreatorId = user,
+                        CreateTime = DateTime.Now
+                    };
+                    db.Work.AddObject(work);
+                }
+                work.Title = Request["subject"];
+                work.Content = Request["content"];
+                work.ProposalCompleteTime = limitDate;
+                var workid = work.Id;
+                foreach (var item in recTar)
+                {
+                    if (isNew || !db.WorkTarget.Any(o => o.WorkId == workid && o.UserId == item))
+                        db.WorkTarget.AddObject(NewTarget(workid, item));
+                }
+
+                var temp = Request["attachments"];
+                if (temp != null)
+                {
+                    var attachmentIds = Parser.FromJson<string[]>(temp).Distinct().ToArray();
+                    db.WorkAttachment.Where(o => o.WorkId == workid).ToList()
+                        .Where(o => !attachmentIds.Contains(o.FileId)).ToList().ForEach(db.DeleteObject);
+                    foreach (var item in attachmentIds)
                     {
-                        var proExtra = Parser.ParseDictionary<string>(pro.Extra);
-                        if (proExtra != null)
-                        {
-                            if (proExtra["formData"] != null)
-                            {
-                                proExtra["formData"] = Request["formData"];
-                                pro.Extra = Parser.ToJson(proExtra);
-                            }
-                            else
-                            {
-                                proExtra = null;
-                            }
-                        }
-                        if (proExtra == null)
-                        {
-                            pro.Extra = Parser.ToJson(new
-                            {
-                                formData = Request["formData"]
-                            });
-                        }
-                    }
-
-                    var flow = default(Flow);
-                    if (Request["action"] == "fromNewFlow")
-                    {
-                        flow = db.Flow.Where(o => o.FlowID == flowTypeId).First();
-                    }
-                    else
-                    {
-                        flow = db.Flow.Where(o => o.FlowID == flowId).FirstOrDefault();
-                        if (flow == null || (stepId != flow.MainStep && stepId != flow.AfforStep))
-                        {
-                            flow = db.Flow.Where(o => o.FlowID == flowTypeId).First();
-                            isNew = true;
-                        }
-                    }
-                    if (flow != null)
-                    {
-                        flowId = flow.FlowID;
-                    }
-
-                    var flowType = formData.Get("flowType");
-                    if (flow != null && flow.StartReceive == true && (flowType == "Send" || flowType == null))
-                    {
-                        var AttId = formData.Get("docId");
-                        var title = formData.Get("subject");
-                        var docTypeKey = formData.Get("docType"); //书面形式
-                        var receiveType = formData.Get("receiveType"); //来源渠道
-                        var secLevel = formData.Get("secLevel");
-                        var opinion = formData.Get("opinion");
-                        var issueOrgID = formData.Get("orgId");
-                        var issueOrgName = formData.Get("orgName");
-                        var signDate = formData.Get("signDate").ToDateTimeOrNull();
-                        var senceLevelKey = formData.Get("sceneLevel"); //业务场景等级
-                        var timeLevel = formData.Get("timeLevel"); //时间等级
-                        var limitDate = formData.Get("limitDate").ToDateTimeOrNull();
-
-                        rd.SetData("AttId", AttId);
-                        rd.SetData("title", title);
-                        rd.SetData("WorkForm", docTypeKey);
-                        rd.SetData("SecretDegreeName", secLevel);
-                        rd.SetData("issueOrgName", issueOrgName);
-                        rd.SetData("IssueDate", signDate);
-                        rd.SetData("CaseLevelName", senceLevelKey);
-                        rd.SetData("limitDate", limitDate);
-                        rd.SetData("ofdoc", new
-                        {
-                            IssueOrgID = issueOrgID,
-                            IssueOrgName = issueOrgName,
-                            SecLevel = secLevel,
-                            SecLimitDate = GetValidSecLimitDate(secLevel, signDate.ToDateTime()),
-                            SceneLevel = senceLevelKey,
-                            TimeLevel = timeLevel,
-                            TimeLimitDate = limitDate,
-                            Opinion = opinion,
-                            DocType = docTypeKey,
-                            SubDocType = receiveType
-                        });
-                        rd.SetData("docType", 1);
-
-                        var workid = pro == null ? null : pro.WorKID;
-                        if (string.IsNullOrEmpty(pId))
-                        {
-                            workid = Utils.NewId32("W");
-                            pId = Utils.NewId32("P");
-
-                            db.Work.Add(new Work()
-                            {
-                                ID = workid,
-                                Title = title,
-                                FlowType = "External" + docTypeKey, //外部来文
-                                FlowNO = pro == null || string.IsNullOrEmpty(pro.FlowNO) ? NewFlowNO(db) : pro.FlowNO,
-                                State = 0,
-                                PlanUserID = UserId,
-                                PlanUserName = UserName,
-                                PlanUserOrgID = OUId,
-                                PlanUserOrgName = OUName
-                            });
-                            pro = db.WorkProcess.Add(new WorkProcess()
-                            {
-                                WorKID = workid,
-                                WorkProcessID = pId,
-                                FlowType = "External" + (docTypeKey ?? ""), //外部来文
-                                SubFlowType = "Main",
-                                FlowNO = pro == null || string.IsNullOrEmpty(pro.FlowNO) ? NewFlowNO(db) : pro.FlowNO,
-                                ProcessUserID = UserId,
-                                ProcessUserName = UserName,
-                                IsRead = true,
-                                ReadTime = Now,
-                                Title = title,
-                                RecTime = Now,
-                                PlanUserID = UserId,
-                                PlanUserName = UserName,
-                                PlanUserOrgID = OUId,
-                                PlanUserOrgName = OUName,
-                                RecUnitID = Request["orgId"],
-                                RecUnitName = Request["orgName"],
-                                ProcessType = 1,
-                                State = 1,
-                                ProcessStartTime = Now
-                            });
-                        }
-
-                        var proExtra = Parser.ParseDictionary<string>(pro.Extra);
-                        var attachments = pro.Extra == null
-                                   ? default(JsonData)
-                                   : Parser.FromJson<JsonData>(proExtra["beforChangeAttachments"]);
-                        var temp = Request["attachments"];
-                        if (temp != null)
-                        {
-                            var attachmentIds = Parser.FromJson<string[]>(temp);
-                            if (attachments == null || attachments.Count != attachmentIds.Length)
-                            {
-                                var datas = new JsonData();
-                                foreach (var item in attachmentIds)
-                                {
-                                    AddAttachment(db, datas, "", item, item, workid);
-                                }
-                                proExtra["beforChangeAttachments"] = Parser.ToJson(datas);
-                            }
-                            else
-                            {
-                                var newData = new JsonData();
-                                var datas = attachments as JsonData;
-                                foreach (var item in attachmentIds)
-                                {
-                                    AddAttachment(db, newData, datas[item], item, item, workid);
-                                }
-
-                                proExtra["beforChangeAttachments"] = Parser.ToJson(newData);
-
-                            }
-
-                            temp = Request["text_archiveVersion"];
-                            if (!string.IsNullOrEmpty(temp))
-                            {
-                                proExtra["text_archiveVersion"] = temp;
-                            }
-                            else
-                            {
-                                proExtra.Remove("text_archiveVersion");
-                            }
-                            pro.Extra = Parser.ToJson(proExtra);
-                        }
-
-                        if (formData != null && formData.Count > 0)
-                        {
-                            proExtra["formData"] = Parser.ToJson(formData);
-                            pro.Extra = Parser.ToJson(proExtra);
-                        }
-
-                        var recUnitId = Request["recUnitId"];
-                        var recUnitName = Request["recUnitName"];
-                        var recTarId = Request["recTarId"];
-                        if (recTarId != null)
-                        {
-                            var ary = Parser.FromJson<string[]>(recTarId);
-                            var recTar = db.RecTarget
-                                           .Where(o => ary.Contains(o.TargetID) && o.RelationID == pId)
-                                           .Select(o => new
-                                           {
-                                               postId = o.PostID,
-                                               postName = o.PostName,
-                                               userId = o.ID,
-                                               userName = o.Name
-                                           }).ToArray();
-
-                            var handler = default(IEnumerable<WorkProcess>);
-                            if (recTar.Length > 0)
-                            {
-                                handler = recTar.Select(o => new WorkProcess
-                                {
-                                    WorKID = workid,
-                                    WorkProcessID = Utils.NewId32("P"),
-                                    ProcessID = Utils.NewId32("A"),
-                                    FlowType = pro.FlowType,
-                                    SubFlowType = "Main",
-                                    FlowNO = pro.FlowNO,
-                                    ProcessUserID = o.userId,
-                                    ProcessUserName = o.userName,
-                                    Title = pro.Title,
-                                    RecTime = Now,
-                                    PlanUserID = UserId,
-                                    PlanUserName = UserName,
-                                    PlanUserOrgID = OUId,
-                                    PlanUserOrgName = OUName,
-                                    RecUnitID = recUnitId,
-                                    RecUnitName = recUnitName,
-                                    postName = o.postName,
-                                    ProcessType = 0
-                                });
-                            }
-
-                            else
-                            {
-                                handler = new[]
-                                {
-                                    new WorkProcess()
-                                    {
-                                        WorKID=workid,
-                                        WorkProcessID=Utils.NewId32("P"),
-                                        ProcessID=Utils.NewId32("A"),
-                                        FlowType=pro.FlowType,
-
-                                        SubFlowType="Main",
-                                        FlowNO=pro.FlowNO,
-                                        ProcessUserID=UserId,
-                                        ProcessUserName=UserName,
-                                        Title=pro.Title,
-                                        RecTime=Now,
-                                        PlanUserID=UserId,
-                                        PlanUserName=UserName,
-                                        PlanUserOrgID=OUId,
-                                        PlanUserOrgName=OUName,
-                                        RecUnitID=recUnitId,
-                                        RecUnitName=recUnitName,
-                                        ProcessType = 0
-                                    }
-                                };
-
-                            }
-
-                            db.WorkProcess.AddRange(handler);
-                            db.SaveChanges();
-                        }
-                    }
-
-                    if (pro != null)
-                    {
-                        if (isNew)
-                        {
-                            if (flow.StartReceive == true)
-                            {
-                                var workid = Utils.NewId32("W");
-                                pId = Utils.NewId32("P");
-                                db.Work.Add(new Work()
-                                {
-                                    ID = workid,
-                                    Title = Request["subject"],
-                                    FlowType = flowId,
-                                    FlowNO = NewFlowNO(db),
-                                    State = 0,
-                                    PlanUserID = UserId,
-                                    PlanUserName = UserName,
-                                    PlanUserOrgID = OUId,
-                                    PlanUserOrgName = OUName
-                                });
-                                db.WorkProcess.Add(new WorkProcess()
-                                {
-                                    WorKID = workid,
-                                    WorkProcessID = pId,
-                                    FlowType = flowId,
-                                    SubFlowType = "Main",
-                                    FlowNO = NewFlowNO(db),
-                                    ProcessUserID = UserId,
-                                    ProcessUserName = UserName,
-                                    IsRead = false,
-                                    Title = Request["subject"],
-                                    RecTime = Now,
-                                    PlanUserID = UserId,
-                                    PlanUserName = UserName,
-                                    PlanUserOrgID = OUId,
-                                    PlanUserOrgName = OUName,
-                                    RecUnitID = Request["orgId"],
-                                    RecUnitName = Request["orgName"],
-                                    ProcessType = 1,
-                                    State = 1,
-                                    ProcessStartTime = Now
-                                });
-                                db.SaveChanges();
-                            }
-                        }
-                        rd.SetData("flowDataState", pro.State);
+                        AddAttachment(db, item, workid);
                     }
                 }
-            });
+                db.SaveChanges();
+                return ActionResult.Success(new { id = workid, flowNO = work.FlowNO });
+            }
         }
 
 
@@ -1030,44 +606,14 @@ select top 1 前缀 from #t
 
         /*插入附加信息的附件*/
 
-        private static void AddAttachment(BoxDataEntities db, JsonData datas, object objOfAtt, string old, string att, string workId)
+        private static void AddAttachment(BoxDataEntities db, string att, string workId)
         {
-            var _objOfAtt = objOfAtt == null ? "" : objOfAtt.asString();
-            if (!db.Attachment.Any(o => o.AttachID == att))
+            if (!db.WorkAttachment.Any(o => o.WorkId == workId && o.FileId == att))
             {
-                var attId = db.AttachmentInfo.Where(o => o.AttTypeID == _objOfAtt)
-                              .Select(o =>
-                                         new
-                                         {
-                                             RelationID = o.RelationID,
-                                             RelationName = o.RelationName,
-                                             ReltionType = o.ReltionType
-                                         })
-                              .FirstOrDefault();
-
-                if (attId != null)
-                {
-
-                    db.Database.ExecuteSqlCommand("update Attachment set attType=1,RelationID={0},ObjOfAtt=1,ModuleID=1,ModuleType=3,RelationName={1},ReltionType={2} where attachid={3} and (RelationID is null or RelationID='')",
-                                    attId.RelationID ?? "",
-                                    attId.RelationName ?? "",
-                                    attId.ReltionType ?? 0,
-                                    att);
-                    db.Database.ExecuteSqlCommand("INSERT INTO dbo.OfficialAttachments ( IsMain ,[AttId] ,[AttName] ,[WorkID],RelationId ,[AttOrder] , FileType ) values(0 ,{0} ,(select top 1 title from Attachment where AttachId={0})  ,{1},{2} ,1, 0 )",
-                        att,
-                        workId,
-                                    attId.RelationID == null ? "" : attId.RelationID);
-                }
-
+                var name = db.SpaceFile.Where(o => o.Id == att).Select(o => o.Name).FirstOrDefault();
+                if (name != null)
+                    db.WorkAttachment.AddObject(new WorkAttachment() { Id = IdManager.GeneralId(), WorkId = workId, FileId = att, Name = name });
             }
-            datas.Add(old,
-                         new
-                         {
-                             AttachmentId = att,
-                             Title = db.Attachment.Where(o => o.AttachID == att).Select(o => o.Title).FirstOrDefault(),
-                             ObjectOfAtt = _objOfAtt,
-                             FileTypeName = db.Document_Type.Where(o => o.Document_ID == _objOfAtt).Select(o => o.Type_Name).FirstOrDefault()
-                         });
         }
 
         public class Message

@@ -138,6 +138,12 @@ namespace Lanrotec.Tests
             {
                 Output.Append(Encoding.UTF8.GetString(data, 0, length));
             }
+            public override void SendResponseFromFile(string filename, long offset, long length)
+            {
+                var data = new byte[length];
+                using (var file = File.OpenRead(filename)) { file.Seek(offset, SeekOrigin.Begin); file.Read(data, 0, data.Length); }
+                SendResponseFromMemory(data, data.Length);
+            }
         }
     }
 }
