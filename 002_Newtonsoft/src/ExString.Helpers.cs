@@ -112,6 +112,21 @@ public static partial class ExString
         return int.TryParse(str, out value) ? value : ifFail;
     }
 
+    public static double ToDouble(this string str, double ifFail)
+    {
+        double value;
+        return double.TryParse(str, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out value) ? value : ifFail;
+    }
+
+    /// <summary>
+    /// 为空时取 ifEmpty；"true"、"1"、"on" 为真（不区分大小写），其它为假
+    /// </summary>
+    public static bool ToBool(this string str, bool ifEmpty)
+    {
+        if (string.IsNullOrEmpty(str)) return ifEmpty;
+        return str.Equals("true", StringComparison.OrdinalIgnoreCase) || str == "1" || str.Equals("on", StringComparison.OrdinalIgnoreCase);
+    }
+
     public static string IntToHex(this int value)
     {
         return value.ToString("X");

@@ -102,6 +102,7 @@ namespace Lanrotec.Box.Data
         private ObjectSet<FetchCode> _fetchCode;
         private ObjectSet<DepartmentSpace> _departmentSpace;
         private ObjectSet<DepartmentFolder> _departmentFolder;
+        private ObjectSet<OnlineApp> _onlineApp;
 
         public ObjectSet<File> File
         {
@@ -344,6 +345,11 @@ namespace Lanrotec.Box.Data
         public ObjectSet<DepartmentFolder> DepartmentFolder
         {
             get { return _departmentFolder  ?? (_departmentFolder = CreateObjectSet<DepartmentFolder>("DepartmentFolder")); }
+        }
+
+        public ObjectSet<OnlineApp> OnlineApp
+        {
+            get { return _onlineApp  ?? (_onlineApp = CreateObjectSet<OnlineApp>("OnlineApp")); }
         }
 
         /// <summary>

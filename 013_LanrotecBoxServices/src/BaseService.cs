@@ -4,7 +4,6 @@ using System.Linq;
 using Lanrotec.Box.Core;
 using Lanrotec.Core.Ajax;
 using Lanrotec.Box.Data;
-using Lanrotec.Box.FileConverters;
 using System.Data;
 
 namespace Lanrotec.Box.Services
@@ -13,7 +12,7 @@ namespace Lanrotec.Box.Services
     {
         public static ActionResult Search()
         {
-            var key = Req["key"];
+            var key = Request["key"];
             using (var db = NewDB)
             {
                 var query = db.User.Where(x => x.NickName.Contains(key) || x.MobilePhone.Contains(key)).Select(x => new
@@ -34,11 +33,11 @@ namespace Lanrotec.Box.Services
         /// <returns></returns>
         public static ActionResult UserTree()
         {
-            var type = OrgType.Default;
+            var type = OrgType.UnKnown;
             Enum.TryParse(Request["type"], true, out type);
             var id = Id;
             var result = new List<object>();
-            if (type == OrgType.Default || string.IsNullOrEmpty(id))
+            if (type == OrgType.UnKnown || string.IsNullOrEmpty(id))
             {
                 var user = AccountState.CurrentUserInfo;
                 result.Add(new { id = user.Org.Id, type = "org",name=user.Org.Name });
@@ -46,7 +45,7 @@ namespace Lanrotec.Box.Services
             }
             using (var db = NewDB)
             {
-                if (type == OrgType.Sys)
+                if (type == OrgType.Org)
                 {
                     var orgs = db.Org.Where(x => x.ParentId == ServiceBase.Id).Select(x => new { id = x.Id, type = "org", name = x.Name }).ToArray();
                     result.AddRange(orgs);

@@ -2,13 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
-using System.Data.Entity.SqlServer;
 using System.Data.Entity;
 using Lanrotec.Box.Data;
 using Lanrotec.Box.Core;
 using Lanrotec.Core;
 using Lanrotec.Core.Ajax;
-using Lanrotec.BaseCenter.Core;
 
 namespace Lanrotec.Box.Services
 {
@@ -33,11 +31,13 @@ namespace Lanrotec.Box.Services
         {
             return InvokeTableProcedure(query =>
             {
+                // 查询中不能算日期，时间点先算好
+                DateTime week = Time.AddDays(-7), halfYear = Time.AddDays(-180), first = new DateTime(Time.Ticks - 999999999999999L);
                 return new
                 {
-                    fileDayCounts = query.Set<File>()
-                        .Where(o => o.CreateTimeTicks > Time.AddDays(-7).Ticks)
-                        .GroupBy(o => SqlFunctions.DateName("dw", o.CreateTime).Trim())
+                    fileDayCounts = Files(query)
+                        .Where(o => o.Time > week)
+                        .GroupBy(o => o.Time.Day)
                         .Select(o =>
                             new
                             {
@@ -45,9 +45,9 @@ namespace Lanrotec.Box.Services
                                 count = o.Count(),
                             })
                         .ToList(),
-                    fileMonthCounts = query.Set<File>()
-                        .Where(o => o.CreateTimeTicks > Time.Ticks - 999999999999999L)
-                        .GroupBy(o => SqlFunctions.DateName("month", o.CreateTime).Trim())
+                    fileMonthCounts = Files(query)
+                        .Where(o => o.Time > first)
+                        .GroupBy(o => o.Time.Month)
                         .Select(o =>
                             new
                             {
@@ -55,9 +55,9 @@ namespace Lanrotec.Box.Services
                                 count = o.Count(),
                             })
                         .ToList(),
-                    downloadDayCounts = query.Set<Download>()
-                        .Where(o => o.CreateTimeTicks > Time.AddDays(-7).Ticks)
-                        .GroupBy(o => SqlFunctions.DateName("dw", o.CreateTime).Trim())
+                    downloadDayCounts = Downloads(query)
+                        .Where(o => o.Time > week)
+                        .GroupBy(o => o.Time.Day)
                         .Select(o =>
                             new
                             {
@@ -65,9 +65,9 @@ namespace Lanrotec.Box.Services
                                 count = o.Count(),
                             })
                         .ToList(),
-                    downloadMonthCounts = query.Set<Download>()
-                        .Where(o => o.CreateTimeTicks > Time.Ticks - 999999999999999L)
-                        .GroupBy(o => SqlFunctions.DateName("month", o.CreateTime).Trim())
+                    downloadMonthCounts = Downloads(query)
+                        .Where(o => o.Time > first)
+                        .GroupBy(o => o.Time.Month)
                         .Select(o =>
                             new
                             {
@@ -75,20 +75,19 @@ namespace Lanrotec.Box.Services
                                 count = o.Count(),
                             })
                         .ToList(),
-                    topFiles = query.Set<File>()
-                        .Where(o => o.CreateTimeTicks > Time.AddDays(-180).Ticks)
+                    topFiles = Files(query)
+                        .Where(o => o.Time > halfYear)
+                        .Select(o => new { o.Id, o.Name, o.Size, o.Time, DownloadCount = query.Log.Count(d => d.Action == ActionTypes.FileDownload && d.InfoId == o.Id) })
                         .OrderByDescending(o => o.DownloadCount)
                         .Take(20)
                         .ToList(),
-                    mostActiveUsers = query.Set<User>()
+                    mostActiveUsers = query.User
+                        .Select(o => new { o.Id, o.LoginName, o.NickName, UploadCount = query.Log.Count(l => l.Action == ActionTypes.FileUpload && l.UserId == o.Id) })
                         .OrderByDescending(o => o.UploadCount)
                         .Take(20)
                         .ToList(),
-                    statuses = query
-                        .Set<AppEntry>()
-                        .ToList(),
-                    users = query
-                        .Set<User>()
+                    users = query.User
+                        .Select(o => new { o.Id, o.LoginName, o.NickName })
                         .ToList(),
                 };
             });
@@ -101,7 +100,7 @@ namespace Lanrotec.Box.Services
         {
             // The action is read from the request before the procedure runs and is then passed
             // into the lambda.
-            string Action = WebRequestHelper.GetItem("action");
+            string Action = Request["action"];
 
             return InvokeTableProcedure(query =>
             {
@@ -114,7 +113,7 @@ namespace Lanrotec.Box.Services
         /// </summary>
         public static ActionResult Download()
         {
-            string Action = WebRequestHelper.GetItem("action");
+            string Action = Request["action"];
             return InvokeTableProcedure(query =>
             {
                 return Log(query, Action);
@@ -126,7 +125,7 @@ namespace Lanrotec.Box.Services
         /// </summary>
         public static ActionResult Interactive()
         {
-            string Action = WebRequestHelper.GetItem("action");
+            string Action = Request["action"];
             return InvokeTableProcedure(query =>
             {
                 return Log(query, Action);
@@ -138,7 +137,7 @@ namespace Lanrotec.Box.Services
         /// </summary>
         public static ActionResult Log(BoxDataEntities db, string action)
         {
-            List<mo<string, int>> Logs;
+            List<KeyValuePair<string, int>> Logs;
 
             // Each branch, including the default, assigns Logs, so it is always set when the
             // result is built. Any unrecognised or missing action goes to the default branch.
@@ -146,26 +145,30 @@ namespace Lanrotec.Box.Services
             {
                 case ActionNameHelper.Day:
                     {
-                        Logs = db.CreateInstance.GetLogChartDays();
+                        var since = Time.AddDays(-30);
+                        Logs = Count(db.Log.Where(l => l.Time > since).GroupBy(l => DbFunctions.TruncateTime(l.Time)), k => k.Value.ToString("yyyy-MM-dd"));
                     }
                     break;
 
                 case ActionNameHelper.Hour:
                     {
-                        Logs = db.CreateInstance.GetLogChartDays();
+                        var since = Time.AddHours(-24);
+                        Logs = Count(db.Log.Where(l => l.Time > since).GroupBy(l => l.Time.Hour), k => k.ToString());
                     }
                     break;
 
                 case ActionNameHelper.Month:
                     {
-                        Logs = db.CreateInstance.GetLogChartDays();
+                        var since = Time.AddMonths(-12);
+                        Logs = Count(db.Log.Where(l => l.Time > since).GroupBy(l => l.Time.Year * 100 + l.Time.Month), k => (k / 100) + "-" + (k % 100).ToString("00"));
                     }
                     break;
 
 
                 default:
                     {
-                        Logs = db.CreateInstance.GetLogChartDays();
+                        var since = Time.AddDays(-30);
+                        Logs = Count(db.Log.Where(l => l.Time > since).GroupBy(l => DbFunctions.TruncateTime(l.Time)), k => k.Value.ToString("yyyy-MM-dd"));
                     }
                     break;
             }
@@ -175,6 +178,53 @@ namespace Lanrotec.Box.Services
             {
                 logs = Logs,
             });
+        }
+
+        /// <summary>
+        /// 图表的时间段：按天、按小时、按月
+        /// </summary>
+        private static class ActionNameHelper
+        {
+            public const string Day = "day";
+            public const string Hour = "hour";
+            public const string Month = "month";
+        }
+
+        /// <summary>
+        /// 各组的记录数，按组的键排序，键以 name 转成文字
+        /// </summary>
+        private static List<KeyValuePair<string, int>> Count<TKey>(IQueryable<IGrouping<TKey, Log>> groups, Func<TKey, string> name)
+        {
+            return groups.Select(g => new { g.Key, Count = g.Count() }).ToList()
+                .OrderBy(g => g.Key).Select(g => new KeyValuePair<string, int>(name(g.Key), g.Count)).ToList();
+        }
+
+        /// <summary>
+        /// 在新的数据上下文中执行查询，查询的结果作为成功的数据返回
+        /// </summary>
+        private static ActionResult InvokeTableProcedure(Func<BoxDataEntities, object> procedure)
+        {
+            using (var db = NewDB)
+            {
+                var result = procedure(db);
+                return result as ActionResult ?? ActionResult.Success(result);
+            }
+        }
+
+        /// <summary>
+        /// 文件：空间中不是文件夹的项
+        /// </summary>
+        private static IQueryable<SpaceFile> Files(BoxDataEntities db)
+        {
+            return db.SpaceFile.Where(o => o.Type != (int)FileTypes.Folder);
+        }
+
+        /// <summary>
+        /// 下载：下载文件的日志
+        /// </summary>
+        private static IQueryable<Log> Downloads(BoxDataEntities db)
+        {
+            return db.Log.Where(o => o.Action == ActionTypes.FileDownload);
         }
     }
 }

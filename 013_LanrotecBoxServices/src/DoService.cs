@@ -1,7 +1,6 @@
 using System.Web;
 using Lanrotec.Core;
 using Lanrotec.Box.Core;
-using Lanrotec.Box.FileConverters;
 
 namespace Lanrotec.Box.Services
 {
@@ -10,14 +9,14 @@ namespace Lanrotec.Box.Services
         public static void Help()
         {
             var serPath = MyContext.GetServiceUrlPart();
-            var url = "https://support.example/issues/list" + serPath;
+            var url = "https://support.example/issues/list?" + serPath;
             System.Web.HttpContext.Current.Response.Redirect(url);
         }
 
         public static void Feedback()
         {
             var serPath = MyContext.GetServiceUrlPart();
-            var url = "https://support.example/feedback" + serPath;
+            var url = "https://support.example/feedback?" + serPath;
             System.Web.HttpContext.Current.Response.Redirect(url);
         }
     }

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using Lanrotec.Box.Data;
 using Lanrotec.Box.Core;
 using Lanrotec.Core.Ajax;
@@ -15,7 +16,7 @@ namespace Lanrotec.Box.Services
         {
             get
             {
-                return null;
+                return Request["fileId"];
             }
         }
 
@@ -26,7 +27,8 @@ namespace Lanrotec.Box.Services
         {
             get
             {
-                return null;
+                DateTime time;
+                return DateTime.TryParse(Request["startTime"], out time) ? time : (DateTime?)null;
             }
         }
 
@@ -34,7 +36,8 @@ namespace Lanrotec.Box.Services
         {
             get
             {
-                return null;
+                DateTime time;
+                return DateTime.TryParse(Request["endTime"], out time) ? time : (DateTime?)null;
             }
         }
 
@@ -42,7 +45,7 @@ namespace Lanrotec.Box.Services
         {
             get
             {
-                return null;
+                return Request["filePath"];
             }
         }
 
@@ -52,17 +55,50 @@ namespace Lanrotec.Box.Services
         /// </summary>
         public static PageResult Upload()
         {
-            return null;
+            return Query(l => l.Action == ActionTypes.FileUpload);
         }
 
         public static PageResult FileAction()
         {
-            return null;
+            var fileId = FileId;
+            return Query(l => l.InfoType == DataTypes.SpaceFile && l.InfoId == fileId);
         }
 
         public static PageResult AllAction()
         {
-            return null;
+            return Query(l => true);
+        }
+
+        /// <summary>
+        /// 按条件与请求中的时间段、路径（备注中含有）查日志，新的在前，分页
+        /// </summary>
+        private static PageResult Query(System.Linq.Expressions.Expression<Func<Log, bool>> where)
+        {
+            using (var db = NewDB)
+            {
+                IQueryable<Log> logs = db.Log.Where(where);
+                var start = StartTime;
+                var end = EndTime;
+                var path = FilePath;
+                if (start != null) logs = logs.Where(l => l.Time >= start);
+                if (end != null) logs = logs.Where(l => l.Time <= end);
+                if (!string.IsNullOrEmpty(path)) logs = logs.Where(l => l.Remark.Contains(path));
+                var count = logs.Count();
+                var rows = Paging.Paged(logs, "Time", "desc").Select(l => new
+                {
+                    l.Id,
+                    l.Time,
+                    l.UserId,
+                    UserName = db.User.FirstOrDefault(u => u.Id == l.UserId).NickName,
+                    l.InfoType,
+                    l.InfoId,
+                    l.Action,
+                    l.Value,
+                    l.Remark,
+                    l.IP
+                }).ToArray();
+                return new PageResult(count, rows);
+            }
         }
     }
 }

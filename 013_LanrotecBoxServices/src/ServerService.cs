@@ -2,7 +2,6 @@ using Lanrotec.Box.Core;
 using Lanrotec.Core.Ajax;
 using Lanrotec.Core.Security;
 using System;
-using System.ComponentModel.Composition;
 using System.Data.Entity;
 using System.Data.SqlClient;
 using Lanrotec.Box.Data;
@@ -12,12 +11,11 @@ namespace Lanrotec.Box.Services
     /// <summary>
     /// 门户服务
     /// </summary>
-    [Export(typeof(IService))]
     public class ServerService : ServiceBase
     {
         /// <summary>
-        /// Only POST is accepted; the reply bundles version and build details for the API, file
-        /// service and framework.
+        /// Only POST is accepted; the reply bundles the versions of the program, the file services
+        /// and the framework.
         /// </summary>
         [AjaxMethod(HttpMethod.Post)]
         public static ActionResult Info()
@@ -26,11 +24,9 @@ namespace Lanrotec.Box.Services
             // serialized reply.
             object info = new
             {
-                apiVersion = BaseConfig.ApiVersion,
-                fileServiceVersion = FileSiteService.Version,
-                frameworkVersion = Lanrotec.Core.AppEnvironment.FrameworkVersion,
-                branchName = BaseConfig.BranchName,
-                buildServer = BaseConfig.BuildServer
+                apiVersion = MyContext.LicManager.Version,
+                fileServiceVersion = typeof(FileService).Assembly.GetName().Version.ToString(),
+                frameworkVersion = Environment.Version.ToString()
             };
             // Always marked successful.
             var result = new ActionResult(true, info);

@@ -2,9 +2,10 @@ using Lanrotec.Core.Web;
 using Lanrotec.Box.Core;
 using Lanrotec.Box.Data;
 using Lanrotec.Core.Ajax;
-using Lanrotec.Box.FileConverters;
 using System.Web;
 using Lanrotec.Core;
+using System;
+using System.Linq;
 
 namespace Lanrotec.Box.Services
 {
@@ -12,40 +13,66 @@ namespace Lanrotec.Box.Services
     {
         public static ActionResult Delete()
         {
-            // The primary key comes from the request parameter "id", so the call fails or deletes
-            // nothing when the client omits it.
-            Command c = new Command("DelteByPk", Mod);
-            c.AddParama("id", null);
-            return c.DoResult();
+            // The primary key comes from the request parameter "id", so the call deletes nothing
+            // when the client omits it.
+            var id = Request["id"];
+            using (var db = NewDB)
+            {
+                foreach (var se in db.SuperEx.Where(x => x.Id == id).ToList())
+                    db.DeleteObject(se);
+                db.SaveChanges();
+            }
+            return ActionResult.Success();
         }
 
+        /// <summary>
+        /// 保存当前用户的脚本：没有 id 时新建；Order、Enable、Remark、Script 取自表单
+        /// </summary>
         public static ActionResult Save()
         {
-            Command c = CreateSaveExCommand("saveSuperES");
-
-            return c.DoResult();
+            var id = Request["id"];
+            using (var db = NewDB)
+            {
+                var se = string.IsNullOrEmpty(id) ? null : db.SuperEx.FirstOrDefault(x => x.Id == id);
+                if (se == null)
+                {
+                    se = new SuperEx { Id = IdManager.GeneralId(), UserId = CurrentUserId };
+                    db.SuperEx.AddObject(se);
+                }
+                se.Order = RForm["Order"].ToDouble(0);
+                se.Enable = RForm["Enable"].ToBool(true);
+                se.Remark = RForm["Remark"];
+                se.Script = RForm["Script"];
+                se.Time = DateTime.Now;
+                db.SaveChanges();
+                return ActionResult.Success((object)se.Id);
+            }
         }
 
         public static ActionResult GetById()
         {
-            Command c = new Command("GetDTOByPk", Mod);
-            c.AddParama("id", null);
-            return c.DoResult();
+            var id = Request["id"];
+            using (var db = NewDB)
+            {
+                return ActionResult.Success(db.SuperEx.FirstOrDefault(x => x.Id == id));
+            }
         }
 
         
         /// <summary>
-        /// 页面分页
+        /// 页面分页：当前用户的脚本，按 Order
         /// </summary>
         public static PageResult PageData()
         {
-            Command c = new Command("pageData", Mod);
-            // Page index and size are read as integers from the request before the paged query
-            // runs.
-            c.Param.IntParam("pageIndex");
-            c.Param.IntParam("pageSize");
-            
-            return c.DoResult<PageResult>();
+            var userId = CurrentUserId;
+            using (var db = NewDB)
+            {
+                var q = db.SuperEx.Where(x => x.UserId == userId);
+                // Start and limit are read as integers from the request when the paged query
+                // runs.
+                var rows = Paging.Paged(q, "Order", "asc").ToArray();
+                return new PageResult(q.Count(), rows);
+            }
         }
 
        
@@ -53,14 +80,19 @@ namespace Lanrotec.Box.Services
 
         static double personCount;
 
+        /// <summary>
+        /// 把请求的 id 的脚本写到页面
+        /// </summary>
         public static void RenderToPage()
         {
+            var id = Request["id"];
+            SuperEx se;
+            using (var db = NewDB)
+                se = db.SuperEx.FirstOrDefault(x => x.Id == id);
 
-            SuperEx se = LanrotecData.GetDTOByPk<SuperEx>(Param["id"]);
-
-            // nearestLoc is never assigned here, so the output ends with an empty value unless it
-            // is set elsewhere.
-            HttpContext.Current.Response.Write(se.Id + "处理完毕不过不保存到数据库，离最近的人为：" + nearestLoc);
+            HttpContext.Current.Response.ContentType = "text/javascript";
+            if (se != null)
+                HttpContext.Current.Response.Write(se.Script);
         }
 
         /// <summary>
