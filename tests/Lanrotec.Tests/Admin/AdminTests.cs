@@ -109,6 +109,13 @@ namespace Lanrotec.Tests.Admin
             var row = Json("RoleService", "RolesSpace")["rows"].Single(r => (string)r["id"] == role);
             Assert.Equal("编辑:700:300", row["name"] + ":" + row["size"] + ":" + row["defaultsize"]);
             Assert.Equal("单位空间必须大于0", (string)Json("RoleService", "SetSpaceSize", "roleId=" + role + "&size=abc")["msg"]);
+            // the data tests count the roles of the org
+            using (var db = new BoxDataEntities())
+            {
+                foreach (var size in db.RoleSpaceSize.Where(r => r.RoleId == role).ToList()) db.DeleteObject(size);
+                db.DeleteObject(db.Role.Single(r => r.Id == role));
+                db.SaveChanges();
+            }
         }
 
         [Fact]
