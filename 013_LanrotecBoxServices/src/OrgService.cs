@@ -1,68 +1,82 @@
-using System;
 using System.Linq;
-using System.Data.Common;
-using System.Data.Entity.Core.Objects;
-using System.Runtime.CompilerServices;
 using Lanrotec.Core.Ajax;
-using Lanrotec.Core;
 using Lanrotec.Box.Core;
+using Lanrotec.Core.Data;
+using Lanrotec.Core.Web;
 using Lanrotec.Box.Data;
+
 namespace Lanrotec.Box.Services
 {
     public class OrgService : ServiceBase
     {
-        [MethodImpl(MethodImplOptions.NoInlining)]
-        public static PageResult OrgsSpace()
+
+        //空间分页
+        #region
+        /// <summary>
+		/// 组织--空间管理
+		/// </summary>
+		public static PageResult OrgsSpace()
+		{
+			K k = null;
+			HSQLContext hsql = HSQLContext.New;
+
+			// The left join keeps every organization, so rows without a quota row still appear
+			// with empty size columns.
+			hsql.From<Org>(a => a)
+
+			.LeftJoin<OrgSize>(out k, (a, b) => a.OrgId == b.Org.Id).ScatteredSelect()
+				.Select(a => new 
+				{
+					Org=new AttachedExpr(b=>new {b.Id,b.Name,b.SortCode}),
+					AllSize=a.AllSize,
+					UsedSize=a.UsedSize,
+					CurnSize=a.CurnSize,
+					SpaceRate=a.SpaceRate,
+					AlarmRate=a.AlarmRate
+
+
+				});
+
+			// 如果有查询 语句
+			if (Param.Has("filter"))
+				hsql.Where(a => a.Like((Org k1) => k1.Name, prefix: Param["filter"]));
+
+			return hsql.DoResult<PageResult>();
+
+		}
+        #endregion
+
+        /// <summary>
+        /// 设置空间大小
+        /// </summary>
+        public static  ActionResult SetSpaceSize()
         {
-            using (var db = NewDB)
+            ActionResult r;
+            K k;
+
+            HBindContext ctx = HBindContext.New;
+            // Only the first 10000 organizations are considered, so quota rows for the rest are
+            // not created in one call.
+            ctx.BindFrom<Org>(a=>a.Page(1, 10000).Select(b=>b.Id))
+            .LeftJoin<OrgSize>(out k, (a, b) => a.Id == b.Org.Id).WhereNull(a => a.Id__)
+            .BindInsert(a => new OrgSize()
             {
-                IQueryable<Org> orgs = db.Org.OrderBy(p => p.Name);
-                var parentId = Request["parentId"];
-                if (!string.IsNullOrEmpty(parentId))
-                {
-                    orgs = orgs.Where(p => p.ParentId == parentId);
-                }
-                else
-                {
-                    orgs = orgs.Where(p => p.Id == CurrentOrgId);
-                }
-                var count = orgs.Count();
-                var os = Paging.Paged(orgs, null, null).Select(p => new
-                {
-                    Id = p.Id,
-                    Name = p.Name,
-                    leaf = !db.Org.Any(x => x.ParentId == p.Id),
-                    SpaceSize = (long?)db.OrgSpaceSize.FirstOrDefault(x => x.OrgId == p.Id).SpaceSize
-                }).ToArray();
-                return new PageResult(count, os);
+                Id = a.NewGuid(),
+                Org = new OrgSize.EmbbedOrg(a.Id__),
+
+                CurnSize = a.Round(a.Rnd(0, 10000000), 0)
+            });//id类型采用的即是guid
+            // Only organizations with no matching OrgSize row get a new one, so repeated calls add
+            // no duplicates.
+            r=ctx.DoResult();
+            if(r.Success){
+                HSQLContext ctx2 = HSQLContext.New;
+                // This update has no filter and recomputes AllSize as CurnSize times 100 for every
+                // quota row, e.g. 5000 becomes 500000.
+                ctx2.From<OrgSize>(a=>a).Update(a=>new OrgSize(){AllSize=a.Round(a.Floor(a.CurnSize*100),0)});
+                r=ctx2.DoResult();
             }
-        }
-        [MethodImpl(MethodImplOptions.NoInlining)]
-        public static ActionResult SetSpaceSize()
-        {
-            var orgId = RForm["orgId"];
-            var size = (long)RForm["size"].ToDouble(0);
-            if (size <= 0) return ActionResult.Faild("不能为空或小于0！");
-            using (var db = NewDB)
-            {
-                var userId = CurrentOrgId;
-                var os = db.OrgSpaceSize.FirstOrDefault(p => p.OrgId == orgId);
-                if (os == null)
-                {
-                    os = new OrgSpaceSize
-                    {
-                        OrgId = orgId,
-                        SpaceSize = size
-                    };
-                    db.OrgSpaceSize.AddObject(os);
-                }
-                else
-                {
-                    os.SpaceSize = size;
-                }
-                db.SaveChanges();
-                return ActionResult.Success();
-            }
+            return r;
         }
 
         /// <summary>
@@ -70,9 +84,9 @@ namespace Lanrotec.Box.Services
         /// </summary>
         public static Org TopOrg {
             get {
-                // 没有上级的单位；有多个时取哪一个由查询顺序决定
-                using (var db = NewDB)
-                    return db.Org.FirstOrDefault(o => o.ParentId == null);
+                // Returns the first organization flagged IsTop = 1; which one depends on query
+                // order if several match.
+                return LanrotecData.FindFirst<Org>("", new { IsTop = 1 });
             }
         }
     }

@@ -1,195 +1,230 @@
 using System;
-using System.Collections.Generic;
-using System.Web;
 using System.Linq;
-using System.Linq.Expressions;
-
-using EntityFramework.Extensions;
-
-using Lanrotec.Core;
-using Lanrotec.Core.Ajax;
-using Lanrotec.Box.Data;
+using System.Web;
 using Lanrotec.Box.Core;
+using Lanrotec.Core.Ajax;
+using Lanrotec.Core;
+using Lanrotec.Box.Data;
+using System.Data.Entity;
+using System.Data.Entity.Infrastructure;
+using Lanrotec.Core.Extended;
 
-using BoxDataEntities = Lanrotec.Box.Data.BoxDataEntities;
-using SpaceFile = Lanrotec.Box.Data.SpaceFile;
-
-using System.Runtime.CompilerServices;
 namespace Lanrotec.Box.Services
 {
-    /// <summary>
-    /// 回收站服务
-    /// </summary>
     public class RecycleService : ServiceBase
     {
-        /// <summary>
-        /// 构建获取查询条件
-        /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static IQueryable<SpaceFile> GetQuery(IQueryable<SpaceFile> query)
+        static RecycleService()
         {
-            var parentId = Request["parentId"];
-            if (String.IsNullOrEmpty(parentId))
+            Lanrotec.Core.AppContext.OnDelSpaceFileLog = (f) =>
             {
-                // Bit 2 of State marks a file as trashed; with no parentId only trashed items are
-                // listed, otherwise every child of that folder regardless of state.
-                query = query.Where(q => (2 & q.State) != 0);
-            }
-            else
-            {
-                query = query.Where(q => q.ParentId == parentId);
-            }
+                f(a =>
+                {
+                    var file = new Lanrotec.Box.Core.FileService(a);
+                    var files = file.GetChildren(true, a.SrcID, a.SpaceID);
+                    foreach (var item in files)
+                    {
+                        item.Deleted = true;
+                        item.DeleteDocID = a.DocID;
+                        item.DeleteTime = DateTime.Now;
+                        item.DeleteTitle = a.SrcName;
+                        item.DeleteUserID = a.UserID ?? Guid.Empty;
+                        item.DeleteUserName = a.UserName;
+                    }
+                    file.Context.SaveChanges();
+
+                }, (d, s) => { });
+            };
+        }
+
+        static IQueryable<Data.SpaceFile> GetIgnoreQueryFilter(IQueryable<Data.SpaceFile> query)
+        {
+            ((DbQuery<Data.SpaceFile>)query).IgnoreQueryFilters();
             return query;
         }
 
-        #region 删
         /// <summary>
         /// 彻底删除
         /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
-        [SubmitLog(Description = "彻底删除文件或文件夹")]
+        /// <returns></returns>
         public static ActionResult Delete()
         {
-            // Empty entries are dropped, so "a,,b" yields two ids and an absent field yields none.
-            var ids = (RForm["ids"] ?? "").Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
-            if (ids.Length == 0)
-            {
-                return ActionResult.Faild("彻底删除文件需要指定文件id");
-            }
+            string[] spaceFileIds = GetValues("spaceFileIds");
 
-            DoDelete(ids);
-
-            return ActionResult.Success();
-        }
-
-        [MethodImpl(MethodImplOptions.NoInlining)]
-        public static void DoDelete(params string[] spaceFileIds)
-        {
-            if (spaceFileIds.Length == 0)
-            {
-                return;
-            }
-
-            SpaceFileService.CheckAuth(spaceFileIds);
-
-            var spaceId = SpaceCenter.CurrentSpaceId;
-            var parents = new List<string>();
-            var fileIds = new List<string>();
-            using (var db = NewDB)
-            using (var trans = BoxTransaction.CreateTransaction(db))
-            {
-                Action<string[]> deleteFolder = null;
-                deleteFolder = (ids) =>
-                {
-                    if (ids.Length == 0) return;
-                    // Children are collected before their parents are removed, because once a
-                    // parent row is gone its children can no longer be found by ParentId.
-                    var folderIds = db.SpaceFile.Where(p => ids.Contains(p.ParentId)).Select(p => p.Id).ToArray();
-                    if (folderIds.Length > 0)
-                    {
-                        // Recursion goes depth-first, so the deepest level is deleted first.
-                        deleteFolder(folderIds);
-                    }
-
-                    // 清除标记为删除状态的文件获取码
-                    FetchCodeService.DeleteBySpaceFileId(ids);
-
-                    db.SpaceFileEx.Delete(p => ids.Contains(p.SpaceFileId));
-
-                    // Parent ids must be read before the delete below, since afterwards the rows
-                    // holding them no longer exist.
-                    var parentIds = db.SpaceFile.Where(p => ids.Contains(p.Id) && p.ParentId != null).Select(p => p.ParentId).Distinct().ToArray();
-                    fileIds.AddRange(db.SpaceFile.Where(p => ids.Contains(p.Id) && p.FileId != null).Select(p => p.FileId).ToArray());
-
-                    // 删除所有文件     
-                    if (SpaceCenter.IsWithOrg == true)
-                    {
-                        // With an organisation space, only rows owned by the current user are
-                        // removed; other ids in the list are silently kept.
-                        db.SpaceFile.Delete(q => ids.Contains(q.Id) && q.UserId == CurrentUserId);
-                    }
-                    else
-                    {
-                        db.SpaceFile.Delete(q => ids.Contains(q.Id) && q.SpaceID == spaceId);
-                    }
-
-                    parents.AddRange(parentIds);
-                };
-
-                deleteFolder(spaceFileIds);
-
-                trans.Commit();
-            }
-            // Folder sizes and space usage are recalculated once, after the whole tree is gone and
-            // committed (they are read through other contexts).
-            FolderCenter.UpdateSize(parents.ToArray());
-            SpaceCenter.UpdateSpaceUsed(new[] { spaceId });
-            // 不再有空间文件引用的存储文件随之删除
-            using (var db = NewDB)
-            {
-                foreach (var fileId in fileIds.Distinct().Where(id => !db.SpaceFile.Any(p => p.FileId == id)).ToArray())
-                {
-                    FileService.Delete(fileId);
-                }
-            }
+            DoDeleteAll(spaceFileIds);
+            return ActionResult.RefreshResult;
         }
 
         /// <summary>
-        /// 清空
+        /// 彻底删除
         /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
+        /// <param name="spaceFileIds"></param>
+        [SubmitLog(Description = "彻底删除文件或文件夹")]
+        public static void DoDeleteAll(params string[] spaceFileIds)
+        {
+            AppContext.HandlerDelSpaceFileLog(spaceFileIds);
+            FileService fileService = new Core.FileService();
+            foreach (var spaceFileId in spaceFileIds)
+            {
+                SpaceFileService service = new SpaceFileService();
+                var spacefiles = service.Context.SpaceFiles.Where(a => a.SpaceFileID.ToString() == spaceFileId);
+                GetIgnoreQueryFilter(spacefiles);
+                var spacefile = spacefiles.FirstOrDefault();
+                if (spacefile == null)
+                    continue;
+                if (spacefile.strATTR_A == null)
+                    continue;
+                fileService.UpdateSiteSize((spacefile.Site ?? 0) - Convert.ToInt64(spacefile.strATTR_A));
+
+            }
+
+            string[] spaceIds = GetValues("spaceIds");
+            DoDelete(spaceIds, spaceFileIds);
+        }
+
+
+        /// <summary>
+        /// 彻底删除
+        /// </summary>
+        /// <param name="spaceFileIds"></param>
+        [SubmitLog(Description = "彻底删除文件或文件夹")]
+        public static int DoDelete(string[] spaceIds, params string[] spaceFileIds)
+        {
+            {
+                SpaceFileService service = new SpaceFileService();
+                foreach (var spaceFileId in spaceFileIds)
+                {
+                    service.Destroy(spaceFileId);
+                }
+
+                return service.Context.SaveChanges();
+            }
+        }
+
+
+        /// <summary>
+        /// 清空回收站
+        /// </summary>
+        /// <returns></returns>
         [SubmitLog(Description = "清空回收站")]
         public static ActionResult Clear()
         {
-            using (var db = NewDB)
-            using (var trans = BoxTransaction.CreateTransaction(db))
+            string[] spaceIds = new string[] { GetString("spaceId") };
+
+            SpaceFileService service = new SpaceFileService();
+
+            service.Context.Set<Data.SpaceFile>().Where(a => a.SpaceID.ToString() == spaceIds[0]).Select(a => a.SpaceFileID).ToDictionary(a => a, a => a.ToString()).Each(id =>
             {
-                var spaceId = SpaceCenter.CurrentSpace.Id;
-                // Only top-level trashed rows are selected here; their descendants are reached by
-                // the recursion in DoDelete.
-                var ids = db.SpaceFile.Where(q => q.SpaceID == spaceId && (2 & q.State) != 0).Select(q => q.Id).ToArray();
+                service.Destroy(id.Value); // 彻底删除
+            });
 
-                RecycleService.DoDelete(ids);
 
-                trans.Commit();
-
-                return ActionResult.Success();
-            }
+            return ActionResult.RefreshResult;
         }
-        #endregion
 
-        #region 改
+
+
         /// <summary>
-        /// 恢复
+        /// 从回收站还原
         /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
-        [SubmitLog(Description = "从回收站还原")]
+        /// <returns></returns>
         public static ActionResult Restore()
         {
-            var ids = (RForm["ids"] ?? "").Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
-            if (ids.Length == 0)
-            {
-                return ActionResult.Faild("恢复文件需要指定文件id");
-            }
+            string[] spaceFileIds = GetValues("spaceFileIds");
 
-            using (var db = NewDB)
+            SpaceFileService service = new SpaceFileService();//回收站
+            SpaceService spaceService = new SpaceService();//网盘数据库表
+            NameService nameService = new NameService();//回收站名称
+            PostService postService = new PostService();//回收站提交数据库
+
+            PathService path = new PathService();//文件路径
+            FileService fileService = new FileService();//文件操作
+            FolderService folderService = new FolderService();//文件夹操作
+
+            foreach (var spaceFileId in spaceFileIds)
             {
-                // Only trashed ids are changed, so XOR clears bit 2 and never sets it.
-                db.SpaceFile.Update(
-                    q => ids.Contains(q.Id) && q.UserId == ServiceBase.CurrentUserId && (2 & q.State) != 0,
-                    q => new SpaceFile
+
+                //还原
+                service.Restore(
+                    (spaceFileId),
+                    (a, b, s) =>//成功时
                     {
-                        State = q.State ^ 2
-                    }
-                );
+                        var spacefile = service.Context.SpaceFiles.FirstOrDefault(f => f.SpaceFileID.ToString() == spaceFileId);
+                        //用户空间使用信息
+                        Spaces space = spaceService.Context.Spaces.FirstOrDefault(s1 => s1.UserSpaceID == spacefile.UserSpaceID);
+                        //还原文件路径
+                        path = getPath(path, spacefile.Device.ToString());
+                        path.Add(spacefile.Path.ToString());
+                        path.Add(spacefile.SrcID.ToString());
+                        //还原
+                        if (spacefile.Type.ToString() == "File")//文件的恢复
+                        {
+                            //重命名的文件SpaceFile中名字,Document中无文件名
+                            try
+                            {
+                                fileService.Rename(spacefile.Path.ToString() + "/" + spacefile.Device.ToString() + "/" + spacefile.Path.ToString() + "/" + spacefile.SrcID.ToString(), spacefile.SpaceFileName);
+                            }
+                            catch(Exception eee)
+                            {
+                                return;
+                            }
+                            //修改空间使用大小
+                            space.Site = (space.Site ?? 0) + (spacefile.Site ?? 0);
+                            space.Files = space.Files + 1;
+                        }
+                        else//恢复文件夹
+                        {
+                            String split = spacefile.Path.ToString().IndexOf(spacefile.Device.ToString() + "/") >= 0 ?
+                                    "" : spacefile.Device.ToString();
+                            folderService.Rename(
+                                spacefile.Path.ToString() + "/" + split + "/" + spacefile.Path.ToString() + "/" + spacefile.SrcID.ToString(),
+                                    spacefile.SpaceFileName);
 
-                //修改空间使用大小
-                FolderCenter.UpdateSize(db.SpaceFile.Where(q => ids.Contains(q.Id)).Select(q => q.ParentId).Distinct().ToArray());
-                SpaceCenter.UpdateSpaceUsed(new[] { SpaceCenter.CurrentSpaceId });
+                            //Document未存储文件名信息，修改空间使用大小
+                            if (path.ToString().Length > 0)
+                            {
+                                space.Site = (space.Site ?? 0) + folderService.Space(path, true);
+                                space.Files = space.Files + folderService.Files(path, true);
+                            }
+                        }
 
-                return ActionResult.Success();
+                        spaceService.Context.SaveChanges();
+
+                        //写入文件操作日志
+                        nameService.Rename((a.Shared ?? false) ? "spacefilename" : "fileshare", a.DocID, a.SrcName);//重命名
+                        postService.Submit((a.Shared ?? false) ? "a_x_n_restore" : "a_s_x_restore", a.DocID, a.DocID.ToString(), b, true);
+                        spaceService.Context.SaveChanges();
+
+                    },
+                    (b, s) =>//回收站文件已不存在，或从本地库中删除
+                    {
+
+                    });
             }
+            return ActionResult.RefreshResult;
+
         }
-        #endregion
+
+        /// <summary>
+        /// 转换：为文件或文件夹删除时专用
+        /// </summary>
+        /// <param name="path"></param>
+        /// <param name="deviceid"></param>
+        /// <returns></returns>
+        private static PathService getPath(PathService path, String deviceid)
+        {
+            //还原文件路径
+            path = new PathService();
+            String shareConfigPath = "FILES";
+            String xing = "*";
+            if (deviceid == shareConfigPath)
+            {
+                path.Add(xing);
+            }
+            else
+            {
+                path.Add(deviceid);
+            }
+            return path;
+        }
     }
 }

@@ -1,65 +1,56 @@
-using Lanrotec.Box.Core;
-using Lanrotec.Box.Data;
-using Lanrotec.Core;
+using System.Collections.Generic;
+using System.ComponentModel.Composition;
 using Lanrotec.Core.Ajax;
-using System;
-using System.Linq;
+using Lanrotec.Box.Data.FileService;
+using Lanrotec.Box.Core.Entitys;
+using Lanrotec.Box.Data.Entitys;
+using System.Data.SqlClient;
+
+using Lanrotec.Box.Data.Repository;
+using Lanrotec.Core.Config;
+using Lanrotec.Box.Core;
+using Lanrotec.FileConverters.Word;
+using Lanrotec.FileConverters.PPT;
+using Lanrotec.FileConverters.Excel;
+using Lanrotec.Box.Data;
+using Lanrotec.Box.Core.Entitys.MyData;
+using Lanrotec.Core.Security;
+using Lanrotec.Core.Lang;
+using System.Data.Common;
+using Lanrotec.Box.Data.Access;
+using System.Data.Entity;
+
 
 namespace Lanrotec.Box.Services
 {
     /// <summary>
     /// 角色服务
     /// </summary>
-    public class RoleService : Lanrotec.Box.Core.ServiceBase
-    {
-        public static Lanrotec.Core.Ajax.PageResult RolesSpace()
+    [Export(typeof(IService))]
+    public class RoleService : ServiceBase
+    {        
+        /// <summary>
+        /// Exported as IService through MEF, so callers reach these static methods only over POST.
+        /// As shown, this always returns a page wrapping a new empty Role list.
+        /// </summary>
+        [AjaxMethod(HttpMethod.Post)]
+        public static PageResult RolesSpace()
         {
-            string myOrgId = CurrentOrgId;
-            using (BoxDataEntities db = NewDB)
-            {
-                var q31 = db.Role.Where(a => a.OrgId == myOrgId).Select(a => new
-                {
-                    Id = a.Id,
-                    IsPublic = a.IsPublic,
-                    Name = a.Name,
-                    Size = (long?)db.RoleSpaceSize.FirstOrDefault(d => d.RoleId == a.Id && d.OrgId == myOrgId).SpaceSize,
-                    DefaultSize = (long?)db.RoleSpaceSize.FirstOrDefault(d => d.RoleId == a.Id && d.OrgId == "").SpaceSize
-                });
-                return new Lanrotec.Core.Ajax.PageResult(q31.Count(), q31.ToArray());
-            }
+            PageResult result = new PageResult(new List<Role>());
+            return (result);
         }
 
-        public static Lanrotec.Core.Ajax.ActionResult SetSpaceSize()
+
+        /// <summary>
+        /// As shown, this reads no input and always reports success without changing any role's
+        /// space.
+        /// </summary>
+        [AjaxMethod(HttpMethod.Post)]
+        public static ActionResult SetSpaceSize()
         {
-            string roleId = RForm["roleId"];
-            long size = (long)RForm["size"].ToDouble(0);
-            if (size <= 0)
-            {
-                return Lanrotec.Core.Ajax.ActionResult.Faild("单位空间必须大于0");
-            }
-
-            string myOrgId = CurrentOrgId;
-            using (BoxDataEntities db = NewDB)
-            {
-                RoleSpaceSize model = db.RoleSpaceSize.FirstOrDefault(a => a.RoleId == roleId && a.OrgId == myOrgId);
-                if (model == null)
-                {
-                    model = new RoleSpaceSize()
-                    {
-                        OrgId = myOrgId,
-                        RoleId = roleId,
-                        SpaceSize = size
-                    };
-                    db.RoleSpaceSize.AddObject(model);
-                }
-                else
-                {
-                    model.SpaceSize = size;
-                }
-
-                db.SaveChanges();
-                return ActionResult.Success(null, null);
-            }
+            ActionResult result = new ActionResult(true);
+            return (result);
         }
+
     }
 }

@@ -8,7 +8,6 @@ using Lanrotec.Core.Ajax;
 using Lanrotec.Box.Core;
 using Lanrotec.Box.Data;
 using System.Linq.Expressions;
-using EntityFramework.Extensions;
 
 namespace Lanrotec.Box.Services
 {
@@ -18,7 +17,7 @@ namespace Lanrotec.Box.Services
         {
             get
             {
-                return Request["id"].ToStr();
+                return Context.Params["id"].ToStringSafe();
             }
         }
 
@@ -31,19 +30,25 @@ namespace Lanrotec.Box.Services
         public static void FetchFileExs(BoxDataEntities db, ActionResult result, IEnumerable<string> spaceFileIds)
         {
             //文件扩展信息
-            var query = from fe in db.SpaceFileEx
-                        where spaceFileIds.Contains(fe.SpaceFileId) && fe.Type == FileExKey.Tags
+            var query = from fe in db.View_FileTagList
+                        join f in db.SpaceFile on fe.SpaceFile_ID equals f.SpaceFile_ID
+                        join b in db.Bucket on f.Bucket_ID equals b.Bucket_ID
+                        where spaceFileIds.Contains(fe.SpaceFile_ID)
                         select new
                         {
-                            SpaceFile_ID = fe.SpaceFileId
+                            SpaceFile_ID = fe.SpaceFile_ID
                             ,
-                            TagListJson = fe.Value
+                            TagListJson = fe.TagListJson
+                            ,
+                            SecurityUser_ID = fe.SecurityUser_ID
+                            ,
+                            BucketVisitKey = b.VisitKey
 
                         };
 
             var files = query.ToList();
 
-            if (files.Any())
+            if (files.HasItems())
             {
                 var infos = new List<dynamic>();
                 foreach (var f in files)
@@ -54,86 +59,31 @@ namespace Lanrotec.Box.Services
                         tags = f.TagListJson
                     });
                 }
-                result["tag"] = infos;    //默认字段名 tag   
+                result.tag = infos;    //默认字段名 tag   
             }
         }        
 
         #region 操作
-        public static Lanrotec.Core.Ajax.ActionResult SetTags()
+        /// <summary>
+        /// 设置标签
+        /// </summary>
+        /// <returns></returns>
+        public static ActionResult SetTags()
         {
-            var field = new { fileId = Request["fileId"] };
-            SpaceFileService.CheckAuth();
-            if (string.IsNullOrEmpty(field.fileId))
-                return Lanrotec.Core.Ajax.ActionResult.Faild();
-            var tArray = (RForm["Tags"] ?? "").Split(new char[] { ',', ';' }, StringSplitOptions.RemoveEmptyEntries).Select((string tag) => tag.Trim()).ToArray();
-
-            using (var db = NewDB)
-            {
-                using (var t = BoxTransaction.CreateTransaction(db))
-                {
-                    string str = tArray.Join(",");
-
-                    var ex = db.SpaceFileEx.FirstOrDefault((SpaceFileEx en) => en.SpaceFileId == field.fileId && en.Type == FileExKey.Tags);
-                    if (ex == null)
-                    {
-                        if (tArray.Length != 0)
-                        {
-                            ex = new SpaceFileEx() { SpaceFileId = field.fileId, Type = FileExKey.Tags, Value = str };
-                            db.SpaceFileEx.AddObject(ex);
-                        }
-                    }
-                    else if (ex.Value == str)
-                    {
-                        return Lanrotec.Core.Ajax.ActionResult.Success();
-                    }
-                    else
-                    {
-                        if (ex.Value != null)
-                            TagService.AddFileCount(ex.Value.Split(','), -1);
-                        if (tArray.Length == 0)
-                        {
-                            db.SpaceFileEx.Delete(en => en.SpaceFileId == field.fileId && en.Type == FileExKey.Tags);
-                        }
-                        else
-                            ex.Value = str;
-                    }
-                    if (tArray.Any())
-                        TagService.AddFileCount(tArray, 1);
-                    db.SaveChanges();
-                    t.Commit();
-                    return Lanrotec.Core.Ajax.ActionResult.Success();
-                }
-            }
+            string fileId = RequestFileId;
+            string tagsJson = Context.PostParams["tags"].ToStringSafe();
+            return SaveFileEx(fileId, FileExConstants.FILE_TAG_EX_NAME, tagsJson);            
         }
 
-        public static Lanrotec.Core.Ajax.ActionResult SetSummary()
+        /// <summary>
+        /// 设置摘要
+        /// </summary>
+        /// <returns></returns>
+        public static ActionResult SetSummary()
         {
-            var field = new { fileId = Request["fileId"] };
-            SpaceFileService.CheckAuth();
-            if (string.IsNullOrEmpty(field.fileId))
-                return Lanrotec.Core.Ajax.ActionResult.Faild();
-            var summary = RForm["summary"];
-            using (var db = NewDB)
-            {
-                if (string.IsNullOrEmpty(summary))
-                {
-                    db.SpaceFileEx.Delete(en => en.SpaceFileId == field.fileId && en.Type == FileExKey.Summary);
-                    return Lanrotec.Core.Ajax.ActionResult.Success();
-                }
-
-                var ex = db.SpaceFileEx.FirstOrDefault((SpaceFileEx en) => en.SpaceFileId == field.fileId && en.Type == FileExKey.Summary);
-                if (ex != null)
-                {
-                    ex.Value = summary;
-                }
-                else
-                {
-                    ex = new SpaceFileEx() { SpaceFileId = field.fileId, Type = FileExKey.Summary, Value = summary };
-                    db.SpaceFileEx.AddObject(ex);
-                }
-                db.SaveChanges();
-                return Lanrotec.Core.Ajax.ActionResult.Success();
-            }
+            string fileId = RequestFileId;
+            string msg = Context.PostParams["msg"].ToStringSafe();
+            return SaveFileEx(fileId, FileExConstants.FILE_SUMMARY_EX_NAME, msg);
         }
 
         /// <summary>
@@ -143,9 +93,12 @@ namespace Lanrotec.Box.Services
         public static ActionResult SetOpenMessage()
         {
             string fileId = RequestFileId;
-            string msg = RForm["msg"].ToStr();
-            bool openInBrower = msg == "open";
-            return SaveFileEx(fileId, FileExKey.OpenMessage, openInBrower ? "true" : "false");
+            string msg = Context.PostParams["msg"].ToStringSafe();
+            return DBCustom((db) =>
+            {
+                bool openInBrower = msg == "open";
+                return SpaceDAL.SetFileOpenMessage(db, fileId, openInBrower, CurrentEnvironment);
+            });
         }
 
         /// <summary>
@@ -155,26 +108,29 @@ namespace Lanrotec.Box.Services
         public static ActionResult SetDirUploadMessage()
         {
             string fileId = RequestFileId;
-            string msg = RForm["msg"].ToStr();
-            var json = JsonHelper.FromString<dynamic>(msg);
+            string msg = Context.PostParams["msg"].ToStringSafe();
+            var json = msg.ToDynamicJson();
             int folderType = json.folderType;
             bool fileRename = json.fileRename;
             if (folderType <= 0)
             {
-                return ActionResult.Faild("参数错误，请重试");
+                return Failure("参数错误，请重试");
             }
 
             return DBCustom((db)=>
             {
-                var folder = db.SpaceFile.FirstOrDefault(r => r.Id == fileId);
+                var folder = db.SpaceFile.FirstOrDefault(r => r.SpaceFile_ID == fileId);
                 if (folder == null)
                 {
-                    return ActionResult.Faild("参数错误，请重试！");
+                    return Failure("参数错误，请重试！");
                 }
                 else
                 {
-                    // 目录的上传规则（文件夹类型，重名时是否改名）存为它的附属信息
-                    AddOrModifyFolderEx(db, fileId, FileExKey.DirUploadMessage, msg);
+                    folder.FileRenameWhenConflict = fileRename;
+                    folder.FolderType = folderType;
+
+                    db.SpaceFile.Update(folder, "FileRenameWhenConflict", "FolderType");
+                    int aff = db.SaveChanges();
 
                     return "操作成功！";
                 }
@@ -183,20 +139,27 @@ namespace Lanrotec.Box.Services
         #endregion
 
         #region 获取
-        public static Lanrotec.Core.Ajax.ActionResult<Dictionary<string, string>> GetFileExInfos()
+        /// <summary>
+        /// 获取所有附属信息
+        /// </summary>
+        /// <returns></returns>
+        public static ActionResult<Dictionary<string, dynamic>> GetFileExInfos()
         {
-            var field = new { fileId = Request["fileId"], keys = (RForm["keys"] ?? "").Split(',') };
+            var fileId = RequestFileId;
+            return DBCustom((db)=>{
 
-            SpaceFileService.CheckAuth();
-            if (string.IsNullOrEmpty(field.fileId))
-                return Lanrotec.Core.Ajax.ActionResult<Dictionary<string, string>>.Faild();
-            if (field.keys.Length == 0)
-                return Lanrotec.Core.Ajax.ActionResult<Dictionary<string, string>>.Success();
-            using (var db = NewDB)
-            {
-                var result = db.SpaceFileEx.Where(en => en.SpaceFileId == field.fileId && field.keys.Contains(en.Type)).Select(en => new { en.Type, en.Value }).ToDictionary((o) => o.Type, o => o.Value);
-                return Lanrotec.Core.Ajax.ActionResult<Dictionary<string, string>>.Success(result);
-            }
+                var result = new Dictionary<string, dynamic>();
+                
+                //将所有附属属性收集返回
+                var extends = db.SpaceFileEx.Where(r => r.SpaceFile_ID == fileId).Select(r => new { name = r.FileExType, value = r.ExValue });
+                foreach (var ex in extends)
+                {
+                    result.Add(ex.name, ex.value);
+                }               
+                
+
+                return result;
+            });
         }
         #endregion
 
@@ -205,34 +168,9 @@ namespace Lanrotec.Box.Services
         {
             return DBCustom((db) =>
             {
-                AddOrModifyFolderEx(db, fileId, exName, msg);
+                SpaceDAL.AddOrModifyFolderEx(db, fileId, exName, msg);
                 return exName + " 操作成功";
             });
-        }
-
-        /// <summary>
-        /// 保存文件的附属信息：没有时添加，有时修改
-        /// </summary>
-        static void AddOrModifyFolderEx(BoxDataEntities db, string fileId, string exName, string msg)
-        {
-            var ex = db.SpaceFileEx.FirstOrDefault(r => r.SpaceFileId == fileId && r.Type == exName);
-            if (ex == null)
-                db.SpaceFileEx.AddObject(new SpaceFileEx { SpaceFileId = fileId, Type = exName, Value = msg });
-            else
-                ex.Value = msg;
-            db.SaveChanges();
-        }
-
-        /// <summary>
-        /// 用新的数据库上下文执行，返回的文字作为成功的消息
-        /// </summary>
-        static ActionResult DBCustom(Func<BoxDataEntities, object> func)
-        {
-            using (var db = NewDB)
-            {
-                var result = func(db);
-                return result as ActionResult ?? ActionResult.Success(result as string, null);
-            }
         }
         #endregion
     }

@@ -1,119 +1,138 @@
-using Lanrotec.Box.Data;
 using System;
-using System.Dynamic;
 using System.Linq;
-using System.Runtime.CompilerServices;
-using Lanrotec.Core.Ajax;
+using System.Web;
+
 using Lanrotec.Core;
+using Lanrotec.Core.Entity;
+using Lanrotec.Core.Security;
+using Lanrotec.Core.Ajax;
+using Lanrotec.Core.Data;
+using Lanrotec.Core.Extended;
+using Lanrotec.Core.Configuration;
+using Lanrotec.Core.Net;
+using System.Data.Entity;
 using Lanrotec.Box.Core;
-using Lanrotec.Box.Core.Configuration;
+using Lanrotec.Box.Data;
+using Lanrotec.Core.UI;
+using Lanrotec.BaseCenter.Core;
 
 namespace Lanrotec.Box.Services
 {
     /// <summary>
-    /// 用户帐号管理
+    /// 用户服务
     /// </summary>
     public class UserService : ServiceBase
     {
+        
         /// <summary>
-        /// 获取登录用户信息
+        /// 获取登录者的用户信息
         /// </summary>
         /// <returns></returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static ActionResult GetLoginInfo()
         {
-            User user = CurrentUser;
-            Org org = AccountState.CurrentUserInfo.Org;
-            var full = false;
-            Space space = SpaceCenter.GetCurrentSpace(ref full);
-            dynamic rv = new ExpandoObject();
-            rv.User = new { Id = user.Id, NickName = user.NickName, LoginName = user.LoginName, Admin = user.IsManager };
-            rv.Org = new { OrgId = org.Id, OrgName = org.Name };
-            rv.Space = new { SpaceSize = space.Size, SpaceUsed = space.Used };
-            rv.OrgLogo = ConfigHelper.OrgLogo;
-            //企业标识/Logo
-            string orgId = ConfigHelper.Get(SpaceCenter.CurrentSpaceId, ConfigName.Logo, ConfigType.SysSetting, null);
-            if (orgId != null)
+            string[] spaceIds = new string[] { GetValue("spaceId") ?? string.Empty };
+
+            UserService.CheckSite(spaceIds[0], -1).SendResult(() =>
             {
-                dynamic orgLogo = new ExpandoObject();
-                orgLogo.orgId = orgId;
-                var src = ExString.format(VirtualDir.OrgLogoIconPath, orgId);
-                if (System.IO.File.Exists(WebUtils.MapPath(src)))
-                    orgLogo.icon = WebUtils.ResolveUrl(src);
-                src = ExString.format(VirtualDir.OrgLogoLargePath, orgId);
-                if (System.IO.File.Exists(WebUtils.MapPath(src)))
-                    orgLogo.large = WebUtils.ResolveUrl(src);
-                rv.Logo = orgLogo;
-            }//if
-            //重置菜单
-            rv.CustFolders = FolderService.GetFixToMenu().Data;
+                SpaceService service = new SpaceService();
+                var spaceId = spaceIds[0].ToGuid();
+                service.Context.Set<Spaces>().Where(a => a.UserSpaceID == spaceId).Select(a => new
+                {
+                    a.UserSpaceID,
+                    a.RegisterID,
+                    a.Site//空间大小
+                }).ToDictionary(a => a.RegisterID, a => a).Each(c =>
+                {
+                    int files = service.Context.SpaceFiles.Count(a => a.SpaceID == c.Value.UserSpaceID);
 
-            if (full)
-                rv.SpaceFull = full;
-            return ActionResult<dynamic>.Success(rv);
-        }//function
+                    httpstring.Append("{0}={1}", "spaceId", c.Value.UserSpaceID);
+                    httpstring.Append("{0}={1}", "spaceSite", c.Value.Site);
+                    httpstring.Append("{0}={1}", "spaceFiles", files);
+                    httpstring.Append("{0}={1}", "userId", c.Value.RegisterID);
 
-        /// <summary>
-        /// 获取某组织的帐户及空间设置
-        /// </summary>
-        /// <returns></returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
+                    httpstring.Append("{0}={1}", "userFileSite", c.Value.Site);
+                    httpstring.Append("{0}={1}", "DoubleMonth", DateTime.Now.Year+""+DateTime.Now.Month);
+
+
+                    var user1 = service.Context.Set<Accounts>().FirstOrDefault(a => a.RegisterID == c.Value.RegisterID);
+                    if (user1 != null)
+                    {
+                        httpstring.Append("{0}={1}", "userName", user1.UserName);
+                    }
+
+                });
+                
+            }, false).HandlerResult();
+
+            ActionResult.EchoResult(httpstring.ToString());
+
+            return null;
+        }
+
+
         public static PageResult UsersSpace()
         {
-            using (var db = NewDB)
-            {
-                var users = from m in db.User where m.OrgId == CurrentOrgId orderby m.NickName select m;
-                IQueryable<User> filtered = users;
-                var key = (RForm["key"] ?? "").Trim(new[] { ',', ';' }).Trim();
-                if (!string.IsNullOrEmpty(key))
-                {
-                    filtered = from m in filtered
-                               where m.LoginName.Contains(key)
-                               || m.NickName.Contains(key)
-                               || m.MobilePhone.Contains(key)
-                               || m.Email.Contains(key)
-                               select m;
-                }//if
-                var count = filtered.Count();//总记录数
-                var result = from m in Paging.Paged(filtered, null, null)
-                             select new
-                             {
-                                 Id = m.Id,
-                                 LoginName = m.LoginName,
-                                 NickName = m.NickName,
-                                 SpaceSize = (long?)db.Space.FirstOrDefault(s => s.Id == db.UserSpace.FirstOrDefault(us => us.UserId == m.Id).SpaceId).Size
-                             };
-                return new PageResult(count, result.ToArray());
-            }//using
-        }//function
+            string[] spaceIds = new string[] { GetValue("spaceId") ?? string.Empty };
+
+            UserService.CheckSite(spaceIds[0], -1).SendResult(() =>
+             {
+
+             }).HandlerResult();
+
+            return null;
+        }
+
+
 
         /// <summary>
-        /// 设置用户空间大小，以字节为单位
+        /// 为某个空间设置相应的存储大小
         /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
+        /// <returns></returns>
         public static ActionResult SetSpaceSize()
         {
-            var userId = RForm["UserId"] ;
-            var size = (long)RForm["Size"].ToDouble(0);
-            if (size <= 0)
-                return ActionResult.Faild("空间大小须大于0");
-            using (var db = NewDB)
-            {
-                var orgId = CurrentOrgId;
-                if (!db.User.Any(u => u.Id == userId && u.OrgId == orgId))
-                    return ActionResult.Faild("用户不存在");
-                var space = db.Space.FirstOrDefault(s => s.Id == db.UserSpace.FirstOrDefault(m => m.UserId == userId).SpaceId);
-                if (space == null)
+            var userId = Lanrotec.Core.AppContext.CurrentUserId;
+
+            httpstring.Append("{0}={1}", "userId", userId);
+
+
+            var roleIds = UserHelper.GetUserIdInRoleId(Guid.Empty, "30CCCA9F-4063-41DB-B5E4-CCC75530BE25");
+
+            string[] spaceIds = new string[] { GetValue("spaceId") ?? string.Empty };
+            var spaceSite = long.Parse("0" + GetString("spaceSite"));//以KB为单位
+
+            var f = ASPNETHelper.GetCookieValue("userFileSite");
+
+            Guid registerId = Lanrotec.Core.AppContext.CurrentUserId;
+            var user9 = Lanrotec.Core.AppContext.CurrentUser;
+            //=========取私人网盘==========
+            SpacesAll spaceall1 = ((IQueryable<SpacesAll>)(user9.GetPrivateSpace())).FirstOrDefault();
+            //=========取私人网盘==========
+                //=========用户组取网盘容量==========
+                SpaceService spaceService = new SpaceService();
+                //AccountGroupRole，取到多个角色
+                var mid1 = spaceService.Context.Set<AccountGroupRole>().FirstOrDefault(i => i.UserID == registerId);
+                    //取得角色的网盘空间
+                var groupSpace = UserHelper.GetGroupUserSpace(mid1.RoleID.ToString(),registerId.ToString());//角色设置的空间大小
+                //=========用户组取网盘容量==========
+
+                //当前用户内私人网盘内的文件数量
+                int file1 = SpaceFileAll.CountAll(spaceall1.UserSpaceID ?? Guid.Empty);
+                long updatesite = 0;
+                if ("1048576" == spaceSite.ToString())
                 {
-                    space = SpaceCenter.CreateUserSpace(userId, false, size);
-                }//if
+                    updatesite = groupSpace[0];
+                }
                 else
                 {
-                    space.Size = size;
-                    db.SaveChanges();
-                }//if
-                return ActionResult.Success((string)null, (object)null);
-            }//using
-        }//function
-    }//class
-}//namespace
+                    updatesite = spaceSite;
+                }
+                //私人网盘设置容量大小 并更新当前网盘文件数量
+                UpdateAll(
+                    a => a.UserSpaceID == spaceall1.UserSpaceID,
+                    a => a.SetProperty(t => t.Site, updatesite).SetProperty(t => t.Files, file1));
+
+            return ActionResult.RefreshResult;
+        }
+
+    }
+}

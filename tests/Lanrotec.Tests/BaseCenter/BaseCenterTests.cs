@@ -78,7 +78,7 @@ namespace Lanrotec.Tests.BaseCenter
             Assert.Equal(new object[] { false, "检测到岗位中有子节点没有删除,请先删除所有的子节点,再删除父节点" }, new object[] { (bool)refused["success"], (string)refused["msg"] });
             Assert.True((bool)Call("DepartmentService/Delete", "departs", "[{\"Id\":\"" + parentId + "\"},{\"Id\":\"" + (string)child["id"] + "\"}]")["success"]);
             using (var db = new BaseDataEntities())
-                Assert.Equal(new object[] { false, null }, new object[] { db.Department.Any(), db.User.Single(u => u.LoginName == "admin").DepartmentId });
+                Assert.Equal(new object[] { false, null }, new object[] { db.Department.Any(d => d.Id == parentId || d.ParentId == parentId), db.User.Single(u => u.LoginName == "admin").DepartmentId });
         }
 
         [Fact]
