@@ -100,4 +100,19 @@ namespace Lanrotec.Box.Core
     {
         public const string Department = "{department}";
     }
+
+    /// <summary>
+    /// 请求中的表单键
+    /// </summary>
+    public static class FormKey
+    {
+        public const string FileId = "fileId";
+        public const string SearchText = "key";
+        public const string RecycleStatus = "recycleStatus";
+        public const string FileType = "type";
+        public const string isStar = "star";
+        public const string IsShare = "share";
+        public const string Ids = "ids";
+        public const string Name = "name";
+    }
 }

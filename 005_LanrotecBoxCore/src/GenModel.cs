@@ -82,6 +82,10 @@ namespace Lanrotec.Box.Core
     public enum SharePower
     {
         Download = 1,
+        /// <summary>
+        /// 评论
+        /// </summary>
+        Comment = 2,
         Upload = 4,
         IsPublic = 16,
         ByLogin = 64,
@@ -98,11 +102,14 @@ namespace Lanrotec.Box.Core
 
     public enum ShareCheckResult
     {
-        OK = 1,
-        NotLogin = 2,
+        Success = 1,
+        NoLogin = 2,
         NeedPassword = 4,
-        NotSharedToUser = 8,
-        UnknownError = 16,
+        NoAllow = 8,
+        /// <summary>
+        /// 分享不存在、已失效或已过期
+        /// </summary>
+        NoPower = 16,
     }
 
 

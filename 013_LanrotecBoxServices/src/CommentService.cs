@@ -2,6 +2,7 @@ using Lanrotec.Box.Core;
 using Lanrotec.Core;
 using Lanrotec.Core.Ajax;
 using System.Linq;
+using EntityFramework.Extensions;
 
 namespace Lanrotec.Box.Services
 {
@@ -10,17 +11,17 @@ namespace Lanrotec.Box.Services
         public static ActionResult Delete()
         {
             // Deletes only when the comment id and the caller's own account id both match, so a
-            // user can never remove another account's comment; a missing c_id defaults to 0.
-            Conn conn = Db.Single(Db.UpdateIf(UserInfo.IsCustomer, "pm_comments", "c_id"), "c_id");
-            string query = "delete from pm_comments where c_id=@0 and a_id=@1";
-            object[] parameters = new object[]
+            // user can never remove another account's comment; the comment's log entry goes with it.
+            var id = Request["c_id"];
+            var userId = CurrentUserId;
+            using (var db = NewDB)
             {
-                MyRequest.RequestInt("c_id", 0),
-                UserInfo.AccountId()
-            };
-            // The affected-row count from the delete is passed to TipInfo along with the success
-            // text.
-            return ActionResult.TipInfo(conn.ExecuteNonQuery(query, parameters), "成功删除评论");
+                var count = db.Comment.Delete(m => m.Id == id && m.UserId == userId);
+                db.Log.Delete(m => m.Action == ActionTypes.Comment && m.Value == id && m.UserId == userId);
+                // The affected-row count from the delete is passed along with the success
+                // text.
+                return ActionResult.Success("成功删除评论", count);
+            }
         }
     }
 }

@@ -31,6 +31,8 @@ namespace Lanrotec.Box.Services
             string FetchCode = ViewShareService.FetchCode;
             using (Lanrotec.Box.Data.BoxDataEntities db = ServiceBase.NewDB)
             {
+                //检查分享：状态、过期、密码、登录、指定的人
+                FetchCode = ShareServiceBase.CheckShare(db, FetchCode, ServiceBase.RForm["password"]).FetchCode;
                 IQueryable<Lanrotec.Box.Data.SpaceFile> query = (from m in db.SpaceFile select m);
                 //如果是根目录,查询根目录下所有分享的文件和文件夹
                 if (string.IsNullOrEmpty(parentId))
@@ -112,7 +114,7 @@ namespace Lanrotec.Box.Services
         /// shared under fetchCode. An empty code never matches. The visited set ends the walk on a
         /// parent cycle instead of looping forever.
         /// </summary>
-        private static bool IsInShare(Lanrotec.Box.Data.BoxDataEntities db, string folderId, string fetchCode)
+        internal static bool IsInShare(Lanrotec.Box.Data.BoxDataEntities db, string folderId, string fetchCode)
         {
             if (string.IsNullOrEmpty(fetchCode))
                 return false;
@@ -141,13 +143,15 @@ namespace Lanrotec.Box.Services
             string FetchCode = ViewShareService.FetchCode;
             if (string.IsNullOrEmpty(FetchCode))
                 return Lanrotec.Core.Ajax.ActionResult.Faild();
+            using (Lanrotec.Box.Data.BoxDataEntities db = ServiceBase.NewDB)
+                FetchCode = ShareServiceBase.CheckShare(db, FetchCode, ServiceBase.RForm["password"]).FetchCode;
 
             string[] ids = (ServiceBase.RForm["ids"] ?? "").Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
 
             string folderId = ServiceBase.RForm["folderId"];
-            // "fs_space" and empty both mean the visitor's root, passed as null.
+            // "fs_space" and empty both mean the visitor's root folder.
             if (string.IsNullOrEmpty(folderId) || folderId == "fs_space")
-                folderId = null;
+                folderId = SpaceCenter.CurrentSpace.RootDirId;
 
             // With no ids given, every item shared directly under the code is saved.
             if (ids.Length == 0)  //全部分享文件
@@ -160,16 +164,23 @@ namespace Lanrotec.Box.Services
                 }
             }
 
-            //校验权限
-            SpaceFileService.CheckAuth(ids);
+            //校验权限：保存到自己空间的文件夹，只保存分享中的文件
+            SpaceFileService.CheckAuth(folderId);
+            using (Lanrotec.Box.Data.BoxDataEntities db = ServiceBase.NewDB)
+            {
+                var errs = ids.Where(id => !IsInShare(db, id, FetchCode)).ToArray();
+                if (errs.Length > 0)
+                    throw new Lanrotec.Core.MessageException($"【{string.Join(",", errs)}】没有权限或不存在，操作无效。");
+            }
 
             using (Lanrotec.Box.Data.BoxDataEntities db = ServiceBase.NewDB)
             using (Lanrotec.Core.ITransaction<EntityConnection> trasaction = BoxTransaction.CreateTransaction(db))
             {
                 // Each item is copied as a new record owned by the current user, with a fresh id
-                // and ShareCount reset to 0. The stored FileId is reused, not duplicated.
-                ids.ForEach(
-                    id =>
+                // and ShareCount reset to 0. The stored FileId is reused, not duplicated; a folder's
+                // items that are not deleted (and not copied here) are copied into the new folder.
+                var copied = new HashSet<string>();
+                void Copy(string id, string folderId)
                     {
                         var file = (from m in db.SpaceFile
                                     where m.Id == id
@@ -185,26 +196,32 @@ namespace Lanrotec.Box.Services
                             Id = file.Type == (int)Lanrotec.Box.Core.FileTypes.Folder ? Lanrotec.Box.Core.IdManager.FolderId() : Lanrotec.Box.Core.IdManager.FileId(),
                             FileId = file.FileId,
                             Name = file.Name,
+                            Extension = file.Extension,
                             Remark = file.Remark,
                             Size = file.Size,
                             Star = file.Star,
-                            State = file.State,
+                            State = (int)Lanrotec.Box.Core.FileState.Normal,
                             Time = DateTime.Now,
                             ShareCount = 0,
                             Type = file.Type,
                             UserId = ServiceBase.CurrentUserId
                         };
                         Lanrotec.Box.Core.SpaceCenter.Upload(folderId, newFile);
-                    });
-                // The visit log records one SaveFile entry per request, whatever the number of
+                        copied.Add(newFile.Id);
+                        if (file.Type == (int)Lanrotec.Box.Core.FileTypes.Folder)
+                            db.SpaceFile.Where(m => m.ParentId == id && (2 & m.State) == 0).Select(m => m.Id).ToArray().Where(child => !copied.Contains(child)).ForEach(child => Copy(child, newFile.Id));
+                    }
+                ids.ForEach(id => Copy(id, folderId));
+                // The visit log records one SaveTo entry per request, whatever the number of
                 // items.
-                db.ShareVisitLog.AddObject(new Data.ShareVisitLog()
+                db.Log.AddObject(new Data.Log()
                 {
                     Id = Lanrotec.Box.Core.IdManager.GeneralId(),
-                    FetchCode = FetchCode,
+                    InfoType = Lanrotec.Box.Core.DataTypes.Share, InfoId = FetchCode,
                     Time = DateTime.Now,
-                    Type = (int)Lanrotec.Box.Core.ShareVisitTypes.SaveFile,
-                    VisitUserId = ServiceBase.CurrentUserId,
+                    Action = Lanrotec.Box.Core.ActionTypes.SaveTo,
+                    UserId = ServiceBase.CurrentUserId,
+                    IsValid = true,
                     Referer = ServiceBase.Request.UrlReferrer != null ? ServiceBase.Request.UrlReferrer.ToString() : "",
                     IP = Lanrotec.Core.WebUtils.RequestIP
                 }

@@ -18,7 +18,7 @@ namespace Lanrotec.Tests.Files
     {
         const string Root = "d0996cd09b68474b0ca8a4628acce650ea";
 
-        static JObject Call(string service, string method, string query = "", string form = null)
+        internal static JObject Call(string service, string method, string query = "", string form = null)
         {
             return JObject.Parse(Site.Call(new AjaxService(), "Ajax.ashx", "service=" + service + "&method=" + method + query, form ?? ""));
         }
@@ -28,7 +28,7 @@ namespace Lanrotec.Tests.Files
             Site.Call(new AjaxService(), "Ajax.ashx", "service=SysService&method=Login", "loginName=admin&password=admin");
         }
 
-        static string Folder(string name, string parentId)
+        internal static string Folder(string name, string parentId)
         {
             Assert.True((bool)Call("FolderService", "Create", "&parentId=" + parentId, "name=" + name)["success"]);
             using (var db = new BoxDataEntities())
@@ -38,7 +38,7 @@ namespace Lanrotec.Tests.Files
         /// <summary>
         /// A stored file (File row and bytes in the store) put into a folder, as an upload leaves it.
         /// </summary>
-        static SpaceFile Upload(string folderId, string name, int size, FileTypes type = FileTypes.Doc)
+        internal static SpaceFile Upload(string folderId, string name, int size, FileTypes type = FileTypes.Doc)
         {
             var file = new Lanrotec.Box.Data.File { Id = IdManager.GeneralId(), UserId = DatabaseFixture.AdminId, Size = size, UploadSize = size };
             using (var db = new BoxDataEntities())
@@ -50,7 +50,7 @@ namespace Lanrotec.Tests.Files
             return sf;
         }
 
-        static string[] Names(JObject page)
+        internal static string[] Names(JObject page)
         {
             return page["rows"].Select(r => (string)r["name"]).ToArray();
         }
