@@ -64,7 +64,7 @@ namespace Lanrotec.Box.Services {
 						name = p.Title,
 						type = db.ShareFile
 							.Where(q => q.FetchCode == p.FetchCode)
-							.Select(q => db.SpaceFile
+							.SelectMany(q => db.SpaceFile
 								.Where(r => r.Id == q.SpaceFileId)
 								.Select(r => r.Type)
 							).FirstOrDefault(),

@@ -70,7 +70,7 @@ namespace Lanrotec.Box.Services
                     id = m.FetchCode,
                     name = m.Title + (m.FetchPassword == null ? "" : "／访问密码：" + m.FetchPassword),
                     type = db.ShareFile.Where(p => p.FetchCode == m.FetchCode)
-                        .Select(p => db.SpaceFile.Where(k => k.Id == p.SpaceFileId).Select(k => k.Type)).FirstOrDefault(),
+                        .SelectMany(p => db.SpaceFile.Where(k => k.Id == p.SpaceFileId).Select(k => k.Type)).FirstOrDefault(),
                     size = m.Size,
                     time = m.Time,
                     fetchFode = m.FetchCode

@@ -88,7 +88,7 @@ namespace Lanrotec.Tests.Sharing
             // my shares: paged, sorted, searched
             var page = Call("ShareToService", "PageData", "&start=0&limit=1&sort=Size&dir=asc", "fileId=" + x.Id);
             Assert.Equal(2, (int)page["total"]);
-            Assert.Equal(priCode, (string)page["rows"].Single()["id"]);
+            Assert.Equal(new object[] { priCode, 32 }, new object[] { (string)page["rows"].Single()["id"], (int)page["rows"][0]["type"] });
             Assert.Contains("访问密码：" + pri["password"], (string)page["rows"][0]["name"]);
             Assert.Equal(new[] { code }, Call("ShareToService", "PageData", "&start=0&limit=9", "key=(2)")["rows"].Select(r => (string)r["id"]));
             Assert.Equal("名称不能为空", (string)Call("ShareToService", "Rename", "", "ids=" + code + "&name= ")["msg"]);
@@ -114,7 +114,8 @@ namespace Lanrotec.Tests.Sharing
             var rows = Call("FromShareService", "PageData", "&start=0&limit=50&sort=title&dir=asc")["rows"];
             Assert.Contains(pub, rows.Select(r => (string)r["id"]));
             Assert.DoesNotContain(pri, rows.Select(r => (string)r["id"]));
-            Assert.Equal("管理员", (string)Call("FromShareService", "PageData", "&start=0&limit=5", "key=square")["rows"].Single()["user"]);
+            var row = Call("FromShareService", "PageData", "&start=0&limit=5", "key=square")["rows"].Single();
+            Assert.Equal(new object[] { "管理员", 32 }, new object[] { (string)row["user"], (int)row["type"] });
         }
 
         [Fact]
