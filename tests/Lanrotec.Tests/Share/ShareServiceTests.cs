@@ -219,7 +219,7 @@ namespace Lanrotec.Tests.Sharing
             var before = DateTime.Now.AddSeconds(-1);
             Assert.Equal("cpc.server.share.service.sendMail.argsError.2", (string)Call("ShareService", "SendNotifyMail", "&code=" + code, "toEmails=li@localhost&subject=s&body=" + code)["msg"]);
             Assert.True((bool)Call("ShareService", "SendNotifyMail", "&code=" + code, "toEmails=li@localhost&subject=s&body=" + code + "+" + pri["password"])["success"]);
-            Assert.Single(mail.GetFiles("*.eml"), m => m.LastWriteTime >= before && System.IO.File.ReadAllText(m.FullName).Contains("li@localhost"));
+            mail.GetFiles("*.eml").Single(m => m.LastWriteTime >= before && System.IO.File.ReadAllText(m.FullName).Contains("li@localhost")).Delete();
             // only to the users it is sent to
             Assert.True((bool)Call("ShareService", "SetPower", "&code=" + code, "power=" + (int)(SharePower.ToPerson | SharePower.Download))["success"]);
             Login("li");
