@@ -1,144 +1,43 @@
-using System;
-using System.Linq;
-using System.Web;
 using Lanrotec.Box.Core;
+using Lanrotec.Core.Ajax;
 using Lanrotec.Box.Data;
 using Lanrotec.Core;
-using Lanrotec.Core.Ajax;
+using System.Web;
+using Lanrotec.Box.FileConverters.Document;
+using System.Security.Cryptography;
 
-namespace Lanrotec.Box.Services {
-	public class FromShareService : ServiceBase {
-		public static PageResult PageData() {
-			using (BoxDataEntities db = NewDB) {
-				int normalStatus = Convert.ToInt32(InfoStatus.Normal);
-				var userSpaceId = SpaceCenter.CurrentUserSpace.Id;
-				var orgSpaceId = SpaceCenter.CurrentOrgSpace.Id;
-				var totalShare = db.Share.Where(
-					p => p.IsPublic &&
-						p.Status == normalStatus
-					);
-				string key = RForm["key"];
-				if (!string.IsNullOrEmpty(key)) {
-					totalShare = totalShare.Where(
-						p => p.Title.Contains(key) ||
-							p.Summary.Contains(key)
-						);
-				}
-				// Counted before ordering and paging, so the total covers every match rather than
-				// just one page.
-				int total = totalShare.Count();
-				// Anything other than "ASC", in any case, sorts descending.
-				bool isSortDescending = Paging.SortDirection.ToUpper() != "ASC";
-				// An unknown sort expression orders by time, newest first, before Skip and Take.
-				switch (Paging.SortExpression) {
-					case "creatime":
-						totalShare = isSortDescending
-							? totalShare.OrderByDescending(p => p.Time)
-							: totalShare.OrderBy(p => p.Time);
-						break;
-					case "title":
-						totalShare = isSortDescending
-							? totalShare.OrderByDescending(p => p.Title)
-							: totalShare.OrderBy(p => p.Title);
-						break;
-					case "size":
-						totalShare = isSortDescending
-							? totalShare.OrderByDescending(p => p.Size)
-							: totalShare.OrderBy(p => p.Size);
-						break;
-					default:
-						totalShare = totalShare.OrderByDescending(p => p.Time);
-						break;
-				}
-				// Each row looks up the sharer's nickname and the first shared file's type; either
-				// is null when nothing matches.
-				var shareResult = totalShare
-					.Skip(Paging.PageStart)
-					.Take(Paging.PageSize)
-					.Select(p => new {
-						id = p.FetchCode,
-						user =
-							db.User.Where(q => q.Id == p.ShareUserId)
-								.Select(q => q.NickName)
-								.FirstOrDefault(),
-						name = p.Title,
-						type = db.ShareFile
-							.Where(q => q.FetchCode == p.FetchCode)
-							.SelectMany(q => db.SpaceFile
-								.Where(r => r.Id == q.SpaceFileId)
-								.Select(r => r.Type)
-							).FirstOrDefault(),
-						size = p.Size,
-						time = p.Time,
-						fetchFode = p.FetchCode
-					}).ToArray();
-				var result = new PageResult(total, shareResult);
-				result["FetchCodeUrlFormat"] = FetchCodeServiceBase.ShareUrlFormat;
-				return result;
-			}
-		}
+namespace Lanrotec.Box.Services
+{
+    public class FromShareService:ServiceBase
+    {
+        public static PageResult PageData()
+        {
+            // The column and toolbar layout is built inside the callback passed to the inherited
+            // PageData overload; this method only describes the page and does not query any file
+            // rows itself.
+            return PageData(q=>{
+                var result = new PageResult();
+                result.Title = "分享管理";
 
-		private static PageResult PageData(string parentId) {
-			using (BoxDataEntities db = NewDB) {
-				var totalShare = db.SpaceFile
-					.Where(p => p.SpaceID == SpaceCenter.CurrentSpaceId
-						&& p.ParentId == parentId
-					);
-				if (RForm["IsShare"] == "0") {
-					// A set 2-bit excludes an item when IsShare is anything but "0"; with IsShare
-					// "0" only items having that bit are kept.
-					totalShare = totalShare.Where(p => (2 & p.State) != 0);
-				} else {
-					totalShare = totalShare.Where(p => (2 & p.State) == 0);
-				}
-				if (!string.IsNullOrEmpty(Request["type"])
-					&& Request["type"] != "-1") {
-					try {
-						FileTypes type = (FileTypes) Enum.Parse(typeof(FileTypes),
-							Request["type"], true);
-						int iTypeValue = (int) type;
-						totalShare = totalShare.Where(p => p.Type == iTypeValue);
-					} catch { }
-				}
-				if (Request["star"] == "1") {
-					totalShare = totalShare.Where(p => p.Star > 0);
-				}
-				if (Request["st"] == "1") {
-					totalShare = totalShare.Where(p => p.ShareCount > 0);
-				}
-				string key = RForm["key"];
-				if (!string.IsNullOrEmpty(key)) {
-					// Besides name and remark, a key also matches extracted TXT or OCR text stored
-					// for the file.
-					totalShare = totalShare.Where(
-						p => p.Name.Contains(key) ||
-							p.Remark.Contains(key) ||
-							db.SpaceFileEx.Any(
-								q => q.SpaceFileId == p.Id &&
-									(q.Type == "TXT" || q.Type == "OCR") &&
-									q.Value.Contains(key))
-						);
-				}
-				int total = totalShare.Count();
-				if (Paging.SortExpression != "type") {
-					// Ordering on Type != -1 puts false first, so folders (Type -1) come before
-					// files when the sort is not by type.
-					totalShare = totalShare.OrderBy(p => p.Type != -1);
-				}
-				var fileDataSource = Paging.Paged(totalShare, null, null);
-				var arg = fileDataSource
-					.Select(p => new {
-						id = p.Id,
-						fileId = p.Id,
-						name = p.Name,
-						type = p.Type,
-						size = p.Size,
-						time = p.Time
-					}).ToArray();
-				PageResult result = new PageResult(total, arg);
+                result.AddToolButton(new ToolButtonInfo { ID = "Appoint", Name = "指派人员" });
+                result.AddToolButton(new ToolButtonInfo { ID = "Self", Name = "设置自己" });
+                result.AddColumn("文件ID", "ID", null, ColumnType.Default, 120);
+                result.AddColumn("文件编码", "Code", null, ColumnType.Default, 120);
+                result.AddColumn("文件名称", "Name", null, ColumnType.Default, 120);
 
-				return result;
-			}
-		}
-	}
+                result.AddColumn("数量", "Count", null, ColumnType.Default, 120);
+                // The field key "RecivedCount" is kept exactly as spelled, since each column binds
+                // to a row property by this string.
+                result.AddColumn("已接受", "RecivedCount", null, ColumnType.Default, 120);
+
+                result.AddColumn("文件类型", "Extension", null, ColumnType.Default, 120);
+
+                result.AddColumn("条目创建时间", "CreationTime", null, ColumnType.Default, 120);
+
+
+
+                return result;
+                });
+        }
+    }
 }

@@ -8,13 +8,16 @@ using Lanrotec.Box.Data;
 using System.Data.Entity;
 using System.Linq.Expressions;
 using System.Data.SqlClient;
+using Lanrotec.Plugs.Mailer;
 using System.Data;
 using System.Data.Entity.Core.Objects;
 using System.Data.Entity.Infrastructure;
+using Lanrotec.Box.Configuration;
+using Lanrotec.Box.Utils;
 using SWC = System.Web.Caching;
+using Lanrotec.Box.Files;
 using Lanrotec.Box.FileConverters;
 using EntityFramework.Extensions;
-using Lanrotec.Core;
 
 namespace Lanrotec.Box.Services
 {
@@ -25,56 +28,79 @@ namespace Lanrotec.Box.Services
         /// </summary>
         public static string FetchCode
         {
-            get
-            {
-                var code = Request["code"];
-                if (!string.IsNullOrEmpty(code))
-                {
-                    return code;
-                }
-                return Id;
-            }
+            get { return HttpContext.Current.Request["fc"]; }
         }
 
         /// <summary>
         /// 根据Id获取分享信息
         /// </summary>
         /// <returns></returns>
+        /// <exception cref="LanrotecException" />
         public static ActionResult GetById()
         {
-            using (var context = NewDB)
+            using (var context = BoxDataEntities.GetContext())
             {
                 var fetchCode = FetchCode;
-                //检查分享：状态、过期、密码、登录、指定的人
-                var share = ShareServiceBase.CheckShare(context, fetchCode, RForm["password"]);
-                fetchCode = share.FetchCode;
-                var userId = CurrentUserId;
+                var shareId = RequestString("shareId");
+                var isSendSelfLink = RequestBooleanr("isSendSelfLink");
+                var shareUser = (from s in context.Shares where s.Id == shareId select s.Creater).FirstOrDefault();
+                if (shareUser == null)
+                {
+                    return new RedirectResult("/error.htm?message=您提取的文件或文件夹不存在或已被取消！");
+                }
+                var error = string.Empty;
+                var shareMainUser = context.Users.Find(shareUser.Id);
+                if (shareMainUser == null)
+                {
+                    return new RedirectResult("/error.htm?message=您提取的文件或文件夹不存在或已被取消！");
+                }
+                if (!ShareHelper.IsCanSecrecy(shareUser.Id))
+                {
+                    var boxFile = context.FileInfos.Find(shareMainUser.CurrentBoxId);
+                    if (boxFile != null)
+                    {
+                        return new RedirectResult(PageHelper.GetAccessUrl(boxFile.FullPath));
+                    }
+                    return new RedirectResult("/error.htm?message=您提取的文件或文件夹不存在或已被取消！");
+
+                }
+                shareId = ShareHelper.ValidateShare(context, shareId, fetchCode, out error);
+                if (isSendSelfLink)
+                {
+                    if (string.IsNullOrEmpty(error) == false)
+                    {
+                        return new RedirectResult(PageHelper.GetShareUrl(error, fetchCode));
+                    }
+                    return new RedirectResult(PageHelper.GetShareUrl(shareUser.Id, shareId, fetchCode));
+                }
+                if (string.IsNullOrEmpty(error) == false)
+                {
+                    return new RedirectResult(PageHelper.GetShareUrl(shareUser.Id, error, fetchCode, null));
+                }
 
                 //获取分享信息
-                var files = (from s in context.ShareFile
-                             join f in context.SpaceFile on s.SpaceFileId equals f.Id
-                             where s.FetchCode == fetchCode && (2 & f.State) == 0
-                             select new { id = f.Id, name = f.Name, type = f.Type, size = f.Size, time = f.Time }).ToArray();
-                var isCreated = share.ShareUserId == userId;
-                return ActionResult.Success(new
+                var setting = GetShareResult(context, shareId);
+
+
+                var files = GetShareFiles(context, shareId);
+                setting.files = files.shareFiles;
+                setting.isCreated = files.isCreated;
+                setting.canView = files.canView;
+                setting.canDown = files.canDown;
+                setting.canPlush = files.canPush;
+                setting.canDel = files.canDel;
+                setting.canPraise = files.canPraise;
+                setting.canShare = files.canShare;
+                setting.canComment = files.canComment;
+                setting.canAddFile = files.canAddFile;
+                setting.code = files.code;
+                setting.costsTop = 0;
+                if (setting.accessAllowd)
                 {
-                    code = fetchCode,
-                    title = share.Title,
-                    summary = share.Summary,
-                    user = context.User.Where(u => u.Id == share.ShareUserId).Select(u => u.NickName).FirstOrDefault(),
-                    time = share.Time,
-                    endTime = share.EndTime,
-                    size = share.Size,
-                    isPublic = share.IsPublic,
-                    needLogin = share.NeedLogin,
-                    power = share.Power,
-                    files,
-                    isCreated,
-                    canDown = isCreated || share.HasPower(SharePower.Download),
-                    canUpload = isCreated || share.HasPower(SharePower.Upload),
-                    canComment = isCreated || share.HasPower(SharePower.Comment),
-                    praised = context.Log.Any(m => m.UserId == userId && m.InfoType == DataTypes.Share && m.InfoId == fetchCode && m.Action == ActionTypes.Praise)
-                });
+                    setting.canConvertToView = BoxFileConvertService.HadCovertForView(setting.shareId, FetchCode, LanrotecPrincipal.Current.Id, false);
+                }
+
+                return ActionResult.SuccessResult(setting);
             }
         }
 
@@ -84,46 +110,44 @@ namespace Lanrotec.Box.Services
         /// <returns></returns>
         public static ActionResult<object> GetFileInfo()
         {
-            var fileId = Request["fileId"];
+            var fileId = RequestString("fileId");
 
-            using (var context = NewDB)
+            var isBox = ShareHelper.ValidateBoxFile(LanrotecPrincipal.Current.Id, fileId);
+
+            var user = LanrotecPrincipal.Current;
+            using (var context = BoxDataEntities.GetContext())
             {
-                var share = ShareServiceBase.CheckShare(context, FetchCode, RForm["password"]);
-                //只能查看分享中的文件
-                if (!ViewShareService.IsInShare(context, fileId, share.FetchCode))
+                var file = context.FileInfos.Where(a => a.Id == fileId).Select(a => new
                 {
-                    return ActionResult<object>.Faild($"【{fileId}】没有权限或不存在，操作无效。");
-                }
-                var file = context.SpaceFile.Where(a => a.Id == fileId).Select(a => new
-                {
-                    name = a.Name,
+                    name = a.Creater.UserName,
                     size = a.Size,
-                    time = a.Time,
-                    type = a.Type
+                    time = a.CreateTime,
+                    type = isBox ? a.ExtenName == null ? "file" : a.ExtenName : "link"
                 }).FirstOrDefault();
 
-                return ActionResult<object>.Success(new
+
+                if (isBox)
+                {
+                    return ActionResult<object>.SuccessResult(new
+                    {
+                        file.name,
+                        file.size,
+                        file.time,
+                        file.type,
+                        privacy = ShareHelper.GetFilePrivacy(fileId),
+                        power = ShareHelper.GetBoxFilePower(user.Id, fileId)
+                    });
+                }
+
+                return ActionResult<object>.SuccessResult(new
                 {
                     file.name,
                     file.size,
                     file.time,
                     file.type,
-                    power = share.Power
+                    privacy = ShareHelper.GetFilePrivacyFromShare(fileId),
+                    power = 0
                 });
-            }
-        }
-
-        public static ActionResult SetNeedLogin()
-        {
-            var code = FetchCode;
-            var needLogin = RForm["needLogin"] == "true";
-            using (var db = NewDB)
-            {
-                db.Share.Update(m => m.FetchCode == code && m.ShareUserId == CurrentUserId, m => new Share
-                {
-                    NeedLogin = needLogin
-                });
-                return ActionResult.Success();
             }
         }
 
@@ -133,143 +157,86 @@ namespace Lanrotec.Box.Services
         /// <returns></returns>
         public static ActionResult SetPower()
         {
-            var code = FetchCode;
-            var power = RForm["power"].ToInt(0);
-            var normalStatus = ExObject.ToInt(InfoStatus.Normal);
-            using (var context = NewDB)
+            var context = BoxDataEntities.GetContext();
+            var privacy = (Privacy)RequestInt("privacy");
+            var fileId = RequestString("fileId");
+            var user = LanrotecPrincipal.Current;
+            var filePaths = context.FilePaths.Where(a => a.FileId == fileId).ToList();
+            var result = filePaths
+                .Where(a => ShareHelper.ValidateBoxFolder(user.Id, a.DirectoryId)).Select(a => a.Directory.Root).ToList();
+
+            foreach (var rootFolder in result)
             {
-                var share = context.Share.FirstOrDefault(s => s.FetchCode == code && s.ShareUserId == CurrentUserId && s.Status == normalStatus);
-                if (share == null)
-                {
-                    return ActionResult.Faild("cpc.server.share.service.validatePassword.shareError");
-                }
-                share.Power = power;
-                context.SaveChanges();
+                ShareService.SetPath(rootFolder.Id, fileId, privacy);
             }
 
-            return ActionResult.Success();
+            foreach (var filepath in filePaths)
+            {
+                ShareService.SetPath(filepath.DirectoryId, fileId, privacy);
+            }
+
+            return ActionResult.SuccessResult();
         }
 
 
         /// <summary>
-        /// 获取所有分享：我分享的与分享给我的
+        /// 获取所有分享
         /// </summary>
         /// <returns></returns>
         public static ActionResult GetShares()
         {
-            var userId = CurrentUserId;
-            var normalStatus = ExObject.ToInt(InfoStatus.Normal);
-            var now = DateTime.Now;
-            using (var context = NewDB)
+            var query = (from s in BoxDataEntities.Current.Shares where s.Creater.Id == LanrotecPrincipal.Current.Id select s).ToList();
+            var result = query.Select(a => new
             {
-                var query = context.Share.Where(s => s.Status == normalStatus && (s.EndTime == null || s.EndTime >= now)
-                    && (s.ShareUserId == userId || context.ShareTarget.Any(t => t.FetchCode == s.FetchCode && t.ToId == userId)));
-                var total = query.Count();
-                var result = query.OrderByDescending(a => a.Time).Skip(Paging.PageStart).Take(Paging.PageSize).Select(a => new
-                {
-                    id = a.FetchCode,
-                    name = a.Title,
-                    user = context.User.Where(u => u.Id == a.ShareUserId).Select(u => u.NickName).FirstOrDefault(),
-                    size = a.Size,
-                    time = a.Time,
-                    endTime = a.EndTime,
-                    isSelf = a.ShareUserId == userId
-                }).ToArray();
-                return new PageResult(total, result);
-            }
+                create = a.CreateTime,
+                fuck = a.Modifiers.Count,
+                shareId = a.Id,
+                fileId = a.Paths.First().FileId,
+                name = a.Paths.First().IsFile ? a.Paths.First().File.Name : a.Paths.First().Directory.Name
+            }).OrderByDescending(a => a.create).ToList();
+            return ActionResult.SuccessResult(result);
         }
 
+        /// <summary>
+        /// 创建外链
+        /// </summary> 
+        /// <returns></returns>
         public static ActionResult CreateShareLink()
         {
-            var fileIds = (RForm["fileIds"] ?? "").Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
-            var isPublic = RForm["isPublic"] == "true";
-            if (fileIds.Length == 0)
+            var fileId = RequestString("fileId");
+            using (var context = BoxDataEntities.GetContext())
             {
-                return ActionResult.Faild("cpc.server.share.service.createShareLink.argsError");//请指定文件ID
-            }
-            var normalStatus = ExObject.ToInt(InfoStatus.Normal);
 
-            using (var db = NewDB)
-            {
-                using (var transaction = BoxTransaction.CreateTransaction(db))
+                var query = context.FilePaths.Where(a => a.FileId == fileId).Select(a => a.DirectoryId);
+
+                if (context.Directories.Where(a => query.Contains(a.Id)).Any(a => a.Creater.Id == LanrotecPrincipal.Current.Id))
                 {
-                    //如果已存在包含相同文件的公共分享，则直接返回
-
-                    if (isPublic)
-                    {
-                        var fileCount = fileIds.Length;
-
-                        var share = db
-                            .Share
-                            .Where(m => m.Status == normalStatus && m.IsPublic == isPublic
-                                && db.ShareFile.Any(m2 => m2.FetchCode == m.FetchCode && fileIds.Contains(m2.SpaceFileId))
-                                && db.ShareFile.Count(m2 => m2.FetchCode == m.FetchCode) == fileCount
-                                )
-                            .Select(m => new
-                            {
-                                m.FetchCode,
-                                m.NeedLogin,
-                                m.Title,
-                                m.Summary
-                            })
-                            .FirstOrDefault();
-                        if (share != null)
-                        {
-                            return ActionResult.Success(new
-                            {
-                                Code = share.FetchCode,
-                                ShareUrl = ExString.format(FetchCodeServiceBase.ShareUrlFormat, share.FetchCode),
-                                Title = share.Title,
-                                Summary = share.Summary,
-                                NeedLogin = share.NeedLogin
-                            });
-                        }
-                    }
-
-                    //否则创建新的分享
-                    var newCode = FetchCodeServiceBase.NewFetchCode(!isPublic, false, isPublic ? 6 : 20);
-                    var password = isPublic ? null : FetchCodeServiceBase.NewFetchPassword();
-                    var newPublicCode = FetchCodeServiceBase.GetPublicCode(newCode);
-                    var firstFileId = fileIds[0];
-                    var firstFileName = db.SpaceFile.Where(m => m.Id == firstFileId).Select(m => m.Name).FirstOrDefault();
-                    if (fileIds.Length > 1)//设置标题为第一个文件的名字( 3 )这样的格式
-                    {
-                        firstFileName += ExString.format("({0})", fileIds.Length);
-                    }
-                    var totalSize = db.SpaceFile.Where(m => fileIds.Contains(m.Id)).Sum(m => (long?)m.Size) ?? 0;
-                    var newShare = new Share
-                    {
-                        ShareUserId = CurrentUserId,
-                        Time = DateTime.Now,
-                        IsPublic = isPublic,
-                        NeedLogin = false,//默认不需要登录
-                        FetchCode = newCode,
-                        FetchPassword = password,
-                        Title = firstFileName,
-                        Size = totalSize,
-                        Status = normalStatus,
-                    };
-                    db.Share.AddObject(newShare);
-                    fileIds.ForEach(m => db.ShareFile.AddObject(new ShareFile
-                    {
-                        Id = IdManager.GeneralId(),
-                        FetchCode = newShare.FetchCode,
-                        SpaceFileId = m
-                    }));
-                    db.SaveChanges();
-                    UpdateShareCount(db, fileIds);
-
-                    transaction.Commit();
-                    return ActionResult.Success(new
-                    {
-                        Code = newShare.FetchCode,
-                        ShareUrl = ExString.format(FetchCodeServiceBase.ShareUrlFormat, newPublicCode),
-                        NeedLogin = newShare.NeedLogin,
-                        Password = password
-                    });
+                    return ActionResult.FailResult("不能获取自己文件夹的外链地址！");
                 }
+
+                var share = context.Shares.FirstOrDefault(a => a.Paths.Any(p => p.FileId == fileId) && a.CreaterId == LanrotecPrincipal.Current.Id);
+                if (share == null) return ActionResult.FailResult("请先创建分享链接！");
+                var outerLink = context.OuterLinks.FirstOrDefault(a => a.UserId == LanrotecPrincipal.Current.Id && a.FileId == fileId);
+                if (outerLink == null)
+                {
+                    outerLink = new OuterLink()
+                    {
+                        Id = Guid.NewGuid().ToString().Replace("-", ""),
+                        ShareId = share.Id,
+                        AccessCount = 0,
+                        FileId = fileId,
+                        UserId = LanrotecPrincipal.Current.Id
+                    };
+                    BoxDataEntities.Current.OuterLinks.Add(outerLink);
+                    BoxDataEntities.Current.SaveChanges();
+                }
+                system_accessLog alog = new system_accessLog() { Id = outerLink.Id, AccessType = FileAccessType.OuterLinkView, AccessDesc = "获取文件外链地址", FileId = fileId, UserId = LanrotecPrincipal.Current.Id };
+                FileAccessHelper.Log(alog);
+                var jia = FileService.EncodeFileAccessUrl(outerLink.Id);
+                return ActionResult.SuccessResult(new { ol = jia });
             }
         }
+
 
         /// <summary>
         /// 发送分享邮件
@@ -277,274 +244,377 @@ namespace Lanrotec.Box.Services
         /// <returns></returns>
         public static ActionResult SendNotifyMail()
         {
-            var code = FetchCode;
-            var toEmails = RForm["toEmails"];
-            var subject = RForm["subject"];
-            var body = RForm["body"];
-
-            if (string.IsNullOrEmpty(toEmails) || string.IsNullOrEmpty(body))
+            var canSecrecy = ShareHelper.IsCanSecrecy(LanrotecPrincipal.Current.Id);
+            var isSendSelfLink = RequestBooleanr("isSendSelfLink");
+            var url = PageHelper.GetShareUrl(RequestString("id"), FetchCode, isSendSelfLink);
+            var email = RequestArray("email");
+            var title = RequestString("title");
+            var content = RequestString("content");
+            var isPassword = canSecrecy == false || Argument.IsEmptyOrNull(RequestString("psw")) ? false : RequestBooleanr("isPassword");
+            var subject = string.Empty;
+            if (Argument.IsEmptyOrNull(title))
             {
-                return ActionResult.Faild("cpc.server.share.service.sendMail.argsError");//请输入收件人邮箱与邮箱正文
+                subject = LanrotecPrincipal.Current.Mailer + "和您分享了文件";
+            }
+            else
+            {
+                subject = LanrotecPrincipal.Current.Mailer + "“" + title + "”和您分享了文件";
+            }
+            string[] values = new string[] {
+                    subject, LanrotecPrincipal.Current.Mailer, content, title, "【" + (title == "" ? "我的文件" : title) + "】", url, isPassword ? "&nbsp;" : "display:none;", RequestString("psw")
+                 };
+
+            var status = MailerHelper.SendMail(email, subject, MailTemplateType.SendShareTemplate, values);
+            if (status == MailStatus.Success)
+            {
+                return ActionResult.SuccessResult();
             }
 
-            using (var db = NewDB)
+            if (status == MailStatus.QuotaExceededException)
             {
-                var share = db.Share.Where(m => m.FetchCode == code).Select(m => new
-                {
-                    m.FetchCode,
-                    m.FetchPassword
-                }).FirstOrDefault();
-
-                //邮箱正文中必须包含分享码与分享密码
-
-                if (share == null
-                    || !body.ToLower().Contains(share.FetchCode.ToLower())
-                    || (!string.IsNullOrEmpty(share.FetchPassword) && !body.Contains(share.FetchPassword.ToLower())))
-                {
-                    return ActionResult.Faild("cpc.server.share.service.sendMail.argsError.2");//正文中必须包含分享码与分享密码，但正文中未找到
-                }
-
-                MyContext.MailSender.Send(toEmails, true, subject, body);
-                db.MailLog.AddObject(new MailLog
-                {
-                    Id = IdManager.GeneralId(),
-                    Emails = toEmails,
-                    Subject = subject,
-                    Body = body,
-                    UserId = CurrentUserId,
-                    Type = "Share",
-                    Time = DateTime.Now
-                });
-                db.SaveChanges();
-                return ActionResult.Success();
+                return ActionResult.FailResult("您今天的邮件已经超过限额");
             }
-        }
 
-        internal static void UpdateShareCount(BoxDataEntities db, IEnumerable<string> fileIds)
-        {
-            var normalStatus = ExObject.ToInt(InfoStatus.Normal);
-            fileIds.ForEach(m =>
+            if (status == MailStatus.SmtpFailureException)
             {
-                var shareCount = db.ShareFile.Count(m3 =>
-                    m3.SpaceFileId == m
-                    && db.Share.Any(
-                        m4 => m4.FetchCode == m3.FetchCode && m4.Status == normalStatus));
-                db.SpaceFile.Update
-                (
-                    m2 => m2.Id == m,
-                    m2 => new SpaceFile
-                        {
-                            ShareCount = shareCount
-                        }
-                );
-            });
+                return ActionResult.FailResult("邮件发送额度不足或邮箱域名暂时不支持");
+            }
+
+            if (status == MailStatus.NotVerifiedException)
+            {
+                return ActionResult.FailResult("邮件地址格式略有不符");
+            }
+
+            if (status == MailStatus.OtherException)
+            {
+                return ActionResult.FailResult("邮件服务器出现错误 请稍后再试");
+            }
+
+            if (status == MailStatus.NoMembershipException)
+            {
+                return ActionResult.FailResult("邮件没有会员资格");
+            }
+
+            return ActionResult.SuccessResult();
         }
 
-        /// <summary>
-        /// 更新与该文件相关分享的总文件数
-        /// </summary>
-        internal static void UpdateShareCount2(BoxDataEntities db, IEnumerable<string> shareIds)
-        {
-            var fileIds = db
-                .ShareFile
-                .Where(m => shareIds.Contains(m.FetchCode))
-                .Select(m => m.SpaceFileId)
-                .ToArray();
-            UpdateShareCount(db, fileIds);
-        }
 
-        /// <summary>
-        /// 取消某个文件的分享（<br/>
-        /// 取消时，若该文件是一个目录则还需取消其子文件的分享<br/>
-        /// 若其父分享中只有这一个文件则解散该分享
-        /// </summary>
+
+
         public static ActionResult CancelAll()
         {
-            var ids = RForm["ids"].Split(',');
-
-            using (var db = NewDB)
+            var shareId = RequestString("shareId");
+            LanrotecPrincipal current = LanrotecPrincipal.Current;
+            using (var context = BoxDataEntities.GetContext())
             {
-                ids = DBFuns.GetFileChildIds(db, db.SpaceFile.Where(m => ids.Contains(m.Id) && m.UserId == CurrentUserId).Select(m => m.Id).ToArray());
-                FetchCodeService.DeleteBySpaceFileId(ids);
-                UpdateShareCount(db, ids);
-                return ActionResult.Success();
+                var sharePath = context.SharePaths.FirstOrDefault(a => a.ShareId == shareId);
+
+                if (sharePath == null)
+                {
+                    return ActionResult.FailResult("外链已经取消，请联系您的好友！");
+                }
+
+                if (context.SharePaths.Any(a => a.Share.CreaterId != current.Id && (a.FileId == sharePath.FileId || a.DirectoryId == sharePath.DirectoryId)))
+                {
+                    return ActionResult.FailResult("其它用户已经取代当前分享，请立即重新获取外链！");
+                }
+
+                var shareIds = context.Shares.Where(a => a.Paths.Any(p => p.FileId == sharePath.FileId && p.DirectoryId == sharePath.DirectoryId)).Select(a => a.Id);
+
+                var shareFiles = context.ShareFiles.Where(a => shareIds.Contains(a.ShareId));
+                var outerLinks = context.OuterLinks.Where(a => a.UserId == current.Id && shareIds.Contains(a.ShareId));
+
+                context.OuterLinks.RemoveRange(outerLinks);
+                context.SaveChanges();
+                context.ShareFiles.RemoveRange(shareFiles);
+                context.SaveChanges();
+
+                RemoveComments(context, shareIds);
+                var boxs = context.BoxSharePaths.Where(a => a.BoxShare.Paths.Any(p => p.FileId == sharePath.FileId && p.DirectoryId == sharePath.DirectoryId)).ToList();
+                context.BoxSharePaths.RemoveRange(boxs);
+                context.SaveChanges();
+                context.Shares.Where(a => shareIds.Contains(a.Id)).Delete();
+                return ActionResult.SuccessResult();
             }
         }
 
         /// <summary>
-        /// 增加分享访问记录中的喜欢类型记录
+        /// 点赞
         /// </summary>
+        /// <returns></returns>
         public static ActionResult Praise()
         {
-            var code = FetchCode;
-            using (var db = NewDB)
+            using (var context = BoxDataEntities.GetContext())
             {
-                var praiseType = ActionTypes.Praise;
-                var hasPrased = db
-                    .Log
-                    .Any(m => m.UserId == MyContext.CurrentUserId
-                        && m.InfoType == DataTypes.Share && m.InfoId == code
-                        && m.Action == praiseType);
-                if (!hasPrased)
+                var current = LanrotecPrincipal.Current;
+                var shareId = RequestString("shareId");
+                var share = context.Shares.Find(shareId);
+                if (share == null)
                 {
-                    db.Log.AddObject(new Data.Log
-                    {
-                        Id = IdManager.GeneralId(),
-                        IP = WebUtils.RequestIP,
-                        Referer = Request.UrlReferrer?.ToString(),
-                        InfoType = DataTypes.Share, InfoId = code,
-                        Time = DateTime.Now,
-                        Action = praiseType,
-                        UserId = CurrentUserId,
-                        IsValid = true
-                    });
-                    db.SaveChanges();
+                    return ActionResult.FailResult("您查看的文件不存在或已被取消外链！");
                 }
-                int praiseCount = db.Log.Count(m => m.InfoType == DataTypes.Share && m.InfoId == code && m.Action == praiseType);
-                return ActionResult.Success(praiseCount);
+                if (share.CreaterId != current.Id)
+                {
+                    system_accessLog log = new system_accessLog()
+                    {
+                        AccessDesc = "点赞",
+                        AccessType = FileAccessType.Praise,
+                        FileId = share.Paths.FirstOrDefault().FileId,
+                        UserId = LanrotecPrincipal.Current.Id
+                    };
+                    FileAccessHelper.Log(log);
+                }
+                share.Praises.Add(new Praise()
+                {
+                    Id = Guid.NewGuid().ToString().Replace("-", ""),
+                    UserId = current.Id,
+                    CreateTime = DateTime.Now
+                });
+                context.SaveChanges();
+                return ActionResult.SuccessResult();
             }
         }
 
+        /// <summary>
+        /// 取消点赞
+        /// </summary>
+        /// <returns></returns>
         public static ActionResult UnPraise()
         {
-            var code = FetchCode;
-            using (var db = NewDB)
+            var current = LanrotecPrincipal.Current;
+            using (var context = BoxDataEntities.GetContext())
             {
-                var praiseType = ActionTypes.Praise;
-                db.Log.Delete(m => m.UserId == MyContext.CurrentUserId
-                    && m.InfoType == DataTypes.Share && m.InfoId == code
-                    && m.Action == praiseType);
-                int praiseCount = db.Log.Count(m => m.InfoType == DataTypes.Share && m.InfoId == code && m.Action == praiseType);
-                return ActionResult.Success(praiseCount);
+                var shareId = RequestString("shareId");
+                var cp = context.Praises.FirstOrDefault(a => a.UserId == current.Id && a.ShareId == shareId);
+                if (cp != null)
+                {
+                    context.Praises.Remove(cp);
+                    context.SaveChanges();
+                }
+                return ActionResult.SuccessResult();
+
             }
+
         }
 
+        /// <summary>
+        /// 提交评论
+        /// </summary>
+        /// <returns></returns>
         public static ActionResult Comment()
         {
-            var code = FetchCode;
-            var content = RForm["content"];
-            using (var db = NewDB)
+            using (var context = BoxDataEntities.GetContext())
             {
-                var comment = new Comment
+                var commentId = RequestString("commentId");
+                var current = LanrotecPrincipal.Current;
+                var shareId = RequestString("shareId");
+                var comment = RequestString("cc");
+                var prevCommentId = RequestString("prevCommentId");
+                var commentUserId = RequestString("commentUserId");
+
+
+                var share = context.Shares.Find(shareId);
+
+
+                if (share != null)
                 {
-                    Id = IdManager.GeneralId(),
-                    InfoType = DataTypes.Share,
-                    InfoId = code,
-                    Content = content,
-                    State = InfoStatus.Normal.ToInt(),
-                    Time = DateTime.Now,
-                    UserId = CurrentUserId,
-                    IP = WebUtils.RequestIP
-                };
-                db.Comment.AddObject(comment);
-                db.Log.AddObject(new Data.Log
+                    if (share.CreaterId != current.Id)
+                    {
+                        system_accessLog log = new system_accessLog();
+                        if (Argument.IsEmptyGuid(commentId))
+                        {
+                            log.AccessDesc = "评论";
+                            log.AccessType = FileAccessType.Comment;
+                        }
+                        else
+                        {
+                            var c = context.Comments.Find(commentId);
+                            if (c.CommentsCount == 0)
+                            {
+                                log.AccessDesc = "回复评论";
+                                log.AccessType = FileAccessType.ReComment;
+                            }
+                            else
+                            {
+                                log.AccessDesc = "回复回复";
+                                log.AccessType = FileAccessType.ReReComment;
+                            }
+                        }
+
+                        log.FileId = share.Paths.FirstOrDefault().FileId;
+                        log.UserId = LanrotecPrincipal.Current.Id;
+                        FileAccessHelper.Log(log);
+                    }
+                }
+                else
                 {
-                    Id = IdManager.GeneralId(),
-                    IP = WebUtils.RequestIP,
-                    Referer = Request.UrlReferrer?.ToString(),
-                    InfoType = DataTypes.Share, InfoId = code,
-                    Time = DateTime.Now,
-                    Action = ActionTypes.Comment,
-                    UserId = CurrentUserId,
-                    Value = comment.Id,
-                    IsValid = true
-                });
-                db.SaveChanges();
-                return ActionResult.Success(new
+                    return ActionResult.FailResult("您查看的文件不存在或已被取消外链！");
+                }
+
+                if (Argument.IsEmptyGuid(commentId) == false)
                 {
-                    Id = comment.Id,
-                    UserId = CurrentUserId,
-                    NickName = CurrentUser.NickName
-                });
+                    commentId = Guid.NewGuid().ToString().Replace("-", "");
+                    var obj = new Comment()
+                    {
+                        CommentsCount = 0,
+                        Content = comment,
+                        CreateTime = DateTime.Now,
+                        Id = commentId,
+                        UserId = LanrotecPrincipal.Current.Id,
+                        PrevCommentId = prevCommentId,
+                        CommentUserId = Argument.IsEmptyGuid(commentUserId) ? null : commentUserId
+                    };
+
+                    if (Argument.IsEmptyGuid(prevCommentId) == false)
+                    {
+                        var prevComment = context.Comments.Find(prevCommentId);
+                        if (prevComment != null)
+                        {
+                            prevComment.CommentsCount += 1;
+                        }
+
+                    }
+                    context.Comments.Add(obj);
+                    share.Comments.Add(obj);
+                    context.SaveChanges();
+                    return ActionResult.SuccessResult(
+new
+{
+    createTime = obj.CreateTime.ToString("yyyy年MM月dd日 hh时mm分"),
+    id = obj.Id,
+    cc = obj.CommentUser == null ? null : new { name = obj.CommentUser.UserName },
+    content = obj.Content,
+    user = new { name = obj.Creater.UserName, photo = obj.Creater.Photo, id = obj.UserId }
+}
+);
+                }
+                return ActionResult.SuccessResult();
             }
         }
 
+
+
         /// <summary>
-        /// 验证提取密码是否正确
+        /// 验证密码
         /// </summary>
+        /// <returns></returns>
+        /// <exception cref="LanrotecException" />
         public static ActionResult ValidatePassword()
         {
-            var id = Id;//只能是是主码，不能是别名
+            var shareId = RequestString("shareId");
+            var password = RequestString("password");
+            var keepLogin = RequestBooleanr("keepLogin");
 
-            var password = RForm["password"];
-            using (var db = NewDB)
+            var sharePassword = ServiceFactory<ShareService>.Instance.GetSharePassword(shareId);
+
+            if (string.IsNullOrEmpty(sharePassword) == true || sharePassword == password)
             {
-                //状态、过期、密码的检查与门户的分享页共用
-                var share = ShareServiceBase.CheckShare(db, id, password);
+                var token = FetchCodeHelper.BuildToken(shareId);
 
-                return ActionResult.Success(new
-                    {
-                        Code = share.FetchCode,
-                        ShareUrl = ExString.format(FetchCodeServiceBase.ShareUrlFormat, share.FetchCode)
-                    });
+                CookieHelper.WriteUserCookie(keepLogin ? TimeSpan.FromDays(7) : TimeSpan.Zero, token);
+
+                return ActionResult.SuccessResult();
             }
+            return ActionResult.FailResult("您输入的密码不正确！");
         }
-
-        /// <summary>
-        /// 向用户发送分享
-        /// </summary>
-        /// <returns></returns>
         public static ActionResult SendToUsers()
         {
-            var code = FetchCode;
-            var usernames = (RForm["userNames"] ?? "").Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
+            var fileIds = RequestArray("fileIds");
+            var emails = RequestArray("emails");
+            var memo = RequestString("memo");
 
-            using (var context = NewDB)
+            using (var context = BoxDataEntities.GetContext())
             {
-                if (!context.Share.Any(s => s.FetchCode == code && s.ShareUserId == CurrentUserId))
+                var directoryIds = context.FilePaths.Where(a => fileIds.Contains(a.FileId)).Select(a => a.DirectoryId);
+                var remoteDirectoryIds = context.Directories.Where(a => directoryIds.Contains(a.Id) && a.Creater.Id != LanrotecPrincipal.Current.Id).Select(a => a.Id);
+                IEnumerable<string> identity = null; ;
+                if (remoteDirectoryIds.Any())
                 {
-                    return ActionResult.Faild("cpc.server.share.service.validatePassword.shareError");
+                    identity = context.ShareFiles.Where(a => a.ShareUser.Id == LanrotecPrincipal.Current.Id && remoteDirectoryIds.Contains(a.DirectoryId)).Select(a => a.FileId);
                 }
 
-                #region 获取用户Id
 
-                var receivers = context.User.Where(u => usernames.Contains(u.LoginName) || usernames.Contains(u.Id)).Select(u => new { u.Id, u.LoginName }).ToList();
-                if (receivers.Count == 0)
+                var shareFileIds = fileIds.Except(context.FilePaths.Where(a => fileIds.Contains(a.FileId) && a.Directory.CreaterId != LanrotecPrincipal.Current.Id).Select(a => a.FileId));
+
+                if (identity != null)
                 {
-                    return ActionResult.Faild("用户不存在");
+                    shareFileIds = shareFileIds.Except(identity).ToList();
+                }
+                ShareInfo result;
+                if (shareFileIds.Any())
+                {
+                    var shareId = ServiceFactory<ShareService>.Instance.CreateShareInfo(shareFileIds, new ShareSetting
+                    {
+                        anonymous = true,
+                        shareContent = memo,
+                        secrecy = false
+                    });
+                    result = ServiceFactory<ShareService>.Instance.GetShareInfo(shareId, false);
+
+                }
+                else
+                {
+                    var now = DateTime.Now;
+                    result = new ShareInfo();
+                    result.shareId = context.Shares.Where(a => a.Paths.Any(p => fileIds.Contains(p.FileId)) && a.CreaterId == LanrotecPrincipal.Current.Id).OrderByDescending(a => a.CreateTime)
+                    .Select(a => a.Id).FirstOrDefault();
+                    result.web = PageHelper.GetUrl("ShareWeb");
+                    result.fetchCode = FetchCodeHelper.BuildToken(result.shareId);
+                    result.mailer = LanrotecPrincipal.Current.Mailer;
+                    result.title = LanrotecPrincipal.Current.Mailer + "上传了文件";
+                    result.createTime = now;
                 }
 
-                #endregion
+                emails.DistinctEx();
+                string[] arr = new string[] { result.title, result.mailer, string.Empty, string.Empty };
+                arr[2] = memo;
+                arr[3] = string.Empty;
 
-                #region 发送
-
-                var targets = context.ShareTarget.Where(t => t.FetchCode == code).Select(t => t.ToId).ToArray();
-                receivers.Where(r => !targets.Contains(r.Id)).ForEach(receiver => context.ShareTarget.AddObject(new ShareTarget
-                {
-                    Id = IdManager.GeneralId(),
-                    Type = DataTypes.User,
-                    ToId = receiver.Id,
-                    FetchCode = code
-                }));
-                context.SaveChanges();
-                //未发送成功接收者
-                var names = receivers.Select(r => r.LoginName).ToList();
-                var failUsers = (from i in usernames
-                                 where !names.Contains(i) && !receivers.Any(r => r.Id == i)
-                                 select i).ToList();
-
-                #endregion
-
-                return ActionResult.Success(new { success = names, fail = failUsers });
+                arr[1] = LanrotecPrincipal.Current.Mailer.Replace(" ", "&nbsp;") + "<span style=\"color:#9E9E9E\">(" + LanrotecPrincipal.Current.Account + ")</span>";
+                arr = new string[] {
+                    result.title, arr[1], arr[2], arr[3], "【全部文件】", result.web + "?shareId=" + result.shareId + "&fc=" + result.fetchCode, "display:none;", string.Empty
+                };
+                MailerHelper.SendMail(emails.ToArray(), arr[0], MailTemplateType.SendShareTemplate, arr);
+                return ActionResult.SuccessResult();
             }
         }
-
-        /// <summary>
-        /// 获取分享的接收者[1000]
-        /// </summary>
-        /// <returns></returns>
         public static ActionResult GetTargets()
         {
-            var code = FetchCode;
+            var context = BoxDataEntities.GetContext();
+            var directory = context.Directories.Find(RequestString("directoryId")); ;
+            var shareId = RequestString("shareId");
+            var superAdmin = LanrotecPrincipal.Current.Account == LanrotecEnvironment.AppConfiguration.Setting.SuperAdministrator;
+            var userId = LanrotecPrincipal.Current.Id;
 
-            using (var context = NewDB)
+            if (context.Paths.Any(a => a.Path == "\\" + userId + "\\Applications" && a.DirectoryId == directory.Id))
             {
-                var users = context.ShareTarget.Where(p => p.FetchCode == code)
-                    .Join(context.User, p => p.ToId, u => u.Id, (p, u) => new { id = u.Id, name = u.NickName, loginName = u.LoginName })
-                    .Take(1000).ToArray();
-
-                return ActionResult.Success(users);
+                return ActionResult.AccessSuccessResult();
             }
+
+            var directories = from p in context.Paths
+                              where p.Path.StartsWith(directory.Creater.Root.RootFolders.Single(a => a.Name == "Applications")
+                              .Path + "\\" + (userId == directory.CreaterId ? shareId : string.Empty))
+                              select p.Directory;
+            DirectoryTree dir;
+            if (userId == directory.CreaterId)
+            {
+                dir = DirectoryService.GetDirectoryTree(directories, shareId, null, true);
+            }
+            else
+            {
+                dir = DirectoryService.GetDirectoryTree(directories, shareId);
+
+                if (superAdmin)
+                {
+                    dir.name = "超级管理员分享的文件";
+                }
+                else
+                {
+                    dir.name = directory.Creater.UserName + "的文件";
+                }
+
+            }
+            return ActionResult.SuccessResult(dir);
         }
     }
 }

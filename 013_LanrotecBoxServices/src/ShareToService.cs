@@ -1,197 +1,125 @@
-using System;
-using System.Linq;
-using Lanrotec.Core;
-using Lanrotec.Core.Ajax;
-using System.Web;
 using Lanrotec.Box.Core;
-using EntityFramework.Extensions;
+using Lanrotec.Box.Data;
+using Lanrotec.Core.Ajax;
+using Lanrotec.Core.Data;
+using Lanrotec.Core.Data.Filters;
+using Lanrotec.Core.Data.Sorts;
+using System;
+using System.Collections.Generic;
 
 namespace Lanrotec.Box.Services
 {
-    /// <summary>
-    /// Handles the current user's share links and the file listing behind them. Every query is
-    /// scoped to CurrentUserId.
-    /// </summary>
     public class ShareToService : ServiceBase
     {
-        /// <summary>
-        /// Lists the current user's share links that are still in Normal status. It applies the
-        /// optional file and search filters, counts the matches, then sorts and pages them.
-        /// </summary>
+
+        [Lanrotec.Core.Ajax.AjaxMethod]
         public static PageResult PageData()
         {
-            using (var db = NewDB)
+            return WithDB<Box_ShareTo_Data, Box_ShareFile_Data, PageResult>((dbMy, dbShareFile) =>
             {
-                var shareUserId = SpaceCenter.CurrentUserSpace.Id;
-                var normalStatus = ((int)InfoStatus.Normal).ToInt(null);
-                var selectList = db.Share.Where(m => m.ShareUserId == CurrentUserId
-                    && m.Status == normalStatus
-                    );
+                DbSortQuery sortQuery = DbSortQuery.Create();
+                DbFilterQuery filterQuery = DbFilterQuery.Create();
 
-                // The FileId form value is a comma-separated list. A share is kept when any of its
-                // ShareFile rows, joined on FetchCode, points at one of the listed files.
-                var formFileIds = RForm[FormKey.FileId];
-                if (!string.IsNullOrEmpty(formFileIds))
+                Int32 pageSize = sortQuery.PageSize ?? 20;
+                Int32 pageIndex = sortQuery.PageNo ?? 0;
+
+                //系统级别的过滤，仅显示我共享出来的
+                filterQuery.AddFilter(new DbFilter
                 {
-                    var fileIds = formFileIds.Split(',');
-                    selectList = selectList.Where(m => db.ShareFile.Any(p => p.FetchCode == m.FetchCode && fileIds.Contains(p.SpaceFileId)));
+                    Name = "UserId",
+                    Operation = Operation.Equal,
+                    Value = CurrUserId
+                });
+
+                DbPaging paging = DbPaging.Create();
+                paging.PageSize = pageSize;
+                paging.PageIndex = pageIndex-1;
+                paging.RowCount = pageSize;
+                dbMy.Paging = paging;
+
+                IList<Box_ShareTo_Data> list = dbMy.List(filterQuery, null);
+                List<string> keys= new List<string>();
+                foreach(var item in list)
+                {
+                    keys.Add(item.ShareFileKey);
+                }
+                FilterGroup needFilterGroup = DataHelper.CreateFilterGroupIn(keys.JoinString(","), "Key");
+                
+                IList<Box_ShareFile_Data> shareList = dbShareFile.List(DbFilterQuery.Create(needFilterGroup.Filters),null);
+                List<object> objs = new List<object>();
+
+                foreach (var channelItem in list)
+                {
+                    dynamic obj = channelItem.ToJson();
+                    foreach (var finItem in shareList)
+                    {
+                        if (channelItem.ShareFileKey == finItem.Key)
+                        {
+                            obj.Y_IsHavePassword = false;
+                            if (!string.IsNullOrEmpty(finItem.Password))
+                            {
+                                obj.Y_IsHavePassword = true;
+                            }
+                            obj.Key = finItem.Key;
+                            obj.Size = finItem.Size;
+                            obj.Times = finItem.Times;
+                            obj.ExpireDateTime = finItem.ExpireDateTime;
+                            obj.CreateDateTime = finItem.CreateDateTime;
+                            obj.ModifyDateTime = finItem.ModifyDateTime;
+                            obj.Name = finItem.Name;
+                            obj.FilePath = finItem.FilePath;
+                            obj.Folder = finItem.Folder;
+                            obj.Password = finItem.Password;
+                            break;
+                        }
+                    }
+                    objs.Add(obj);
+
                 }
 
-                var key = RForm[FormKey.SearchText];
-                if (!string.IsNullOrEmpty(key))
-                    selectList = selectList.Where(m => m.Title.Contains(key) || m.Summary.Contains(key));
-
-                // The count is taken before sorting and paging, so the total covers every match
-                // rather than just the current page.
-                var totalCount = selectList.Count();
-
-                var fileSortDes = Paging.SortDirection.ToUpper() != "ASC";
-
-                switch (Paging.SortExpression)
+                return new PageResult
                 {
-                    case "Summary":
-                        selectList = fileSortDes ? selectList.OrderByDescending(m => m.Time) : selectList.OrderBy(m => m.Time);
-                        break;
-                    case "FetchCode":
-                        selectList = fileSortDes ? selectList.OrderByDescending(m => m.Title) : selectList.OrderBy(m => m.Title);
-                        break;
-                    case "Size":
-                        selectList = fileSortDes ? selectList.OrderByDescending(m => m.Size) : selectList.OrderBy(m => m.Size);
-                        break;
-                    default:
-                        selectList = selectList.OrderByDescending(m => m.Time);
-                        break;
+                    Data = objs,
+                    PageNo = pageIndex+1,
+                    PageSize = pageSize,
+                    TotalCount = paging.RowCount,
+                    TotalPage = paging.PageCount,
+                    Count = list.Count
                 };
-
-                // The access password is appended to the display name only when one is set. Shares
-                // without a password show the bare title.
-                var list = selectList.Skip(Paging.PageStart).Take(Paging.PageSize).Select(m => new
-                {
-                    id = m.FetchCode,
-                    name = m.Title + (m.FetchPassword == null ? "" : "／访问密码：" + m.FetchPassword),
-                    type = db.ShareFile.Where(p => p.FetchCode == m.FetchCode)
-                        .SelectMany(p => db.SpaceFile.Where(k => k.Id == p.SpaceFileId).Select(k => k.Type)).FirstOrDefault(),
-                    size = m.Size,
-                    time = m.Time,
-                    fetchFode = m.FetchCode
-                }).ToArray();
-
-                return new PageResult(totalCount, list)
-                {
-                    {"shareUrlFormat",FetchCodeServiceBase.ShareUrlFormat }
-                };
-            }
+            });
         }
 
-        /// <summary>
-        /// Lists the current user's files directly under parentId. The recycle, type, star, shared
-        /// and search filters are each applied only when their request value is present.
-        /// </summary>
-        private static PageResult GetFileData(string parentId)
+        [Lanrotec.Core.Ajax.AjaxMethod]
+        public static ActionResult Delete()
         {
-            using (var db = NewDB)
+            return Json<Box_ShareTo_Data>("ShareTo_Id", (data) =>
             {
-                var selectList = db.SpaceFile.Where(m => m.UserId == CurrentUserId && m.ParentId == parentId);
+                data.Delete();
+            });
+        }
 
-                // State is a bit field. Only the Deleted bit is masked and tested, so any other
-                // bits set in State do not affect which list a file lands in.
-                if (RForm[FormKey.RecycleStatus] == "is_deleted")
+        [Lanrotec.Core.Ajax.AjaxMethod]
+        public static ActionResult Rename()
+        {
+            return Json<Box_ShareTo_Data>((data) =>
+            {
+                if (data.Id.HasValue)
                 {
-                    selectList = selectList.Where(m => ((int)FileState.Deleted & m.State) != 0);
+                    data.Edit((form) =>
+                    {
+                        form.CheckExist = false;
+                        form.AddField(data.Name);
+                    });
                 }
                 else
                 {
-                    selectList = selectList.Where(m => ((int)FileState.Deleted & m.State) == 0);
-                }
-
-                var sFileType = Request[FormKey.FileType];
-                if (!string.IsNullOrEmpty(sFileType) && sFileType != "null")
-                {
-                    try
+                    data.Create((form) =>
                     {
-                        // Parsing ignores case. Unrecognised type text throws, and the catch
-                        // swallows it, so the type filter is simply not applied.
-                        var fileType = (FileTypes)Enum.Parse(typeof(FileTypes), sFileType, true);
-                        var iTypeValue = (int)fileType;
-
-                        selectList = selectList.Where(m => m.Type == iTypeValue);
-                    }
-                    catch { }
+                        form.CheckExist = false;
+                        form.AddField(data.Name);
+                    });
                 }
-
-                if (Request[FormKey.isStar] == "true")
-                    selectList = selectList.Where(m => m.Star > 0);
-
-                if (Request[FormKey.IsShare] == "true")
-                    selectList = selectList.Where(m => m.ShareCount > 0);
-
-                var key = RForm[FormKey.SearchText];
-                if (!string.IsNullOrEmpty(key))
-                    selectList = selectList.Where(m => m.Name.Contains(key) || m.Remark.Contains(key) || db.SpaceFileEx.Any(e => e.SpaceFileId == m.Id && (e.Type == FileExKey.Tags || e.Type == FileExKey.Summary) && e.Value.Contains(key)));
-
-                var totalCount = selectList.Count();
-
-                // Ordering by a boolean puts false first, so folders come ahead of other files
-                // unless the caller sorts by FileType.
-                if (Paging.SortExpression != "FileType")
-                    selectList = selectList.OrderBy(m => m.Type != (int)(FileTypes.Folder));
-
-
-                var list = Paging.Paged(selectList)
-                    .Select(m => new
-                    {
-                        id = m.Id,
-                        fileId = m.Id,
-                        name = m.Name,
-                        type = m.Type,
-                        size = m.Size,
-                        time = m.Time
-                    })
-                    .ToArray();
-
-                return new PageResult(totalCount, list);
-            }
-        }
-
-        public static ActionResult Delete()
-        {
-            var ids = RForm[FormKey.Ids].Split(',');
-
-            using (var db = NewDB)
-            {
-                // This runs as one bulk UPDATE in the database without loading entities. The owner
-                // check means codes belonging to other users are left untouched.
-                db.Share.Where(m => m.ShareUserId == CurrentUserId && ids.Contains(m.FetchCode)).Update(m => new Data.Share { Status = (int)InfoStatus.Deleted });
-                // The files' share counts are recounted only after the status change, so they no
-                // longer count these codes.
-                ShareService.UpdateShareCount2(db, ids);
-                return ActionResult.Success();
-            }
-        }
-
-        public static ActionResult Rename()
-        {
-            var ids = (RForm[FormKey.Ids] ?? "").Split(',');
-            if (ids.Length == 0)
-                return ActionResult.Faild("未选择文件");
-
-
-            // The name is trimmed before it is checked, so a whitespace-only name is rejected as
-            // empty.
-            var name = (RForm[FormKey.Name] ?? "").Trim();
-            if (string.IsNullOrEmpty(name))
-                return ActionResult.Faild("名称不能为空");
-
-            if (!MyRegex.IsFileName(name))
-                return ActionResult.Faild("{0}名称不正确，不能包含以下特殊字符：\\ / : * ? \" < > |".format(name));
-
-            using (var db = NewDB)
-            {
-                // Every selected share of the current user receives the same title in one bulk
-                // UPDATE.
-                db.Share.Where(m => m.ShareUserId == CurrentUserId && ids.Contains(m.FetchCode)).Update(m => new Data.Share { Title = name });
-                return ActionResult.Success();
-            }
+            });
         }
     }
 }

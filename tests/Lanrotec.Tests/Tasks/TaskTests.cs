@@ -160,7 +160,7 @@ namespace Lanrotec.Tests.Tasks
         static void Gateway()
         {
             try { gateway = gateway ?? SmsGateway.Program.Start(SMSService.ApiUrl, SentSms); }
-            catch (System.Net.HttpListenerException) { }
+            catch (Exception e) when (e is System.Net.HttpListenerException || e is System.Net.Sockets.SocketException) { }
         }
 
         [Fact]
