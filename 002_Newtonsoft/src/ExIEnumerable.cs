@@ -535,4 +535,12 @@ public static class ExIEnumerable
     {
         return source.OrderBy(i => i).ToArray();
     }
+
+    /// <summary>
+    /// null 或没有元素
+    /// </summary>
+    public static bool IsNullOrEmpty<T>(this IEnumerable<T> source)
+    {
+        return source == null || !source.Any();
+    }
 }

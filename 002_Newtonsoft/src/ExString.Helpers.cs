@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
+using System.Web;
 
 /// <summary>
 /// 字符串助手：分割、查找、追加与转换
@@ -152,6 +153,11 @@ public static partial class ExString
     public static string HasValue(this string str)
     {
         return string.IsNullOrEmpty(str) ? null : str;
+    }
+
+    public static string UrlEncode(this string str)
+    {
+        return HttpUtility.UrlEncode(str);
     }
 
     /// <summary>

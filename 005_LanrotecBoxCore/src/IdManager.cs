@@ -69,4 +69,12 @@ namespace Lanrotec.Box.Core
         }
 
     }
+
+    public static class IdSuffix
+    {
+        /// <summary>
+        /// 下载地址中文件编号可带的后缀，取提取码前去掉；只含编号中不会出现的字符
+        /// </summary>
+        public const string SpaceFile = "~s";
+    }
 }

@@ -11,19 +11,40 @@ using Lanrotec.Box.Data;
 using System.Configuration;
 using EntityFramework.Extensions;
 using System.Data.SqlClient;
+using System.IO;
 
 namespace Lanrotec.Box.Services
 {
     /// <summary>
-    /// HTTP handler that opts into read-only session state; ProcessRequest does nothing, so
-    /// requests routed here get an empty response.
+    /// 临时下载：cm 为 提取码,加密的文件编号,加密的文件名；提取码须给出这个文件，否则转到 404 页
     /// </summary>
     public class DownloadService : IHttpHandler, IReadOnlySessionState, IRequiresSessionState
     {
         public void ProcessRequest(System.Web.HttpContext context)
         {
-            
-
+            MyContext.Check();
+            SpaceFileInfo file;
+            string name;
+            try
+            {
+                var cm = context.Request["cm"].Split(',');
+                var id = ApplicationContext.Encryption.DecryptFromUnicode(cm[1]);
+                name = HttpUtility.UrlDecode(ApplicationContext.Encryption.DecryptFromUnicode(cm[2]));
+                file = FetchCodeService.CheckAuth(cm[0], new[] { ExString.TrimEnd(id, IdSuffix.SpaceFile) })[0];
+            }
+            catch (Exception e)
+            {
+                Logger.Info("下载失败：" + e.Message);
+                To404();
+                return;
+            }
+            if (string.IsNullOrEmpty(name))
+                name = file.Name;
+            LogServiceBase.AddLog(DataTypes.SpaceFile, file.SpaceFileId, ActionTypes.FileDownload, AccountState.CurrentUserId ?? file.UserId, name, file.Size);
+            var response = context.Response;
+            response.ContentType = FileType.GetFileMime(Path.GetExtension(name));
+            response.AddHeader("Content-Disposition", "attachment; filename=" + HttpUtility.UrlPathEncode(name));
+            response.TransmitFile(file.Path);
         }
 
         static string GetTempDownloadUrl(string code)
@@ -51,7 +72,7 @@ namespace Lanrotec.Box.Services
         public static void To404()
         {
             string url = ApplicationContext.Configuration.GetSetting("Box.Services", "NotFound404Url");
-            Lanrotec.Core.Web.HttpContext.Current.Response.Redirect(url);
+            System.Web.HttpContext.Current.Response.Redirect(url);
         }
 
         /// <summary>
@@ -77,6 +98,7 @@ namespace Lanrotec.Box.Services
             return GetTempDownloadUrl(string.Join(",", code, sign));
         }
 
+#if BASECENTER_APP // 由 BaseCenter 应用的打开地址下载：要 BaseCenter 的应用服务（DecodeQuery、AppFileServiceBase），本程序中没有，不编译
         /// <summary>
         /// 获取临时下载连接 基于code的下载
         /// </summary>
@@ -103,5 +125,6 @@ namespace Lanrotec.Box.Services
             }
             return null;
         }
+#endif
     }
 }

@@ -4,15 +4,15 @@ using System.Linq;
 using Lanrotec.Box.Core;
 using Lanrotec.Box.Data;
 using System.Collections.Generic;
-using System.Data.SqlClient;
-using CoreFile = Lanrotec.Box.Core.FileInfo;
+using EntityFramework.Extensions;
+using Lanrotec.Core;
 
 namespace Lanrotec.Box.Services
 {
     /// <summary>
     /// 共享文件提取码服务
     /// </summary>
-    public partial class FetchCodeService : ShareServiceBase
+    public partial class FetchCodeService : FetchCodeServiceBase
     {
         /// <summary>
         /// 将提取码中的不安全字符过滤掉
@@ -38,9 +38,19 @@ namespace Lanrotec.Box.Services
             return temp.ToString();
         }
 
+        /// <summary>
+        /// 删除这些文件的分享记录，不再有文件的分享标为已删除
+        /// </summary>
         public static int DeleteBySpaceFileId(params string[] fileIds)
         {
-            return 0;
+            using (var db = NewDB)
+            {
+                var codes = db.ShareFile.Where(s => fileIds.Contains(s.SpaceFileId)).Select(s => s.FetchCode).Distinct().ToArray();
+                var count = db.ShareFile.Where(s => fileIds.Contains(s.SpaceFileId)).Delete();
+                var deleted = (int)InfoStatus.Deleted;
+                db.Share.Where(s => codes.Contains(s.FetchCode) && !db.ShareFile.Any(f => f.FetchCode == s.FetchCode)).Update(s => new Share { Status = deleted });
+                return count;
+            }
         }
 
 
@@ -56,22 +66,26 @@ namespace Lanrotec.Box.Services
 
             //获取提取码
             var fileCount = spaceFileIds.Count();
-            // The temporary share starts in the InitUnCompleted state with the file count taken
-            // from the raw ids, before any existence check.
-            var tempState = (int)ShareStateInfo.InitUnCompleted;
+            // The temporary share has the Temporary status and one ShareFile per id, taken from
+            // the raw ids, before any existence check.
+            var tempState = (int)InfoStatus.Temporary;
 
             //设置过期时间为两天
             var endDate = endTime ?? DateTime.Now.AddDays(2);
 
             // With no endTime given, the share expires two days after the call, for example a call
             // at 10:00 on one day expires at 10:00 two days later.
-            return ShareService.AddTemp(c =>
+            using (var db = NewDB)
             {
-                //设置文件数量
-                c.FileCount.SetValue(fileCount);
-                c.EndTime.SetValue(endDate);
-                c.State.SetValue(tempState);
-            });
+                var share = new Share { FetchCode = NewFetchCode(false, true), ShareUserId = CurrentUserId, Time = DateTime.Now, Power = (int)SharePower.Download };
+                share.EndTime = endDate;
+                share.Status = tempState;
+                db.Share.AddObject(share);
+                foreach (var id in spaceFileIds)
+                    db.ShareFile.AddObject(new ShareFile { Id = IdManager.GeneralId(), FetchCode = share.FetchCode, SpaceFileId = id });
+                db.SaveChanges();
+                return share;
+            }
         }
 
 
@@ -88,203 +102,67 @@ namespace Lanrotec.Box.Services
 
         public static string GetCanDownloadFetchCode(string[] spaceFileIds, ref string name)
         {
-            // Null or empty input returns null; a non-empty list whose ids match nothing throws
-            // FileNotExists.
+            // Null or empty input returns null; ids outside the current space or matching nothing
+            // throw.
             if (spaceFileIds.IsNullOrEmpty()) return null;
 
-            using (var db = BoxEntities.Default)
+            //只能取当前空间中的文件
+            SpaceFileService.CheckAuth(spaceFileIds);
+
+            using (var db = NewDB)
             {
                 //判断文件是否都还存在
-                var dbFiles = db.SpaceFileInfo.Where(c => spaceFileIds.Contains(c.Id)).ToArray();
+                var dbFiles = db.SpaceFile.Where(c => spaceFileIds.Contains(c.Id) && (c.State & (int)FileState.Deleted) == 0).ToArray();
 
-                if (dbFiles.IsNullOrEmpty()) throw new BusinessException(ErrorCodes.FileNotExists, "文件不存在");
+                if (dbFiles.IsNullOrEmpty()) throw new MessageException("文件不存在");
 
 
-                // Files whose FileId is not a system id are checked against UserTempFileInfo; a
-                // user file with no matching row is treated as lost and the whole call fails,
-                // listing the lost file names.
-                var userFiles = dbFiles.Where(c => !AppHelper.IsSysFileId(c.FileId)).Select(c => c.FileId).ToArray();
-                var userTempFiltInfos = userFiles.IsNullOrEmpty() ? new UserTempFileInfo[0] : db.UserTempFileInfo.Where(c => userFiles.Contains(c.FileId)).ToArray();
+                // A file whose stored File row is missing or not completely uploaded is treated as
+                // lost and the whole call fails, listing the lost file names.
+                var userFiles = dbFiles.Select(c => c.FileId).ToArray();
+                var storedFiles = db.File.Where(c => userFiles.Contains(c.Id) && c.UploadSize >= c.Size).Select(c => c.Id).ToArray();
 
-                var lostFiles = dbFiles.Where(c => c.IsUser && (userTempFiltInfos.IsNullOrEmpty() || !userTempFiltInfos.Any(d => d.FileId == c.FileId))).ToArray();
+                var lostFiles = dbFiles.Where(c => c.Type != (int)FileTypes.Folder && !storedFiles.Contains(c.FileId)).ToArray();
 
                 if (!lostFiles.IsNullOrEmpty())
                 {
-                    var names = lostFiles.Select(c => Path.GetFileName(c.FilePath)).ToArray();
-                    throw new BusinessException(ErrorCodes.FileNotExists, "以下文件不存在，请修改分享文件后继续执行 \r\n{0}", string.Join("\r\n", names));
+                    var names = lostFiles.Select(c => c.Name).ToArray();
+                    throw new MessageException(string.Format("以下文件不存在，请修改分享文件后继续执行 \r\n{0}", string.Join("\r\n", names)));
                 }
-
-                //防止不同状态的文件共享到一起
-                if (dbFiles.Select(c => c.IsUser).Distinct().Count() > 1)
-                {
-                    throw new BusinessException(ErrorCodes.ShareStateNotAllow, "系统文件不允许和我的文件一起分享请分别分享");
-                }
-
-
-
-                var mineFiles = dbFiles.Where(c => c.IsUser).Select(c => c.FileId);
-                // The share-file queries stay deferred, so each Contains below runs against the
-                // database per file.
-                var mineShareFiles = mineFiles.IsNullOrEmpty() ? null : db.MineShareFileInfo.Where(c => mineFiles.Contains(c.FileId)).Select(c => c.FileId);
-
-                var sysFiles = dbFiles.Where(c => !c.IsUser).Select(c => c.FileId);
-                var sysShareFiles = sysFiles.IsNullOrEmpty() ? null : db.SysShareFileInfo.Where(c => sysFiles.Contains(c.FileId)).Select(c => c.FileId);
-
-
-                var shareFiles = new List<SpaceFileInfo>();
-
-                //查找
-                foreach (var file in dbFiles)
-                {
-                    if (!file.IsUser)
-                    {
-                        if (sysShareFiles != null && sysShareFiles.Contains(file.FileId))
-                        {
-                            shareFiles.Add(file);
-                        }
-                        continue;
-                    }
-
-                    if (mineShareFiles != null && mineShareFiles.Contains(file.FileId))
-                    {
-                        // A user file whose ParentId is "0" sits at the root and is shared as is.
-                        if (file.ParentId == "0")//根目录
-                        {
-                            shareFiles.Add(file);
-                        }
-                        else
-                        {
-                            // Walks up through parents that were also selected and keeps only the
-                            // topmost selected ancestor. For a folder A holding B, with both
-                            // selected, A is added for A and A is added again while walking up
-                            // from B, so the list can hold duplicates.
-                            var current = file;
-                            while (true)
-                            {
-                                var parent = dbFiles.FirstOrDefault(c => c.FileId == current.ParentId);
-                                if (parent != null)//如果上一级文件也存在
-                                {
-                                    if (!spaceFileIds.Contains(parent.Id))
-                                    {
-                                        shareFiles.Add(current);
-                                        break;
-                                    }
-
-                                    current = parent;//换爹
-                                }
-                                else
-                                {
-                                    shareFiles.Add(current);
-                                    break;
-                                }
-                            }
-                        }
-                    }
-                }
-
-                // Nothing passed the share-table checks, so there is no file to share.
-                if (shareFiles.IsNullOrEmpty()) throw new BusinessException(ErrorCodes.FileNotExists, "没有能用于分享的文件");
-
 
                 //重新赋值
-                spaceFileIds = shareFiles.Select(c => c.Id).ToArray();
+                spaceFileIds = dbFiles.Select(c => c.Id).ToArray();
 
-
-
+                // The caller's name is only filled in when it came in empty: the name of the first
+                // file, which the download is saved under.
+                if (string.IsNullOrEmpty(name))
+                {
+                    name = dbFiles[0].Name;
+                }
 
                 //判断是否已经存在提取码
-                var hasSuccess = (int)ShareFetchCode.SuccessState;
-                var inGInit = (int)ShareStateInfo.InitUnCompleted;
-                // Ids become @id0, @id1 and so on, so three ids give the list "@id0,@id1,@id2"
-                // inside the SQL, and the values travel as parameters.
-                var idParameters = spaceFileIds.Select((c, i) => new SqlParameter("@id" + i, c)).ToArray();
-                var idList = string.Join(",", idParameters.Select(p => p.ParameterName));
-                // Reuses an existing code for these files: either a successful code whose share is
-                // InitUnCompleted or successful and not yet expired, or any code not in the
-                // success state.
-                var fetchCode = db.ShareFetchCode.SqlQuery($"select sfc.* from sharefetchcode sfc\r\nwhere sfc.fileid in (\r\nselect sf.Id from spacefiles sf \r\nwhere (case sf.IsUser when 1 then \r\n\tsf.FileId in (SELECT fileid from mineusers_0 where hashcode in ({idList}) )\t\r\n\telse\r\n\tsf.FileId in (SELECT fileid from sysshareusers_0 where hashcode in ({idList})) end)\r\n)\r\nand \r\n(\r\n(\r\nsfc.state={hasSuccess} \r\nand \r\nexists (\r\nselect su.* from share_0 su \r\nwhere \r\n(su.state={inGInit} or su.state={hasSuccess})\r\nand \r\n\tsu.EndTime > GETDATE()\r\nand \r\nsu.FetchCodeId=sfc.Id\r\n)\r\n)\r\nor\r\nsfc.State!={hasSuccess})\r\n", idParameters).FirstOrDefault();
+                // Reuses a temporary code of the current user for exactly these files that has
+                // not yet expired.
+                var userId = CurrentUserId;
+                var inGInit = (int)InfoStatus.Temporary;
+                var now = DateTime.Now;
+                var ids = spaceFileIds;
+                var fetchCode = db.Share.Where(c => c.ShareUserId == userId && c.Status == inGInit && c.EndTime > now).ToArray()
+                    .FirstOrDefault(c => db.ShareFile.Where(f => f.FetchCode == c.FetchCode).Select(f => f.SpaceFileId).ToArray().OrderBy(i => i).SequenceEqual(ids.OrderBy(i => i)));
 
                 if (fetchCode != null)
                 {
                     //更新当前文件的提取码并返回
-                    db.ShareFetchCode.Where(c => c.Id == fetchCode.Id).Update(c => new ShareFetchCode
-                    {
-                        CreateTime = DateTime.Now
-                    });
-
-                    // The caller's name is only filled in when it came in empty; a given name is
-                    // left as is even though the reused code's value is returned.
-                    if (string.IsNullOrEmpty(name))
-                    {
-                        name = fetchCode.Value;
-                    }
-
-                    return fetchCode.Value;
-                }
-
-
-                //获取提取码
-                var fileCount = spaceFileIds.Length;
-                var successState = (int)ShareFetchCode.SuccessState;
-                var customName = name;
-                return ShareService.Add(db, c =>
-                {
-                    c.FileCount.SetValue(fileCount);
-
-                    var code = customName;
-                    // Tries the caller's name first. If it is blank or already used by a
-                    // successful code, it falls back to a newly generated value and repeats until
-                    // a code no successful row uses. The check and the insert are not atomic.
-                    do
-                    {
-                        code = string.IsNullOrWhiteSpace(code) ? c.NewValue : code;
-                        code = CleanStr(code);
-                        // The uniqueness check runs on its own context, separate from the outer
-                        // db.
-                        using (var sdb = BoxEntities.Default)
-                        {
-                            var count = sdb.ShareFetchCode.Where(f => f.State == successState && f.Value == code).Select(f => f.Id).Count();
-                            if (count <= 0)
-                                break;
-
-                            code = string.Empty;
-                        }
-                    }
-                    while (true);
-
-                    var configs = new ShareConfig();
-                    configs.FetchCode = code;
-
-                    //一小时过期
-                    c.EndTime.SetValue(DateTime.Now.AddHours(1));
-
-                    c.ShareConfigs.SetValue(configs);
-
-                }, s =>
-                {
-                    //保存下载文件的关联关系
-                    foreach (var file in dbFiles)
-                    {
-                        db.ShareDownloadFileInfo.Add(new ShareDownloadFileInfo
-                        {
-                            Id = BaseConvert.NewId(),
-                            FileId = file.IsUser ? file.FileId : null,
-                            SysFileId = file.IsUser ? null : file.FileId,
-
-                            Size = file.Size,
-                            CreateTime = DateTime.Now,
-                            ShareId = null,
-                            FetchCodeId = s.FetchCodeId,
-                            Name = Path.GetFileName(file.FilePath),
-                            Type = file.Type,
-                            ParentId = "0",
-                        });
-                    }
-
+                    fetchCode.Time = DateTime.Now;
+                    fetchCode.EndTime = DateTime.Now.AddHours(1);
                     db.SaveChanges();
-                });
 
+                    return fetchCode.FetchCode;
+                }
             }
+
+            //一小时过期
+            return AddTempFetchCode(spaceFileIds, DateTime.Now.AddHours(1)).FetchCode;
         }
 
 
@@ -296,50 +174,38 @@ namespace Lanrotec.Box.Services
         /// <returns>可以用于下载文件信息</returns>
         public static SpaceFileInfo[] CheckAuth(string code, IEnumerable<string> spaceFileIds)
         {
-            // Both the code and the id list are required; empty values throw ParamIsEmpty.
-            if (string.IsNullOrEmpty(code)) throw new BusinessException(ErrorCodes.ParamIsEmpty, code, "code");
-
-            if (spaceFileIds.IsNullOrEmpty()) throw new BusinessException(ErrorCodes.ParamIsEmpty, spaceFileIds, "spaceFileIds");
+            // The id list is required; an empty one throws. Without a code the files must be in
+            // the current space.
+            if (spaceFileIds.IsNullOrEmpty()) throw new MessageException("参数 spaceFileIds 不能为空");
 
             //检查提取码
-            FetchCodeService.CheckFetchCode(code);
+            if (string.IsNullOrEmpty(code))
+                SpaceFileService.CheckAuth(spaceFileIds.ToArray());
 
-            using (var db = BoxEntities.Default)
+            using (var db = NewDB)
             {
-
-                var hashCodes = new System.Text.StringBuilder();
-                var parameters = new List<object>();
-
-                // Count and ElementAt run on each pass, so a lazy sequence is enumerated again
-                // every time.
-                for (int i = 0; i < spaceFileIds.Count(); i++)
+                var ids = spaceFileIds.ToArray();
+                if (!string.IsNullOrEmpty(code))
                 {
-                    var id = spaceFileIds.ElementAt(i);
-                    var parameterName = "@id" + i;
-
-                    // A null id is sent as DBNull so the parameter stays typed.
-                    parameters.Add(new SqlParameter(parameterName, (object)id ?? DBNull.Value));
-                    hashCodes.Append(parameterName);
-
-                    if (i != spaceFileIds.Count() - 1)
-                    {
-                        hashCodes.Append(",");
-                    }
-
+                    var now = DateTime.Now;
+                    var temporary = (int)InfoStatus.Temporary;
+                    var normal = (int)InfoStatus.Normal;
+                    // With a code, a file is returned only when a ShareFile row of that code names
+                    // it and the share is temporary or normal and not expired.
+                    var valid = db.Share.Any(sh => sh.FetchCode == code && (sh.Status == temporary || sh.Status == normal) && (sh.EndTime == null || sh.EndTime > now));
+                    ids = valid ? db.ShareFile.Where(m => m.FetchCode == code && ids.Contains(m.SpaceFileId)).Select(m => m.SpaceFileId).ToArray() : new string[0];
                 }
 
-                parameters.Add(new SqlParameter("@code", code));
-
-
-                // Returns a file only when its link row's id is among the requested ids and its
-                // code is a successful one with a share in the InitUnCompleted or Success state.
-                // Expiry time is not checked here.
-                var data = db.SpaceFileInfo.SqlQuery($"select sf.* from spacefiles sf\r\nwhere\r\n(sf.IsUser=1 and sf.FileId in (select mf.FileId from sharedownloadfileinfo_0 mf\r\nwhere mf.Id IN ({hashCodes}) and mf.FetchCodeId in\r\n(select sfc.Id from sharefetchcode sfc\r\nwhere sfc.Value=@code\r\nand sfc.State={(int)ShareFetchCode.SuccessState}\r\nand  exists\r\n( select sh.Id from share_0 sh where sh.FetchCodeId=sfc.Id \r\nand\r\nsh.[State] IN ({(int)ShareStateInfo.InitUnCompleted},{(int)ShareStateInfo.Success})\r\n))\r\n))\r\n\r\nor\r\n\r\n(sf.IsUser=0 and sf.FileId in (select mf.SysFileId from sharedownloadfileinfo_0 mf where mf.Id IN ({hashCodes}) and mf.FetchCodeId in\r\n(select sfc.Id from sharefetchcode sfc\r\nwhere sfc.Value=@code\r\nand sfc.State={(int)ShareFetchCode.SuccessState}\r\nand  exists\r\n( select sh.* from share_0 sh where sh.FetchCodeId=sfc.Id \r\nand \r\nsh.[State] IN ({(int)ShareStateInfo.InitUnCompleted},{(int)ShareStateInfo.Success})\r\n))))", parameters.ToArray()).ToArray();
+                var data = (from sf in db.SpaceFile
+                            join f in db.File on sf.FileId equals f.Id
+                            where ids.Contains(sf.Id)
+                            select new { sf, f }).ToArray()
+                            .Select(o => new SpaceFileInfo { SpaceId = o.sf.SpaceID, FileId = o.f.Id, SpaceFileId = o.sf.Id, Type = o.sf.Type, Name = o.sf.Name, StoreId = o.f.StoreId, UserId = o.sf.UserId, Path = o.f.Path, Size = o.f.Size, UploadedSize = o.f.UploadSize, ACL = o.sf.ACL }).ToArray();
 
 
 
                 // An empty result means the code no longer grants these files.
-                if (data.IsNullOrEmpty()) throw new BusinessException(ErrorCodes.FileNotAllow_Down, "文件已经失效，请联系分享用户");
+                if (data.IsNullOrEmpty()) throw new MessageException("文件已经失效，请联系分享用户");
 
                 return data;
             }
@@ -355,62 +221,20 @@ namespace Lanrotec.Box.Services
         {
             // A null file means the code does not grant this file, and the call throws instead of
             // building a link.
-            var file = File.DownloadFile(info.FetchCode, info.SpaceId, info.IsUser);
+            var file = CheckAuth(info.FetchCode, info.FileIds).FirstOrDefault();
             if (file == null)
-                throw new BusinessException(ErrorCodes.NoFilePower_ForDownloadFetchCode, "没有下载文件的权限，请输入提取码后下载文件");
+                throw new MessageException("没有下载文件的权限，请输入提取码后下载文件");
 
-            var json = CoreFile.ToJson(file);
-            var box = new ShareBox(json);
-            var app = new BrowserResourceOption(box);
-            // Download links redirect through "/SC" with the file JSON wrapped in a ShareBox.
-            return Lanrotec.Box.Core.UrlHelper.GetRedirectUrl("/SC", app);
+            // Download links go to the temporary download handler, under the given name or the
+            // file's own.
+            return DownloadService.GetDownloadUrl(info.FetchCode, file.SpaceFileId, info.Name ?? file.Name);
         }
 
 
         static void SetClickToday(SpaceFileInfo file)
         {
-            // Always records a zero-count row first, so today's record for this size exists before
-            // it is incremented.
-            new Lanrotec.Base.Center.Report.ClickInfo
-            {
-                Size = file.Size,
-                ClickOver = 0,
-                ClickUser = 0,
-                UploadCount = 0
-            }.CreateOrUpdate();
-
-            // It counts as ClickOver when the id kind agrees with IsUser, either a system id on a
-            // system file or a non-system id on a user file. A mismatch counts as ClickUser.
-            var isOver = false;
-            if (AppHelper.IsSysFileId(file.FileId) && file.IsUser == false)
-            {
-                isOver = true;
-            }
-            else if (!AppHelper.IsSysFileId(file.FileId) && file.IsUser == true)
-            {
-                isOver = true;
-            }
-            // 如果是用户自己的文件那么是每个过来的人次
-            if (isOver == true)
-            {
-                new Lanrotec.Base.Center.Report.ClickInfo
-                {
-                    Size = file.Size,
-                    ClickOver = 1,
-                    ClickUser = 0,
-                    UploadCount = 0
-                }.CreateOrUpdate();
-            }
-            else
-            {
-                new Lanrotec.Base.Center.Report.ClickInfo
-                {
-                    Size = file.Size,
-                    ClickOver = 0,
-                    ClickUser = 1,
-                    UploadCount = 0
-                }.CreateOrUpdate();
-            }
+            // 每次打开记一条打开日志，当天的点击数由日志数出
+            LogServiceBase.AddLog(DataTypes.SpaceFile, file.SpaceFileId, ActionTypes.FileOpen, CurrentUserId ?? file.UserId, null, file.Size);
         }
 
         /// <summary>
@@ -421,18 +245,15 @@ namespace Lanrotec.Box.Services
         public static string Open(DownloadInfo info)
         {
             // Opening a file counts a click, while downloading does not.
-            var file = File.OpenFile(info.FetchCode, info.SpaceId, info.IsUser);
+            var file = CheckAuth(info.FetchCode, info.FileIds).FirstOrDefault();
             if (file == null)
-                throw new BusinessException(ErrorCodes.NoFilePower_ForDownloadFetchCode, "没有下载文件的权限，请输入提取码后下载文件");
+                throw new MessageException("没有下载文件的权限，请输入提取码后下载文件");
 
             //把今日点击数加1
             SetClickToday(file);
 
-            var json = CoreFile.ToJson(file);
-            // State "1" marks the box for preview, which redirects through "/PF" instead of "/SC".
-            var box = new ShareBox(json) { State = "1" };
-            var app = new BrowserResourceOption(box);
-            return Lanrotec.Box.Core.UrlHelper.GetRedirectUrl("/PF", app);
+            // Preview goes to the open handler with the same code.
+            return OpenService.GetOpenUrl(false, info.FetchCode, file.SpaceFileId);
         }
     }
 }

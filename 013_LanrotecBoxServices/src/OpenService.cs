@@ -4,6 +4,7 @@ using Lanrotec.Core.Ajax;
 using Lanrotec.Box.Data;
 using Lanrotec.Box.Core;
 using Lanrotec.BaseCenter.Core;
+using Lanrotec.Core;
 
 namespace Lanrotec.Box.Services
 {
@@ -32,11 +33,13 @@ namespace Lanrotec.Box.Services
         }
 
         /// <summary>
-        /// The params form lets callers pass zero or more ids.
+        /// The params form lets callers pass zero or more ids. 打开地址为设置 Box.Services/OpenFileUrl 加上提取码与文件编号；
+        /// isAbs 时以 MyContext.ExternalUrl 开头（给站外的程序取文件用）
         /// </summary>
         public static string GetOpenUrl(bool isAbs, string code, params string[] ids)
         {
-            return null;
+            var url = string.Format("{0}?code={1}&id={2}", WebUtils.ResolveUrl(ApplicationContext.Configuration.GetSetting("Box.Services", "OpenFileUrl")), HttpUtility.UrlEncode(code), HttpUtility.UrlEncode(string.Join(",", ids)));
+            return isAbs ? Lanrotec.Box.Core.MyContext.ExternalUrl.TrimEnd('/') + url : url;
         }
 
         public static ActionResult GetInitInfo()

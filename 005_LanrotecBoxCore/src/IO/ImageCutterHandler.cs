@@ -46,9 +46,10 @@ namespace Lanrotec.Box.Core.IO
             _Cutter.RequestCacheImage(cacheKey, cut =>
             {
                 var rootDir = MyContext.PathManager.RootDir;
-                var sourceFile = rootDir + originalPath;
-                // Refuses source paths that resolve outside RootDir, for example through "..".
-                if (!IsInsideDir(rootDir, sourceFile))
+                // 存储中的文件(File.Path)是完整路径，其它的相对于 RootDir
+                var sourceFile = Path.IsPathRooted(originalPath) ? originalPath : rootDir + originalPath;
+                // Refuses relative source paths that resolve outside RootDir, for example through "..".
+                if (!Path.IsPathRooted(originalPath) && !IsInsideDir(rootDir, sourceFile))
                 {
                     throw new ArgumentException("originalPath");
                 }
@@ -65,6 +66,11 @@ namespace Lanrotec.Box.Core.IO
                 // the existence check looked.
                 _Cutter.CutterImage(c, cacheKey);
             });
+
+            // 缩略图写到当前请求的回复中
+            var response = HttpContext.Current.Response;
+            response.ContentType = MimeMapping.GetMimeMapping(cacheKey);
+            response.WriteFile(_Cutter.GetCacheFilePath(cacheKey));
         }
 
         private static bool IsInsideDir(string baseDir, string path)

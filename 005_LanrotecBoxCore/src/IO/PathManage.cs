@@ -17,11 +17,11 @@ namespace Lanrotec.Box.Core.IO
         {
             if (Path.IsPathRooted(thumbDir))
             {
-                ThumbDir = thumbDir.TrimEnd(new char[] { '/', '\\' }) + '\\';
+                ThumbDir = thumbDir.TrimEnd(new char[] { '/', '\\' }) + Path.DirectorySeparatorChar;
             }
             else
             {
-                ThumbDir = (Root + thumbDir).TrimEnd(new char[] { '/', '\\' }) + '\\';
+                ThumbDir = (Root + thumbDir).TrimEnd(new char[] { '/', '\\' }) + Path.DirectorySeparatorChar;
             }
         }
 

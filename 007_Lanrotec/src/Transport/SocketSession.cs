@@ -16,6 +16,11 @@ namespace Transport {
 		public byte [] ReceiveBuffer;
 		public byte [] SendBuffer;
 		/// <summary>
+		/// ReceiveBuffer 中已收到的字节数，与其中请求头（到空行为止）的长度；头后面的是上传的内容
+		/// </summary>
+		public int Received;
+		public int HeaderLength;
+		/// <summary>
 		/// Static, so one array is shared by every session, unlike the per-connection receive and
 		/// send buffers.
 		/// </summary>

@@ -4,8 +4,8 @@ namespace Lanrotec.Box.Uploader
     {
         public static string GetPathAndName( this Data.File file)
         {
-            // Returns null for every file, so callers get no path or name from this extension.
-            return null;
+            // 存储中的位置与名称：存储目录/年月/文件编号
+            return file.Path;
         }
 
     }

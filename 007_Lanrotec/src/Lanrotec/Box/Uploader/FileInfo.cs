@@ -16,6 +16,6 @@ namespace Lanrotec.Box.Uploader {
 		public DateTime UploadTime;
 		public string SpaceFileId;
 		public string Path;
-		public string PathFolderId { get; }
+		public string PathFolderId { get; set; }
 	}
 }

@@ -1,5 +1,4 @@
 using Lanrotec.Box.Services;
-using Lanrotec.Box.Core.Extensions;
 using Lanrotec.Box.Core;
 using Lanrotec.Box.Data;
 namespace Lanrotec.Box.Uploader {
