@@ -7,6 +7,7 @@ using Lanrotec.Box.Data;
 using Lanrotec.Tests.Data;
 using Newtonsoft.Json.Linq;
 using Xunit;
+using Lanrotec.Tests.Files;
 using static Lanrotec.Tests.Files.FileServiceTests;
 
 namespace Lanrotec.Tests.Sharing
@@ -68,8 +69,8 @@ namespace Lanrotec.Tests.Sharing
         {
             Login("admin", "admin");
             var a = Folder("享", Root);
-            var x = Upload(a, "x.doc", 3);
-            var y = Upload(a, "y.doc", 5);
+            var x = FileServiceTests.Upload(a, "x.doc", 3);
+            var y = FileServiceTests.Upload(a, "y.doc", 5);
             Assert.Equal("cpc.server.share.service.createShareLink.argsError", (string)Call("ShareService", "CreateShareLink", "", "isPublic=true&fileIds=")["msg"]);
             var pub = Share(true, x.Id, y.Id);
             var code = (string)pub["code"];
@@ -107,8 +108,8 @@ namespace Lanrotec.Tests.Sharing
         {
             Login("admin", "admin");
             var a = Folder("广场", Root);
-            var pub = (string)Share(true, Upload(a, "square.doc", 1).Id)["code"];
-            var pri = (string)Share(false, Upload(a, "hidden.doc", 1).Id)["code"];
+            var pub = (string)Share(true, FileServiceTests.Upload(a, "square.doc", 1).Id)["code"];
+            var pri = (string)Share(false, FileServiceTests.Upload(a, "hidden.doc", 1).Id)["code"];
             Li();
             Login("li");
             var rows = Call("FromShareService", "PageData", "&start=0&limit=50&sort=title&dir=asc")["rows"];
@@ -126,8 +127,8 @@ namespace Lanrotec.Tests.Sharing
             var a = Folder("浏览", Root);
             var sub = Folder("sub", a);
             var inner = Folder("inner", sub);
-            var f = Upload(inner, "deep.doc", 7);
-            var outside = Upload(a, "outside.doc", 2);
+            var f = FileServiceTests.Upload(inner, "deep.doc", 7);
+            var outside = FileServiceTests.Upload(a, "outside.doc", 2);
             var code = (string)Share(true, sub)["code"];
             var liId = Li();
             Login("li");
@@ -155,7 +156,7 @@ namespace Lanrotec.Tests.Sharing
         static void PasswordInSite()
         {
             Login("admin", "admin");
-            var f = Upload(Folder("私", Root), "p.doc", 1);
+            var f = FileServiceTests.Upload(Folder("私", Root), "p.doc", 1);
             var pri = Share(false, f.Id);
             var code = (string)pri["code"];
             var prefix = code.Substring(0, 8);
@@ -180,7 +181,7 @@ namespace Lanrotec.Tests.Sharing
         static void PraiseInSite()
         {
             Login("admin", "admin");
-            var code = (string)Share(true, Upload(Folder("赞", Root), "c.doc", 1).Id)["code"];
+            var code = (string)Share(true, FileServiceTests.Upload(Folder("赞", Root), "c.doc", 1).Id)["code"];
             Assert.Equal(1, (int)Call("ShareService", "Praise", "&code=" + code)["data"]);
             Assert.Equal(1, (int)Call("ShareService", "Praise", "&code=" + code)["data"]);
             Assert.True((bool)Call("ShareService", "GetById", "&code=" + code)["data"]["praised"]);
@@ -210,10 +211,10 @@ namespace Lanrotec.Tests.Sharing
             var liId = Li();
             var a = Folder("送", Root);
             var sub = Folder("sub", a);
-            var f = Upload(sub, "s.doc", 1);
+            var f = FileServiceTests.Upload(sub, "s.doc", 1);
             var pri = Share(false, sub);
             var code = (string)pri["code"];
-            var both = (string)Share(true, sub, Upload(a, "t.doc", 1).Id)["code"];
+            var both = (string)Share(true, sub, FileServiceTests.Upload(a, "t.doc", 1).Id)["code"];
             // mail: the body must carry the code and the password
             var mail = Directory.CreateDirectory("/var/lib/lanrotec/mail");
             var before = DateTime.Now.AddSeconds(-1);
@@ -249,7 +250,7 @@ namespace Lanrotec.Tests.Sharing
         static void CheckInSite()
         {
             Login("admin", "admin");
-            var f = Upload(Folder("查", Root), "q.doc", 1);
+            var f = FileServiceTests.Upload(Folder("查", Root), "q.doc", 1);
             var pub = (string)Share(true, f.Id)["code"];
             var pri = Share(false, f.Id);
             Site.Session = null;
