@@ -56,7 +56,7 @@ namespace Lanrotec.Box.UploaderLite {
             MD5 md5 = new MD5CryptoServiceProvider();
             byte[] bytes;
             bytes = System.Text.Encoding.UTF8.GetBytes(data);
-            return GetEncryptedResult(bytes);
+            return GetEncryptedResult(md5.ComputeHash(new System.IO.MemoryStream(bytes), null));
         }
 
     }

@@ -13,6 +13,8 @@ using System.Text;
 using Lanrotec.Box;
 using Lanrotec.Box.Uploader;
 using System.IO;
+using FileInfo = System.IO.FileInfo;
+using Commands = Lanrotec.Box.Uploader.RequestCmds;
 
 namespace Lanrotec.Box.UploaderLite {
     public class SocketSend {
@@ -86,7 +88,9 @@ namespace Lanrotec.Box.UploaderLite {
             connectArgs.RemoteEndPoint = new DnsEndPoint(HtmlPage.Document.DocumentUri.Host, App.SocketPort);
             connectArgs.Completed += new EventHandler<SocketAsyncEventArgs>(callback);
 
-            uploadSocket.ConnectAsync(connectArgs);
+            // false: 已同步完成，不会再触发 Completed
+            if (!uploadSocket.ConnectAsync(connectArgs))
+                callback(uploadSocket, connectArgs);
         } 
 
         private void startReceive(Socket socket , SocketAsyncEventArgs connectArgs, Action<string> onReceive) {
@@ -98,20 +102,23 @@ namespace Lanrotec.Box.UploaderLite {
             byte[] buffer = new byte[bufferSize];
             receiveArgs.SetBuffer(buffer, 0, buffer.Length);
 
-            receiveArgs.Completed += (sender, e) => {
+            EventHandler<SocketAsyncEventArgs> received = null;
+            received = (sender, e) => {
 
                 string res = Encoding.UTF8.GetString(e.Buffer, 0, e.BytesTransferred);
 
                 onReceive(res);
 
-                if (socket.Connected) {
-                    socket.ReceiveAsync(e);
+                if (socket.Connected && !socket.ReceiveAsync(e)) {
+                    received(socket, e);
                 } 
 
             };
+            receiveArgs.Completed += received;
 
 
-            socket.ReceiveAsync(receiveArgs);
+            if (!socket.ReceiveAsync(receiveArgs))
+                received(socket, receiveArgs);
 
 
         }
@@ -140,7 +147,7 @@ namespace Lanrotec.Box.UploaderLite {
 
                 var sendArgs = new SocketAsyncEventArgs();
                 sendArgs.RemoteEndPoint = socket.RemoteEndPoint;                
-                sendArgs.Completed += (s, e) => {
+                EventHandler<SocketAsyncEventArgs> sent = (s, e) => {
 
 
                     e.Dispose();
@@ -158,6 +165,7 @@ namespace Lanrotec.Box.UploaderLite {
                     onProgress(sendEnd - start);
 
                 };
+                sendArgs.Completed += sent;
 
 
                 try {
@@ -169,7 +177,8 @@ namespace Lanrotec.Box.UploaderLite {
                     sendBuff.Add(new ArraySegment<byte>(bytes));
                     sendArgs.BufferList = sendBuff;
 
-                    socket.SendAsync(sendArgs);
+                    if (!socket.SendAsync(sendArgs))
+                        sent(socket, sendArgs);
 
                 } catch {
                     _onEnd(pos);
@@ -180,7 +189,7 @@ namespace Lanrotec.Box.UploaderLite {
 
             Action sendHeader = () => {
 
-                string header = string.Format("/upload?cmd={0}&pos={1}&code={2}&len={3}&by=sl\r\n\r\n", (int)Commands.UploadBinary, start, code, end-start);             
+                string header = string.Format("/upload?cmd={0}&pos={1}&code={2}&dataLength={3}&by=sl\r\n\r\n", (int)Commands.UploadBinary, start, code, end-start);             
 
                 byte[] headerBytes = Encoding.UTF8.GetBytes(header);
                 
@@ -188,7 +197,7 @@ namespace Lanrotec.Box.UploaderLite {
 
                 var sendArgs = new SocketAsyncEventArgs();
                 sendArgs.RemoteEndPoint = socket.RemoteEndPoint;                
-                sendArgs.Completed += (s, e) => {
+                EventHandler<SocketAsyncEventArgs> sent = (s, e) => {
 
                     e.Dispose();
                     e = null;
@@ -197,12 +206,14 @@ namespace Lanrotec.Box.UploaderLite {
 
                     sendFile(start);
                 };
+                sendArgs.Completed += sent;
 
                 try {
                     sendBuff.Add(new ArraySegment<byte>(headerBytes));
                     sendArgs.BufferList = sendBuff;
 
-                    socket.SendAsync(sendArgs);
+                    if (!socket.SendAsync(sendArgs))
+                        sent(socket, sendArgs);
                 } catch {
                     _onEnd(start);
                 }

@@ -153,8 +153,6 @@ namespace Lanrotec.Box.UploaderLite
                                 throw new Exception("已删除");
                             }
                             requestStream.Write(buffer, 0, i);
-                            var length = requestStream.Length;
-                            var position = requestStream.Position;
                             uploaded += i;
                             //在ui线程汇报
                             if (onProgress != null)

@@ -20,18 +20,18 @@ namespace Lanrotec.Tests.Upload
     {
         const string Root = "d0996cd09b68474b0ca8a4628acce650ea";
 
-        static string Up(string query, string body = null)
+        internal static string Up(string query, string body = null)
         {
             return Site.Call(new UploadHandler(), "Upload.ashx", query, body);
         }
 
-        static string Md5(string text)
+        internal static string Md5(string text)
         {
             using (var md5 = System.Security.Cryptography.MD5.Create())
                 return string.Concat(md5.ComputeHash(System.Text.Encoding.UTF8.GetBytes(text)).Select(b => b.ToString("x2")));
         }
 
-        static string Folder(string name)
+        internal static string Folder(string name)
         {
             Site.Call(new AjaxService(), "Ajax.ashx", "service=SysService&method=Login", "loginName=admin&password=admin");
             Site.Call(new AjaxService(), "Ajax.ashx", "service=FolderService&method=Create&parentId=" + Root, "name=" + name);
@@ -39,7 +39,7 @@ namespace Lanrotec.Tests.Upload
                 return db.SpaceFile.Single(f => f.ParentId == Root && f.Name == name).Id;
         }
 
-        static string Check(string code, int size, string name, string dir)
+        internal static string Check(string code, int size, string name, string dir)
         {
             return Up("cmd=2&code=" + code + "&size=" + size + "&name=" + name + "&dir=" + dir);
         }
