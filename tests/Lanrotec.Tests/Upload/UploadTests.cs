@@ -51,7 +51,7 @@ namespace Lanrotec.Tests.Upload
             var dir = Folder("上传块");
             var code = Md5("0123456789");
             long used;
-            using (var db = new BoxDataEntities()) used = db.Store.Single().Used;
+            using (var db = new BoxDataEntities()) used = db.Store.Sum(s => s.Used);
             Assert.Equal("0", Check(code, 10, "a.txt", dir));
             Assert.Equal("分块校验失败，请重新上传这一块", Up("cmd=4&pos=0&byPartCode=true&pCode=00&code=" + code, "0"));
             Assert.Equal("5", Up("cmd=4&pos=0&byPartCode=true&pCode=" + Md5("01234") + "&code=" + code, "01234"));
@@ -67,7 +67,7 @@ namespace Lanrotec.Tests.Upload
                 Assert.Equal("0123456789", System.IO.File.ReadAllText(file.Path));
                 Assert.Equal(10, db.SpaceFile.Single(f => f.ParentId == dir && f.Name == "a.txt" && f.FileId == file.Id).Size);
                 Assert.Equal(10, db.SpaceFile.Single(f => f.Id == dir).Size);
-                Assert.Equal(used + 10, db.Store.Single().Used);
+                Assert.Equal(used + 10, db.Store.Sum(s => s.Used));
             }
             // an unknown command is refused, and nothing goes on for an unchecked code
             Assert.Equal("不支持的命令：3", Up("cmd=3&code=" + code));
