@@ -118,6 +118,11 @@ namespace Lanrotec.Box.Services
         #region Open
         public static void Open(string[] ids)
         {
+            // 经 ajax 调用时没有参数，取请求的 id（同 Download）
+            if (ids == null)
+            {
+                ids = string.IsNullOrEmpty(Id) ? null : Id.Split(',');
+            }
             if (ids == null || ids.Length == 0)
             {
                 DownloadService.To404();

@@ -12,9 +12,9 @@ using Lanrotec.Box.Data;
 using Lanrotec.Box.Uploader;
 using Lanrotec.Box.UploaderLite;
 using Xunit;
-using static Lanrotec.Tests.Upload.UploadTests;
+using static Lanrotec.Tests.Uploads.UploadTests;
 
-namespace Lanrotec.Tests.Upload
+namespace Lanrotec.Tests.Uploads
 {
     /// <summary>
     /// Socket upload: 007's UploadServer (header, body at pos, answer) and 014's UploadFile in socket and HTTP mode.

@@ -10,7 +10,7 @@ using Lanrotec.Tests.Data;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
-namespace Lanrotec.Tests.Upload
+namespace Lanrotec.Tests.Uploads
 {
     /// <summary>
     /// HTTP upload (007 Upload.ashx) into a folder of admin's space, and the temporary download codes.
