@@ -395,7 +395,7 @@ public static class ExIEnumerable
 
 
     /// <summary>
-    /// 根据键获取数据并返回null
+    /// 根据键获取数据，没有时返回默认值（引用类型为null）
     /// </summary>
     /// <typeparam name="TEntity"></typeparam>
     /// <typeparam name="TResult"></typeparam>
@@ -403,9 +403,9 @@ public static class ExIEnumerable
     /// <param name="key">键</param>
     /// <param name="ifNot">指定默认类型</param>
     /// <returns></returns>
-    public static TValue GetIf<TKey, TValue>(this Dictionary<TKey, TValue> dic, TKey key) where TValue : class
+    public static TValue GetIf<TKey, TValue>(this Dictionary<TKey, TValue> dic, TKey key)
     {
-        return dic.ContainsKey(key) ? dic[key] : null;
+        return dic.ContainsKey(key) ? dic[key] : default(TValue);
     }
 
 

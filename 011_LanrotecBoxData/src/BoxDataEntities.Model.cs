@@ -28,6 +28,9 @@ namespace Lanrotec.Box.Data
             b.Entity<UnCompression>().HasKey(m => m.FileId);
             b.Entity<Config>().HasKey(m => new { m.For, m.Type, m.Name });
             b.Entity<Space>().Ignore(m => m.RootDirId);
+            // 带显示字段的查询结果（门户在查询中构造），不是实体
+            b.Ignore<ShareEx>();
+            b.Ignore<CommentEx>();
 
             b.Entity<File>().HasOptional(m => m.fBox_Store).WithMany(m => m.fBox_File).HasForeignKey(m => m.StoreId);
             b.Entity<SpaceFile>().HasOptional(m => m.fBox_File).WithMany(m => m.fBox_SpaceFile).HasForeignKey(m => m.FileId);

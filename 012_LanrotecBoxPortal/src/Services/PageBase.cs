@@ -10,7 +10,6 @@ namespace Lanrotec.Box.Portal.Services
 	using System.Web.UI.WebControls;
 	using Data;
 	using Core;
-	using Data.Service;
 	using Core.Configuration;
 	using Lanrotec.Core;
     using System.Text.RegularExpressions;
@@ -24,7 +23,7 @@ namespace Lanrotec.Box.Portal.Services
         {
             get
             {
-                return BoxContext.DBBox;
+                return MyContext.NewDB;
             }
         }
 

@@ -1,8 +1,6 @@
 using System.Web;
 using Lanrotec.Box.Core;
 using Lanrotec.Core.Plugin;
-using Lanrotec.Box.Core.Business;
-using Lanrotec.Box.Core.Plugin;
 using Lanrotec.Box.Portal.portal.controls;
 
 namespace Lanrotec.Box.Portal.Services

@@ -34,7 +34,8 @@ namespace Lanrotec.Box.Portal.UserCenter
 				path = path.Substring(1);
 
 			Uri uri;
-			if (Uri.TryCreate(path, UriKind.Absolute, out uri))
+			// Mono takes "/page" for an absolute file URI: a path from the root is local
+			if (!path.StartsWith("/") && Uri.TryCreate(path, UriKind.Absolute, out uri))
 				return (uri.Scheme == Uri.UriSchemeHttp || uri.Scheme == Uri.UriSchemeHttps)
 					&& string.Equals(uri.Host, Request.Url.Host, StringComparison.OrdinalIgnoreCase);
 

@@ -21,7 +21,7 @@ namespace Lanrotec.Tests.Sharing
         const string Root = "d0996cd09b68474b0ca8a4628acce650ea";
         const string ShareError = "cpc.server.share.service.validatePassword.shareError";
 
-        static void Login(string name, string password = "pw")
+        internal static void Login(string name, string password = "pw")
         {
             Site.Session = null;
             Assert.True((bool)Call("SysService", "Login", "", "loginName=" + name + "&password=" + password)["success"]);
@@ -30,7 +30,7 @@ namespace Lanrotec.Tests.Sharing
         /// <summary>
         /// The second user, with a space of his own; admin is logged in afterwards.
         /// </summary>
-        static string Li()
+        internal static string Li()
         {
             Login("admin", "admin");
             using (var db = new BoxDataEntities())
@@ -48,12 +48,12 @@ namespace Lanrotec.Tests.Sharing
             }
         }
 
-        static JObject Share(bool isPublic, params string[] fileIds)
+        internal static JObject Share(bool isPublic, params string[] fileIds)
         {
             return (JObject)Call("ShareService", "CreateShareLink", "", "isPublic=" + (isPublic ? "true" : "false") + "&fileIds=" + string.Join(",", fileIds))["data"];
         }
 
-        static void Db(Action<BoxDataEntities> action)
+        internal static void Db(Action<BoxDataEntities> action)
         {
             using (var db = new BoxDataEntities())
             {

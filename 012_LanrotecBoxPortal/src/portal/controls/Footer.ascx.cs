@@ -3,7 +3,6 @@ using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using Lanrotec.Box.Core;
-using Lanrotec.Box.Core.Business;
 using Lanrotec.Box.Portal.Services;
 
 namespace Lanrotec.Box.Portal.portal.controls

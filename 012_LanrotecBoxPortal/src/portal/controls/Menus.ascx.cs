@@ -7,7 +7,6 @@ namespace Lanrotec.Box.Portal.portal.controls
     using System.Web.Security;
     using System.Web.UI;
     using System.Web.UI.HtmlControls;
-    using Lanrotec.Box.Data.Service;
     using Lanrotec.Box.Portal.Services;
     using Lanrotec.Box.Data;
 

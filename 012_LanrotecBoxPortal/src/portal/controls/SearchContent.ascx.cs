@@ -1,7 +1,7 @@
 namespace Lanrotec.Box.Portal.portal.controls
 {
     using System;
-    using Lanrotec.Box.Data.Service;
+    using System.Linq;
     using Lanrotec.Box.Core;
     using Lanrotec.Box.Portal.Services;
     using Lanrotec.Box.Data;
@@ -89,6 +89,23 @@ namespace Lanrotec.Box.Portal.portal.controls
 
                 string key = SearchKey;
                 return ResolveClientUrl(ExString.format("~/search.aspx/{0}{1}", index + 1, string.IsNullOrEmpty(key) ? "" : "?key=" + Server.UrlEncode(key)));
+            }
+        }
+
+        /// <summary>
+        /// 当前页的分享：标题、摘要含关键字，或分享人的用户名、昵称、手机号是关键字
+        /// </summary>
+        public virtual ShareEx[] Query()
+        {
+            using (BoxDataEntities db = NewDB)
+            {
+                string key = SearchKey;
+                var shares = PublicShares(db);
+                if (!string.IsNullOrEmpty(key))
+                    shares = shares.Where(s => s.Title.Contains(key) || s.Summary.Contains(key)
+                        || db.User.Any(u => u.Id == s.ShareUserId && (u.LoginName == key || u.NickName == key || u.MobilePhone == key)));
+                ShareCount = shares.Count();
+                return ToShareEx(db, shares.OrderByDescending(s => s.Time).Skip((PageIndex - 1) * PageSize).Take(PageSize));
             }
         }
 

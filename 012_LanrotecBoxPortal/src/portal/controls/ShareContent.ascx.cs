@@ -65,7 +65,7 @@ namespace Lanrotec.Box.Portal.portal.controls
 
         protected virtual void InitModel()
         {
-            this._db = BoxContext.DBBox;
+            this._db = MyContext.NewDB;
             this.FetchCode = PageBase.GetFirstArg("/s.aspx/");
 
             if (string.IsNullOrEmpty(this.FetchCode))
@@ -74,20 +74,22 @@ namespace Lanrotec.Box.Portal.portal.controls
                 return;
             }
 
-            // Only shares with no end time, or one still in the future, are loaded; an expired or
+            // The full code, or a private share's public code (its password is asked by Check); an
             // unknown code leaves Share null, which Check turns into NoPower.
-            Share = db.Share.FirstOrDefault(s => s.FetchCode == this.FetchCode && (s.EndTime == null || s.EndTime > DateTime.Now));
+            Share = ShareServiceBase.GetShare(db, this.FetchCode);
         }
 
         protected virtual void Check()
         {
+            string message;
             if (Share == null || Share.Status != InfoStatus.Normal.ToInt())
             {
                 ShareCheckResult = ShareCheckResult.NoPower;
             }
             else
             {
-                ShareCheckResult = ShareServiceBase.IsChecked(this.Share.FetchCode, this.Share.Power);
+                // 过期为 NoPower；只给出公开码而密码（表单 password）不对为 NeedPassword
+                ShareCheckResult = ShareServiceBase.Check(db, this.Share, this.FetchCode, Request.Form["password"], out message);
             }
 
             // 根据不同类型执行不同操作
@@ -126,7 +128,7 @@ namespace Lanrotec.Box.Portal.portal.controls
             Model.PraiseCount = visitInfo.GetIf(praiseAction);
             Model.SaveToCount = visitInfo.GetIf("SaveTo");
 
-            var dirType = FileTypes.Directory.ToInt();
+            var dirType = FileTypes.Folder.ToInt();
 
             // Share is known here because the check succeeded, so this query on the same code
             // finds a row. fileCount counts every shared entry, folders included; dirCount is the
@@ -171,11 +173,11 @@ namespace Lanrotec.Box.Portal.portal.controls
         {
             if (Share != null)
             {
-                // Notices are marked read only when the share allows comments.
-                if (ShareEx.HasPower(Share.Power, SharePower.Comment))
+                // Notices are marked read only when the share allows comments, for a logged-in visitor.
+                if (ShareEx.HasPower(Share.Power, SharePower.Comment) && AccountState.Logined)
                 {
                     var sharefollowId = ServiceBase.GetFollowId(Share.FetchCode, "Share");
-                    WorkServiceBase.SetWorkReceiveReaded(db, sharefollowId, BoxContext.CurrentUserId, true);
+                    WorkServiceBase.SetWorkReceiveReaded(db, sharefollowId, MyContext.CurrentUserId, true);
                 }
 
                 // The summary is HTML-encoded so it shows as text, not markup.

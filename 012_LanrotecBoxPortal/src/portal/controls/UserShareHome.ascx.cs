@@ -4,7 +4,6 @@ using System.Linq;
 namespace Lanrotec.Box.Portal.portal.controls
 {
     using Lanrotec.Core;
-    using Lanrotec.Box.Data.Service;
     using Lanrotec.Box.Data;
     using Lanrotec.Box.Core;
     using Lanrotec.Box.Core.Configuration;
@@ -19,7 +18,7 @@ namespace Lanrotec.Box.Portal.portal.controls
             {
                 using (BoxDataEntities db = NewDB)
                 {
-                    int normalStatus = (int)InfoStatus.正常.ToInt();
+                    int normalStatus = (int)InfoStatus.Normal.ToInt();
                     return db.Share.Count(s => s.Status == normalStatus && (s.EndTime == null || s.EndTime >= DateTime.Now)
                         && s.ShareUserId == User.Id);
                 }
@@ -141,7 +140,7 @@ namespace Lanrotec.Box.Portal.portal.controls
             {
                 if (AccountState.Logined)
                 {
-                    Response.Redirect("~/u-share.aspx/" + BoxContext.CurrentUser.LoginName);
+                    Response.Redirect("~/u-share.aspx/" + MyContext.CurrentUser.LoginName);
                     return;
                 }
 
@@ -151,7 +150,7 @@ namespace Lanrotec.Box.Portal.portal.controls
 
             if (userName.ToLower().StartsWith("id-"))
             {
-                userName = userName.TrimStart("id-");
+                userName = userName.Substring(3);
                 using (BoxDataEntities db = NewDB)
                 {
                     userName = db.User.Where(u => u.Id == userName).Select(u => u.LoginName).FirstOrDefault();
@@ -167,6 +166,22 @@ namespace Lanrotec.Box.Portal.portal.controls
                 User = db.User.Where(u => u.Id == userName || u.LoginName == userName).FirstOrDefault();
                 if (User == null)
                     Response.Redirect("~/index.aspx");
+            }
+        }
+
+        /// <summary>
+        /// 用户公开的分享（标题、摘要含关键字），当前页
+        /// </summary>
+        public virtual ShareEx[] Query()
+        {
+            using (BoxDataEntities db = NewDB)
+            {
+                string key = SearchKey;
+                var shares = PublicShares(db).Where(s => s.ShareUserId == User.Id);
+                if (!string.IsNullOrEmpty(key))
+                    shares = shares.Where(s => s.Title.Contains(key) || s.Summary.Contains(key));
+                ShareCount = shares.Count();
+                return ToShareEx(db, shares.OrderByDescending(s => s.Time).Skip((PageIndex - 1) * PageSize).Take(PageSize));
             }
         }
 
