@@ -123,7 +123,14 @@ namespace Lanrotec.Core.Ajax
         /// </summary>
         public static ActionResult Invoke(Action<ActionResult> action)
         {
-            var result = Success();
+            return Invoke(Success(), action);
+        }
+
+        /// <summary>
+        /// 用方法填充给定的结果，出错时把它改为失败的结果
+        /// </summary>
+        protected static T Invoke<T>(T result, Action<T> action) where T : ActionResult
+        {
             try
             {
                 action(result);

@@ -28,17 +28,7 @@ namespace Lanrotec.Core.Ajax
         /// </summary>
         public static PageResult Invoke(Action<PageResult> action)
         {
-            var result = new PageResult();
-            try
-            {
-                action(result);
-            }
-            catch (Exception error)
-            {
-                result.success = false;
-                result.msg = error.Message;
-            }
-            return result;
+            return Invoke(new PageResult(), action);
         }
     }
 }
