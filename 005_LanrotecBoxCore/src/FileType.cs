@@ -36,7 +36,7 @@ namespace Lanrotec.Box.Core
             var exs = new Dictionary<string, string[]>();
             exs.Add("image", ImageExtensions);
             exs.Add("video", VideoExtensions);
-            exs.Add("music", MusicExtensions);
+            exs.Add("audio", MusicExtensions);
             exs.Add("compress", CompressExtensions);
             exs.Add("document", DocumentExtensions);
             exs.Add("app", AppExtensions);
@@ -98,7 +98,7 @@ namespace Lanrotec.Box.Core
 
             FileTypes t;
             // Parsing ignores case, so "image" matches a member named Image. A key with no
-            // same-named FileTypes member also falls back to Doc.
+            // same-named FileTypes member ("document") is Doc too.
             if (Enum.TryParse<FileTypes>(fe, true, out t))
                 return t;
             else

@@ -202,7 +202,7 @@ namespace Lanrotec.Box.Services
                         var share = db
                             .Share
                             .Where(m => m.Status == normalStatus && m.IsPublic == isPublic
-                                && db.ShareFile.Any(m2 => m2.FetchCode == m.FetchCode && fileIds.Contains(m2.SpaceFileId))
+                                && db.ShareFile.Count(m2 => m2.FetchCode == m.FetchCode && fileIds.Contains(m2.SpaceFileId)) == fileCount
                                 && db.ShareFile.Count(m2 => m2.FetchCode == m.FetchCode) == fileCount
                                 )
                             .Select(m => new

@@ -108,6 +108,10 @@ namespace Lanrotec.Tests.Portal
             Render("s.aspx/" + byLogin);
             Assert.StartsWith("/login.aspx?ReturnUrl=", Redirected);
             Assert.Contains("分享不存在、已失效或已过期", Render("s.aspx/NOSUCH"));
+            // a visit is counted when the visitor is logged in
+            Assert.Contains("浏览 0 ·", html);
+            Login("admin", "admin");
+            Assert.Contains("浏览 1 ·", Render("s.aspx/" + code));
         }
 
         [Fact]

@@ -77,6 +77,10 @@ namespace Lanrotec.Tests.Sharing
             Assert.Equal(new object[] { 6, "/s.aspx/" + code, null }, new object[] { code.Length, (string)pub["shareurl"], (string)pub["password"] });
             // the same files shared publicly again give the same share
             Assert.Equal(code, (string)Share(true, y.Id, x.Id)["code"]);
+            // one file in common is not the same files
+            var xz = (string)Share(true, x.Id, FileServiceTests.Upload(a, "z.doc", 1).Id)["code"];
+            Assert.NotEqual(code, xz);
+            Call("ShareToService", "Delete", "", "ids=" + xz);
             var pri = Share(false, x.Id);
             var priCode = (string)pri["code"];
             Assert.Equal(new object[] { 20, 'S', "/s.aspx/" + priCode.Substring(0, 8), 4 }, new object[] { priCode.Length, priCode[1], (string)pri["shareurl"], ((string)pri["password"]).Length });

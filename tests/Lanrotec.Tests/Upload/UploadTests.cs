@@ -104,12 +104,14 @@ namespace Lanrotec.Tests.Uploads
             var code = Md5("same");
             Check(code, 4, "c.txt", dir);
             Assert.Equal("OK", Up("cmd=4&pos=0&code=" + code, "same"));
-            Assert.Equal("OK", Check(code, 4, "d.txt", dir));
+            Assert.Equal("OK", Check(code, 4, "d.mp3", dir));
             using (var db = new BoxDataEntities())
             {
                 Assert.Equal(1, db.File.Count(f => f.MD5 == code));
-                Assert.Equal(new[] { "c.txt", "d.txt" }, db.SpaceFile.Where(f => f.ParentId == dir).Select(f => f.Name).OrderBy(n => n).ToArray());
+                Assert.Equal(new[] { "c.txt", "d.mp3" }, db.SpaceFile.Where(f => f.ParentId == dir).Select(f => f.Name).OrderBy(n => n).ToArray());
             }
+            // the kind comes from the extension
+            Assert.Equal(new[] { "d.mp3" }, Files.FileServiceTests.Names(Files.FileServiceTests.Call("SpaceFileService", "PageData", "&parentId=" + dir + "&start=0&limit=10&type=audio")));
         }
 
         static string DownloadLocation(string id)

@@ -22,6 +22,7 @@ namespace Lanrotec.Tests.Web
             Assert.Contains("\"loginname\":\"admin\"", info);
             Assert.Contains("\"orgname\":\"默认组织\"", info);
             Assert.Contains("\"spacesize\":10737418240", info);
+            Assert.Contains("\"loginname\":\"admin\"", Site.Call(new AjaxSService(), "AjaxS.ashx", "service=UserService&method=GetLoginInfo"));
             Site.Call(new AjaxService(), "Ajax.ashx", "service=SysService&method=Logout");
             Assert.Contains("/login.aspx", Site.Call(new AjaxService(), "Ajax.ashx", "service=UserService&method=GetLoginInfo"));
         }

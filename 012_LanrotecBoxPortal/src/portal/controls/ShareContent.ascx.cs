@@ -55,6 +55,8 @@ namespace Lanrotec.Box.Portal.portal.controls
             Check();
             if (ShareCheckResult == Core.ShareCheckResult.Success)
             {
+                // 浏览记录（未登录的访问不记）
+                LogServiceBase.AddLog(DataTypes.Share, Share.FetchCode, ActionTypes.ShareBrowse, AccountState.CurrentUserIdOrEmpty, null);
                 GetVisitInfo();
                 GetComment();
             }
