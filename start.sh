@@ -1,6 +1,7 @@
 #!/bin/sh
 # Starts the web site: PostgreSQL (database and seed when missing), the build into web/bin, then
-# fastcgi-mono-server4 behind nginx, both on 127.0.0.1. Prints the URL.
+# fastcgi-mono-server4 behind nginx, both on 127.0.0.1, with the BaseCenter web application (004,
+# built into its bin/) beside it at /base/. Prints the URLs.
 set -e
 cd "$(dirname "$0")"
 root=$(pwd)
@@ -14,6 +15,7 @@ fi
 ./db.sh
 mkdir -p /var/lib/lanrotec/store /var/lib/lanrotec/mail /var/lib/lanrotec/run
 dotnet build web/Lanrotec.Web.csproj -v q -nologo
+dotnet build 004_LanrotecBaseCenterWeb -v q -nologo
 dotnet build stubs/SmsGateway -v q -nologo
 run=/var/lib/lanrotec/run
 [ -f $run/nginx.pid ] && nginx -c $run/nginx.conf -s stop 2>/dev/null || true
@@ -43,7 +45,7 @@ http {
 CONF
 # the servers keep running after this script: they must not hold its caller's descriptors (a lock)
 for fd in 3 4 5 6 7 8 9; do eval "exec $fd>&-"; done
-MONO_IOMAP=all nohup fastcgi-mono-server4 --applications=/:$root/web --socket=tcp:127.0.0.1:9000 \
+MONO_IOMAP=all nohup fastcgi-mono-server4 --applications=/:$root/web,/base/:$root/004_LanrotecBaseCenterWeb --socket=tcp:127.0.0.1:9000 \
   --logfile=$run/fastcgi.log --printlog > $run/fastcgi.out 2>&1 &
 nginx -c $run/nginx.conf
 # the SMS gateway stand-in, at the address the site's setting SMSApiUrl names; messages in /var/lib/lanrotec/sms
@@ -53,3 +55,4 @@ nohup mono stubs/SmsGateway/bin/Debug/net48/SmsGateway.exe "$sms" /var/lib/lanro
 echo $! > $run/sms.pid
 for i in $(seq 1 60); do curl -s -o /dev/null -w "%{http_code}" http://127.0.0.1:8080/Ajax.ashx | grep -q 200 && break; sleep 1; done
 echo "Lanrotec Box: http://127.0.0.1:8080/"
+echo "BaseCenter: http://127.0.0.1:8080/base/"
