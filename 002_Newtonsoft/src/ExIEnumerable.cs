@@ -430,7 +430,7 @@ public static class ExIEnumerable
         {
             //分离出实验数组,与目标数组对比,如果相等就将目标数组的序列加到返回对象中
             Array.Copy(source, i, temo, 0, subs.Length);
-            if (temo.Compare(subs))
+            if (temo.SequenceEqual(subs))
             {
                 index = i;
                 break;

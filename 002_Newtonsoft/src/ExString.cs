@@ -75,15 +75,18 @@ public static partial class ExString
         // many bytes as the current code page gives it.
         byte[] tempStr1 = System.Text.Encoding.Convert(unicode, System.Text.Encoding.Default, tempStr);
 
-        // Never copies more bytes than the converted text has. A byteCount larger than the text
-        // keeps it whole.
-        int count = Math.Min(byteCount, tempStr1.Length);
+        // Copies the bytes of the longest run of whole characters that fits in byteCount, so a
+        // character is never cut in half. A byteCount larger than the text keeps it whole.
+        int count = 0;
+        for (int n = 1; n <= str.Length && System.Text.Encoding.Default.GetByteCount(str.Substring(0, n)) <= byteCount; n++)
+            if (!char.IsHighSurrogate(str[n - 1])) count = System.Text.Encoding.Default.GetByteCount(str.Substring(0, n));
         byte[] tempStr2 = new byte[count];
         Array.Copy(tempStr1, 0, tempStr2, 0, count);
         for (int i = 0; i < tempStr2.Length; i++)
         {
-            // Byte 63 is '?', the marker the conversion leaves for an unmappable character.
-            if ((int)tempStr2[i] == 63)
+            // Byte 63 is '?', the marker the conversion leaves for an unmappable character, unless
+            // str itself has a '?' there.
+            if ((int)tempStr2[i] == 63 && str[System.Text.Encoding.Default.GetCharCount(tempStr2, 0, i)] != '?')
             {
                 retStr = System.Text.Encoding.Default.GetString(tempStr2, 0, i);
                 break;
@@ -244,7 +247,7 @@ public static partial class ExString
         StringBuilder sb = new StringBuilder(str.Length * 2);
         foreach (var c in str.ToCharArray())
         {
-            if ((!c.In(turnEsc) && c >= 0x20 && c <= 0x7e) || c.In(' ', '\t', '\n'))
+            if ((!c.In(turnEsc) && !c.In('<', '>', '&', '"', '\'') && c >= 0x20 && c <= 0x7e) || c.In(' ', '\t', '\n'))
             {
                 sb.Append(c.ToString());
                 continue;
@@ -305,9 +308,9 @@ public static partial class ExString
         object newItem, string split, bool checkExists, params bool[] ignoreCase)
     {
         var strClear = str.AddSubStringWithoutCheck(newItem, split, ignoreCase);
-        // Returns the new string only if newItem, compared by exact text, ends up among the items.
-        // Otherwise str is returned unchanged.
-        return str.Split(split).Add(strClear, checkExists, ignoreCase).Contains(newItem.ToString())
+        // Returns the new string when newItem is added to the items (with checkExists, only when it
+        // is not among them yet). Otherwise str is returned unchanged.
+        return str.Split(split).Add(newItem, checkExists, ignoreCase).Count > str.Split(split).Length
             ? strClear
             : str;
     }

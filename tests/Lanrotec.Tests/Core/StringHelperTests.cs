@@ -27,6 +27,8 @@ namespace Lanrotec.Tests.Core
             Assert.Equal("abc...", "abcdef".Left(3, "..."));
             Assert.Equal("ab", "ab".Left(3, "..."));
             Assert.Equal("ef", "abcdef".Right(2));
+            Assert.Equal("a?b", "a?bc".LeftByte(3));
+            Assert.Equal("ab", "ab啊".LeftByte(System.Text.Encoding.Default.GetByteCount("ab啊") - 1));
         }
 
         [Fact]
@@ -42,6 +44,8 @@ namespace Lanrotec.Tests.Core
         {
             Assert.Equal("a,b,c", "a,b".AddSubString("c", ","));
             Assert.Equal("c", "".AddSubString("c", ","));
+            Assert.Equal("a,b,c", "a,b".AddSubString("c", ",", true));
+            Assert.Equal("a,b", "a,b".AddSubString("b", ",", true));
             Assert.Equal("a,c", "a,b,c".RemoveSubString("b", ","));
             Assert.Equal("b", "a,b,c".RemoveSubString("a,c", ","));
         }
@@ -68,6 +72,7 @@ namespace Lanrotec.Tests.Core
             Assert.Equal(new[] { "a", "b", null }, ExString.SplitString("a,b", ",", 3));
             Assert.Equal(new[] { "a", "b" }, ExString.SplitString("a,b,a", ",", true));
             Assert.Empty(ExString.SplitString(null, ","));
+            Assert.Equal(new[] { "啊啊" }, ExString.DistinctStringArray(new[] { "啊啊" }, 3));
         }
 
         [Fact]
@@ -89,6 +94,7 @@ namespace Lanrotec.Tests.Core
         public void EscapesForHtmlAndScript()
         {
             Assert.Equal("a&#60;&#21834;", "a<啊".ToHtml('<'));
+            Assert.Equal("&#60;b&#62; &#38; &#34;c&#34; &#39;", "<b> & \"c\" '".ToHtml());
             Assert.Equal("a\\u554a", ExString.ToJS("a啊"));
         }
 
@@ -129,6 +135,7 @@ namespace Lanrotec.Tests.Core
         {
             Assert.Equal(1, new[] { 1, 2, 3 }.IndexOf(new[] { 2, 3 }));
             Assert.Equal(-1, new[] { 1, 2, 3 }.IndexOf(new[] { 2, 4 }));
+            Assert.Equal(2, new[] { 2, 1, 1, 2 }.IndexOf(new[] { 1, 2 }));
             Assert.Equal(2, new[] { 1, 2, 3 }.IndexOf(3));
         }
 

@@ -56,6 +56,8 @@ namespace Lanrotec.Tests.Core
             Assert.Equal("用户 password", Encrypt.DesDecrypt(secret, "12345678"));
             Assert.Equal("abc", new DES("abcdefgh").Decrypt(new DES("abcdefgh").Encrypt("abc")));
             Assert.Equal("A9993E364706816ABA3E25717850C26C9CD0D89D", Encrypt.EncryptStr("abc"));
+            // Hashed from many threads at once, two inputs give exactly two hashes.
+            Assert.Equal(2, Enumerable.Range(0, 20000).AsParallel().Select(i => Encrypt.EncryptStr(i % 2 == 0 ? "abc" : new string('x', 1000))).Distinct().Count());
             Assert.Equal("x", Encrypt.DecryptFromBase64(Encrypt.EncryptToBase64("x", "87654321"), "87654321"));
         }
 
@@ -90,6 +92,7 @@ namespace Lanrotec.Tests.Core
             Assert.Equal(new[] { "b", "d" }, CollectionExtensions.Slice(list, 1, 4, 2));
             Assert.Equal(new[] { "e", "c" }, CollectionExtensions.Slice(list, 4, 0, -2));
             Assert.Throws<ArgumentOutOfRangeException>(() => CollectionExtensions.Slice(list, 0, 1, 0));
+            Assert.False(CollectionExtensions.TryGetElement(new System.Collections.Generic.List<string>(), false, out var none));
             var groups = CollectionExtensions.GroupToDictionary(list, s => s == "a" || s == "e");
             Assert.Equal(new[] { "a", "e" }, groups[true]);
             Assert.Equal(4, CollectionExtensions.CartesianProduct(new[] { "a", "b" }, new[] { "1", "2" }).Count);

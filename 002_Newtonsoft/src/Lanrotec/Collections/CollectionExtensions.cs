@@ -302,13 +302,13 @@ namespace Lanrotec.Collections
         /// <returns>True if a non-null item was removed</returns>
         public static bool TryGetElement<T>(IList<T> list, bool returnDefaultIfEmpty, out T item)
         {
-            // Only this branch handles an empty list; the other branch calls GetFirst directly.
             if (returnDefaultIfEmpty)
             {
                 return (item = ((list.Count == 0) ? default(T) : GetFirst(list))) != null;
             }
             else
             {
+                if (list.Count == 0) { item = default(T); return false; }
                 return (item = GetFirst(list)) != null;
             }
         }

@@ -17,7 +17,7 @@ namespace Lanrotec.Core.Security
         /// <param name="Source">待加密的字符串</param>  
         public static string EncryptStr(string Source)
         {
-            return BitConverter.ToString(hashAlgorithm.ComputeHash(Encoding.Default.GetBytes(Source))).Replace("-", "");
+            lock (hashAlgorithm) return BitConverter.ToString(hashAlgorithm.ComputeHash(Encoding.Default.GetBytes(Source))).Replace("-", "");
         }
 
         /// <summary>  
@@ -33,7 +33,7 @@ namespace Lanrotec.Core.Security
             var combinedBytes = new byte[saltBytes.Length + passwordBytes.Length];
             Array.Copy(saltBytes, combinedBytes, saltBytes.Length);
             Array.Copy(passwordBytes, 0, combinedBytes, saltBytes.Length, passwordBytes.Length);
-            return BitConverter.ToString(hashAlgorithm.ComputeHash(combinedBytes)).Replace("-", "");
+            lock (hashAlgorithm) return BitConverter.ToString(hashAlgorithm.ComputeHash(combinedBytes)).Replace("-", "");
         }
 
         private static HashAlgorithm hashAlgorithm;

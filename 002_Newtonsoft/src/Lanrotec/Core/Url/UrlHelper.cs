@@ -32,13 +32,15 @@ namespace Lanrotec.Core.Url
                 return prefix;
             });
 
-            if (newUrl != url || newUrl.IndexOf("?") > -1 || isNull)
+            if (reg.IsMatch(url) || isNull)
                 return newUrl;
 
-            if (newUrl.IndexOf("#") > 0)
-                return newUrl.Replace("#", "?" + parameterName + "=" + value + "#");
+            var separator = newUrl.IndexOf("?") > -1 ? "&" : "?";
 
-            return newUrl + "?" + parameterName + "=" + value;
+            if (newUrl.IndexOf("#") > 0)
+                return newUrl.Replace("#", separator + parameterName + "=" + value + "#");
+
+            return newUrl + separator + parameterName + "=" + value;
         }
 
         public static string GetUrlHost(string url)

@@ -493,10 +493,11 @@ public static partial class ExString
         {
             tmpString = strArray[i];
             // A maxElementLength of 0 means no cut. The test measures length with GetStringLength,
-            // so non-ASCII chars count 2, while the cut uses Substring, which counts chars.
+            // so non-ASCII chars count 2, while the cut uses Substring, which counts chars and
+            // keeps an item shorter than maxElementLength chars whole.
             if (maxElementLength != 0 && GetStringLength(tmpString) > maxElementLength)
             {
-                tmpString = tmpString.Substring(0, maxElementLength);
+                tmpString = tmpString.Substring(0, Math.Min(maxElementLength, tmpString.Length));
             }
             // Items are checked after cutting, so two items that differ only beyond the cut merge
             // into one. StringCollection matching is case-sensitive.
