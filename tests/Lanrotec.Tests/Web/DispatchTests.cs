@@ -47,6 +47,7 @@ namespace Lanrotec.Tests.Web
             // the method is the file name, the class is always SysService; the client login adds the user
             var login = Site.Call(new Lanrotec.Box.ClientServices.AjaxSysService(), "Base/Resource/Login.ashx", "", "loginName=admin&password=admin");
             Assert.Contains("\"user\":{\"id\":\"" + DatabaseFixture.AdminId + "\",\"loginname\":\"admin\"", login);
+            Assert.DoesNotContain("password", login);
             Assert.Equal("{\"msg\":null,\"success\":true,\"data\":null}", Site.Call(new Lanrotec.Box.ClientServices.AjaxService(), "ClientAjax.ashx", "$c=Sys&$m=Logout"));
             Assert.Equal("{\"msg\":null,\"success\":true,\"data\":true}", Site.Call(new AjaxSysService(), "AjaxSys.ashx", "fn=SysService.Login", "loginName=admin&password=admin"));
         }
