@@ -35,7 +35,7 @@ namespace Lanrotec.Box.Core
                             // Only the newest matching log inside the window is removed, so
                             // repeated calls keep one recent entry instead of piling up.
                             var lg = db.Log.Where(t => t.InfoId == infoId && t.UserId == userId && t.InfoType == infoType && t.Action == action
-                            && DbFunctions.DiffMilliseconds(t.Time, dTime) < times).OrderByDescending(t => t.Time).FirstOrDefault();
+                            && t.Time > DbFunctions.AddMilliseconds(dTime, -times)).OrderByDescending(t => t.Time).FirstOrDefault();
 
                             if (lg != null)
                             {

@@ -28,9 +28,10 @@ namespace Lanrotec.Box.Core
         public static PagingHelper Paging = new PagingHelper();
 
         /// <summary>
-        /// A single static field shared by all services and threads. Assigning it changes what
-        /// every caller sees at once.
+        /// The state of the request that the current thread handles: each thread keeps its own
+        /// value, so one request does not see or overwrite another's.
         /// </summary>
+        [ThreadStatic]
         public static IRequiresRequestState Req;
 
         /// <summary>

@@ -148,11 +148,11 @@ namespace Lanrotec.Box.Core
 
                     if (share.Any())
                     {
-                        var sp = share.Any(t => string.Join(",", t.ShareUsers.Split(',').Union(new[] { t.CreateUserID })).Split(',').Contains(userId));
+                        var sp = share.FirstOrDefault(t => string.Join(",", t.ShareUsers.Split(',').Union(new[] { t.CreateUserID })).Split(',').Contains(userId));
 
-                        if (sp)
+                        if (sp != null)
                         {
-                            ret = (SharePower)(share.FirstOrDefault()?.Power ?? 0) == SharePower.All || (int)(((SharePower)share.FirstOrDefault().Power) & (SharePower)aclType) > 0;
+                            ret = (SharePower)sp.Power == SharePower.All || (int)(((SharePower)sp.Power) & (SharePower)aclType) > 0;
                             if (!ret) fetchCodeWrongStr += "【分享权限不足】";
                         }
                         else
@@ -289,7 +289,7 @@ namespace Lanrotec.Box.Core
 
                         if (sp)
                         {
-                            ret = (int)(SharePower)(share.FirstOrDefault()?.Power ?? 0);
+                            ret = Math.Max(ret, (int)(SharePower)(share.FirstOrDefault()?.Power ?? 0));
                         }
                     }
                 }

@@ -145,7 +145,7 @@ namespace Lanrotec.BaseCenter.Services
                 result.Data = new
                 {
                     id = string.IsNullOrEmpty(parentId) ? "" : parentId,
-                    isRoot = "#" == parentId,
+                    isRoot = "-1" == parentId,
                     children = from p in models
                                select new
                                {

@@ -198,7 +198,9 @@ namespace Lanrotec.BaseCenter.Services
         public static ActionResult GetAccount()
         {
             var id = Request.CheckAndGet("id", ActionParameterCheckType.ValueNotNull);
-            var data = DB.User.Single(u => u.Id == id);
+            //本单位的用户
+            var orgId = CurrentOrgId;
+            var data = DB.User.Single(u => u.Id == id && u.OrgId == orgId);
             return ActionResult.Success(new AccountShow
             {
                 Account = data.LoginName,
@@ -290,6 +292,7 @@ namespace Lanrotec.BaseCenter.Services
         /// <summary>
         /// 设置角色。
         /// </summary>
+        [Pass(new string[] { "00000000-BA00-0000-6000-000000000000" })]
         public static ActionResult SetRole()
         {
             var id = Request.CheckAndGet("id", ActionParameterCheckType.ValueNotNull);
@@ -297,7 +300,8 @@ namespace Lanrotec.BaseCenter.Services
             var c1 = RoleChoices();
             var allds = (from r in c1 select r.Id).ToList();
             var rls = role.Split(',').Intersect(allds).ToArray();
-            if (rls.Length != 0)
+            var orgId = CurrentOrgId;
+            if (rls.Length != 0 && DB.User.Any(u => u.Id == id && u.OrgId == orgId))
             {
                 SetRoles(DB, id, rls);
                 DB.SaveChanges();

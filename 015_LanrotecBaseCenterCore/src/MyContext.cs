@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Configuration;
 using System.Linq;
 
 using Lanrotec.Core;
@@ -86,7 +87,7 @@ namespace Lanrotec.BaseCenter.Core
             ReaderTypes = new Dictionary<string, Type>();
 
             MyContext.MailSender = new Mail(MyIOHelper.GetFilePath("config/mail.xml", IOHelper.STYLE.Config));
-            MyContext.MailSender.Account = new MailAccount("mailer@mail.example", "<mail-password>");
+            MyContext.MailSender.Account = new MailAccount(ConfigurationManager.AppSettings["MailAccount"], ConfigurationManager.AppSettings["MailPassword"]);
             MyContext.SetConnection(DAB.Connections[conn]);
             MyContext._ReloadDB();
 

@@ -65,6 +65,8 @@ namespace Lanrotec.BaseCenter.Core.Configuration
                     db.ObjectStateManager.ChangeObjectState(config, System.Data.Entity.EntityState.Modified);
                 }
                 db.SaveChanges();
+                lock (Configs)
+                    Configs[@for.ToStr() + "/" + type + "/" + name] = config;
             }
         }
     }

@@ -33,6 +33,17 @@ namespace Lanrotec.Tests.Admin
             Assert.Equal(new[] { "FileDownload", "FileUpload" }, rows("FileAction", "&fileId=" + a).Select(r => (string)r["action"]).OrderBy(x => x));
             Assert.Equal(2, rows("AllAction", "&filePath=/logs/&startTime=" + DateTime.Now.AddMinutes(-5).ToString("s")).Count);
             Assert.Empty(rows("AllAction", "&filePath=/logs/&endTime=" + DateTime.Now.AddDays(-1).ToString("s")));
+            // deleteNearMinutes replaces only the log within the window; a month-old one stays
+            var c = IdManager.FileId();
+            using (var db = new BoxDataEntities())
+            {
+                db.Log.AddObject(new Log { Id = IdManager.GeneralId(), InfoType = DataTypes.SpaceFile, InfoId = c, Action = ActionTypes.FileOpen, UserId = DatabaseFixture.AdminId, Remark = "old", Time = DateTime.Now.AddDays(-30), IsValid = true });
+                db.SaveChanges();
+            }
+            LogServiceBase.AddLog(DataTypes.SpaceFile, c, ActionTypes.FileOpen, DatabaseFixture.AdminId, "1", deleteNearMinutes: 5);
+            LogServiceBase.AddLog(DataTypes.SpaceFile, c, ActionTypes.FileOpen, DatabaseFixture.AdminId, "2", deleteNearMinutes: 5);
+            using (var db = new BoxDataEntities())
+                Assert.Equal(new[] { "old", "2" }, db.Log.Where(l => l.InfoId == c).OrderBy(l => l.Time).Select(l => l.Remark).ToArray());
         }
 
         [Fact]

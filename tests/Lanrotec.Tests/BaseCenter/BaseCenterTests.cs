@@ -51,6 +51,22 @@ namespace Lanrotec.Tests.BaseCenter
             using (var db = new BaseDataEntities()) return db.User.Single(u => u.LoginName == name).Id;
         }
 
+        /// <summary>
+        /// A user of another org, written to the database.
+        /// </summary>
+        static string OtherOrgUser(string name)
+        {
+            using (var db = new BaseDataEntities())
+            {
+                var org = new Org { Id = Guid.NewGuid().ToString("N"), Name = "组织" + name, RegistTime = DateTime.Now, Status = 1 };
+                var user = new User { Id = Guid.NewGuid().ToString("N"), LoginName = name, NickName = name, OrgId = org.Id, Email = name + "@example.com", Status = 1 };
+                db.Org.AddObject(org);
+                db.User.AddObject(user);
+                db.SaveChanges();
+                return user.Id;
+            }
+        }
+
         [Fact]
         public void DepartmentsKeepOneNamePerParentAndListTheirTreeAndUsers() { Site.Run(DepartmentsInSite); }
         static void DepartmentsInSite()
@@ -65,7 +81,9 @@ namespace Lanrotec.Tests.BaseCenter
             Assert.True((bool)Call("DepartmentService/Save", "Name", "测试组", "OrgId", OrgId, "ParentId", parentId, "FullParentId", parentId)["success"]);
             var child = Call("DepartmentService/ChildrenTree", "ParentId", parentId)["data"]["children"].Single();
             Assert.Equal(new object[] { "测试组", false }, new object[] { (string)child["text"], (bool)child["children"] });
-            Assert.True((bool)Call("DepartmentService/ChildrenTree", "ParentId", "#")["data"]["children"].Single(c => (string)c["id"] == parentId)["children"]);
+            var root = Call("DepartmentService/ChildrenTree", "ParentId", "#")["data"];
+            Assert.True((bool)root["children"].Single(c => (string)c["id"] == parentId)["children"]);
+            Assert.True((bool)root["isroot"]);
             var read = Call("DepartmentService/GetById", "DepartmentId", (string)child["id"])["data"];
             Assert.Equal(new object[] { 1, parentId + "," + (string)child["id"] }, new object[] { (int)read["depth"], (string)read["fullparentid"] });
             using (var db = new BaseDataEntities())
@@ -89,6 +107,7 @@ namespace Lanrotec.Tests.BaseCenter
             var id = NewUser("zhang", ConstantBase.NormalUser);
             Assert.Equal("具有此账户的用户已存在", (string)Call("UserService/Save", "isadd", "true", "data", new JObject { ["LoginName"] = "zhang", ["NickName"] = "x", ["OrgId"] = OrgId, ["DataRight"] = ConstantBase.NormalUser }.ToString())["msg"]);
             Assert.Equal("输入的数据权限包含不合法的项", (string)Call("UserService/Save", "isadd", "true", "data", new JObject { ["LoginName"] = "li", ["NickName"] = "x", ["OrgId"] = OrgId, ["DataRight"] = "nope" }.ToString())["msg"]);
+            Assert.Equal("输入的数据权限包含不合法的项", (string)Call("UserService/Save", "isadd", "true", "data", new JObject { ["LoginName"] = "li", ["NickName"] = "x", ["OrgId"] = OrgId, ["DataRight"] = ConstantBase.NormalUser + ",nope" }.ToString())["msg"]);
             var edit = new JObject { ["Id"] = id, ["LoginName"] = "zhang", ["NickName"] = "张三", ["OrgId"] = OrgId, ["Email"] = "z@example.com", ["DataRight"] = ConstantBase.RegistUser + "," + ConstantBase.NormalUser };
             Assert.True((bool)Call("UserService/Save", "isadd", "false", "data", edit.ToString())["success"]);
             var read = Call("UserService/GetById", "id", id)["data"];
@@ -100,6 +119,7 @@ namespace Lanrotec.Tests.BaseCenter
             Assert.True((bool)roles.Single(r => (string)r["id"] == ConstantBase.RegistUser)["ischecked"]);
             Assert.Equal("没有权限操作", (string)Call("UserService/SetRole", "id", id, "role", "nope")["msg"]);
             Call("UserService/SetRole", "id", id, "role", ConstantBase.NormalUser);
+            Assert.Equal("没有权限操作", (string)Call("UserService/SetRole", "id", OtherOrgUser("zhou"), "role", ConstantBase.NormalUser)["msg"]);
             Assert.Equal(new[] { ConstantBase.NormalUser }, Call("RoleService/Authority", "UserId", id)["data"].Select(r => (string)r));
             Assert.True((bool)Call("UserService/Delete", "id", id)["success"]);
             Assert.False((bool)Call("UserService/Delete", "id", DatabaseFixture.AdminId)["success"]);
@@ -115,6 +135,7 @@ namespace Lanrotec.Tests.BaseCenter
             Login("wang", "pw");
             Assert.True((bool)Call("UserService/SaveAccount", "data", "{\"Name\":\"王五\",\"UserTel\":\"13800000000\",\"UserMail\":\"w@example.com\"}")["success"]);
             Assert.Equal(new[] { "wang", "王五", "13800000000", "w@example.com" }, Call("UserService/GetAccount", "id", id)["data"].Select(p => (string)((JProperty)p).Value).Where(v => v != null));
+            Assert.False((bool)Call("UserService/GetAccount", "id", OtherOrgUser("zheng"))["success"]);
             Assert.Equal("原始密码错误", (string)Call("UserService/ResetPassword", "data", "{\"Password\":\"bad\",\"NewPassword\":\"new\"}")["msg"]);
             Assert.True((bool)Call("UserService/ResetPassword", "data", "{\"Password\":\"pw\",\"NewPassword\":\"new\"}")["success"]);
             Login("wang", "new");
@@ -170,10 +191,14 @@ namespace Lanrotec.Tests.BaseCenter
             Site.Request("BaseAjax.ashx");
             Assert.Equal(RealAjaxService.GetNoLoginMessage(), (string)Call("RoleService/RuleNames")["msg"]);
             Login("admin", "admin");
-            NewUser("sun", ConstantBase.NormalUser);
+            var sun = NewUser("sun", ConstantBase.NormalUser);
             Login("sun", "pw");
             Assert.True((bool)Call("RoleService/RuleNames")["success"]);
             Assert.Equal(RealAjaxService.GetNoPassMessage(), (string)Call("RoleService/Delete", "id", ConstantBase.NormalUser)["msg"]);
+            Assert.Equal(RealAjaxService.GetNoPassMessage(), (string)Call("UserService/SetRole", "id", sun, "role", ConstantBase.RegistUser)["msg"]);
+            // another visitor is not logged in
+            Site.Session = null;
+            Assert.Equal(RealAjaxService.GetNoLoginMessage(), (string)Call("RoleService/RuleNames")["msg"]);
             Assert.Equal(RealAjaxService.GetNoPassMessage(), (string)JObject.Parse(Site.Call(new AjaxSysService(), "BaseAjaxSys.ashx", "clazz=RoleService&method=Delete"))["msg"]);
         }
 

@@ -48,7 +48,17 @@ namespace Lanrotec.Tests.Core
                 db.SaveChanges();
             }
             Assert.Equal(LoginResultFlag.AccountSealUp, AccountState.Login("sealed", "admin").Flag);
+            Assert.Equal(LoginResultFlag.PasswordError, Lanrotec.BaseCenter.Core.AccountState.Login("admin", "wrong").Flag);
+            // management needs a manager
+            using (var db = new BoxDataEntities())
+            {
+                db.User.AddObject(new User { Id = IdManager.GeneralId(), LoginName = "plain", Password = Lanrotec.Box.Core.Security.MD5_Box.UserPassword.Encrypt("pw"), Status = (int)AccountStatus.Normal });
+                db.SaveChanges();
+            }
+            Assert.Equal(LoginResultFlag.Success, AccountState.Login("plain", "pw").Flag);
+            Assert.Throws<MessageException>(() => AccountState.CheckManage());
             AccountState.Login("admin", "admin");
+            AccountState.CheckManage();
             AccountState.Logout();
             Assert.False(AccountState.Logined);
         }
@@ -115,6 +125,9 @@ namespace Lanrotec.Tests.Core
             Lanrotec.BaseCenter.Core.SettingServiceBase.CanRegistUser = false;
             Lanrotec.BaseCenter.Core.Configuration.ConfigHelper.Configs = null;
             Assert.False(Lanrotec.BaseCenter.Core.SettingServiceBase.CanRegistUser);
+            // a value read once is read anew after it is set
+            Lanrotec.BaseCenter.Core.SettingServiceBase.CanRegistUser = true;
+            Assert.True(Lanrotec.BaseCenter.Core.SettingServiceBase.CanRegistUser);
         }
 
         [Fact]
