@@ -38,12 +38,11 @@ namespace Lanrotec.Box.Services
                 {
                     var bytes = new byte[4];
                     rng.GetBytes(bytes);
-                    seed = BitConverter.ToUInt32(bytes, 0) % pools;
+                    seed = BitConverter.ToUInt32(bytes, 0) % (uint)Math.Pow(pools, 4);
                 }
                 while (true)
                 {
-                    var scope = DateTime.Now.Ticks;
-                    return GenNumberCode((int)(scope % (int)Math.Pow(pools, 4) * seed) % 10000);
+                    return GenNumberCode((int)seed);
                 }
             }
         }
@@ -172,7 +171,7 @@ namespace Lanrotec.Box.Services
                                       Power = persion.Power,
                                       Comment = persion.Comment,
                                       Praised = persion.Praised,
-                                  }).Skip(offset * limit).Take(limit);
+                                  });
 
                 var shareOthers = (from p in entities.Person
                                    join s in entities.Share on p.ShareId equals s.Id
@@ -201,9 +200,10 @@ namespace Lanrotec.Box.Services
                                        Power = p.Power,
                                        Comment = p.Comment,
                                        Praised = p.Praised,
-                                   }).Skip(offset * limit).Take(limit);
+                                   });
 
-                var shares = selfShares.Union(shareOthers).ToList();
+                //两部分合并后再排序、分页
+                var shares = selfShares.Union(shareOthers).OrderByDescending(s => s.CreateDate).Skip(offset * limit).Take(limit).ToList();
 
 
                 #region 关注
@@ -345,8 +345,10 @@ namespace Lanrotec.Box.Services
                         }
                         catch { success = false; }
                     }
+                    else
+                        continue;
                     var sendMailResult = BoxManager
-					.BonusSendMail(detail.Content, "[Box邮件]"+userName, emailarr, objectives);
+					.BonusSendMail(detail.Content, "[Box邮件]"+userName, new[] { detail.Email }, objectives);
                 if (!sendMailResult)
                     {
                         success = false;
@@ -524,7 +526,8 @@ namespace Lanrotec.Box.Services
                     UserId = _context.User.Id
                 });
                 var shareau = entities.Person.FirstOrDefault(p => p.FileId == fileId && p.UserId == _context.User.Id);
-                shareau.Praised = true;
+                if (shareau != null)
+                    shareau.Praised = true;
                 entities.SaveChanges();
 
 
@@ -564,7 +567,8 @@ namespace Lanrotec.Box.Services
                 
                 entities.Praise.Where(f => f.FileId==fileId&&f.UserId==_context.User.Id).Delete();
                 var share = entities.Person.FirstOrDefault(c => c.FileId == fileId && c.UserId == _context.User.Id);
-                share.Praised = false;
+                if (share != null)
+                    share.Praised = false;
                 entities.SaveChanges();
                 return new ActionResult(new { success = false });
             }

@@ -119,10 +119,13 @@ namespace Lanrotec.Box.Services
             var needLogin = RForm["needLogin"] == "true";
             using (var db = NewDB)
             {
-                db.Share.Update(m => m.FetchCode == code && m.ShareUserId == CurrentUserId, m => new Share
+                if (db.Share.Update(m => m.FetchCode == code && m.ShareUserId == CurrentUserId, m => new Share
                 {
                     NeedLogin = needLogin
-                });
+                }) == 0)
+                {
+                    return ActionResult.Faild("cpc.server.share.service.validatePassword.shareError");
+                }
                 return ActionResult.Success();
             }
         }
@@ -187,6 +190,8 @@ namespace Lanrotec.Box.Services
             {
                 return ActionResult.Faild("cpc.server.share.service.createShareLink.argsError");//请指定文件ID
             }
+            //只能分享当前空间中的文件
+            SpaceFileService.CheckAuth(fileIds);
             var normalStatus = ExObject.ToInt(InfoStatus.Normal);
 
             using (var db = NewDB)

@@ -261,7 +261,7 @@ namespace Lanrotec.Box.Services
                 subject = LanrotecPrincipal.Current.Mailer + "“" + title + "”和您分享了文件";
             }
             string[] values = new string[] {
-                    subject, LanrotecPrincipal.Current.Mailer, content, title, "【" + (title == "" ? "我的文件" : title) + "】", url, isPassword ? "&nbsp;" : "display:none;", RequestString("psw")
+                    HttpUtility.HtmlEncode(subject), LanrotecPrincipal.Current.Mailer, HttpUtility.HtmlEncode(content), HttpUtility.HtmlEncode(title), HttpUtility.HtmlEncode("【" + (title == "" ? "我的文件" : title) + "】"), url, isPassword ? "&nbsp;" : "display:none;", HttpUtility.HtmlEncode(RequestString("psw"))
                  };
 
             var status = MailerHelper.SendMail(email, subject, MailTemplateType.SendShareTemplate, values);
@@ -451,7 +451,7 @@ namespace Lanrotec.Box.Services
                     return ActionResult.FailResult("您查看的文件不存在或已被取消外链！");
                 }
 
-                if (Argument.IsEmptyGuid(commentId) == false)
+                if (Argument.IsEmptyOrNull(comment) == false)
                 {
                     commentId = Guid.NewGuid().ToString().Replace("-", "");
                     var obj = new Comment()
@@ -477,6 +477,9 @@ namespace Lanrotec.Box.Services
                     context.Comments.Add(obj);
                     share.Comments.Add(obj);
                     context.SaveChanges();
+                    //新建的评论未加载评论人与被回复人
+                    context.Entry(obj).Reference(a => a.Creater).Load();
+                    context.Entry(obj).Reference(a => a.CommentUser).Load();
                     return ActionResult.SuccessResult(
 new
 {

@@ -80,7 +80,7 @@ namespace Lanrotec.Box.Services
                 return new PageResult
                 {
                     Data = objs,
-                    PageNo = pageIndex+1,
+                    PageNo = pageIndex,
                     PageSize = pageSize,
                     TotalCount = paging.RowCount,
                     TotalPage = paging.PageCount,

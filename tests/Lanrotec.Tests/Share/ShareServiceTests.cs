@@ -230,6 +230,9 @@ namespace Lanrotec.Tests.Sharing
             Login("li");
             Assert.Equal("管理员未将该资源分享给你，你可以和他联系。", (string)Call("ShareService", "GetById", "&code=" + code)["msg"]);
             Assert.Equal("cpc.server.share.service.validatePassword.shareError", (string)Call("ShareService", "SendToUsers", "&code=" + code, "userNames=li")["msg"]);
+            // nor may he change the share or share the sharer's files himself
+            Assert.Equal(ShareError, (string)Call("ShareService", "SetNeedLogin", "&code=" + code, "needLogin=true")["msg"]);
+            Assert.Equal("【" + f.Id + "】没有权限或不存在，操作无效。", (string)Call("ShareService", "CreateShareLink", "", "isPublic=true&fileIds=" + f.Id)["msg"]);
             Login("admin", "admin");
             Assert.Equal("用户不存在", (string)Call("ShareService", "SendToUsers", "&code=" + code, "userNames=nobody")["msg"]);
             var sent = Call("ShareService", "SendToUsers", "&code=" + code, "userNames=li,nobody")["data"];
@@ -244,6 +247,7 @@ namespace Lanrotec.Tests.Sharing
             using (var db = new BoxDataEntities())
             {
                 Assert.Equal(new[] { (int)InfoStatus.Deleted, (int)InfoStatus.Normal }, new[] { code, both }.Select(c => db.Share.Single(s => s.FetchCode == c).Status));
+                Assert.False(db.Share.Single(s => s.FetchCode == code).NeedLogin);
                 Assert.Equal(new[] { 0, 0 }, new[] { sub, f.Id }.Select(i => db.SpaceFile.Single(m => m.Id == i).ShareCount));
                 Assert.Equal(1, db.ShareFile.Count(s => s.FetchCode == both));
             }

@@ -39,7 +39,7 @@ namespace Lanrotec.Core
     /// </summary>
     public static class MyRandom
     {
-        private static readonly Random random = new Random();
+        private static readonly System.Security.Cryptography.RandomNumberGenerator random = System.Security.Cryptography.RandomNumberGenerator.Create();
 
         /// <summary>
         /// len 个字符，每个字符取 radix 进制(最大 36)的一位
@@ -48,9 +48,10 @@ namespace Lanrotec.Core
         {
             const string digits = "0123456789abcdefghijklmnopqrstuvwxyz";
             var chars = new char[len];
+            var bytes = new byte[4];
             lock (random)
             {
-                for (int i = 0; i < len; i++) chars[i] = digits[random.Next(Math.Min(radix, digits.Length))];
+                for (int i = 0; i < len; i++) { random.GetBytes(bytes); chars[i] = digits[(int)(BitConverter.ToUInt32(bytes, 0) % (uint)Math.Min(radix, digits.Length))]; }
             }
             return new string(chars);
         }
