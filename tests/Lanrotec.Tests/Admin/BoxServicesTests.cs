@@ -57,7 +57,7 @@ namespace Lanrotec.Tests.Admin
             Assert.Null(stat["users"].First()["password"]);
             var hour = Json("ChartService", "Upload", null, "&action=hour")["data"]["logs"];
             Assert.True((int)hour.Single(l => (string)l["key"] == DateTime.Now.Hour.ToString())["value"] >= 2);
-            Assert.Contains(DateTime.Now.ToString("yyyy-MM"), Call("ChartService", "Download", null, "&action=month"));
+            Assert.Equal(DateTime.Now.ToString("yyyy-MM"), (string)Json("ChartService", "Download", null, "&action=month")["data"]["logs"].Last()["key"]);
             Assert.Contains(DateTime.Now.ToString("yyyy-MM-dd"), Call("ChartService", "Interactive", null, "&action=other"));
         }
 

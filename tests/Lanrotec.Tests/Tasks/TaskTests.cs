@@ -119,8 +119,14 @@ namespace Lanrotec.Tests.Tasks
             var work = Call(bob, "WorkService", "GetById", "fId=" + id + "&pId=" + target);
             Assert.Equal("report2", (string)work["data"]["title"]);
             Assert.Equal("我的文件", (string)work["attachments"].Single()["name"]);
+            var withFile = (string)Call(admin, "WorkService", "SaveWork", "subject=new&recTarId=" + Uri.EscapeDataString("[\"" + bobId + "\"]") + "&attachments=" + Uri.EscapeDataString("[\"" + DatabaseFixture.SpaceId.Replace("s0", "d0") + "\"]"))["data"]["id"];
+            Assert.Equal("我的文件", (string)Call(bob, "WorkService", "GetById", "fId=" + withFile)["attachments"].Single()["name"]);
             Assert.Equal("on it", (string)work["notes"].Single()["content"]);
-            Assert.Equal("转交完成", (string)Call(bob, "WorkService", "ReplyTarget", "id=" + target + "&targets=" + Uri.EscapeDataString("[\"" + DatabaseFixture.AdminId + "\"]"))["msg"]);
+            var toAdmin = "&targets=" + Uri.EscapeDataString("[\"" + DatabaseFixture.AdminId + "\"]");
+            Assert.Equal("待办工作不存在", (string)Call(admin, "WorkService", "ReplyTarget", "id=" + target + toAdmin)["msg"]);
+            Assert.Equal("待办工作不存在", (string)Call(bob, "WorkService", "ReplyTarget", "id=none" + toAdmin)["msg"]);
+            Assert.Equal("转交完成", (string)Call(bob, "WorkService", "ReplyTarget", "id=" + target + toAdmin)["msg"]);
+            Assert.Null(Row(Call(admin, "WorkService", "Inbox"), id)["completetime"]);
             Assert.Equal(2, Call(bob, "WorkService", "AllTargetSummary", "workProcessId=" + target)["data"].Count());
             Assert.Equal("设置失败", (string)Call(bob, "WorkService", "AssignWork", "id=" + id + "&tid=" + target)["msg"]);
             Assert.Equal("成功指定办理主体", (string)Call(admin, "WorkService", "AssignWork", "id=" + id + "&tid=" + target)["msg"]);
@@ -133,7 +139,8 @@ namespace Lanrotec.Tests.Tasks
         {
             TwoUsers();
             var id = NewTask();
-            Assert.Contains(Call(bob, "WorkService", "MessageRemind", "start=2030-01-01&end=2030-01-03")["data"], o => (string)o["title"] == "report");
+            var target = (string)Row(Call(bob, "WorkService", "Inbox"), id)["workprocessid"];
+            Assert.Single(Call(bob, "WorkService", "MessageRemind", "start=2030-01-01&end=2030-01-03")["data"], o => (string)o["id"] == target);
             Assert.DoesNotContain(Call(bob, "WorkService", "MessageRemind", "start=2030-01-03&end=2030-01-04")["data"], o => (string)o["title"] == "report");
             var summary = Call(bob, "WorkService", "GetByTargets", "json=" + Uri.EscapeDataString("{\"a\":\"" + DatabaseFixture.AdminId + "\"}"));
             Assert.Contains(summary["data"].Single()["data"], o => (string)o["id"] == id);
