@@ -79,10 +79,9 @@ namespace Lanrotec.Box.WebInstaller
                 {
                     if (myEnt.Name == pool.Name)
                     {
-                        // An existing pool is reused as is only when it runs in Classic pipeline
-                        // mode and on the requested runtime version. pool.Mode is not checked
-                        // here.
-                        if (appPools.ApplicationPools[myEnt.Name].ManagedPipelineMode == ManagedPipelineMode.Classic
+                        // An existing pool is reused as is only when it runs in the requested
+                        // pipeline mode (pool.Mode) and on the requested runtime version.
+                        if (appPools.ApplicationPools[myEnt.Name].ManagedPipelineMode == pool.Mode
                             && appPools.ApplicationPools[myEnt.Name].ManagedRuntimeVersion == pool.FrameworkVersion)
                         {
                             return myEnt;
@@ -292,8 +291,10 @@ namespace Lanrotec.Box.WebInstaller
             processInfo.RedirectStandardError = true;
             process.StartInfo = processInfo;
             process.Start();
-            process.WaitForExit();
+            // 输出和错误都要在等待结束前读走，否则管道写满后子进程阻塞，安装程序挂起
+            process.BeginOutputReadLine();
             string strError = process.StandardError.ReadToEnd();
+            process.WaitForExit();
             // Any text on standard error is treated as failure. The site and its root folder have
             // already been created at that point, and they stay in place.
             if (strError != string.Empty)
@@ -317,13 +318,13 @@ namespace Lanrotec.Box.WebInstaller
         public static string GetIISVerstion()
         {
             RegistryKey key = null;
-            key = Registry.LocalMachine.OpenSubKey(@"SYSTEM\CurrentControlSet\Services\W3SVC");
+            key = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Microsoft\InetStp");
             if (key == null)
             {
                 return string.Empty;
             }
-            // For example, this returns "7.5". It returns an empty string when the W3SVC service
-            // key is absent.
+            // For example, this returns "7.5". It returns an empty string when the InetStp key
+            // (written by the IIS setup) is absent.
             return Convert.ToString(key.GetValue("MajorVersion")) + "." + Convert.ToString(key.GetValue("MinorVersion"));
         }
         [MethodImpl(MethodImplOptions.NoInlining)]

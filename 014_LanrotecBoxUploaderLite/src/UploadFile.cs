@@ -193,10 +193,11 @@ namespace Lanrotec.Box.UploaderLite
         [ScriptableMember]
         public void GetCode(ScriptObject callback, ScriptObject onProgress)
         {
-            // A cached code is returned at once, but hashing still runs again and the callback
-            // fires a second time.
+            // A cached code is returned at once, and the file is not hashed again.
             if (!String.IsNullOrEmpty(Code) && callback != null)
                 callback.InvokeSelf(this.Code);
+            if (!String.IsNullOrEmpty(Code))
+                return;
             //开线程算MD5
             Action threadAction = () =>
             {

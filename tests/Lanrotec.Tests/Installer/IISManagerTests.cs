@@ -73,11 +73,13 @@ namespace Lanrotec.Tests.Installer
         {
             IISManager.CreateNewWebSite(Site("AB", "81"));
             IISManager.CreateNewWebSite(Site("B", "82"));
-            IISManager.CreateNewWebSite(Site("C", "83"));
+            IISManager.CreateNewWebSite(Site("C(1)", "83"));
             IISManager.DeleteWebSiteByName("B");
             Assert.Equal("AB", Prop("1", "ServerComment"));
             Assert.Equal("2", IISManager.GetNewWebSiteID());
             Assert.Equal("站点名称错误，不存在此站点B", Assert.Throws<Exception>(() => IISManager.DeleteWebSiteByName("B")).Message);
+            IISManager.DeleteWebSiteByName("C(1)");
+            Assert.Null(IISManager.GetSiteByName("C(1)"));
         }
 
         [Fact]
@@ -120,6 +122,21 @@ namespace Lanrotec.Tests.Installer
             Assert.StartsWith("Box_", IISManager.CreateNewAppPool(Pool("v2.0"), true).Name);
             Assert.Equal(2, asked.Count);
             Assert.Equal("v4.0", new ServerManager().ApplicationPools["Box"].ManagedRuntimeVersion);
+        }
+
+        [Fact]
+        public void SamePoolIsReusedOnlyInTheRequestedPipelineMode()
+        {
+            IISManager.CreateNewAppPool(Pool(), false);
+            var integrated = Pool();
+            integrated.Mode = ManagedPipelineMode.Integrated;
+            answer = DialogResult.No;
+            Assert.Null(IISManager.CreateNewAppPool(integrated, false));
+            answer = DialogResult.Yes;
+            string path = IISManager.CreateNewAppPool(integrated, false).Path;
+            Assert.Equal(path, IISManager.CreateNewAppPool(integrated, false).Path);
+            Assert.Equal(2, asked.Count);
+            Assert.Equal(ManagedPipelineMode.Integrated, new ServerManager().ApplicationPools[integrated.Name].ManagedPipelineMode);
         }
 
         [Fact]

@@ -98,6 +98,24 @@ namespace Lanrotec.Tests.Uploads
         }
 
         [Fact]
+        public void AComputedCodeIsTheContentsMd5AndIsAnsweredOnceWithoutHashingAgain()
+        {
+            var path = Path.GetTempFileName();
+            System.IO.File.WriteAllText(path, "first content");
+            var file = new UploadFile(new System.IO.FileInfo(path));
+            Assert.Equal(Md5("first content"), Wait(done => file.GetCode(done, null)));
+            Assert.Equal(Md5("first content"), EncryptUtility.MD5Encode("first content"));
+            System.IO.File.WriteAllText(path, "second content");
+            var answers = new List<string>();
+            var second = new ManualResetEvent(false);
+            file.GetCode(new ScriptObject(a => { lock (answers) { answers.Add(Convert.ToString(a[0])); if (answers.Count > 1) second.Set(); } return null; }), null);
+            Assert.False(second.WaitOne(2000));
+            Assert.Equal(new[] { Md5("first content") }, answers);
+            Assert.Equal(Md5("first content"), file.Code);
+            System.IO.File.Delete(path);
+        }
+
+        [Fact]
         public void InHttpModeTheClientPostsAtMostTwoMegabytesFromStart()
         {
             var listener = new TcpListener(IPAddress.Parse(Ip), 0);
