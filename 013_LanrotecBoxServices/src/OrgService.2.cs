@@ -40,6 +40,7 @@ namespace Lanrotec.Box.Services
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static ActionResult SetSpaceSize()
         {
+            AccountState.CheckManage();
             var orgId = RForm["orgId"];
             var size = (long)RForm["size"].ToDouble(0);
             if (size <= 0) return ActionResult.Faild("不能为空或小于0！");

@@ -91,6 +91,10 @@ namespace Lanrotec.Box.Services
                         deleteFolder(folderIds);
                     }
 
+                    // 组织空间中只删当前用户的文件，别人的文件连同其附属信息与获取码都留下
+                    if (SpaceCenter.IsWithOrg == true)
+                        ids = db.SpaceFile.Where(q => ids.Contains(q.Id) && q.UserId == CurrentUserId).Select(q => q.Id).ToArray();
+
                     // 清除标记为删除状态的文件获取码
                     FetchCodeService.DeleteBySpaceFileId(ids);
 

@@ -31,6 +31,7 @@ namespace Lanrotec.Box.Services
 
         public static Lanrotec.Core.Ajax.ActionResult SetSpaceSize()
         {
+            AccountState.CheckManage();
             string roleId = RForm["roleId"];
             long size = (long)RForm["size"].ToDouble(0);
             if (size <= 0)

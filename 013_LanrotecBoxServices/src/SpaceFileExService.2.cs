@@ -65,6 +65,7 @@ namespace Lanrotec.Box.Services
             SpaceFileService.CheckAuth();
             if (string.IsNullOrEmpty(field.fileId))
                 return Lanrotec.Core.Ajax.ActionResult.Faild();
+            SpaceFileService.CheckAuth(new[] { field.fileId });
             var tArray = (RForm["Tags"] ?? "").Split(new char[] { ',', ';' }, StringSplitOptions.RemoveEmptyEntries).Select((string tag) => tag.Trim()).ToArray();
 
             using (var db = NewDB)
@@ -112,6 +113,7 @@ namespace Lanrotec.Box.Services
             SpaceFileService.CheckAuth();
             if (string.IsNullOrEmpty(field.fileId))
                 return Lanrotec.Core.Ajax.ActionResult.Faild();
+            SpaceFileService.CheckAuth(new[] { field.fileId });
             var summary = RForm["summary"];
             using (var db = NewDB)
             {

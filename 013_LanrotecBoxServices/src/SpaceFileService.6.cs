@@ -63,6 +63,8 @@ namespace Lanrotec.Box.Services
             if (string.IsNullOrEmpty(id))
                 return ActionResult.Faild();
 
+            CheckAuth(new[] { id });
+
             var summary = RForm["summary"];
 
             using (var db = NewDB)
@@ -100,6 +102,7 @@ namespace Lanrotec.Box.Services
             if (!MyRegex.IsFileName(name))
                 return ActionResult.Faild($"不允许 \"{name}\" 作为文件名");
 
+            CheckAuth(ids);
             using (var db = NewDB)
             using (var trans = BoxTransaction.CreateTransaction(db))
             {

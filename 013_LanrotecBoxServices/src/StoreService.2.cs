@@ -30,6 +30,7 @@ namespace Lanrotec.Box.Services
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static Lanrotec.Core.Ajax.ActionResult Save() {
+            AccountState.CheckManage();
             var id = Id;
             long size = (long)RForm["Size"].ToDouble(0);
             // 没有路径时为空，下面的检查拒绝它
@@ -87,6 +88,7 @@ namespace Lanrotec.Box.Services
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static Lanrotec.Core.Ajax.ActionResult Delete() {
+            AccountState.CheckManage();
             var storeId = Id;
             using (BoxDataEntities DB = NewDB) {
                 var data = DB.Store.First(t => t.Id == storeId);

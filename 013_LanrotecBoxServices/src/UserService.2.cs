@@ -93,6 +93,7 @@ namespace Lanrotec.Box.Services
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static ActionResult SetSpaceSize()
         {
+            AccountState.CheckManage();
             var userId = RForm["UserId"] ;
             var size = (long)RForm["Size"].ToDouble(0);
             if (size <= 0)

@@ -69,6 +69,43 @@ namespace Lanrotec.Tests.Admin
         }
 
         [Fact]
+        public void AnOrdinaryUserSetsNoQuotaAndNoStore() { Site.Run(AnOrdinaryUserSetsNoQuotaAndNoStoreInSite); }
+        static void AnOrdinaryUserSetsNoQuotaAndNoStoreInSite()
+        {
+            string user;
+            using (var db = new BoxDataEntities())
+            {
+                user = AddUser(db, "ordinary");
+                db.SaveChanges();
+                db.User.Single(u => u.Id == user).Password = Lanrotec.Box.Core.Security.MD5_Box.UserPassword.Encrypt("pw");
+                db.SaveChanges();
+            }
+            SpaceCenter.CreateUserSpace(user, false, 100000);
+            Login();
+            var dir = Path.Combine(Path.GetTempPath(), "stores-" + Guid.NewGuid().ToString("N"));
+            Json("StoreService", "Save", "Path=" + dir + "&Size=10");
+            string store;
+            using (var db = new BoxDataEntities())
+                store = db.Store.Single(s => s.Path == dir + "/").Id;
+            Sharing.ShareServiceTests.Login("ordinary");
+            Assert.Equal("您没有权限访问该功能", (string)Json("UserService", "SetSpaceSize", "UserId=" + user + "&Size=900000")["msg"]);
+            Assert.Equal("您没有权限访问该功能", (string)Json("OrgService", "SetSpaceSize", "orgId=" + OrgId + "&size=900000")["msg"]);
+            Assert.Equal("您没有权限访问该功能", (string)Json("RoleService", "SetSpaceSize", "roleId=role-normal-user&size=900000")["msg"]);
+            Assert.Equal("您没有权限访问该功能", (string)Json("StoreService", "Delete", "id=" + store)["msg"]);
+            Assert.Equal("您没有权限访问该功能", (string)Json("StoreService", "Save", "Path=" + dir + "-2&Size=10")["msg"]);
+            using (var db = new BoxDataEntities())
+            {
+                Assert.Equal(100000, db.Space.Single(s => s.Id == db.UserSpace.FirstOrDefault(u => u.UserId == user).SpaceId).Size);
+                Assert.Equal(10737418240, db.OrgSpaceSize.Single(o => o.OrgId == OrgId).SpaceSize);
+                Assert.False(db.RoleSpaceSize.Any(r => r.SpaceSize == 900000));
+                Assert.Equal(new[] { dir + "/" }, db.Store.Where(s => s.Path.StartsWith(dir)).Select(s => s.Path).ToArray());
+            }
+            Assert.True(Directory.Exists(dir));
+            Sharing.ShareServiceTests.Login("admin", "admin");
+            Json("StoreService", "Delete", "id=" + store);
+        }
+
+        [Fact]
         public void OrgTreeShowsQuotasAndAnOrgQuotaIsSet() { Site.Run(OrgTreeShowsQuotasAndAnOrgQuotaIsSetInSite); }
         static void OrgTreeShowsQuotasAndAnOrgQuotaIsSetInSite()
         {

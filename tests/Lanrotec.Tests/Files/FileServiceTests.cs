@@ -117,6 +117,10 @@ namespace Lanrotec.Tests.Files
             Assert.True((bool)Call("SpaceFileService", "Rename", "", "ids=" + p.Id + "," + q.Id + "&name=n.txt")["success"]);
             using (var db = new BoxDataEntities())
                 Assert.Equal(new[] { "n.txt", "n.txt[1]" }, db.SpaceFile.Where(f => f.ParentId == a).Select(f => f.Name).OrderBy(n => n).ToArray());
+            // a file of another space is refused and keeps its name
+            Assert.Equal("【d0f6750f0c3685422ab559fcf1033450e7】没有权限或不存在，操作无效。", (string)Call("SpaceFileService", "Rename", "", "ids=d0f6750f0c3685422ab559fcf1033450e7&name=n.txt")["msg"]);
+            using (var db = new BoxDataEntities())
+                Assert.Equal("组织文件", db.SpaceFile.Single(f => f.Id == "d0f6750f0c3685422ab559fcf1033450e7").Name);
         }
 
         [Fact]
@@ -157,6 +161,13 @@ namespace Lanrotec.Tests.Files
             Call("SpaceFileService", "SetSummary", "&id=" + g.Id, "summary=二");
             var info = Call("SpaceFileService", "GetInfo", "", "id=" + f.Id)["data"];
             Assert.Equal(new[] { "红,蓝", "摘要", "二" }, new[] { (string)info["tags"], (string)info["summary"], (string)Call("SpaceFileService", "GetInfo", "", "id=" + g.Id)["data"]["summary"] });
+            // a file of another space gets no summary or tags
+            const string org = "d0f6750f0c3685422ab559fcf1033450e7";
+            Assert.False((bool)Call("SpaceFileService", "SetSummary", "&id=" + org, "summary=三")["success"]);
+            Assert.False((bool)Call("SpaceFileExService", "SetSummary", "&fileId=" + org, "summary=三")["success"]);
+            Assert.False((bool)Call("SpaceFileExService", "SetTags", "&fileId=" + org, "Tags=红")["success"]);
+            using (var db = new BoxDataEntities())
+                Assert.False(db.SpaceFileEx.Any(x => x.SpaceFileId == org));
             var tags = Call("TagService", "PageData", "&start=0&limit=10")["rows"];
             Assert.Equal(new[] { "红:2", "蓝:1", "绿:0" }, tags.Select(t => t["name"] + ":" + t["count"]).ToArray());
             Assert.Equal(new[] { "红", "蓝" }, Call("TagService", "GetRecommend")["data"]["used"].Select(t => (string)t).ToArray());
@@ -235,6 +246,32 @@ namespace Lanrotec.Tests.Files
             Assert.Empty(Names(Call("SpaceFileService", "PageData", "&start=0&limit=100", "Cmd=recycle")));
             using (var db = new BoxDataEntities())
                 Assert.False(db.SpaceFile.Any(x => x.Id == h.Id));
+        }
+
+        [Fact]
+        public void DeletingInTheOrgSpaceKeepsOtherUsersFilesWithTheirExtras() { Site.Run(OrgBinInSite); }
+        static void OrgBinInSite()
+        {
+            Login();
+            const string orgRoot = "d0f6750f0c3685422ab559fcf1033450e7";
+            Assert.True((bool)Call("FolderService", "Create", "&parentId=" + orgRoot + "&withOrg=true", "name=共")["success"]);
+            string a;
+            using (var db = new BoxDataEntities())
+                a = db.SpaceFile.Single(f => f.ParentId == orgRoot && f.Name == "共").Id;
+            var other = Upload(a, "o.doc", 9);
+            using (var db = new BoxDataEntities())
+            {
+                db.SpaceFile.Single(f => f.Id == other.Id).UserId = Admin.AdminTests.AddUser(db, "bin-other");
+                db.SpaceFileEx.AddObject(new SpaceFileEx { SpaceFileId = other.Id, Type = FileExKey.Summary, Value = "留" });
+                db.SaveChanges();
+            }
+            Assert.True((bool)Call("RecycleService", "Delete", "&withOrg=true", "ids=" + a)["success"]);
+            using (var db = new BoxDataEntities())
+            {
+                Assert.False(db.SpaceFile.Any(f => f.Id == a));
+                Assert.True(db.SpaceFile.Any(f => f.Id == other.Id));
+                Assert.Equal("留", db.SpaceFileEx.Single(x => x.SpaceFileId == other.Id).Value);
+            }
         }
 
         [Fact]
