@@ -64,16 +64,16 @@ namespace Lanrotec.Box.Services
                 Id = a.NewGuid(),
                 Org = new OrgSize.EmbbedOrg(a.Id__),
 
-                CurnSize = a.Round(a.Rnd(0, 10000000), 0)
+                CurnSize = (long)Param["size"].ToDouble(0)
             });//id类型采用的即是guid
             // Only organizations with no matching OrgSize row get a new one, so repeated calls add
             // no duplicates.
             r=ctx.DoResult();
             if(r.Success){
                 HSQLContext ctx2 = HSQLContext.New;
-                // This update has no filter and recomputes AllSize as CurnSize times 100 for every
-                // quota row, e.g. 5000 becomes 500000.
-                ctx2.From<OrgSize>(a=>a).Update(a=>new OrgSize(){AllSize=a.Round(a.Floor(a.CurnSize*100),0)});
+                // Only the rows just made (no AllSize yet) get AllSize as CurnSize times 100, e.g.
+                // 5000 becomes 500000; the quotas already set stay.
+                ctx2.From<OrgSize>(a=>a).WhereNull(a => a.AllSize).Update(a=>new OrgSize(){AllSize=a.Round(a.Floor(a.CurnSize*100),0)});
                 r=ctx2.DoResult();
             }
             return r;

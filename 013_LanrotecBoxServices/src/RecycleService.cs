@@ -38,7 +38,7 @@ namespace Lanrotec.Box.Services
 
         static IQueryable<Data.SpaceFile> GetIgnoreQueryFilter(IQueryable<Data.SpaceFile> query)
         {
-            ((DbQuery<Data.SpaceFile>)query).IgnoreQueryFilters();
+            query = ((DbQuery<Data.SpaceFile>)query).IgnoreQueryFilters();
             return query;
         }
 
@@ -67,7 +67,7 @@ namespace Lanrotec.Box.Services
             {
                 SpaceFileService service = new SpaceFileService();
                 var spacefiles = service.Context.SpaceFiles.Where(a => a.SpaceFileID.ToString() == spaceFileId);
-                GetIgnoreQueryFilter(spacefiles);
+                spacefiles = GetIgnoreQueryFilter(spacefiles);
                 var spacefile = spacefiles.FirstOrDefault();
                 if (spacefile == null)
                     continue;
@@ -116,6 +116,7 @@ namespace Lanrotec.Box.Services
             {
                 service.Destroy(id.Value); // 彻底删除
             });
+            service.Context.SaveChanges();
 
 
             return ActionResult.RefreshResult;

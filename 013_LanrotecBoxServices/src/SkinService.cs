@@ -17,6 +17,7 @@ namespace Lanrotec.Box.Services
             List<qv<string, string, string, string>> value = (from dir in Directory.GetDirectories(Up.Mapped("/skins"), "*", SearchOption.TopDirectoryOnly)
                                                               where Files.Exists(dir.TrimEnd(Conv.ToCharArray("\\")) + "\\style.css")
                                                               select ReadSkin(dir) into comment
+                                                              where comment != null
                                                               orderby comment.index_0
                                                               select comment).ToList();
             return ActionResult.SuccessStatus(JsonTo.ToJson(new
@@ -83,6 +84,7 @@ namespace Lanrotec.Box.Services
             List<qv<string, string, string, string>> list = Directory.GetDirectories(Up.Mapped("/skins"), "*", SearchOption.TopDirectoryOnly)
                 .Where(dir => Files.Exists(dir.TrimEnd(Conv.ToCharArray("\\")) + "\\style.css"))
                 .Select(dir => ReadSkin(dir))
+                .Where(skin => skin != null)
                 .ToList();
             // The requested name must match the folder name of an existing skin exactly; otherwise
             // nothing is changed.

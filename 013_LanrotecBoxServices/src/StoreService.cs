@@ -44,7 +44,7 @@ namespace Lanrotec.Box.Services
             } 
             // The load value goes through _Validate.Int before it is concatenated into the SQL
             // text; request values must never be inserted here without that step.
-            var loadFilter = "and m_id in (select m_id from pm_stores_marks where s_id in (" + _Validate.Int(loadstr) + "))";
+            var loadFilter = " where m_id in (select m_id from pm_stores_marks where s_id in (" + _Validate.Int(loadstr) + "))";
             if (loadstr.IsNullOrEmpty())
             {
                 loadFilter = "";
@@ -61,14 +61,14 @@ namespace Lanrotec.Box.Services
             if (MyRequest.RequestBool("isSum"))
             {
                 Conn conn =Db.SelectIf(UserInfo.IsCustomer, "pm_accounts a", "a.a_id");
-                      // On sqlsrv, {0} becomes "top start limit" and the sort moves to {7} with
+                      // On sqlsrv, {0} becomes "top n" (n = start + limit) and the sort moves to {7} with
                       // the alias; on other engines {0} is SQL_CALC_FOUND_ROWS and the unaliased
                       // sort goes in {6}.
                       string query = string.Format("select {0} {8} from {1}{2} {3} {4} {5} {6} {7}"
-                , conn.EngineName == "sqlsrv" ? "top " + MyRequest.RequestInt("start", 0) + " " + MyRequest.RequestInt("limit", 20) : "SQL_CALC_FOUND_ROWS"
+                , conn.EngineName == "sqlsrv" ? "top " + (MyRequest.RequestInt("start", 0) + MyRequest.RequestInt("limit", 20)) : "SQL_CALC_FOUND_ROWS"
                 , "pm_stores a", loadFilter, extendsFields, "", ""
                 , conn.EngineName == "sqlsrv" ? "" : sort, conn.EngineName == "sqlsrv" ? dataTable.Sort("a.s_id desc") : ""
-                , Db.Result<object>("select sum(arears) from (select  arears = (select ABS(sum(f_money)))  from         pm_stores store         left join pm_finances finance on store.s_id = finance.s_id         left join pm_finances_types type on finance.ft_id = type.ft_id         where (type.ft_is_arrears = 1) and finance.s_id =a.s_id and f_audit = 1)a").ToCurrency(0, 0)
+                , Db.Result<object>("select sum(arears) from (select  arears = (select ABS(sum(f_money)))  from         pm_stores store         left join pm_finances finance on store.s_id = finance.s_id         left join pm_finances_types type on finance.ft_id = type.ft_id         where (type.ft_is_arrears = 1) and finance.s_id =store.s_id and f_audit = 1)a").ToCurrency(0, 0)
                 );
                 dataTable2 = conn.GetDataTable(query);
                 if (MyRequest.RequestBool("withExtend"))
@@ -77,15 +77,15 @@ namespace Lanrotec.Box.Services
                     // rather than a real count; for example, limit 20 and 15 rows gives 35.
                     return new PageResult(dataTable2, MyRequest.RequestInt("limit", 20) + dataTable2.Rows.Count);
                 }
-                // FOUND_ROWS is read in the same batch right after the query, so it reports the
-                // count captured by SQL_CALC_FOUND_ROWS.
-                total = conn.ExecuteScalar(query + ";select FOUND_ROWS()").ToInt(0);
+                // FOUND_ROWS is read on the same connection right after the query, so it reports
+                // the count captured by SQL_CALC_FOUND_ROWS.
+                total = conn.ExecuteScalar("select FOUND_ROWS()").ToInt(0);
             }
             else
             {
                 Conn conn = Db.SingleIf(UserInfo.IsCustomer, "pm_stores a", "s_id");
-                string query = string.Format("select {0} from {1}{2} {3} {4} {5} {6} {7}"
-                    , conn.EngineName == "sqlsrv" ? "top " + MyRequest.RequestInt("start", 0) + " " + MyRequest.RequestInt("limit", 20) : "SQL_CALC_FOUND_ROWS"
+                string query = string.Format("select {0} a.* from {1}{2} {3} {4} {5} {6} {7}"
+                    , conn.EngineName == "sqlsrv" ? "top " + (MyRequest.RequestInt("start", 0) + MyRequest.RequestInt("limit", 20)) : "SQL_CALC_FOUND_ROWS"
                     , "pm_stores a", loadFilter, extendsFields, "", ""
                     , conn.EngineName == "sqlsrv" ? "" : sort, conn.EngineName == "sqlsrv" ? dataTable.Sort("a.s_id desc") : ""
                     );
@@ -95,7 +95,7 @@ namespace Lanrotec.Box.Services
                 {
                     return new PageResult(dataTable2, MyRequest.RequestInt("limit", 20) + dataTable2.Rows.Count);
                 }
-                total = conn.ExecuteScalar(query + ";select FOUND_ROWS()").ToInt(0);
+                total = conn.ExecuteScalar("select FOUND_ROWS()").ToInt(0);
 
             }
 
@@ -203,7 +203,7 @@ namespace Lanrotec.Box.Services
             }
             if (num2 == 0)
             {
-                conn.Execute("update pm_stores set s_id=p_id from pm_p_defines where p_id=@0", new object[]
+                conn.Execute("update pm_stores set s_id=p_id from pm_p_defines where p_id=@0 and pm_stores.s_id=@0", new object[]
                 {
                     num
                 });

@@ -96,6 +96,8 @@ namespace Lanrotec.Box.Services
 
 
             var roleIds = UserHelper.GetUserIdInRoleId(Guid.Empty, "30CCCA9F-4063-41DB-B5E4-CCC75530BE25");
+            if (!roleIds.Contains(userId))
+                throw new MessageException("#NoPass");
 
             string[] spaceIds = new string[] { GetValue("spaceId") ?? string.Empty };
             var spaceSite = long.Parse("0" + GetString("spaceSite"));//以KB为单位
@@ -106,19 +108,21 @@ namespace Lanrotec.Box.Services
             var user9 = Lanrotec.Core.AppContext.CurrentUser;
             //=========取私人网盘==========
             SpacesAll spaceall1 = ((IQueryable<SpacesAll>)(user9.GetPrivateSpace())).FirstOrDefault();
+            if (spaceall1 == null)
+                return ActionResult.Faild("私人网盘不存在");
             //=========取私人网盘==========
                 //=========用户组取网盘容量==========
                 SpaceService spaceService = new SpaceService();
                 //AccountGroupRole，取到多个角色
                 var mid1 = spaceService.Context.Set<AccountGroupRole>().FirstOrDefault(i => i.UserID == registerId);
                     //取得角色的网盘空间
-                var groupSpace = UserHelper.GetGroupUserSpace(mid1.RoleID.ToString(),registerId.ToString());//角色设置的空间大小
+                var groupSpace = mid1 == null ? null : UserHelper.GetGroupUserSpace(mid1.RoleID.ToString(),registerId.ToString());//角色设置的空间大小，不属于任何用户组时没有
                 //=========用户组取网盘容量==========
 
                 //当前用户内私人网盘内的文件数量
                 int file1 = SpaceFileAll.CountAll(spaceall1.UserSpaceID ?? Guid.Empty);
                 long updatesite = 0;
-                if ("1048576" == spaceSite.ToString())
+                if ("1048576" == spaceSite.ToString() && groupSpace != null)
                 {
                     updatesite = groupSpace[0];
                 }
