@@ -78,8 +78,8 @@ public static partial class ExString
         // Copies the bytes of the longest run of whole characters that fits in byteCount, so a
         // character is never cut in half. A byteCount larger than the text keeps it whole.
         int count = 0;
-        for (int n = 1; n <= str.Length && System.Text.Encoding.Default.GetByteCount(str.Substring(0, n)) <= byteCount; n++)
-            if (!char.IsHighSurrogate(str[n - 1])) count = System.Text.Encoding.Default.GetByteCount(str.Substring(0, n));
+        for (int n = 1, bytes; n <= str.Length && (bytes = System.Text.Encoding.Default.GetByteCount(str.Substring(0, n))) <= byteCount; n++)
+            if (!char.IsHighSurrogate(str[n - 1])) count = bytes;
         byte[] tempStr2 = new byte[count];
         Array.Copy(tempStr1, 0, tempStr2, 0, count);
         for (int i = 0; i < tempStr2.Length; i++)
@@ -308,9 +308,10 @@ public static partial class ExString
         object newItem, string split, bool checkExists, params bool[] ignoreCase)
     {
         var strClear = str.AddSubStringWithoutCheck(newItem, split, ignoreCase);
+        var items = str.Split(split);
         // Returns the new string when newItem is added to the items (with checkExists, only when it
         // is not among them yet). Otherwise str is returned unchanged.
-        return str.Split(split).Add(newItem, checkExists, ignoreCase).Count > str.Split(split).Length
+        return items.Add(newItem, checkExists, ignoreCase).Count > items.Length
             ? strClear
             : str;
     }

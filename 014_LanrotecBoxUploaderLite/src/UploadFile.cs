@@ -194,10 +194,12 @@ namespace Lanrotec.Box.UploaderLite
         public void GetCode(ScriptObject callback, ScriptObject onProgress)
         {
             // A cached code is returned at once, and the file is not hashed again.
-            if (!String.IsNullOrEmpty(Code) && callback != null)
-                callback.InvokeSelf(this.Code);
             if (!String.IsNullOrEmpty(Code))
+            {
+                if (callback != null)
+                    callback.InvokeSelf(this.Code);
                 return;
+            }
             //开线程算MD5
             Action threadAction = () =>
             {
