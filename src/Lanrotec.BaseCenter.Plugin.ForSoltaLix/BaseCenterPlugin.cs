@@ -4,7 +4,7 @@ using Lanrotec.Box.Core;
 using Lanrotec.Core;
 using BaseContext = Lanrotec.BaseCenter.Core.MyContext;
 using RealAjaxService = Lanrotec.Box.Core.RealAjaxService;
-using API = Lanrotec.Box.Core.AccountState;
+using BoxAccountState = Lanrotec.Box.Core.AccountState;
 using AccountState = Lanrotec.BaseCenter.Core.AccountState;
 
 namespace Lanrotec.BaseCenter.Plugin.ForSoltaLix
@@ -47,7 +47,7 @@ namespace Lanrotec.BaseCenter.Plugin.ForSoltaLix
             RealAjaxService.TypeNameFormats["base"] = "Lanrotec.BaseCenter.Services.{0}Service,Lanrotec.BaseCenter.Services";
             // Each InitPlugin call adds another handler, so calling it twice signs the account in
             // twice per host login.
-            API.OnLogined += AccountState_OnLogined;
+            BoxAccountState.OnLogined += AccountState_OnLogined;
         }
 
         void AccountState_OnLogined(string userId)
