@@ -15,7 +15,7 @@ fi
 ./db.sh
 mkdir -p /var/lib/lanrotec/store /var/lib/lanrotec/mail /var/lib/lanrotec/run
 dotnet build web/Lanrotec.Web.csproj -v q -nologo
-dotnet build 004_LanrotecBaseCenterWeb -v q -nologo
+dotnet build src/Lanrotec.BaseCenter.Web -v q -nologo
 dotnet build stubs/SmsGateway -v q -nologo
 run=/var/lib/lanrotec/run
 [ -f $run/nginx.pid ] && nginx -c $run/nginx.conf -s stop 2>/dev/null || true
@@ -45,7 +45,7 @@ http {
 CONF
 # the servers keep running after this script: they must not hold its caller's descriptors (a lock)
 for fd in 3 4 5 6 7 8 9; do eval "exec $fd>&-"; done
-MONO_IOMAP=all nohup fastcgi-mono-server4 --applications=/:$root/web,/base/:$root/004_LanrotecBaseCenterWeb --socket=tcp:127.0.0.1:9000 \
+MONO_IOMAP=all nohup fastcgi-mono-server4 --applications=/:$root/web,/base/:$root/src/Lanrotec.BaseCenter.Web --socket=tcp:127.0.0.1:9000 \
   --logfile=$run/fastcgi.log --printlog > $run/fastcgi.out 2>&1 &
 nginx -c $run/nginx.conf
 # the SMS gateway stand-in, at the address the site's setting SMSApiUrl names; messages in /var/lib/lanrotec/sms
