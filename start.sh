@@ -1,6 +1,6 @@
 #!/bin/sh
 # Starts the web site: PostgreSQL (database and seed when missing), the build into web/bin, then
-# fastcgi-mono-server4 behind nginx, both on 127.0.0.1, with the BaseCenter web application (004,
+# fastcgi-mono-server4 behind nginx, both on 127.0.0.1, with the BaseCenter web application (Lanrotec.BaseCenter.Web,
 # built into its bin/) beside it at /base/. Prints the URLs.
 set -e
 cd "$(dirname "$0")"

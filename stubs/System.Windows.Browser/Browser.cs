@@ -1,4 +1,4 @@
-// Stands in for Silverlight's System.Windows.Browser (the page bridge of the browser plug-in host), with only the members 014 calls.
+// Stands in for Silverlight's System.Windows.Browser (the page bridge of the browser plug-in host), with only the members Lanrotec.Box.UploaderLite calls.
 using System.Collections.Generic;
 
 namespace System.Windows.Browser

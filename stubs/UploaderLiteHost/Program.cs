@@ -1,4 +1,4 @@
-// Stands in for the web page and browser plug-in host that drive 014's uploader: the page's script part (login, Check, the send loop) and the plug-in's start parameters.
+// Stands in for the web page and browser plug-in host that drive Lanrotec.Box.UploaderLite's uploader: the page's script part (login, Check, the send loop) and the plug-in's start parameters.
 using System;
 using System.Collections.Generic;
 using System.IO;

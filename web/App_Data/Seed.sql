@@ -33,8 +33,8 @@ INSERT INTO "Config" ("For", "Type", "Name", "Value")
 VALUES ('ResetPassword', 'mailTp', 'RPMail', '<p>{UserName}，您好：</p><p>您的账号 {LoginName} 申请了重置密码，请在两天内打开下面的链接，登录后修改密码：</p><p><a href="{ResetUrl}">{ResetUrl}</a></p>');
 
 -- BaseCenter: the plugin the Box loads at start (its dll in the site's bin); the functions that guard
--- departments, users and roles (ACL in 008); the administrator's role with them; the public roles
--- given to registered users and to common users (ConstantBase in 015).
+-- departments, users and roles (ACL in Lanrotec.BaseCenter.Data); the administrator's role with them; the public roles
+-- given to registered users and to common users (ConstantBase in Lanrotec.BaseCenter.Core).
 INSERT INTO "Plugin" ("Id", "Path", "Name", "Enable", "Description", "Author", "Site")
 VALUES ('00000000-BA00-0000-0000-000000000000', 'Lanrotec.BaseCenter.Plugin.ForSoltaLix.dll', 'Fly基础数据管理', TRUE, '基础管理插件。', NULL, NULL);
 

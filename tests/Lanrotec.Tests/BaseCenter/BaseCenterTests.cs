@@ -12,7 +12,7 @@ using Xunit;
 namespace Lanrotec.Tests.BaseCenter
 {
     /// <summary>
-    /// BaseCenter jobs (009) through its handlers in the site, as the seeded administrator unless a test says otherwise.
+    /// BaseCenter jobs (Lanrotec.BaseCenter.Services) through its handlers in the site, as the seeded administrator unless a test says otherwise.
     /// </summary>
     [Collection("Database")]
     public class BaseCenterTests

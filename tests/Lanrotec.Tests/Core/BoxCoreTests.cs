@@ -13,7 +13,7 @@ using Xunit;
 namespace Lanrotec.Tests.Core
 {
     /// <summary>
-    /// The rules the Box core (005) and BaseCenter core (015) helpers carry, in the site.
+    /// The rules the Box core (Lanrotec.Box.Core) and BaseCenter core (Lanrotec.BaseCenter.Core) helpers carry, in the site.
     /// </summary>
     [Collection("Database")]
     public class BoxCoreTests

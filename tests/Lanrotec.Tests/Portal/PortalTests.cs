@@ -14,7 +14,7 @@ using static Lanrotec.Tests.Sharing.ShareServiceTests;
 namespace Lanrotec.Tests.Portal
 {
     /// <summary>
-    /// The portal's pages (web/*.aspx, web/portal/controls/*.ascx over 012's code-behind), compiled and
+    /// The portal's pages (web/*.aspx, web/portal/controls/*.ascx over Lanrotec.Box.Portal's code-behind), compiled and
     /// run by the ASP.NET page machinery of the hosted site.
     /// </summary>
     [Collection("Database")]

@@ -17,7 +17,7 @@ using static Lanrotec.Tests.Uploads.UploadTests;
 namespace Lanrotec.Tests.Uploads
 {
     /// <summary>
-    /// Socket upload: 007's UploadServer (header, body at pos, answer) and 014's UploadFile in socket and HTTP mode.
+    /// Socket upload: Lanrotec.Box.Uploader's UploadServer (header, body at pos, answer) and Lanrotec.Box.UploaderLite's UploadFile in socket and HTTP mode.
     /// </summary>
     [Collection("Database")]
     public class SocketUploadTests

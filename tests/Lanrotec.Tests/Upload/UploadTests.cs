@@ -13,7 +13,7 @@ using Xunit;
 namespace Lanrotec.Tests.Uploads
 {
     /// <summary>
-    /// HTTP upload (007 Upload.ashx) into a folder of admin's space, and the temporary download codes.
+    /// HTTP upload (Lanrotec.Box.Uploader Upload.ashx) into a folder of admin's space, and the temporary download codes.
     /// </summary>
     [Collection("Database")]
     public class UploadTests
