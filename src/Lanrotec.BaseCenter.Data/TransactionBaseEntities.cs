@@ -16,11 +16,11 @@ namespace Lanrotec.BaseCenter.Data
 
         protected override void Dispose(bool disposing)
         {
-            var Dt = Lanrotec.Core.DataTransaction<EntityConnection>.Transaction;
+            var dt = Lanrotec.Core.DataTransaction<EntityConnection>.Transaction;
             // Disposal is skipped while an uncompleted ambient transaction uses this context's
             // connection. That keeps the shared connection usable. A Dispose call after completion
             // goes through.
-            if (Dt != null && Dt.DBConnection == Connection && !Dt.Completed)
+            if (dt != null && dt.DBConnection == Connection && !dt.Completed)
                 return;
             base.Dispose(disposing);
         }
