@@ -30,7 +30,7 @@ namespace Lanrotec.Box.Data
         {
             // Only a real transaction on this exact connection can hold the context open. Any
             // other kind of transaction lets disposal go ahead.
-            var rdTran = DataTransaction<EntityConnection>.Transaction as RealDataTransaction<EntityConnection>;
+            var rdTran = DataTransaction<EntityConnection>.Transaction;
             
             // 同一连接上有未完成的事务时不释放。
             if(rdTran != null && rdTran.DBConnection == this.Connection && !rdTran.Completed)
