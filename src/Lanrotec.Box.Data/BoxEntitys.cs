@@ -28,8 +28,7 @@ namespace Lanrotec.Box.Data
 
         protected override void Dispose(bool disposing)
         {
-            // Only a real transaction on this exact connection can hold the context open. Any
-            // other kind of transaction lets disposal go ahead.
+            // Only an uncompleted transaction on this exact connection holds the context open.
             var rdTran = DataTransaction<EntityConnection>.Transaction;
             
             // 同一连接上有未完成的事务时不释放。
