@@ -12,7 +12,7 @@ namespace Lanrotec.BaseCenter.Core.Security
         public static DES DownloadToken = new DES("B9B78FDB-A316-4A0F-B651-65D5FD1BE3C0");
 
         public MD5_BaseCenter()
-            : base((string)null)
+            : base(null)
         {
         }
 
