@@ -71,9 +71,9 @@ namespace Lanrotec.BaseCenter.Core
                 result.Flag = LoginResultFlag.AccountDelete;
             else if (status == 8)
                 result.Flag = LoginResultFlag.AccountSealUp;
-            else if (status == 16)
+            else if (status == (int)AuditState.Wait)
                 result.Flag = LoginResultFlag.AccountWaitAudit;
-            else if (status == 32)
+            else if (status == (int)AuditState.NotPass)
                 result.Flag = LoginResultFlag.AccountNotAuditPass;
             else if (!new AccountInfo(result.User).PasswordIs(pwd))
                 result.Flag = LoginResultFlag.PasswordError;
