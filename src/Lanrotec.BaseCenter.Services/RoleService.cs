@@ -49,7 +49,7 @@ namespace Lanrotec.BaseCenter.Services
             }
 
             var result = new List<Role>();
-            SearchParentByRoleId(result, Id);
+            SearchChildrenByRoleId(result, Id);
             foreach (Role o in result)
             {
                 DB.UserRole.Where(d => d.RoleId == o.Id).Delete();
@@ -63,11 +63,11 @@ namespace Lanrotec.BaseCenter.Services
         /// <summary>
         /// 角色 roleId 与其各级下级角色
         /// </summary>
-        private static void SearchParentByRoleId(List<Role> result, string roleId)
+        private static void SearchChildrenByRoleId(List<Role> result, string roleId)
         {
             result.Add(DB.Role.Where(d => d.Id == roleId).First());
             foreach (var child in DB.Role.Where(d => d.ParentId == roleId).Select(d => d.Id).ToList())
-                SearchParentByRoleId(result, child);
+                SearchChildrenByRoleId(result, child);
         }
 
         /// <summary>

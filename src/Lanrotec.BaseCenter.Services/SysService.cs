@@ -66,8 +66,7 @@ namespace Lanrotec.BaseCenter.Services
             DB.UserRole.AddObject(newUserRole);
 
             // 单位（Org）还没有时登记
-            var Register = !DB.Org.Any(d => d.Id == officeId);
-            if (Register)
+            if (!DB.Org.Any(d => d.Id == officeId))
             {
                 DB.Org.AddObject(new Org { Id = officeId, Name = Request.GetValue("OfficeName"), RegistTime = DateTime.Now, Status = 1 });
             }

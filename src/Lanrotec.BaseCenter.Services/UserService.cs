@@ -84,11 +84,10 @@ namespace Lanrotec.BaseCenter.Services
             var id = Request.CheckAndGet("id", ActionParameterCheckType.ValueNotNull);
 
             var orgId = CurrentOrgId;
-            var c4 = DB.User.Where(u => u.OrgId == orgId && u.IsManager == false && u.Id == id);
-            if (c4.Any())
+            var users = DB.User.Where(u => u.OrgId == orgId && u.IsManager == false && u.Id == id);
+            if (users.Any())
                 DB.UserRole.Where(r => r.UserId == id).Delete();//用户的角色
-            var b = c4.Delete() > 0;
-            if (b)
+            if (users.Delete() > 0)
                 return ActionResult.Success();
             else
                 return ActionResult.Faild(RealAjaxService.GetNoPassMessage());
@@ -102,10 +101,10 @@ namespace Lanrotec.BaseCenter.Services
             var id = Request.CheckAndGet("id");
             //询条件：本单位的用户
             var orgId = CurrentOrgId;
-            var lamb = DB.User.Where(u => u.Id == id && u.OrgId == orgId);
+            var query = DB.User.Where(u => u.Id == id && u.OrgId == orgId);
 
             //单条数据
-            var data = lamb.Select(u => new Show.UserShow { Id = u.Id, LoginName = u.LoginName, NickName = u.NickName, OrgId = u.OrgId, DepartmentId = u.DepartmentId,
+            var data = query.Select(u => new Show.UserShow { Id = u.Id, LoginName = u.LoginName, NickName = u.NickName, OrgId = u.OrgId, DepartmentId = u.DepartmentId,
                 Email = u.Email, MobilePhone = u.MobilePhone, Sex = u.Sex, Status = u.Status, IsManager = u.IsManager, RegisterTime = u.RegisterTime }).FirstOrDefault();
             if (data != null)
                 data.DataRight = string.Join(",", DB.UserRole.Where(r => r.UserId == id).Select(r => r.RoleId).ToList());
@@ -131,15 +130,14 @@ namespace Lanrotec.BaseCenter.Services
                 return "不允许绑定此角色为主角色";
 
             //验证account是否在账户范围内存在
-            IQueryable<Data.User> lambda;
+            IQueryable<Data.User> query;
             if (isAdd)
-                lambda = DB.User.Where(u => u.LoginName == user.LoginName);
+                query = DB.User.Where(u => u.LoginName == user.LoginName);
             else
             {//除掉当前修改的信息
-                lambda = DB.User.Where(u => u.Id != user.Id && u.LoginName == user.LoginName);
+                query = DB.User.Where(u => u.Id != user.Id && u.LoginName == user.LoginName);
             }
-            var c = lambda.Count();
-            if (c > 0)
+            if (query.Count() > 0)
                 return "具有此账户的用户已存在";
 
             //验证公司所属
@@ -148,9 +146,9 @@ namespace Lanrotec.BaseCenter.Services
                 return "输入的公司不存在";
 
             //验证数据权限
-            var r1 = user.DataRight.Split(',');
-            var c0 = DB.Role.Count(r => r1.Contains(r.Id));
-            if (c0 < r1.Length)
+            var roleIds = user.DataRight.Split(',');
+            var count = DB.Role.Count(r => roleIds.Contains(r.Id));
+            if (count < roleIds.Length)
                 return "输入的数据权限包含不合法的项";
             return null;
         }
@@ -163,8 +161,8 @@ namespace Lanrotec.BaseCenter.Services
             var json = Request.CheckAndGet("data", ActionParameterCheckType.ValueNotNull);
             var user = JsonHelper.FromString<User>(json);
 
-            var user2 = DB.User.FirstOrDefault(u => u.LoginName == user.LoginName);
-            if (user2 != null)
+            var existing = DB.User.FirstOrDefault(u => u.LoginName == user.LoginName);
+            if (existing != null)
                 return ActionResult.Faild("已经存在此账户");
 
             if (string.IsNullOrEmpty(user.NickName))
@@ -177,8 +175,7 @@ namespace Lanrotec.BaseCenter.Services
 
             var db = NewDB;
             user.Id = IdManager.UserId();
-            bool sss = SettingServiceBase.RegistUserNeedAudit;
-            if (sss)
+            if (SettingServiceBase.RegistUserNeedAudit)
             {
                 user.Status = (int)AuditState.Wait;
             }
@@ -268,8 +265,8 @@ namespace Lanrotec.BaseCenter.Services
             var state = Request.CheckAndGet("state", ActionParameterCheckType.ValueNotNull).ToEnum<AuditState>().ToInt();
 
             var orgId = CurrentOrgId;
-            var c2 = DB.User.Where(u => u.Id == id && u.OrgId == orgId);
-            c2.Update(u => new Data.User { Status = state });
+            var users = DB.User.Where(u => u.Id == id && u.OrgId == orgId);
+            users.Update(u => new Data.User { Status = state });
             return ActionResult.Success();
         }
         /// <summary>
@@ -278,9 +275,9 @@ namespace Lanrotec.BaseCenter.Services
         public static ActionResult GetRoleInfos()
         {
             var id = Request.CheckAndGet("id", ActionParameterCheckType.ValueNotNull);
-            var c1 = RoleChoices();
+            var choices = RoleChoices();
             var preIds = (from p in DB.UserRole where p.UserId == id select p.RoleId).ToList();
-            var roles = (from r in c1.ToList()
+            var roles = (from r in choices.ToList()
                          select new { ID = r.Id, Name = r.Name, IsChecked = preIds.Contains(r.Id) }).ToList();
 
             return ActionResult.Success(new
@@ -297,13 +294,13 @@ namespace Lanrotec.BaseCenter.Services
         {
             var id = Request.CheckAndGet("id", ActionParameterCheckType.ValueNotNull);
             var role = Request.CheckAndGet("role", ActionParameterCheckType.ValueNotNull);
-            var c1 = RoleChoices();
-            var allds = (from r in c1 select r.Id).ToList();
-            var rls = role.Split(',').Intersect(allds).ToArray();
+            var choices = RoleChoices();
+            var allIds = (from r in choices select r.Id).ToList();
+            var roleIds = role.Split(',').Intersect(allIds).ToArray();
             var orgId = CurrentOrgId;
-            if (rls.Length != 0 && DB.User.Any(u => u.Id == id && u.OrgId == orgId))
+            if (roleIds.Length != 0 && DB.User.Any(u => u.Id == id && u.OrgId == orgId))
             {
-                SetRoles(DB, id, rls);
+                SetRoles(DB, id, roleIds);
                 DB.SaveChanges();
                 return ActionResult.Success();
             }
