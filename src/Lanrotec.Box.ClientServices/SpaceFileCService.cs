@@ -20,7 +20,7 @@ namespace Lanrotec.Box.ClientServices {
         q = AddOterFilters(db, q, spaceId, parentId);
         bool withOrg = SpaceCenter.IsWithOrg;
         var selfId = CurrentUserId;
-        var r = q.Select(o => new {
+        var files = q.Select(o => new {
           id = o.Id,
           name = o.Name,
           type = o.Type,
@@ -43,12 +43,12 @@ namespace Lanrotec.Box.ClientServices {
           userName = o.userName
         });
 
-        ActionResult r1 = ActionResult.Success(r);
-        GetDirSetting(db, spaceId, parentId: parentId, setting: r1);
+        ActionResult result = ActionResult.Success(files);
+        GetDirSetting(db, spaceId, parentId: parentId, setting: result);
         string pId = string.IsNullOrEmpty(parentId) ? SpaceCenter.GetRootId(db, spaceId) : parentId;
         var version = db.SpaceFile.Where(o => o.Id == pId).Select(o => o.Version).FirstOrDefault();
-        r1["ParentVersion"] = version.ToString("yyyy-MM-dd HH:mm:ss.fff");
-        return r1;
+        result["ParentVersion"] = version.ToString("yyyy-MM-dd HH:mm:ss.fff");
+        return result;
       }
     }
   }

@@ -17,8 +17,7 @@ namespace Lanrotec.Box.ClientServices {
       var r = RealService.Login();
       if (r.success) {
         var user = ServiceBase.CurrentUser;
-        var s = new { id = user.Id, loginName = user.LoginName, nickName = user.NickName, sex = user.Sex };
-        r["user"] = s;
+        r["user"] = new { id = user.Id, loginName = user.LoginName, nickName = user.NickName, sex = user.Sex };
       }
       return r;
     }
