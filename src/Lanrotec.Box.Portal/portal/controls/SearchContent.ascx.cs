@@ -30,12 +30,12 @@ namespace Lanrotec.Box.Portal.portal.controls
         {
             get
             {
-                string uid = PageBase.GetArg(PageFlag, 0);
-                if (string.IsNullOrEmpty(uid))
+                string arg = PageBase.GetArg(PageFlag, 0);
+                if (string.IsNullOrEmpty(arg))
                     return 1;
 
                 int index = 1;
-                int.TryParse(uid, out index);
+                int.TryParse(arg, out index);
                 return Math.Max(index, 1);
             }
         }

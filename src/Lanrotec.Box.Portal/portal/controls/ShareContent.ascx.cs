@@ -136,15 +136,15 @@ namespace Lanrotec.Box.Portal.portal.controls
             // finds a row. fileCount counts every shared entry, folders included; dirCount is the
             // part whose space file is a directory. For example, 5 entries with 2 folders give 5
             // and 2.
-            var shareCount = db.Share.Where(s => s.FetchCode == this.Share.FetchCode).Select(s => new
+            var counts = db.Share.Where(s => s.FetchCode == this.Share.FetchCode).Select(s => new
             {
                 fileCount = db.ShareFile.Count(sf => sf.FetchCode == s.FetchCode),
                 dirCount = db.ShareFile.Where(sf => sf.FetchCode == s.FetchCode && db.SpaceFile.Any(f => f.Id == sf.SpaceFileId && f.Type == dirType)).Count()
             })
             .FirstOrDefault();
 
-            this.Model.FolderCount = shareCount.dirCount;
-            this.Model.FileCount = shareCount.fileCount;
+            this.Model.FolderCount = counts.dirCount;
+            this.Model.FileCount = counts.fileCount;
 
             string userId = AccountState.CurrentUserIdOrEmpty;
             // Anonymous visitors skip the query and are never shown as having praised.

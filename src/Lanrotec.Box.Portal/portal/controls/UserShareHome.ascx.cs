@@ -18,7 +18,7 @@ namespace Lanrotec.Box.Portal.portal.controls
             {
                 using (BoxDataEntities db = NewDB)
                 {
-                    int normalStatus = (int)InfoStatus.Normal.ToInt();
+                    int normalStatus = InfoStatus.Normal.ToInt();
                     return db.Share.Count(s => s.Status == normalStatus && (s.EndTime == null || s.EndTime >= DateTime.Now)
                         && s.ShareUserId == User.Id);
                 }
@@ -37,8 +37,7 @@ namespace Lanrotec.Box.Portal.portal.controls
         {
             get
             {
-                string uid = PageBase.GetFirstArg(PageFlag);
-                return uid;
+                return PageBase.GetFirstArg(PageFlag);
             }
         }
 
@@ -71,12 +70,12 @@ namespace Lanrotec.Box.Portal.portal.controls
         {
             get
             {
-                string uid = PageBase.GetArg(PageFlag, 1);
-                if (string.IsNullOrEmpty(uid))
+                string arg = PageBase.GetArg(PageFlag, 1);
+                if (string.IsNullOrEmpty(arg))
                     return 1;
 
                 int index = 1;
-                int.TryParse(uid, out index);
+                int.TryParse(arg, out index);
                 return Math.Max(index, 1);
             }
         }
