@@ -52,8 +52,8 @@ namespace Lanrotec.Box.FileConverters
         /// </summary>
         static Action<string> SaveImage = o => {
             var fname = Lanrotec.Core.WebUtils.MapPath(o);
-            var ss = new System.Net.WebClient().DownloadData(o);
-            File.WriteAllBytes(fname, ss);
+            var data = new System.Net.WebClient().DownloadData(o);
+            File.WriteAllBytes(fname, data);
         };
         /// <summary>
         /// Keeps only declarations whose property name contains a KeepStyles word and rewrites the
@@ -142,7 +142,7 @@ namespace Lanrotec.Box.FileConverters
                     HtmlSaveOptions tableHtml = new HtmlSaveOptions();
                     tableHtml.ExportImagesAsBase64 = true;
                     tableHtml.TableCssClass = "table";
-                    Html5(sheetname, book, i.ToString(), null, tableHtml);
+                    SaveSheetHtml(sheetname, book, i.ToString(), null, tableHtml);
                 }
             }
             catch (Exception ex)
@@ -168,7 +168,7 @@ namespace Lanrotec.Box.FileConverters
         /// will throw. The page margins and printing flags are changed on the loaded workbook
         /// before it is saved.
         /// </summary>
-        void Html5(string sheetName, Workbook excel, string sheetIndex, Encoding beforeHeadEncoding, HtmlSaveOptions options = null)
+        void SaveSheetHtml(string sheetName, Workbook excel, string sheetIndex, Encoding beforeHeadEncoding, HtmlSaveOptions options = null)
         {
             Aspose.Cells.HtmlSaveOptions htmlOptions = options;
             if (htmlOptions == null)

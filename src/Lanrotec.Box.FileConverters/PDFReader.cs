@@ -1,7 +1,7 @@
 using System;
 using System.Linq;
 using Lanrotec.Box.Core;
-using LogFactory = Lanrotec.Core.Logger;
+using Logger = Lanrotec.Core.Logger;
 using Lanrotec.Extensions;
 using System.IO;
 using Aspose.Pdf;
@@ -53,7 +53,7 @@ namespace Lanrotec.Box.FileConverters
             }
             for (var i = beginIndex; i < endIndex; i++)
             {
-                LogFactory.Info("make image");
+                Logger.Info("make image");
                 Resolution resolution = new Resolution(96, 96);
                 PngDevice pngDevice = new PngDevice(resolution);
                 // Convert a particular page and save the image to stream
@@ -73,7 +73,7 @@ namespace Lanrotec.Box.FileConverters
                     WriteAllByte(iname + ".png", bytes);
                 }
                 
-                LogFactory.Info("#pg " + (i) + ":" + endIndex + " save " + iname);
+                Logger.Info("#pg " + (i) + ":" + endIndex + " save " + iname);
             }
             this.result.ContentType = "application/json";
             this.result.ContentEncoding = "utf-8";

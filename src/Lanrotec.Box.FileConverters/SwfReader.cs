@@ -19,8 +19,8 @@ namespace Lanrotec.Box.FileConverters
 
         public override string ReadPage(int pageIndex, int pageSize)
         {
-            byte[] image = ReadAllByte(this.PhysicFilePath);
-            WriteAllByte(this.SavePath + "001.swf", image);
+            byte[] movie = ReadAllByte(this.PhysicFilePath);
+            WriteAllByte(this.SavePath + "001.swf", movie);
             result.Sheets = new string[] { "001" };
             result.SheetSizes = null;
             result.ContentEncoding = "binary";

@@ -42,12 +42,12 @@ namespace Lanrotec.Box.FileConverters
                 throw new FileNotFoundException(PhysicFilePath);
             }
             Encoding encoding = GetFileEncodeType(PhysicFilePath);
-            byte[] image = File.ReadAllBytes(PhysicFilePath);
+            byte[] bytes = File.ReadAllBytes(PhysicFilePath);
             // Chunk size in characters: 20 * 1024 * 1024 = 20,971,520.
             var preSize = 20 * 1024 * 1024;
             try
             {
-                var text = encoding.GetString(image).TrimStart('\uFEFF');
+                var text = encoding.GetString(bytes).TrimStart('\uFEFF');
                 // One slot per started chunk; an empty text still has one (empty) chunk.
                 string[] contents = text.Length > preSize ? new string[(text.Length + preSize - 1) / preSize] : new string[] { text };
                 for (int i = 0; i < contents.Length; i++)
@@ -75,7 +75,7 @@ namespace Lanrotec.Box.FileConverters
                 result.TotalPage = 1;
                 result.ErrorCode = "500";
                 result.ErrorMessage = ex.Message;
-                result.Content = image;
+                result.Content = bytes;
                 result.StatusCode = -1;
                 return Lanrotec.Core.Parser.ToJson(new
                 {

@@ -33,7 +33,7 @@ namespace Lanrotec.Box.FileConverters
         /// Matches a paragraph opening tag with a style attribute; the replacement writes it back
         /// as it was.
         /// </summary>
-        static Regex regRM = new Regex(@"(<p style=""[\w-:;]+"")((\s)|(<span.*>)|(.*<img)|(>))");
+        static Regex regStyledParagraph = new Regex(@"(<p style=""[\w-:;]+"")((\s)|(<span.*>)|(.*<img)|(>))");
         protected string AppendStyle(string content)
         {
             return "<style>p{font-size:14px} span{font-size:14px!important} </style>" + content;
@@ -67,7 +67,7 @@ namespace Lanrotec.Box.FileConverters
 
             doc.Save(Path.Combine(this.SavePath, "index.html"), htmlOptions);
             string content = File.ReadAllText(Path.Combine(this.SavePath , "index.html"), Encoding.UTF8);
-            var dummyCSS = regRM.Replace(content, o => o.Groups[1].Value + o.Groups[2].Value);
+            var html = regStyledParagraph.Replace(content, o => o.Groups[1].Value + o.Groups[2].Value);
 
             // These folders are made next to SavePath by appending, not inside it, unless SavePath
             // ends with a separator.
@@ -103,7 +103,7 @@ namespace Lanrotec.Box.FileConverters
             }
 
 
-            result.Content = dummyCSS;
+            result.Content = html;
             result.TotalPage = doc.PageCount;
 
             // RemoveTempFile is called after all output has been written.
