@@ -21,8 +21,7 @@ namespace Lanrotec.Box.WebInstaller
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static DirectoryEntry GetDirectoryEntry(string entPath)
         {
-            DirectoryEntry ent = new DirectoryEntry(entPath);
-            return ent;
+            return new DirectoryEntry(entPath);
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static string GetWebSiteNum(string siteName)
@@ -51,10 +50,10 @@ namespace Lanrotec.Box.WebInstaller
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static void DeleteWebSiteByName(string siteName)
         {
-            string webSiteName = GetWebSiteNum(siteName);
-            if (!string.IsNullOrEmpty(webSiteName))
+            string siteNum = GetWebSiteNum(siteName);
+            if (!string.IsNullOrEmpty(siteNum))
             {
-                string webSitePath = string.Format("IIS://{0}/W3SVC/{1}", "localhost", webSiteName);
+                string webSitePath = string.Format("IIS://{0}/W3SVC/{1}", "localhost", siteNum);
                 DirectoryEntry de = new DirectoryEntry(webSitePath);
                 string entryparentPath = string.Format("IIS://{0}/W3SVC", "localhost");
                 DirectoryEntry entryParent = new DirectoryEntry(entryparentPath);
@@ -134,20 +133,20 @@ namespace Lanrotec.Box.WebInstaller
             ServerManager servers = new ServerManager();
             Configuration config = servers.GetApplicationHostConfiguration();
             ConfigurationSection webExtSection = config.GetSection("system.webServer/security/isapiCgiRestriction");
-            foreach (ConfigurationElement my in webExtSection.GetCollection())
+            foreach (ConfigurationElement entry in webExtSection.GetCollection())
             {
                 try
                 {
-                    object path = my.Attributes["path"].Value;
+                    object path = entry.Attributes["path"].Value;
                     if (path == null)
                         continue;
-                    string path1 = path.ToString().ToLower();
+                    string lowerPath = path.ToString().ToLower();
                     // The path is lower-cased but frameworkVersionShort is not, so that argument
                     // must already be lower case. The match on "\framework\" covers only 32-bit
                     // entries, because "\framework64\" does not contain it.
-                    if (path1.Contains(@"\framework\") && path1.Contains(frameworkVersionShort))
+                    if (lowerPath.Contains(@"\framework\") && lowerPath.Contains(frameworkVersionShort))
                     {
-                        my.Attributes["allowed"].Value = true;
+                        entry.Attributes["allowed"].Value = true;
                     }
                 }
                 catch { }
@@ -239,7 +238,7 @@ namespace Lanrotec.Box.WebInstaller
             }
             // A port counts as taken only when one of a site's ServerBindings equals BindString
             // exactly.
-            DirectoryEntry ensure = EnsureNewSiteEnavaible(siteInfo.BindString);
+            DirectoryEntry ensure = GetSiteByBinding(siteInfo.BindString);
             if (ensure != null)
             {
                 string msgTemp = string.Format("输入的端口号【{0}{1}】已经被占用; 【{2}】\r\n\r\n要停止并删除该站点吗", string.IsNullOrEmpty(siteInfo.BindDomain) ? "" : siteInfo.BindDomain + ":", siteInfo.PortNum, ensure.Properties["ServerComment"].Value);
@@ -302,20 +301,19 @@ namespace Lanrotec.Box.WebInstaller
                 throw new Exception(strError);
             }
 
-            DirectoryEntry newDeskPath = desDir;
-            return newDeskPath;
+            return desDir;
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static void StartWebSite(string websiteName)
+        public static void StartWebSite(string siteNum)
         {
-            string webSitePath = string.Format("IIS://{0}/W3SVC/{1}", "localhost", websiteName);
+            string webSitePath = string.Format("IIS://{0}/W3SVC/{1}", "localhost", siteNum);
             DirectoryEntry deSite = new DirectoryEntry(webSitePath);
-            // websiteName is put into the metabase path, so it must be the numeric site ID (for
+            // siteNum is put into the metabase path, so it must be the numeric site ID (for
             // example "3"), not the ServerComment.
             deSite.Invoke("Start", null);
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static string GetIISVerstion()
+        public static string GetIISVersion()
         {
             RegistryKey key = null;
             key = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Microsoft\InetStp");
@@ -328,7 +326,7 @@ namespace Lanrotec.Box.WebInstaller
             return Convert.ToString(key.GetValue("MajorVersion")) + "." + Convert.ToString(key.GetValue("MinorVersion"));
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static DirectoryEntry EnsureNewSiteEnavaible(string bindStr)
+        public static DirectoryEntry GetSiteByBinding(string bindStr)
         {
             DirectoryEntry entry = GetDirectoryEntry(entPath);
             foreach (DirectoryEntry child in entry.Children)
@@ -388,31 +386,28 @@ namespace Lanrotec.Box.WebInstaller
         public static string GetNewWebSiteID()
         {
             // Every IIsWebServer child name must parse as an integer, or Convert.ToInt32 throws.
-            ArrayList myA = new ArrayList();
-            string result = null;
+            ArrayList ids = new ArrayList();
             DirectoryEntry ent = GetDirectoryEntry(entPath);
             foreach (DirectoryEntry child in ent.Children)
             {
                 if (child.SchemaClassName == "IIsWebServer")
                 {
                     string temp = child.Name.ToString();
-                    myA.Add(Convert.ToInt32(temp));
+                    ids.Add(Convert.ToInt32(temp));
                 }
             }
-            myA.Sort();
+            ids.Sort();
             int siteNo = 1;
             // This finds the smallest positive ID that is not in use. For example, IDs 1, 2, 4
             // give 3, and IDs 2, 3 give 1.
-            foreach (int i in myA)
+            foreach (int i in ids)
             {
                 if (siteNo == i)
                     ++siteNo;
                 else
                     break;
             }
-            result = siteNo.ToString();
-
-            return result;
+            return siteNo.ToString();
         }
     }
 }

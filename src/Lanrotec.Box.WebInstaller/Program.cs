@@ -8,7 +8,7 @@ namespace Lanrotec.Box.WebInstaller
         [STAThread]
         static void Main()
         {
-            Application.Run(new Main1());
+            Application.Run(new MainForm());
         }
     }
 

@@ -43,11 +43,11 @@ namespace Lanrotec.Tests.Installer
         {
             SqlConnection noServer = SqlHelper.Default.GetMasterDatabaseConnection("localhost", "sa", "p;w", 1);
             Assert.Equal("p;w", new SqlConnectionStringBuilder(noServer.ConnectionString).Password);
-            Assert.False(Main1.Install(Site(""), Pool(), noServer, "box", "box.mdf", "box.ldf"));
+            Assert.False(MainForm.Install(Site(""), Pool(), noServer, "box", "box.mdf", "box.ldf"));
             Assert.Equal("请输入站点名称", asked.Single());
             Assert.Empty(new DirectoryEntry("IIS://localhost/W3SVC/AppPools").Children.Cast<object>());
 
-            Assert.False(Main1.Install(Site("Box"), Pool(), noServer, "box", "box.mdf", "box.ldf"));
+            Assert.False(MainForm.Install(Site("Box"), Pool(), noServer, "box", "box.mdf", "box.ldf"));
             Assert.StartsWith(Assert.Throws<SqlException>(() => noServer.Open()).Errors[0].Message, asked.Last());
             Assert.Contains("IIS-ASPNET45", (object[])Prop("", "Features"));
             Assert.Equal(new object[] { "Box", "/srv/Box", @".aspx,%windir%\Microsoft.NET\Framework64\v4.0.30319\aspnet_isapi.dll", "2" },

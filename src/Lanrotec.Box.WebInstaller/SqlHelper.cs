@@ -61,9 +61,9 @@ namespace Lanrotec.Box.WebInstaller
         /// </summary>
         public void AddDataBase(SqlConnection masterConnection, string databaseName, string mdfFile, string ldfFile)
         {
-            bool b = masterConnection.State == ConnectionState.Open;
+            bool isOpened = masterConnection.State == ConnectionState.Open;
 
-            if (!b)
+            if (!isOpened)
             {
                 masterConnection.Open();
             }
@@ -99,9 +99,9 @@ namespace Lanrotec.Box.WebInstaller
         /// </summary>
         public void BackupDataBase(SqlConnection masterConnection, string databaseName, string toFile)
         {
-            bool b = masterConnection.State == ConnectionState.Open;
+            bool isOpened = masterConnection.State == ConnectionState.Open;
 
-            if (!b)
+            if (!isOpened)
             {
                 masterConnection.Open();
             }
@@ -267,7 +267,7 @@ namespace Lanrotec.Box.WebInstaller
             }
             else
             {
-                connectionString = string.Format("Data Source={0};Initial Catalog=master;Integrated Security=True;Connect Timeout={1}", (object)server, (object)timeout);
+                connectionString = string.Format("Data Source={0};Initial Catalog=master;Integrated Security=True;Connect Timeout={1}", server, timeout);
             }
 
             connection = new SqlConnection(connectionString);

@@ -8,13 +8,13 @@ namespace Lanrotec.Box.WebInstaller
     /// <summary>
     /// 安装窗口：站点、应用程序池、数据库的设置；安装，以及数据库的备份、还原、删除
     /// </summary>
-    public class Main1 : Form
+    public class MainForm : Form
     {
         int top = 10;
         TextBox txtSiteName, txtHostIP, txtPort, txtDomain, txtPath, txtPool, txtUser, txtPassword, txtDbName, txtMdf, txtLdf, txtBackup;
         ComboBox cbVersion, cbServer, cbMode;
 
-        public Main1()
+        public MainForm()
         {
             Text = "Lanrotec Box 站点安装";
             txtSiteName = Add(new TextBox(), "站点名称");
@@ -105,7 +105,7 @@ namespace Lanrotec.Box.WebInstaller
             }
             try
             {
-                if (IISManager.GetIISVerstion() == string.Empty)
+                if (IISManager.GetIISVersion() == string.Empty)
                     IISManager.InstallIIS(site.FrameworkVersion);
                 var appPool = IISManager.CreateNewAppPool(pool, false);
                 var root = appPool == null ? null : IISManager.CreateNewWebSite(site);
