@@ -324,7 +324,7 @@ namespace Lanrotec.Box.Uploader
         //服务器对象
         private static Socket serverSocket;
 
-        private static byte[] helpBuffer;
+        private static byte[] policyRequest;
 
         /// <summary>
         /// 策略
@@ -346,7 +346,7 @@ namespace Lanrotec.Box.Uploader
         static int port;
 
 
-        static byte[] bytes;
+        static byte[] policyResponse;
 
         static System.Timers.Timer timer;
 
@@ -376,8 +376,8 @@ namespace Lanrotec.Box.Uploader
             if (_isRuning) return port;
             port = 943;
             //要回答的请求与回答的策略
-            helpBuffer = Encoding.UTF8.GetBytes("<policy-file-request/>");
-            bytes = Encoding.UTF8.GetBytes(policy);
+            policyRequest = Encoding.UTF8.GetBytes("<policy-file-request/>");
+            policyResponse = Encoding.UTF8.GetBytes(policy);
             try
             {
                 Listen();
@@ -421,8 +421,8 @@ namespace Lanrotec.Box.Uploader
             try
             {
                 var count = client.EndReceive(result);
-                if (Encoding.UTF8.GetString(buffer, 0, count).Trim('\0', ' ', '\r', '\n') == Encoding.UTF8.GetString(helpBuffer))
-                    client.Send(bytes);
+                if (Encoding.UTF8.GetString(buffer, 0, count).Trim('\0', ' ', '\r', '\n') == Encoding.UTF8.GetString(policyRequest))
+                    client.Send(policyResponse);
             }
             catch (SocketException)
             {
@@ -434,18 +434,18 @@ namespace Lanrotec.Box.Uploader
         private static void repeatAccept(IAsyncResult result)
         {
             var listener = (Socket)result.AsyncState;
-            dealAccpet(result);
+            dealAccept(result);
             if (serverSocket == listener)
                 listener.BeginAccept(repeatAccept, listener);
         }
 
-        private static void dealAccpet(IAsyncResult result)
+        private static void dealAccept(IAsyncResult result)
         {
             var listener = (Socket)result.AsyncState;
             try
             {
                 var client = listener.EndAccept(result);
-                var buffer = new byte[helpBuffer.Length + 8];
+                var buffer = new byte[policyRequest.Length + 8];
                 client.BeginReceive(buffer, 0, buffer.Length, SocketFlags.None, ReceiveCallback, new object[] { client, buffer });
             }
             catch (ObjectDisposedException)

@@ -1,7 +1,5 @@
 using Lanrotec.Box.Core;
 using Lanrotec.Core;
-using Transport;
-using Handlers;
 using System;
 using System.Net.Sockets;
 using System.Configuration;
@@ -154,7 +152,7 @@ namespace Lanrotec.Box.Uploader
         private static void BeginReceive(Socket client)
         {
             var session = new SocketSession { ClientSocket = client, IsConnected = true, SessionId = Guid.NewGuid().ToString("N"), ReceiveBuffer = new byte[10240] };
-            var context = new ClientContext { client = client, sReq = session };
+            var context = new ClientContext { client = client, session = session };
             try
             {
                 client.ReceiveTimeout = 60000;
@@ -171,7 +169,7 @@ namespace Lanrotec.Box.Uploader
         private static void ReceiveCallback(IAsyncResult result)
         {
             var context = (ClientContext)result.AsyncState;
-            var session = context.sReq;
+            var session = context.session;
             try
             {
                 var count = context.client.EndReceive(result);
@@ -210,7 +208,7 @@ namespace Lanrotec.Box.Uploader
         /// </summary>
         private static void HandleAccept(Socket client, SocketSession session)
         {
-            var context = new ClientContext { client = client, sReq = session };
+            var context = new ClientContext { client = client, session = session };
             string reply;
             try
             {
@@ -286,11 +284,11 @@ namespace Lanrotec.Box.Uploader
         {
             public HttpUploadHandler handler;
             public Socket client;
-            public SocketSession sReq;
+            public SocketSession session;
 
             public void Close()
             {
-                sReq.IsConnected = false;
+                session.IsConnected = false;
                 try
                 {
                     client.Shutdown(SocketShutdown.Both);

@@ -1,7 +1,6 @@
 using System;
 using System.Web;
-using Lanrotec.Box.Uploader;
-namespace Handlers {
+namespace Lanrotec.Box.Uploader {
 	class HttpUploadHandler : UploadHandler {
 		Action onCompleted;
 		/// <summary>

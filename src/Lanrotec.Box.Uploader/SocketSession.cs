@@ -2,8 +2,7 @@ using System;
 using System.Collections.Specialized;
 using System.Net.Sockets;
 using System.Security.Cryptography;
-using Lanrotec.Box.Uploader;
-namespace Transport {
+namespace Lanrotec.Box.Uploader {
 	/// <summary>
 	/// Inherits NameValueCollection, so a session can also hold string key/value pairs alongside
 	/// its socket state.
