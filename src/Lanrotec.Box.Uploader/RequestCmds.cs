@@ -2,7 +2,7 @@ namespace Lanrotec.Box.Uploader
 {
     /// <summary>
     /// 上传的命令，请求参数 cmd 的值（整数）。客户端 Lanrotec.Box.UploaderLite 的 Cmds 取同样的值；
-    /// UploadBinary 是套接字上传（客户端的 Commands.UploadBinary），只经上传服务器
+    /// UploadBinary 是套接字上传（客户端 SocketSend 发的命令），只经上传服务器
     /// </summary>
     public enum RequestCmds
     {

@@ -14,7 +14,6 @@ using Lanrotec.Box;
 using Lanrotec.Box.Uploader;
 using System.IO;
 using FileInfo = System.IO.FileInfo;
-using Commands = Lanrotec.Box.Uploader.RequestCmds;
 
 namespace Lanrotec.Box.UploaderLite {
     public class SocketSend {
@@ -189,7 +188,7 @@ namespace Lanrotec.Box.UploaderLite {
 
             Action sendHeader = () => {
 
-                string header = string.Format("/upload?cmd={0}&pos={1}&code={2}&dataLength={3}&by=sl\r\n\r\n", (int)Commands.UploadBinary, start, code, end-start);             
+                string header = string.Format("/upload?cmd={0}&pos={1}&code={2}&dataLength={3}&by=sl\r\n\r\n", (int)RequestCmds.UploadBinary, start, code, end-start);             
 
                 byte[] headerBytes = Encoding.UTF8.GetBytes(header);
                 

@@ -53,7 +53,7 @@ namespace Lanrotec.Box.UploaderLite
         {
             // Socket mode bypasses the HTTP chunk cap below and hands the whole start..end range
             // to SocketSend.
-            if (App.SupperSocket)
+            if (App.UseSocket)
             {
                 sendBySocket(start, end, onComplete, onProgress);
                 return;
@@ -63,7 +63,7 @@ namespace Lanrotec.Box.UploaderLite
             // starting with an ampersand; Code is empty until GetCode has finished.
             url += string.Format("&cmd={0}&pos={1}&code={2}&by=sl", (int)Cmds.Upload, start, Code);
             Uri uri = new Uri(HtmlPage.Document.DocumentUri, url);
-            _send(start, end, onComplete, onProgress, uri);
+            sendByHttp(start, end, onComplete, onProgress, uri);
         }
 
         void sendBySocket(long start, long end, ScriptObject onComplete, ScriptObject onProgress)
@@ -83,7 +83,7 @@ namespace Lanrotec.Box.UploaderLite
             socket.Send(start, end);
         }
 
-        void _send(long start, long end, ScriptObject onComplete, ScriptObject onProgress, Uri url)
+        void sendByHttp(long start, long end, ScriptObject onComplete, ScriptObject onProgress, Uri url)
         {
             // A chunk is capped at 2 MB: asking for 0..5000000 sends only 0..2097152, and the
             // caller must resend from the returned position.

@@ -27,7 +27,7 @@ namespace UploaderLiteHost
             var server = new Uri(args[0]);
             var path = args[4];
             HtmlPage.Document.DocumentUri = server;
-            App.SupperSocket = args.Length > 5 && args[5] == "socket";
+            App.UseSocket = args.Length > 5 && args[5] == "socket";
             if (args.Length > 6)
                 App.SocketPort = int.Parse(args[6]);
             var until = args.Length > 7 ? long.Parse(args[7]) : long.MaxValue;
@@ -51,7 +51,7 @@ namespace UploaderLiteHost
             {
                 var end = Math.Min(file.Size, until);
                 answer = Wait(done => file.Send(offset, end, Function(done), Function(sent => { })));
-                Console.WriteLine((App.SupperSocket ? "socket" : "http") + " " + offset + "-" + end + ": " + answer);
+                Console.WriteLine((App.UseSocket ? "socket" : "http") + " " + offset + "-" + end + ": " + answer);
             }
             return answer == "OK" || long.TryParse(answer, out offset) ? 0 : 1;
         }

@@ -83,7 +83,7 @@ namespace Lanrotec.Tests.Uploads
         public void TheClientSendsItsRangeThroughTheSocketAndGoesOnFromTheAnswer() { Site.Run(ClientInSite); }
         static void ClientInSite()
         {
-            App.SupperSocket = true;
+            App.UseSocket = true;
             App.SocketPort = UploadServer.Start();
             HtmlPage.Document.DocumentUri = new Uri("http://" + Ip + "/");
             var dir = Folder("上传客户端");
@@ -136,7 +136,7 @@ namespace Lanrotec.Tests.Uploads
                 }
             });
             server.Start();
-            App.SupperSocket = false;
+            App.UseSocket = false;
             HtmlPage.Document.DocumentUri = new Uri("http://" + Ip + ":" + ((IPEndPoint)listener.LocalEndpoint).Port + "/");
             var file = NewFile(new string('a', 3 * 1024 * 1024), "Upload.ashx?dir=d");
             file.Code = "c0de";
