@@ -128,8 +128,8 @@ namespace Lanrotec.Box.FileConverters
                         if (pic.HeightInCentimeters > 0)
                             height = (int)(pic.HeightInCentimeters / 2.54 * 96);
                         // The loop runs in parallel, so the size list is added to through
-                        // AddLockOut, and the order of entries can differ between runs.
-                        sizes.AddLockOut(new LanrotecFile.SheetSize( width,height ));
+                        // AddLocked, and the order of entries can differ between runs.
+                        sizes.AddLocked(new LanrotecFile.SheetSize( width,height ));
                     }
                 });
                 // Sheets are saved one after another because each save makes that sheet the active
@@ -138,7 +138,7 @@ namespace Lanrotec.Box.FileConverters
                 {
                     var worksheet = book.Worksheets[i];
                     var sheetname = worksheet.Name;
-                    names.AddLockOut(sheetname);
+                    names.AddLocked(sheetname);
                     HtmlSaveOptions tableHtml = new HtmlSaveOptions();
                     tableHtml.ExportImagesAsBase64 = true;
                     tableHtml.TableCssClass = "table";

@@ -64,8 +64,8 @@ namespace Lanrotec.Box.FileConverters
                         var sname = (i + 1).ToString().PadLeft(3, '0');
                         var fname = savePath + "/" + sname + ".png";
                         lock (this.SavePath) {
-                            names.AddLockOut(sname);
-                            sizes.AddLockOut(new LanrotecFile.SheetSize()
+                            names.AddLocked(sname);
+                            sizes.AddLocked(new LanrotecFile.SheetSize()
                             {
                                 Width = image.Width,
                                 Height = image.Height

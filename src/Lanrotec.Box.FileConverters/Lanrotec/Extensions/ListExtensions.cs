@@ -7,7 +7,7 @@ namespace Lanrotec.Extensions
         /// <summary>
         /// 在锁内添加，供并行循环使用
         /// </summary>
-        public static void AddLockOut<T>(this List<T> list, T item)
+        public static void AddLocked<T>(this List<T> list, T item)
         {
             lock (list)
                 list.Add(item);
