@@ -133,7 +133,7 @@ namespace Lanrotec.Box.Services
                 {
                     // Only rows whose State has bit value 2 clear are listed. Each list is queried
                     // only when the pinned id set is non-empty.
-                    org = db.SpaceFile.Where(d => (2 & d.State) == 0 && ids.Contains(d.Id)).Select(d => new { id = d.Id, name = d.Name }).ToArray();
+                    org = db.SpaceFile.Where(d => ((int)FileState.Deleted & d.State) == 0 && ids.Contains(d.Id)).Select(d => new { id = d.Id, name = d.Name }).ToArray();
                 }
             }
             // The second list is built only when IsWithOrg is false. Otherwise it stays null in
@@ -145,7 +145,7 @@ namespace Lanrotec.Box.Services
                 {
                     using (var db = NewDB)
                     {
-                        my = db.SpaceFile.Where(d => (2 & d.State) == 0 && ids.Contains(d.Id)).Select(d => new { id = d.Id, name = d.Name }).ToArray();
+                        my = db.SpaceFile.Where(d => ((int)FileState.Deleted & d.State) == 0 && ids.Contains(d.Id)).Select(d => new { id = d.Id, name = d.Name }).ToArray();
                     }
                 }
             }

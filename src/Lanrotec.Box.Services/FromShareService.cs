@@ -87,9 +87,9 @@ namespace Lanrotec.Box.Services {
 				if (RForm["IsShare"] == "0") {
 					// A set 2-bit excludes an item when IsShare is anything but "0"; with IsShare
 					// "0" only items having that bit are kept.
-					totalShare = totalShare.Where(p => (2 & p.State) != 0);
+					totalShare = totalShare.Where(p => ((int)FileState.Deleted & p.State) != 0);
 				} else {
-					totalShare = totalShare.Where(p => (2 & p.State) == 0);
+					totalShare = totalShare.Where(p => ((int)FileState.Deleted & p.State) == 0);
 				}
 				if (!string.IsNullOrEmpty(Request["type"])
 					&& Request["type"] != "-1") {
@@ -123,7 +123,7 @@ namespace Lanrotec.Box.Services {
 				if (Paging.SortExpression != "type") {
 					// Ordering on Type != -1 puts false first, so folders (Type -1) come before
 					// files when the sort is not by type.
-					totalShare = totalShare.OrderBy(p => p.Type != -1);
+					totalShare = totalShare.OrderBy(p => p.Type != (int)FileTypes.Folder);
 				}
 				var fileDataSource = Paging.Paged(totalShare, null, null);
 				var arg = fileDataSource

@@ -33,7 +33,7 @@ namespace Lanrotec.Box.Services
             {
                 // Bit 2 of State marks a file as trashed; with no parentId only trashed items are
                 // listed, otherwise every child of that folder regardless of state.
-                query = query.Where(q => (2 & q.State) != 0);
+                query = query.Where(q => ((int)FileState.Deleted & q.State) != 0);
             }
             else
             {
@@ -151,7 +151,7 @@ namespace Lanrotec.Box.Services
                 var spaceId = SpaceCenter.CurrentSpace.Id;
                 // Only top-level trashed rows are selected here; their descendants are reached by
                 // the recursion in DoDelete.
-                var ids = db.SpaceFile.Where(q => q.SpaceID == spaceId && (2 & q.State) != 0).Select(q => q.Id).ToArray();
+                var ids = db.SpaceFile.Where(q => q.SpaceID == spaceId && ((int)FileState.Deleted & q.State) != 0).Select(q => q.Id).ToArray();
 
                 RecycleService.DoDelete(ids);
 
@@ -180,10 +180,10 @@ namespace Lanrotec.Box.Services
             {
                 // Only trashed ids are changed, so XOR clears bit 2 and never sets it.
                 db.SpaceFile.Update(
-                    q => ids.Contains(q.Id) && q.UserId == ServiceBase.CurrentUserId && (2 & q.State) != 0,
+                    q => ids.Contains(q.Id) && q.UserId == ServiceBase.CurrentUserId && ((int)FileState.Deleted & q.State) != 0,
                     q => new SpaceFile
                     {
-                        State = q.State ^ 2
+                        State = q.State ^ (int)FileState.Deleted
                     }
                 );
 

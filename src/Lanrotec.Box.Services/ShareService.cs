@@ -53,7 +53,7 @@ namespace Lanrotec.Box.Services
                 //获取分享信息
                 var files = (from s in context.ShareFile
                              join f in context.SpaceFile on s.SpaceFileId equals f.Id
-                             where s.FetchCode == fetchCode && (2 & f.State) == 0
+                             where s.FetchCode == fetchCode && ((int)FileState.Deleted & f.State) == 0
                              select new { id = f.Id, name = f.Name, type = f.Type, size = f.Size, time = f.Time }).ToArray();
                 var isCreated = share.ShareUserId == userId;
                 return ActionResult.Success(new

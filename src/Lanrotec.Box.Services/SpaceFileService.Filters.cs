@@ -21,7 +21,7 @@ namespace Lanrotec.Box.Services
 			}
 
 			// Keeps only items whose State has bit 2 clear.
-			query = query.Where(i => (2 & i.State) == 0);
+			query = query.Where(i => ((int)FileState.Deleted & i.State) == 0);
 
 			string parentId = Request["parentId"];
 			if (string.IsNullOrEmpty(parentId))
@@ -46,7 +46,7 @@ namespace Lanrotec.Box.Services
 		/// </summary>
 		protected static IQueryable<SpaceFile> AddDeleteFilters(BoxDataEntities db, IQueryable<SpaceFile> query, string parentId)
 		{
-			query = query.Where(i => (2 & i.State) == 0);
+			query = query.Where(i => ((int)FileState.Deleted & i.State) == 0);
 			return string.IsNullOrEmpty(parentId) ? query.Where(i => i.ParentId == null) : query.Where(i => i.ParentId == parentId);
 		}
 

@@ -38,12 +38,12 @@ namespace Lanrotec.Box.Services
                     // mode lists only entries without it.
                     case _entry:
                         q = from store in q
-                            where ((int)FileState.Deleted & (int)store.State) != 0
+                            where ((int)FileState.Deleted & store.State) != 0
                             select store;
                         break;
                     default:
                         q = from store in q
-                            where ((int)FileState.Deleted & (int)store.State) == 0
+                            where ((int)FileState.Deleted & store.State) == 0
                             select store;
                         break;
                 }
@@ -115,7 +115,7 @@ namespace Lanrotec.Box.Services
                             select store;
                 }
                 items = from store in items
-                        orderby store.Type != -1
+                        orderby store.Type != (int)FileTypes.Folder
                         select store;
                 
                 if (string.IsNullOrEmpty(Paging.SortExpression))

@@ -68,7 +68,7 @@ namespace Lanrotec.Box.Services
                 {
                     // False sorts before true, so rows whose Type is -1 come first. This is
                     // skipped when the page is sorted by Type.
-                    data = data.OrderBy(it => it.Type != -1);
+                    data = data.OrderBy(it => it.Type != (int)FileTypes.Folder);
                 }
                 var arr = Paging.Paged(data, null, null).Select(it => new
                 {

@@ -55,11 +55,11 @@ namespace Lanrotec.Box.Services
                 {
                     // Bit 2 of State marks a deleted item; the recovery view lists only those, the
                     // normal view excludes them.
-                    query = query.Where(m => (2 & m.State) != 0);
+                    query = query.Where(m => ((int)Lanrotec.Box.Core.FileState.Deleted & m.State) != 0);
                 }
                 else  //不显示已删除文件
                 {
-                    query = query.Where(m => (2 & m.State) == 0);
+                    query = query.Where(m => ((int)Lanrotec.Box.Core.FileState.Deleted & m.State) == 0);
                 }
 
                 string ftype = ServiceBase.Request["ftype"];
@@ -100,7 +100,7 @@ namespace Lanrotec.Box.Services
                 {
                     // Orders by whether Type is not -1. False sorts before true, so items with
                     // Type -1 come first, ahead of everything else.
-                    query = query.OrderBy(m => m.Type != -1);
+                    query = query.OrderBy(m => m.Type != (int)Lanrotec.Box.Core.FileTypes.Folder);
                 }
 
                 var rows = ServiceBase.Paging.Paged(query).Select(m => new { id = m.Id, fileId = m.Id, name = m.Name, type = m.Type, size = m.Size, time = m.Time, star = m.Star }).ToArray();
@@ -209,7 +209,7 @@ namespace Lanrotec.Box.Services
                         Lanrotec.Box.Core.SpaceCenter.Upload(folderId, newFile);
                         copied.Add(newFile.Id);
                         if (file.Type == (int)Lanrotec.Box.Core.FileTypes.Folder)
-                            db.SpaceFile.Where(m => m.ParentId == id && (2 & m.State) == 0).Select(m => m.Id).ToArray().Where(child => !copied.Contains(child)).ForEach(child => Copy(child, newFile.Id));
+                            db.SpaceFile.Where(m => m.ParentId == id && ((int)Lanrotec.Box.Core.FileState.Deleted & m.State) == 0).Select(m => m.Id).ToArray().Where(child => !copied.Contains(child)).ForEach(child => Copy(child, newFile.Id));
                     }
                 ids.ForEach(id => Copy(id, folderId));
                 // The visit log records one SaveTo entry per request, whatever the number of
