@@ -17,7 +17,7 @@ namespace Lanrotec.Box.ClientServices {
         var q = db.SpaceFile.Where(uf => uf.SpaceID == spaceId);
         var parentId = Request["parentId"];
         q = AddDeleteFilters(db, q, parentId);
-        q = AddOterFilters(db, q, spaceId, parentId);
+        q = AddOtherFilters(db, q, spaceId, parentId);
         bool withOrg = SpaceCenter.IsWithOrg;
         var selfId = CurrentUserId;
         var r = q.Select(o => new {

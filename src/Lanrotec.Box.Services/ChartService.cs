@@ -29,13 +29,13 @@ namespace Lanrotec.Box.Services
         /// </summary>
         public static ActionResult Statistics()
         {
-            return InvokeTableProcedure(query =>
+            return InvokeTableProcedure(db =>
             {
                 // 查询中不能算日期，时间点先算好
                 DateTime week = Time.AddDays(-7), halfYear = Time.AddDays(-180), first = new DateTime(Time.Ticks - 999999999999999L);
                 return new
                 {
-                    fileDayCounts = Files(query)
+                    fileDayCounts = Files(db)
                         .Where(o => o.Time > week)
                         .GroupBy(o => o.Time.Day)
                         .Select(o =>
@@ -45,7 +45,7 @@ namespace Lanrotec.Box.Services
                                 count = o.Count(),
                             })
                         .ToList(),
-                    fileMonthCounts = Files(query)
+                    fileMonthCounts = Files(db)
                         .Where(o => o.Time > first)
                         .GroupBy(o => o.Time.Month)
                         .Select(o =>
@@ -55,7 +55,7 @@ namespace Lanrotec.Box.Services
                                 count = o.Count(),
                             })
                         .ToList(),
-                    downloadDayCounts = Downloads(query)
+                    downloadDayCounts = Downloads(db)
                         .Where(o => o.Time > week)
                         .GroupBy(o => o.Time.Day)
                         .Select(o =>
@@ -65,7 +65,7 @@ namespace Lanrotec.Box.Services
                                 count = o.Count(),
                             })
                         .ToList(),
-                    downloadMonthCounts = Downloads(query)
+                    downloadMonthCounts = Downloads(db)
                         .Where(o => o.Time > first)
                         .GroupBy(o => o.Time.Month)
                         .Select(o =>
@@ -75,18 +75,18 @@ namespace Lanrotec.Box.Services
                                 count = o.Count(),
                             })
                         .ToList(),
-                    topFiles = Files(query)
+                    topFiles = Files(db)
                         .Where(o => o.Time > halfYear)
-                        .Select(o => new { o.Id, o.Name, o.Size, o.Time, DownloadCount = query.Log.Count(d => d.Action == ActionTypes.FileDownload && d.InfoId == o.Id) })
+                        .Select(o => new { o.Id, o.Name, o.Size, o.Time, DownloadCount = db.Log.Count(d => d.Action == ActionTypes.FileDownload && d.InfoId == o.Id) })
                         .OrderByDescending(o => o.DownloadCount)
                         .Take(20)
                         .ToList(),
-                    mostActiveUsers = query.User
-                        .Select(o => new { o.Id, o.LoginName, o.NickName, UploadCount = query.Log.Count(l => l.Action == ActionTypes.FileUpload && l.UserId == o.Id) })
+                    mostActiveUsers = db.User
+                        .Select(o => new { o.Id, o.LoginName, o.NickName, UploadCount = db.Log.Count(l => l.Action == ActionTypes.FileUpload && l.UserId == o.Id) })
                         .OrderByDescending(o => o.UploadCount)
                         .Take(20)
                         .ToList(),
-                    users = query.User
+                    users = db.User
                         .Select(o => new { o.Id, o.LoginName, o.NickName })
                         .ToList(),
                 };
@@ -100,11 +100,11 @@ namespace Lanrotec.Box.Services
         {
             // The action is read from the request before the procedure runs and is then passed
             // into the lambda.
-            string Action = Request["action"];
+            string action = Request["action"];
 
-            return InvokeTableProcedure(query =>
+            return InvokeTableProcedure(db =>
             {
-                return Log(query, Action);
+                return Log(db, action);
             });
         }
 
@@ -113,10 +113,10 @@ namespace Lanrotec.Box.Services
         /// </summary>
         public static ActionResult Download()
         {
-            string Action = Request["action"];
-            return InvokeTableProcedure(query =>
+            string action = Request["action"];
+            return InvokeTableProcedure(db =>
             {
-                return Log(query, Action);
+                return Log(db, action);
             });
         }
 
@@ -125,10 +125,10 @@ namespace Lanrotec.Box.Services
         /// </summary>
         public static ActionResult Interactive()
         {
-            string Action = Request["action"];
-            return InvokeTableProcedure(query =>
+            string action = Request["action"];
+            return InvokeTableProcedure(db =>
             {
-                return Log(query, Action);
+                return Log(db, action);
             });
         }
 

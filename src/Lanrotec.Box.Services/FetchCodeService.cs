@@ -144,20 +144,20 @@ namespace Lanrotec.Box.Services
                 // Reuses a temporary code of the current user for exactly these files that has
                 // not yet expired.
                 var userId = CurrentUserId;
-                var inGInit = (int)InfoStatus.Temporary;
+                var temporary = (int)InfoStatus.Temporary;
                 var now = DateTime.Now;
                 var ids = spaceFileIds;
-                var fetchCode = db.Share.Where(c => c.ShareUserId == userId && c.Status == inGInit && c.EndTime > now).ToArray()
+                var share = db.Share.Where(c => c.ShareUserId == userId && c.Status == temporary && c.EndTime > now).ToArray()
                     .FirstOrDefault(c => db.ShareFile.Where(f => f.FetchCode == c.FetchCode).Select(f => f.SpaceFileId).ToArray().OrderBy(i => i).SequenceEqual(ids.OrderBy(i => i)));
 
-                if (fetchCode != null)
+                if (share != null)
                 {
                     //更新当前文件的提取码并返回
-                    fetchCode.Time = DateTime.Now;
-                    fetchCode.EndTime = DateTime.Now.AddHours(1);
+                    share.Time = DateTime.Now;
+                    share.EndTime = DateTime.Now.AddHours(1);
                     db.SaveChanges();
 
-                    return fetchCode.FetchCode;
+                    return share.FetchCode;
                 }
             }
 

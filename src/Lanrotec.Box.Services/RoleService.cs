@@ -17,7 +17,7 @@ namespace Lanrotec.Box.Services
             string myOrgId = CurrentOrgId;
             using (BoxDataEntities db = NewDB)
             {
-                var q31 = db.Role.Where(a => a.OrgId == myOrgId).Select(a => new
+                var roles = db.Role.Where(a => a.OrgId == myOrgId).Select(a => new
                 {
                     Id = a.Id,
                     IsPublic = a.IsPublic,
@@ -25,7 +25,7 @@ namespace Lanrotec.Box.Services
                     Size = (long?)db.RoleSpaceSize.FirstOrDefault(d => d.RoleId == a.Id && d.OrgId == myOrgId).SpaceSize,
                     DefaultSize = (long?)db.RoleSpaceSize.FirstOrDefault(d => d.RoleId == a.Id && d.OrgId == "").SpaceSize
                 });
-                return new Lanrotec.Core.Ajax.PageResult(q31.Count(), q31.ToArray());
+                return new Lanrotec.Core.Ajax.PageResult(roles.Count(), roles.ToArray());
             }
         }
 

@@ -80,7 +80,7 @@ namespace Lanrotec.Box.Services
         {
             var numbers = new List<string>();
             var desc = new List<string>();
-            foreach (var item in ToString(targets).Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(t => t.Trim()).Where(t => t.Length > 0))
+            foreach (var item in NormalizeSeparators(targets).Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(t => t.Trim()).Where(t => t.Length > 0))
             {
                 var user = db.User.FirstOrDefault(u => u.Id == item || u.LoginName == item);
                 if (user != null && !string.IsNullOrEmpty(user.MobilePhone))
@@ -101,7 +101,7 @@ namespace Lanrotec.Box.Services
         /// <summary>
         /// Full-width and ASCII commas and semicolons all count as separators: all become ','.
         /// </summary>
-        private static string ToString(string value)
+        private static string NormalizeSeparators(string value)
         {
             return (value ?? "").Replace('，', ',').Replace(';', ',').Replace('；', ',');
         }

@@ -348,7 +348,7 @@ namespace Lanrotec.Box.Services
         /// <summary>
         /// 更新与该文件相关分享的总文件数
         /// </summary>
-        internal static void UpdateShareCount2(BoxDataEntities db, IEnumerable<string> shareIds)
+        internal static void UpdateShareCountByShares(BoxDataEntities db, IEnumerable<string> shareIds)
         {
             var fileIds = db
                 .ShareFile
@@ -385,12 +385,12 @@ namespace Lanrotec.Box.Services
             using (var db = NewDB)
             {
                 var praiseType = ActionTypes.Praise;
-                var hasPrased = db
+                var hasPraised = db
                     .Log
                     .Any(m => m.UserId == MyContext.CurrentUserId
                         && m.InfoType == DataTypes.Share && m.InfoId == code
                         && m.Action == praiseType);
-                if (!hasPrased)
+                if (!hasPraised)
                 {
                     db.Log.AddObject(new Data.Log
                     {

@@ -164,7 +164,7 @@ namespace Lanrotec.Box.Services
                 db.Share.Where(m => m.ShareUserId == CurrentUserId && ids.Contains(m.FetchCode)).Update(m => new Data.Share { Status = (int)InfoStatus.Deleted });
                 // The files' share counts are recounted only after the status change, so they no
                 // longer count these codes.
-                ShareService.UpdateShareCount2(db, ids);
+                ShareService.UpdateShareCountByShares(db, ids);
                 return ActionResult.Success();
             }
         }

@@ -53,7 +53,7 @@ namespace Lanrotec.Box.Services
 		/// <summary>
 		/// 请求中 star=true 只留加星的，share=true 只留分享过的
 		/// </summary>
-		protected static IQueryable<SpaceFile> AddOterFilters(BoxDataEntities db, IQueryable<SpaceFile> query, string spaceId, string parentId)
+		protected static IQueryable<SpaceFile> AddOtherFilters(BoxDataEntities db, IQueryable<SpaceFile> query, string spaceId, string parentId)
 		{
 			if (Request["star"] == _true)
 			{

@@ -36,7 +36,7 @@ namespace Lanrotec.Box.Services
                 {
                     // In this mode only entries with the Delete flag set are listed. Every other
                     // mode lists only entries without it.
-                    case _entry:
+                    case _recycle:
                         q = from store in q
                             where ((int)FileState.Deleted & store.State) != 0
                             select store;

@@ -96,14 +96,14 @@ namespace Lanrotec.Box.Services
                         select new
                         {
                             GeneralId = o.OrgId,
-                            fmid = o.SpaceId,
+                            SpaceId = o.SpaceId,
                             o.fBox_Space.Size,
                             Used = db.SpaceFile.Where(f => f.SpaceID == o.SpaceId && f.Type != (int)FileTypes.Folder).Sum(f => (long?)f.Size) ?? 0
                         };
                 //遍历，构造返回值
                 q.ToList().ForEach(o =>
                 {
-                    list.Add(string.Concat("{", "spaceType:2,", "generalId:", o.GeneralId, ",", "spaceId:", o.fmid, ",", "size:", o.Size, ",", "used:", o.Used, "}"));
+                    list.Add(string.Concat("{", "spaceType:2,", "generalId:", o.GeneralId, ",", "spaceId:", o.SpaceId, ",", "size:", o.Size, ",", "used:", o.Used, "}"));
                 });
 
                 return new ActionResult(true, list);
@@ -126,19 +126,19 @@ namespace Lanrotec.Box.Services
             var userId = CurrentUserId;
             var orgId = CurrentOrgId;
             var isManager = CurrentUser.IsManager;
-            object[] sP_OA_Org_GetMenuListBybbAndOrgIdResult = null;
+            object[] spaces = null;
             using (BoxDataEntities db = NewDB)
             {
                 #region 我的空间和我管理的空间数据获取
                 var my = from o in db.UserSpace where o.UserId == userId select new { Type = "user", OwnerId = o.UserId, o.SpaceId, o.fBox_Space.Size, o.fBox_Space.Used };
                 var managed = from o in db.OrgSpace where isManager && o.OrgId == orgId select new { Type = "org", OwnerId = o.OrgId, o.SpaceId, o.fBox_Space.Size, o.fBox_Space.Used };
-                sP_OA_Org_GetMenuListBybbAndOrgIdResult = my.ToList().Concat(managed.ToList()).ToArray();
+                spaces = my.ToList().Concat(managed.ToList()).ToArray();
                 #endregion
 
-                totalCount = sP_OA_Org_GetMenuListBybbAndOrgIdResult.ToList().Count;
+                totalCount = spaces.ToList().Count;
             }
             // All rows are returned as a single page: the total is the number of rows.
-            return new Lanrotec.Core.Ajax.PageResult(totalCount, sP_OA_Org_GetMenuListBybbAndOrgIdResult);
+            return new Lanrotec.Core.Ajax.PageResult(totalCount, spaces);
 
         }
     }

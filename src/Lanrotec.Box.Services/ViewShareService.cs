@@ -174,7 +174,7 @@ namespace Lanrotec.Box.Services
             }
 
             using (Lanrotec.Box.Data.BoxDataEntities db = ServiceBase.NewDB)
-            using (Lanrotec.Core.ITransaction<EntityConnection> trasaction = BoxTransaction.CreateTransaction(db))
+            using (Lanrotec.Core.ITransaction<EntityConnection> transaction = BoxTransaction.CreateTransaction(db))
             {
                 // Each item is copied as a new record owned by the current user, with a fresh id
                 // and ShareCount reset to 0. The stored FileId is reused, not duplicated; a folder's
@@ -227,7 +227,7 @@ namespace Lanrotec.Box.Services
                 }
                 );
                 db.SaveChanges();
-                trasaction.Commit();
+                transaction.Commit();
             }
             return Lanrotec.Core.Ajax.ActionResult.Success();
         }
