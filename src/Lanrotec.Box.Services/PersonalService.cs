@@ -41,10 +41,9 @@ namespace Lanrotec.Box.Services
             string src = PathManager.GetAbsoluteUrl(activeFilePath);
 
             ConfigHelper.MyIcon = src;
-            string icon = src;
             return Lanrotec.Core.Ajax.ActionResult.Success(new
             {
-                icon = icon
+                icon = src
             });
         }
 

@@ -29,8 +29,7 @@ namespace Lanrotec.Box.Services
                 frameworkVersion = Environment.Version.ToString()
             };
             // Always marked successful.
-            var result = new ActionResult(true, info);
-            return result;
+            return new ActionResult(true, info);
         }
     }
 }

@@ -142,9 +142,7 @@ namespace Lanrotec.Box.Services
                              };
                 // ToArray runs the query here, while the context is still open. The finally block
                 // disposes it, so deferred enumeration after return would fail.
-                var q2 = p.ToArray();
-                var result = new PageResult(0, q2);
-                return result;
+                return new PageResult(0, p.ToArray());
                 }
                 finally
                 {

@@ -25,7 +25,7 @@ namespace Lanrotec.Box.Services
             string id = IdNoEmpty;
             var file = FetchCodeService.CheckAuth(null, new string[] { id })[0];
 
-            string[] wi = ((string)Request["size"] ?? "40x40").Split('x');// `40x40`
+            string[] wi = (Request["size"] ?? "40x40").Split('x');// `40x40`
             int width = int.Parse(wi[0]);
             int height = 0;
             if (wi.Length == 1)

@@ -39,14 +39,12 @@ namespace Lanrotec.Box.Services
                                 RootDirId = j.Id
                             };
                     var list = q.ToList();
-                    ActionResult exp = new Lanrotec.Core.Ajax.ActionResult(true, list);
-                    return exp;
+                    return new Lanrotec.Core.Ajax.ActionResult(true, list);
                 }
             }
             catch (Exception ex)
             {
-                ActionResult exp = Lanrotec.Core.Ajax.ActionResult.Faild(ex);
-                return exp;
+                return Lanrotec.Core.Ajax.ActionResult.Faild(ex);
             }
         }
 

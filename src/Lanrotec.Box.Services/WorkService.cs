@@ -355,9 +355,7 @@ namespace Lanrotec.Box.Services
                                     completeTime = recTarget.CompleteTime
                                 };
 
-                    var date = query.ToList();
-
-                    return ActionResult.Success(date);
+                    return ActionResult.Success(query.ToList());
                 }
                 return ActionResult.Success();
             }
