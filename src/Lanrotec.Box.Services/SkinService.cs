@@ -15,8 +15,8 @@ namespace Lanrotec.Box.Services
         {
             var root = WebUtils.MapPath("~/skin");
             var url = WebUtils.ResolveUrl("~/skin/");
-            var ds = System.IO.File.ReadAllLines(root + "/skinsOrder");
-            var orders = ds.Where(a => a.StartsWith("skin:"))
+            var lines = System.IO.File.ReadAllLines(root + "/skinsOrder");
+            var orders = lines.Where(a => a.StartsWith("skin:"))
             .Select(a => a.TrimStart("skin:").Split(':'))
             .ToDictionary(a => a[0], a => a[1].ToLower().Split(','));
             var query = from d in Directory.GetDirectories(root)

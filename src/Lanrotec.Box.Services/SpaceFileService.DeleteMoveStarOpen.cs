@@ -144,10 +144,10 @@ namespace Lanrotec.Box.Services
 
             // Ids ending in TargetV2FileKey have that suffix removed for the fetch-code lookup. A
             // "~" is then appended to the code to carry that marker into the open URL.
-            bool temp = id.EndsWith(Box.Data.Const.TargetV2FileKey);
+            bool isTargetV2 = id.EndsWith(Box.Data.Const.TargetV2FileKey);
 
-            string fetchCode = FetchCodeService.GetCanDownloadFetchCode(new[] { temp ? id.TrimEnd(Box.Data.Const.TargetV2FileKey) : id });
-            fetchCode += temp ? "~" : "";
+            string fetchCode = FetchCodeService.GetCanDownloadFetchCode(new[] { isTargetV2 ? id.TrimEnd(Box.Data.Const.TargetV2FileKey) : id });
+            fetchCode += isTargetV2 ? "~" : "";
             HttpContext.Current.Response.Redirect(OpenService.GetOpenUrl(false, fetchCode, id));
         }
         #endregion

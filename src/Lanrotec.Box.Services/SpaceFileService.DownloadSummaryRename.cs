@@ -108,9 +108,9 @@ namespace Lanrotec.Box.Services
             {
                 var files = db.SpaceFile.Where(f => ids.Contains(f.Id));
 
-                var ids2 = files.Select(f => new { f.Id, f.Name, f.Extension, f.Type, f.ParentId }).ToArray();
+                var rows = files.Select(f => new { f.Id, f.Name, f.Extension, f.Type, f.ParentId }).ToArray();
 
-                var fs = ids2.ToDictionary(f => f.Id, f => f);
+                var fs = rows.ToDictionary(f => f.Id, f => f);
 
                 Action<string, string> save = (id, fileName) => db.SpaceFile.Where(file => file.Id == id).Update(file => new SpaceFile() { Name = fileName });
 

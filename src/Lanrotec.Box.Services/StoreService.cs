@@ -54,14 +54,14 @@ namespace Lanrotec.Box.Services
                     if (ret != null) {
                         return ret;
                     }
-                    var datam = new Lanrotec.Box.Data.Store() {
+                    var store = new Lanrotec.Box.Data.Store() {
                         Id = IdManager.GeneralId(),
                         IsDisabled = IsDisabled,
                         Path = path,
                         Size = size,
                         Used = 0
                     };
-                    DB.Store.AddObject(datam);
+                    DB.Store.AddObject(store);
                     DB.SaveChanges();
                 } else {
                     var data = DB.Store.First(t => t.Id == id);

@@ -267,20 +267,20 @@ namespace Lanrotec.Box.Services
             using (var db = NewDB)
             {
                 var id = Request["id"];
-                var pro = db.Work.Where(o => o.Id == id).FirstOrDefault();
+                var work = db.Work.Where(o => o.Id == id).FirstOrDefault();
                 var user = CurrentUserId;
-                if (pro == null)
+                if (work == null)
                 {
                     return ActionResult.Faild("工作不存在");
                 }
-                else if (pro.CreatorId != user)
+                else if (work.CreatorId != user)
                 {
                     return ActionResult.Faild("没有权限删除工作");
                 }
 
                 db.WorkTarget.Where(o => o.WorkId == id).ToList().ForEach(db.DeleteObject);
                 db.WorkAttachment.Where(o => o.WorkId == id).ToList().ForEach(db.DeleteObject);
-                db.DeleteObject(pro);
+                db.DeleteObject(work);
                 db.SaveChanges();
                 return ActionResult.Success("删除成功");
             }
@@ -518,12 +518,12 @@ namespace Lanrotec.Box.Services
                 var tidValue = Request["tid"];
                 var user = CurrentUserId;
 
-                var pro = db.Work.Where(o => o.Id == workId && o.CreatorId == user).FirstOrDefault();
-                if (pro == null || !db.WorkTarget.Any(o => o.WorkId == workId && o.Id == tidValue))
+                var work = db.Work.Where(o => o.Id == workId && o.CreatorId == user).FirstOrDefault();
+                if (work == null || !db.WorkTarget.Any(o => o.WorkId == workId && o.Id == tidValue))
                 {
                     return ActionResult.Faild("设置失败");
                 }
-                pro.MainTargetId = tidValue;
+                work.MainTargetId = tidValue;
                 db.SaveChanges();
                 return ActionResult.Success("成功指定办理主体");
             }
@@ -583,10 +583,10 @@ namespace Lanrotec.Box.Services
                         db.WorkTarget.AddObject(NewTarget(workid, item));
                 }
 
-                var temp = Request["attachments"];
-                if (temp != null)
+                var attachments = Request["attachments"];
+                if (attachments != null)
                 {
-                    var attachmentIds = Parser.FromJson<string[]>(temp).Distinct().ToArray();
+                    var attachmentIds = Parser.FromJson<string[]>(attachments).Distinct().ToArray();
                     db.WorkAttachment.Where(o => o.WorkId == workid).ToList()
                         .Where(o => !attachmentIds.Contains(o.FileId)).ToList().ForEach(db.DeleteObject);
                     foreach (var item in attachmentIds)
