@@ -36,14 +36,14 @@ namespace Lanrotec.Box.Services
                 {
                     // In this mode only entries with the Delete flag set are listed. Every other
                     // mode lists only entries without it.
-                    case _entry:
+                    case _recycle:
                         q = from store in q
-                            where ((int)FileState.Deleted & (int)store.State) != 0
+                            where ((int)FileState.Deleted & store.State) != 0
                             select store;
                         break;
                     default:
                         q = from store in q
-                            where ((int)FileState.Deleted & (int)store.State) == 0
+                            where ((int)FileState.Deleted & store.State) == 0
                             select store;
                         break;
                 }
@@ -115,7 +115,7 @@ namespace Lanrotec.Box.Services
                             select store;
                 }
                 items = from store in items
-                        orderby store.Type != -1
+                        orderby store.Type != (int)FileTypes.Folder
                         select store;
                 
                 if (string.IsNullOrEmpty(Paging.SortExpression))
@@ -142,9 +142,7 @@ namespace Lanrotec.Box.Services
                              };
                 // ToArray runs the query here, while the context is still open. The finally block
                 // disposes it, so deferred enumeration after return would fail.
-                var q2 = p.ToArray();
-                var result = new PageResult(0, q2);
-                return result;
+                return new PageResult(0, p.ToArray());
                 }
                 finally
                 {
