@@ -30,7 +30,7 @@ namespace Lanrotec.Box.Core
             // Every requested id must be such an item or the allFiles[f] lookups below throw
             // KeyNotFoundException.
             var allFiles = (from f in d.SpaceFile
-                            where (f.State & 2) == 0 && ids.Contains(f.Id)
+                            where (f.State & (int)FileState.Deleted) == 0 && ids.Contains(f.Id)
                             select f).ToDictionary(k => k.Id, k => k);
 
             List<CompressionItems> compItems = new List<CompressionItems>();
@@ -39,7 +39,7 @@ namespace Lanrotec.Box.Core
             // before the loop that saves the items.
             long allSize = (from f in ids
                             let file = allFiles[f]
-                            select ReslovingFile(d, file, "", (path, zitem) =>
+                            select ResolvingFile(d, file, "", (path, zitem) =>
                             {
                                 compItems.Add(new CompressionItems()
                                 {
@@ -91,15 +91,15 @@ namespace Lanrotec.Box.Core
         /// <summary>
         /// 文件夹展开为其下的各项，路径为在包中的路径；返回文件的总大小
         /// </summary>
-        private static long ReslovingFile(BoxDataEntities d, SpaceFile file, string parentPath, Action<string, ZipItem> onItem)
+        private static long ResolvingFile(BoxDataEntities d, SpaceFile file, string parentPath, Action<string, ZipItem> onItem)
         {
             var path = parentPath + file.Name;
             if (file.Type == (int)FileTypes.Folder)
             {
                 onItem(path, new ZipItem() { PathInZip = path, LastWriteTime = file.Version, IsFolder = true });
                 var id = file.Id;
-                return d.SpaceFile.Where(f => f.ParentId == id && (f.State & 2) == 0).ToList()
-                    .Sum(child => ReslovingFile(d, child, path + "/", onItem));
+                return d.SpaceFile.Where(f => f.ParentId == id && (f.State & (int)FileState.Deleted) == 0).ToList()
+                    .Sum(child => ResolvingFile(d, child, path + "/", onItem));
             }
             var fileId = file.FileId;
             onItem(path, new ZipItem() { File = d.File.Where(f => f.Id == fileId).Select(f => f.Path).Single(), PathInZip = path, LastWriteTime = file.Version });
@@ -109,12 +109,12 @@ namespace Lanrotec.Box.Core
         #region 将上传的文件保存到临时目录中并且压缩
 
         /// <summary>
-        /// f is the target zip path and o is the expected total size in bytes; the progress is
-        /// saved in CompProgress as a percentage.
+        /// zipPath is the target zip path and totalSize is the expected total size in bytes; the
+        /// progress is saved in CompProgress as a percentage.
         /// </summary>
-        private static void ZipFile(string compId, IEnumerable<ZipItem> zipItems, string f, long o)
+        private static void ZipFile(string compId, IEnumerable<ZipItem> zipItems, string zipPath, long totalSize)
         {
-            FileInfo file = new FileInfo(f);
+            FileInfo file = new FileInfo(zipPath);
             Directory.CreateDirectory(file.DirectoryName);
             long done = 0;
             Action<Action<Lanrotec.Box.Data.Compression>> update = change =>
@@ -130,7 +130,7 @@ namespace Lanrotec.Box.Core
             zip.OnProgress = (size, fileName) =>
             {
                 done += size;
-                update(c => c.CompProgress = o == 0 ? 99 : (int)Math.Min(99, done * 100 / o));
+                update(c => c.CompProgress = totalSize == 0 ? 99 : (int)Math.Min(99, done * 100 / totalSize));
             };
             try
             {
@@ -150,25 +150,25 @@ namespace Lanrotec.Box.Core
 
 
         #region 取消压缩的包含文件夹的分支
-        private static List<ZipItem> CollectZipItems(BoxDataEntities d, IEnumerable<string> spaceFiles, List<CompressionItems> compItems, out long f)
+        private static List<ZipItem> CollectZipItems(BoxDataEntities d, IEnumerable<string> spaceFiles, List<CompressionItems> compItems, out long totalSize)
         {
             string[] ids = spaceFiles.ToArray();
-            var allFiles = d.SpaceFile.Where(fi => (fi.State & 2) == 0 && ids.Contains(fi.Id)).ToDictionary(k => k.Id, k => k);
+            var allFiles = d.SpaceFile.Where(fi => (fi.State & (int)FileState.Deleted) == 0 && ids.Contains(fi.Id)).ToDictionary(k => k.Id, k => k);
 
             List<ZipItem> zipItems = new List<ZipItem>();
 
             // Each callback adds one CompressionItems and one ZipItem together, so the two lists
             // stay index-aligned.
-            long _allSize = (from fid in ids
+            long allSize = (from fid in ids
                              let file = allFiles[fid]
-                             select ReslovingFile(d, file, "", (path, zitem) =>
+                             select ResolvingFile(d, file, "", (path, zitem) =>
                              {
                                  //记录需要压缩的文件信息
                                  compItems.Add(new CompressionItems() { SpaceFileId = fid, Name = path, Version = file.Version });
                                  zipItems.Add(zitem);
                              })).Sum();
             // The out value is the total size of the requested files in bytes.
-            f = _allSize;
+            totalSize = allSize;
             return zipItems;
 
         }

@@ -19,8 +19,8 @@ namespace Lanrotec.Box.Core
             var userId = CurrentUserId;
             using (BoxDataEntities d = new BoxDataEntities())
             {
-                var zipFile = d.SpaceFile.FirstOrDefault(f => f.Id == spaceFileId && (f.State & 2) == 0);
-                if (zipFile == null || !d.SpaceFile.Any(f => f.Id == toFolderId && f.Type == (int)FileTypes.Folder && (f.State & 2) == 0))
+                var zipFile = d.SpaceFile.FirstOrDefault(f => f.Id == spaceFileId && (f.State & (int)FileState.Deleted) == 0);
+                if (zipFile == null || !d.SpaceFile.Any(f => f.Id == toFolderId && f.Type == (int)FileTypes.Folder && (f.State & (int)FileState.Deleted) == 0))
                     throw new MessageException("#record not find");
                 var fileId = zipFile.FileId;
                 string zipPath = d.File.Where(f => f.Id == fileId).Select(f => f.Path).Single();
@@ -119,7 +119,7 @@ namespace Lanrotec.Box.Core
                     using (var d = new BoxDataEntities())
                     {
                         var pid = parentId;
-                        var folder = d.SpaceFile.FirstOrDefault(f => f.ParentId == pid && f.Name == name && f.Type == (int)FileTypes.Folder && (f.State & 2) == 0);
+                        var folder = d.SpaceFile.FirstOrDefault(f => f.ParentId == pid && f.Name == name && f.Type == (int)FileTypes.Folder && (f.State & (int)FileState.Deleted) == 0);
                         if (folder == null)
                         {
                             var parent = d.SpaceFile.Single(f => f.Id == pid);
