@@ -39,25 +39,22 @@ namespace Lanrotec.Box.Core.Configuration {
         /// the same key, and saves it to the Config table.
         /// </summary>
         public static void Set(string @for, string type, string name, string value) {
-            string @string = @for == null ? null : @for.ToString();
-            string @string2 = type == null ? null : type.ToString();
-            string @string3 = name == null ? null : name.ToString();
-            string key = String.Concat(@string, '/', @string2, '/', @string3);
+            string key = String.Concat(@for, '/', type, '/', name);
             if (Configs.ContainsKey(key)) {
                 Configs[key].Value = value;
             } else {
                 Config item = new Config();
-                item.For = @string;
-                item.Type = @string2;
-                item.Name = @string3;
+                item.For = @for;
+                item.Type = type;
+                item.Name = name;
                 item.Value = value;
                 Configs.Add(key, item);
             }
             // 同时保存到数据库
             using (var db = new BoxDataEntities()) {
-                var config = db.Config.FirstOrDefault(c => c.For == @string && c.Type == @string2 && c.Name == @string3);
+                var config = db.Config.FirstOrDefault(c => c.For == @for && c.Type == type && c.Name == name);
                 if (config == null) {
-                    db.Config.AddObject(new Config { For = @string, Type = @string2, Name = @string3, Value = value });
+                    db.Config.AddObject(new Config { For = @for, Type = type, Name = name, Value = value });
                 } else {
                     config.Value = value;
                 }
@@ -82,10 +79,10 @@ namespace Lanrotec.Box.Core.Configuration {
             return Get("usr", "icon", userId) ?? (defaultOnempty ? "~/Content/images/user-icon.png" : null);
         }
         public static string GetUserSign(string userId) {
-            string javaScript= Get("usr", "sign", userId);
-            if (string.IsNullOrWhiteSpace(javaScript))
+            string sign= Get("usr", "sign", userId);
+            if (string.IsNullOrWhiteSpace(sign))
                 return null;
-            return javaScript;
+            return sign;
         }
         public static void SetUserSign(string userId, string sign) {
             Set("usr", "sign", userId,sign);
