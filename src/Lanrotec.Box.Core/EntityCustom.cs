@@ -41,12 +41,12 @@ namespace Lanrotec.Box.Core
         /// Three-value holder; F1, F2 and F3 are independent and start at the defaults of T1, T2
         /// and T3.
         /// </summary>
-        T1 firstValue2;
-        T2 secondValue3;
+        T1 firstValue;
+        T2 secondValue;
         T3 thirdValue;
 
-        public T1 F1 { get { return firstValue2; } set { firstValue2 = value; } }
-        public T2 F2 { get { return secondValue3; } set { secondValue3 = value; } }
+        public T1 F1 { get { return firstValue; } set { firstValue = value; } }
+        public T2 F2 { get { return secondValue; } set { secondValue = value; } }
         public T3 F3 { get { return thirdValue; } set { thirdValue = value; } }
     }
 
@@ -60,13 +60,13 @@ namespace Lanrotec.Box.Core
         /// affects another.
         /// </summary>
         T1 firstValue;
-        T2 secondValue2;
-        T3 thirdValue2;
+        T2 secondValue;
+        T3 thirdValue;
         T4 fourthValue;
 
         public T1 F1 { get { return firstValue; } set { firstValue = value; } }
-        public T2 F2 { get { return secondValue2; } set { secondValue2 = value; } }
-        public T3 F3 { get { return thirdValue2; } set { thirdValue2 = value; } }
+        public T2 F2 { get { return secondValue; } set { secondValue = value; } }
+        public T3 F3 { get { return thirdValue; } set { thirdValue = value; } }
         public T4 F4 { get { return fourthValue; } set { fourthValue = value; } }
     }
 }
