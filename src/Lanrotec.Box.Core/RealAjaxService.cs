@@ -46,14 +46,12 @@ namespace Lanrotec.Box.Core
         /// </summary>
         public static string GetNoPassMessage()
         {
-            string str = MessageCenter.GetMessage("#NoPass");
-            return str;
+            return MessageCenter.GetMessage("#NoPass");
         }
 
         public static string GetNoLoginMessage()
         {
-            string str = MessageCenter.GetMessage("#UserNotLogin");
-            return str;
+            return MessageCenter.GetMessage("#UserNotLogin");
         }
     }
 }

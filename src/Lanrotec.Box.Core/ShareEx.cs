@@ -13,14 +13,14 @@ public static class ShareEx
         return HasPower(share.Power, power);
     }
 
-    public static bool HasPower(int powsers, SharePower power)
+    public static bool HasPower(int powers, SharePower power)
     {
         // SharePower.All grants every power, whatever other bits are set.
-        if ((SharePower)powsers == SharePower.All)
+        if ((SharePower)powers == SharePower.All)
             return true;
         // Any overlapping bit counts as a match, so a power made of several bits passes when only
         // one of them is set.
-        if ((powsers & (int)power) != 0)
+        if ((powers & (int)power) != 0)
             return true;
         return false;
     }

@@ -28,7 +28,6 @@ namespace Lanrotec.Box.Core.Compression
                 throw new Exception("未安装WinRAR!");
             }
 
-            bool is_success;
             Process p = new Process();
             //设置要启动的应用程序
             p.StartInfo.FileName = WinRarPath;
@@ -50,8 +49,7 @@ namespace Lanrotec.Box.Core.Compression
             p.WaitForExit();//等待程序执行完退出进程
             p.Close();
 
-            is_success = true;
-            return is_success;
+            return true;
         }
 
         public static bool UnRAR(string toPath, string rarPath, Action<long, string> onProgress)
@@ -61,7 +59,6 @@ namespace Lanrotec.Box.Core.Compression
                 throw new Exception("未安装WinRAR!");
             }
 
-            bool is_success;
             Process p = new Process();
             //设置要启动的应用程序
             p.StartInfo.FileName = WinRarPath;
@@ -82,8 +79,7 @@ namespace Lanrotec.Box.Core.Compression
             p.WaitForExit();//等待程序执行完退出进程
             p.Close();
 
-            is_success = true;
-            return is_success;
+            return true;
         }
     }
 }
