@@ -214,7 +214,7 @@ namespace Lanrotec.Box.Core
         /// <summary>
         /// 所在的部门
         /// </summary>
-        public Department Deptartment
+        public Department Department
         {
             get
             {

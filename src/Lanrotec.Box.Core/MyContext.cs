@@ -352,9 +352,9 @@ namespace Lanrotec.Box.Core
             {
                 case ".ini":
                     //发布到linux中用这个设置
-                    INIHelper a = new INIHelper(WebUtils.MapPath(connectionStr));
+                    INIHelper ini = new INIHelper(WebUtils.MapPath(connectionStr));
                     // Reads key BoxData in section [web] of the ini file, mapped to the site path.
-                    string data = a.IniReadValue("web", "BoxData");
+                    string data = ini.IniReadValue("web", "BoxData");
 
                     SetConnection(data);
 
@@ -442,9 +442,7 @@ namespace Lanrotec.Box.Core
 
             // The plugin manager is created before InitIO and the connection setup, because both
             // later loops fill it.
-            var manager = new PluginManage<ISoltaLixPlugin>();
-
-            PluginManager = manager;
+            PluginManager = new PluginManage<ISoltaLixPlugin>();
 
 
             //IO 路径初始化
