@@ -133,9 +133,9 @@ namespace Lanrotec.Box.Core.Compression
             return filesList;
         }
 
-        private void GetFileList(DirectoryInfo[] compressionDir, List<ZipItem> filesList)
+        private void GetFileList(DirectoryInfo[] compressionDirs, List<ZipItem> filesList)
         {
-            Array.ForEach(compressionDir, cp =>
+            Array.ForEach(compressionDirs, cp =>
             {
                 filesList.Add(new ZipItem()
                 {
@@ -152,17 +152,17 @@ namespace Lanrotec.Box.Core.Compression
             });
         }
 
-        private void GetFile(DirectoryInfo directories, List<ZipItem> filesList)
+        private void GetFile(DirectoryInfo directory, List<ZipItem> filesList)
         {
-            FileInfo[] files = directories.GetFiles();
+            FileInfo[] files = directory.GetFiles();
 
             if (files.Length == 0)
             {
                 filesList.Add(new ZipItem()
                 {
-                    File = directories.FullName + "\\",
-                    PathInZip = directories.FullName.Replace(rootParentDir + "\\", String.Empty),
-                    LastWriteTime = directories.LastWriteTime,
+                    File = directory.FullName + "\\",
+                    PathInZip = directory.FullName.Replace(rootParentDir + "\\", String.Empty),
+                    LastWriteTime = directory.LastWriteTime,
                     IsFolder = true,
                 });
             }
