@@ -144,7 +144,7 @@ namespace Lanrotec.Box.Core
 
         public abstract string ReadPage(int pageIndex, int pageSize);
 
-        public static string StylePTTo1PX(string content)
+        public static string StylePTToPercent(string content)
         {
             content = Regex.Replace(content, @"margin(-left|-right)?:[\s0-9\.]+pt", new MatchEvaluator(d =>
             {
