@@ -92,7 +92,7 @@ namespace Lanrotec.Tests.Core
             Assert.Equal(new[] { "b", "d" }, CollectionExtensions.Slice(list, 1, 4, 2));
             Assert.Equal(new[] { "e", "c" }, CollectionExtensions.Slice(list, 4, 0, -2));
             Assert.Throws<ArgumentOutOfRangeException>(() => CollectionExtensions.Slice(list, 0, 1, 0));
-            Assert.False(CollectionExtensions.TryGetElement(new System.Collections.Generic.List<string>(), false, out var none));
+            Assert.False(CollectionExtensions.TryRemoveLast(new System.Collections.Generic.List<string>(), false, out var none));
             var groups = CollectionExtensions.GroupToDictionary(list, s => s == "a" || s == "e");
             Assert.Equal(new[] { "a", "e" }, groups[true]);
             Assert.Equal(4, CollectionExtensions.CartesianProduct(new[] { "a", "b" }, new[] { "1", "2" }).Count);

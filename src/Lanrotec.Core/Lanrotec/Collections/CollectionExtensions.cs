@@ -6,7 +6,7 @@ using System.Linq;
 namespace Lanrotec.Collections
 {
     /// <summary>
-    /// TryGetFirst, TryGetElement, GetFirst and GetFirstOrDefault remove items from the list passed
+    /// TryRemoveLast, RemoveLast and RemoveLastOrDefault remove items from the list passed
     /// in.
     /// </summary>
     internal static class CollectionExtensions
@@ -51,7 +51,7 @@ namespace Lanrotec.Collections
         /// </summary>
         /// <param name="collection">The collection to test</param>
         /// <returns>True if the given instance is null or empty. Otherwise, false</returns>
-        public static bool HasItems(ICollection collection)
+        public static bool IsNullOrEmpty(ICollection collection)
         {
             return (collection == null) || (collection.Count == 0);
         }
@@ -61,7 +61,7 @@ namespace Lanrotec.Collections
         /// <typeparam name="T">Value type</typeparam>
         /// <param name="collection">The collection to test</param>
         /// <returns>True if the given instance is null or empty. Otherwise, false</returns>
-        public static bool IsReadOnlyCollection<T>(ICollection<T> collection)
+        public static bool IsNullOrEmptyCollection<T>(ICollection<T> collection)
         {
             return (collection == null) || (collection.Count == 0);
         }
@@ -71,7 +71,7 @@ namespace Lanrotec.Collections
         /// <typeparam name="T">Value type</typeparam>
         /// <param name="list">The collection to test</param>
         /// <returns>True if the given instance is null or empty. Otherwise, false</returns>
-        public static bool IsReadOnlyList<T>(IList<T> list)
+        public static bool IsNullOrEmptyList<T>(IList<T> list)
         {
             return (list == null) || (list.Count == 0);
         }
@@ -208,7 +208,7 @@ namespace Lanrotec.Collections
         /// <typeparam name="T"></typeparam>
         /// <param name="collection">The collection that potentially contains duplicates</param>
         /// <returns>A list containing unique items from the given list</returns>
-        public static List<T> CopyList<T>(List<T> collection)
+        public static List<T> DistinctList<T>(List<T> collection)
         {
             // Keeps the first occurrence of each item in its original order, using default
             // equality. The input list is not modified, and a null collection throws
@@ -285,11 +285,11 @@ namespace Lanrotec.Collections
         /// <param name="list">The list containing the item</param>
         /// <param name="item">The removed item</param>
         /// <returns>True if a non-null item was removed</returns>
-        public static bool TryGetFirst<T>(IList<T> list, out T item)
+        public static bool TryRemoveLast<T>(IList<T> list, out T item)
         {
             // Removes and returns the last element. An empty list is left unchanged, and item is
             // set to default(T).
-            return (item = ((list.Count == 0) ? default(T) : GetFirst(list))) != null;
+            return (item = ((list.Count == 0) ? default(T) : RemoveLast(list))) != null;
         }
 
         /// <summary>
@@ -300,16 +300,16 @@ namespace Lanrotec.Collections
         /// <param name="returnDefaultIfEmpty">If true, the default value is returned when stack is empty. Otherwise an empty value is returned.</param>
         /// <param name="item">The removed item</param>
         /// <returns>True if a non-null item was removed</returns>
-        public static bool TryGetElement<T>(IList<T> list, bool returnDefaultIfEmpty, out T item)
+        public static bool TryRemoveLast<T>(IList<T> list, bool returnDefaultIfEmpty, out T item)
         {
             if (returnDefaultIfEmpty)
             {
-                return (item = ((list.Count == 0) ? default(T) : GetFirst(list))) != null;
+                return (item = ((list.Count == 0) ? default(T) : RemoveLast(list))) != null;
             }
             else
             {
                 if (list.Count == 0) { item = default(T); return false; }
-                return (item = GetFirst(list)) != null;
+                return (item = RemoveLast(list)) != null;
             }
         }
         /// <summary>
@@ -318,7 +318,7 @@ namespace Lanrotec.Collections
         /// <typeparam name="T">The value type</typeparam>
         /// <param name="list">The list containing the item</param>
         /// <returns>Returns the last item of the list</returns>
-        public static T GetFirst<T>(IList<T> list)
+        public static T RemoveLast<T>(IList<T> list)
         {
             // The last element is read before it is removed. On an empty list the index is -1,
             // which List<T> rejects with ArgumentOutOfRangeException.
@@ -334,7 +334,7 @@ namespace Lanrotec.Collections
         /// <param name="list">The list containing the item</param>
         /// <param name="returnDefaultIfEmpty">If true, the default value is returned when stack is empty. Otherwise an empty value is returned.</param>
         /// <returns>Returns the last item of the list</returns>
-        public static T GetFirstOrDefault<T>(IList<T> list, bool returnDefaultIfEmpty)
+        public static T RemoveLastOrDefault<T>(IList<T> list, bool returnDefaultIfEmpty)
         {
             // If returnDefaultIfEmpty is false, an empty list falls through to the index -1 access
             // below.
@@ -373,15 +373,15 @@ namespace Lanrotec.Collections
         {
             return true;
         }
-        public static CollectionWrappers.IWrappedCollection GetContractForObject(object value)
+        public static CollectionWrappers.IWrappedCollection WrapCollection(object value)
         {
             return null;
         }
-        public static ListWrappers.IWrappedList GetCollectionContract(object value)
+        public static ListWrappers.IWrappedList WrapList(object value)
         {
             return null;
         }
-        public static DictionaryWrappers.IWrappedDictionary GetObjectContract(object value)
+        public static DictionaryWrappers.IWrappedDictionary WrapDictionary(object value)
         {
             return null;
         }
