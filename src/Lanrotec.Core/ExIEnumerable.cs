@@ -87,7 +87,7 @@ public static class ExIEnumerable
 
 
         result.ForEach(_i => { _strs.Add(string.Format(";{0}", _i.ID)); _i.Name.ForEach(_s => _strs.Add(_s)); });
-        string a1 = _strs.Join(";");
+        string joined = _strs.Join(";");
 
         return null;
     }
@@ -319,7 +319,7 @@ public static class ExIEnumerable
         {
             if (action(item))
             {
-                return (T)item;
+                return item;
             }
         }
         // When nothing matches, the result is default(T). This can't be told apart from a matching
@@ -531,7 +531,7 @@ public static class ExIEnumerable
     /// <summary>
     /// 数量与长度左右调换自动识别：小的在前
     /// </summary>
-    public static int[] SplitArray(this int[] source)
+    public static int[] SortAscending(this int[] source)
     {
         return source.OrderBy(i => i).ToArray();
     }

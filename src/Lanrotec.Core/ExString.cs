@@ -86,7 +86,7 @@ public static partial class ExString
         {
             // Byte 63 is '?', the marker the conversion leaves for an unmappable character, unless
             // str itself has a '?' there.
-            if ((int)tempStr2[i] == 63 && str[System.Text.Encoding.Default.GetCharCount(tempStr2, 0, i)] != '?')
+            if (tempStr2[i] == 63 && str[System.Text.Encoding.Default.GetCharCount(tempStr2, 0, i)] != '?')
             {
                 retStr = System.Text.Encoding.Default.GetString(tempStr2, 0, i);
                 break;
@@ -163,8 +163,7 @@ public static partial class ExString
     /// <returns></returns>
     public static bool NotEmpty(this object obj, params bool[] trim)
     {
-        var result = !obj.IsEmpty(trim);
-        return result;
+        return !obj.IsEmpty(trim);
     }
 
     /// <summary>
@@ -179,9 +178,8 @@ public static partial class ExString
     public static bool IsEmpty(this object obj, params bool[] trim)
     {
         var str = obj.ToNullStr();
-        var returnVal = (trim.IfNullOrEmpty(false).val(0,0) ? str.Trim() : str)
+        return (trim.IfNullOrEmpty(false).val(0,0) ? str.Trim() : str)
             .Equals(string.Empty, StringComparison.Ordinal);
-        return returnVal;
     }
 
         /// <summary>
@@ -411,7 +409,7 @@ public static partial class ExString
         length = length.IfNullOrEmpty(maxStr.Split(',').ParseToInt());
         if (length.Length < 2)
         {
-            length = new int[]{length[0], length[0]}.SplitArray();
+            length = new int[]{length[0], length[0]}.SortAscending();
         }
         int listCount, maxID, maxLength, minMaxID;
         Random random = new Random();

@@ -250,7 +250,7 @@ public static partial class ExString
         byte[] s = ascii.GetBytes(str);
         for (int i = 0; i < s.Length; i++)
         {
-            if ((int)s[i] == 63)
+            if (s[i] == 63)
             {
                 tempLen += 2;
             }
