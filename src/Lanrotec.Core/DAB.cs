@@ -43,8 +43,7 @@ namespace Lanrotec.Core
             var key = typeof(T).FullName;
             if (!(context.Items[key] is T))
             {
-                var db = NewDB<T>();
-                context.Items[key] = db;
+                context.Items[key] = NewDB<T>();
             }
             return (T)context.Items[key];
         }

@@ -29,7 +29,7 @@ namespace Lanrotec.Core
         {
             var real = Transaction;
             if (real != null) return new DataTransaction<TConnection>(real);
-            return current = new RealDataTransaction<TConnection>((TConnection)(DbConnection)db.Connection);
+            return current = new RealDataTransaction<TConnection>((TConnection)db.Connection);
         }
 
         protected bool finished;

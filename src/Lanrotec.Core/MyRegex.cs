@@ -137,8 +137,7 @@ namespace Lanrotec.Core
         /// </summary>
         public static bool IsIP(string ip)
         {
-            string pattern = RegexSample.IPPattern;
-            return IsMatch(ip, pattern);
+            return IsMatch(ip, RegexSample.IPPattern);
         }
         public static bool IsChinaTelecomNumber(string number, bool allowNull)
         {

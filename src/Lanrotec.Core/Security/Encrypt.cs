@@ -165,15 +165,13 @@ namespace Lanrotec.Core.Security
             }
         }
 
-        public static object DeserializeBase64(string s1)
+        public static object DeserializeBase64(string base64)
         {
-            using (var memStream = new MemoryStream(Convert.FromBase64String(s1)))
+            using (var memStream = new MemoryStream(Convert.FromBase64String(base64)))
             {
                 var formatter = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
 
-                var obj = formatter.Deserialize(memStream);
-
-                return obj;
+                return formatter.Deserialize(memStream);
             }
         }
 
@@ -185,13 +183,13 @@ namespace Lanrotec.Core.Security
         /// <returns></returns>
         public static string CompressDecode(string oldStr)
         {
-            var stream = Convert.FromBase64String(oldStr);
+            var compressed = Convert.FromBase64String(oldStr);
 
             using (var ms = new MemoryStream())
             {
                 byte[] buffer;
                 // 用于读取压缩的数据
-                using (var ds = new GZipStream(new MemoryStream(stream), CompressionMode.Decompress))
+                using (var ds = new GZipStream(new MemoryStream(compressed), CompressionMode.Decompress))
                 {
                     // 将解压后的数据写入内存流
                     ds.CopyTo(ms);
@@ -223,9 +221,7 @@ namespace Lanrotec.Core.Security
                 cs.FlushFinalBlock();
                 cs.Close();
 
-                var str = Convert.ToBase64String(ms.ToArray());
-
-                return str;
+                return Convert.ToBase64String(ms.ToArray());
             }
             catch (Exception ex)
             {
