@@ -325,7 +325,7 @@ namespace Lanrotec.Box.Core
                 p.InitPlugin();
             }
 
-            MyContext.MailSender.MsgSgr = MyContext.MsgSgr;
+            MyContext.MailSender.SenderName = MyContext.MsgSgr;
 
 
              // The flag is set only after every plugin registered. An exception above leaves it

@@ -35,7 +35,7 @@ namespace Lanrotec.Box.Services
             }
 
             //检测图片
-            MyIOHelper.IsExtension(file.FileName, MyIOHelper.ImageExtensions.Split(','), "头像", null);
+            MyIOHelper.CheckExtension(file.FileName, MyIOHelper.ImageExtensions.Split(','), "头像", null);
             string activeFilePath = "userdata/icon/" + CurrentUserId + ".png";
             PathManager.UploadFile(file, activeFilePath, null, null);
             string src = PathManager.GetAbsoluteUrl(activeFilePath);

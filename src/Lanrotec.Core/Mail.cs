@@ -39,7 +39,7 @@ namespace Lanrotec.Core
         /// <summary>
         /// 发件人显示的名称
         /// </summary>
-        public string MsgSgr { get; set; }
+        public string SenderName { get; set; }
 
         /// <summary>
         /// 发送邮件，多个收件人以 , 或 ; 分开
@@ -57,7 +57,7 @@ namespace Lanrotec.Core
                     client.PickupDirectoryLocation = config.SpecifiedPickupDirectory.PickupDirectoryLocation;
                 }
                 var from = Account != null && !string.IsNullOrEmpty(Account.User) ? Account.User : config == null ? null : config.From;
-                if (from != null) message.From = new MailAddress(from, MsgSgr);
+                if (from != null) message.From = new MailAddress(from, SenderName);
                 foreach (var address in to.Split(new[] { ',', ';' }, StringSplitOptions.RemoveEmptyEntries))
                     message.To.Add(address.Trim());
                 message.IsBodyHtml = isHtml;

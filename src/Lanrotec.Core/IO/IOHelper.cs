@@ -66,7 +66,7 @@ namespace Lanrotec.Core.IO
         /// <summary>
         /// 文件扩展名不在允许的列表中时抛出异常
         /// </summary>
-        public void IsExtension(string fileName, string[] extensions, string title, string message)
+        public void CheckExtension(string fileName, string[] extensions, string title, string message)
         {
             var ext = Path.GetExtension(fileName ?? "");
             if (!extensions.Any(e => string.Equals(e.Trim(), ext, StringComparison.OrdinalIgnoreCase)))
@@ -123,7 +123,7 @@ namespace Lanrotec.Core.IO
         {
             if (file.ContentLength > (maxSize ?? FileMaxSize))
                 throw new MessageException("文件不能超过" + (maxSize ?? FileMaxSize) / 1024 + "KB");
-            if (extensions != null) Helper.IsExtension(file.FileName, extensions, "文件", null);
+            if (extensions != null) Helper.CheckExtension(file.FileName, extensions, "文件", null);
             var path = Path.Combine(Root, relativePath);
             Helper.CheckDir(Path.GetDirectoryName(path), true);
             file.SaveAs(path);
