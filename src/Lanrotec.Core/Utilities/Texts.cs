@@ -3,7 +3,7 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Runtime.CompilerServices;
 
-namespace Utilities2
+namespace Utilities
 {
     /// <summary>
     /// Internal by default, so it is visible only inside this assembly.
