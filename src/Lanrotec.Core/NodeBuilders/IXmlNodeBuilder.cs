@@ -8,25 +8,25 @@ namespace NodeBuilders
     /// </summary>
     internal interface IXmlNodeBuilder : XmlTree.IXmlNode
 	{
-        XmlTree.IXmlNode CreateElement(string p0);
+        XmlTree.IXmlNode CreateElement(string elementName);
 
-		XmlTree.IXmlNode CreateAttribute(string p0);
+		XmlTree.IXmlNode CreateAttribute(string name);
 
-        XmlTree.IXmlNode CreateText(string p0);
+        XmlTree.IXmlNode CreateText(string text);
 
-        XmlTree.IXmlNode CreateComment(string p0);
+        XmlTree.IXmlNode CreateComment(string text);
 
-        XmlTree.IXmlNode CreateCData(string p0);
+        XmlTree.IXmlNode CreateCData(string data);
 
         XmlTree.IXmlNode CreateElementWithNamespace(string p0, string p1, string p2);
 
-        XmlTree.IXmlNode CreateAttributeWithValue(string p0, string p1);
+        XmlTree.IXmlNode CreateAttributeWithValue(string name, string value);
 
         /// <summary>
         /// The parent variants return IXmlParentNode, so AddChild can be called on the result
         /// directly.
         /// </summary>
-        IXmlParentNode CreateParentElement(string p0);
+        IXmlParentNode CreateParentElement(string elementName);
 
         IXmlParentNode CreateParentElement(string p0, string p1);
 

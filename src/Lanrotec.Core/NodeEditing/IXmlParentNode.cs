@@ -9,6 +9,6 @@ namespace NodeEditing
     /// </summary>
     internal interface IXmlParentNode : IXmlNode
 	{
-        void AddChild(IXmlNode p0);
+        void AddChild(IXmlNode child);
 	}
 }

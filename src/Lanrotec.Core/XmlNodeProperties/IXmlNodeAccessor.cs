@@ -9,10 +9,10 @@ namespace XmlNodeProperties
 
 		string GetNamespaceUri();
 
-		void SetNamespaceUri(string p0);
+		void SetNamespaceUri(string namespaceUri);
 
 		string GetPrefix();
 
-		void SetPrefix(string p0);
+		void SetPrefix(string prefix);
 	}
 }

@@ -17,10 +17,10 @@ namespace XmlNodes
         IList<IXmlNode> GetChildren();
         IXmlNode GetParent();
         string Value { get; }
-        void SetValue(string p0);
+        void SetValue(string value);
         #endregion
 
-        IXmlNode AppendChild(IXmlNode p0);
+        IXmlNode AppendChild(IXmlNode newChild);
         string GetPrefix();
         object GetTypedValue();
     }

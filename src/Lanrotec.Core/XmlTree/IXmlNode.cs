@@ -25,7 +25,7 @@ namespace XmlTree
             set;
         }
 
-        IXmlNode AppendChild(IXmlNode p0);
+        IXmlNode AppendChild(IXmlNode newChild);
 
         string GetNamespace();
 
