@@ -121,12 +121,12 @@ public static class ExIEnumerable
     public static string Join(this IEnumerable list, string separator, bool ignore)
     {
         StringBuilder old = new StringBuilder();
-        foreach (object obj2 in list)
+        foreach (object item in list)
         {
             // Null items are dropped only when ignore is true. Empty strings are always kept.
-            if ((obj2 != null) || !ignore)
+            if ((item != null) || !ignore)
             {
-                old.AppendFormat("{0}{1}", obj2, separator);
+                old.AppendFormat("{0}{1}", item, separator);
             }
         }
         if (old.Length != 0)
@@ -148,13 +148,13 @@ public static class ExIEnumerable
     public static string Join(this IEnumerable list, string separator, bool ignore, string leftPart, string rightPart)
     {
         StringBuilder old = new StringBuilder();
-        foreach (object obj2 in list)
+        foreach (object item in list)
         {
-            if ((obj2 != null) || !ignore)
+            if ((item != null) || !ignore)
             {
                 // Each item is written as leftPart, item, rightPart, then the separator. With "'"
                 // on both sides, {1,2} and "," give "'1','2'".
-                old.AppendFormat("{2}{0}{3}{1}", obj2, separator, leftPart, rightPart);
+                old.AppendFormat("{2}{0}{3}{1}", item, separator, leftPart, rightPart);
             }
         }
         if (old.Length != 0)
@@ -175,9 +175,9 @@ public static class ExIEnumerable
         // Every item of list must be found in newList, compared with Equals. Order and duplicate
         // counts are not checked, and an empty list returns true. newList is enumerated again for
         // each item.
-        foreach (object obj2 in list)
+        foreach (object item in list)
         {
-            if (!newList.Cast<object>().Contains(obj2))
+            if (!newList.Cast<object>().Contains(item))
             {
                 return false;
             }
